@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class FarmDoor : MonoBehaviour
+{
+	void OnMouseDown()
+	{
+		
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Collectable : MonoBehaviour
+{
+	public int Amount = 0;
+}

@@ -1,0 +1,351 @@
+using UnityEngine;
+
+public class StoryChapter015IntroSetup : BaseStoryChapter
+{
+	public StoryChapter015IntroSetup ()
+	{
+	}
+
+	// base class implementations
+
+	public override int GetChapterNumber ()
+	{
+		return 15;
+	}
+
+	public override string GetName ()
+	{
+		return "CHAPTER_015_INTRO_SETUP";
+	}
+
+	protected override void OnRegister ()
+	{
+	}
+
+	protected override void OnOpenChapter (BaseChapter oldChapter)
+	{
+		if (GameState.IsDeserializing) {
+			return;
+		}
+		TransferOldChapter(oldChapter as BaseStoryChapter);
+		CreateInitialItems ();
+		CreateFence ();
+
+		Control.GetDaycycle().SetProgress(0.0f);
+		Control.GetDaycycle().SetPauseProgress(0.25f);
+
+		Control.GetStoryteller().LoadChapter("CHAPTER_020_INTRO");
+	}
+
+	private void CreateFarmItems()
+	{
+		CreateGrasPatch (33, 45);
+
+		CreateFruitPath (34, 50, PlantType.Corn, PlantType.Potato, false);
+		CreateFruitPath (26, 50, PlantType.Tomato, PlantType.Salad, false);
+		CreateFruitPath (26, 46, PlantType.Wheat, PlantType.Wheat, true);
+	}
+
+	private void CreateFruitPath(int x, int y, PlantType plant1, PlantType plant2, bool createSprinkler)
+	{
+		if (createSprinkler) {
+			Control.GetItemManager().CreateItem((ItemType) 5005, new Vector3(x, 0f, y));
+		}
+		Control.GetTerrain().CreateSoil(new Vector3(x-1, 0f, y), plant1, 1.0f, 0.9f);
+		Control.GetTerrain().CreateSoil(new Vector3(x-1, 0f, y+1), plant1, 1.0f, 0.9f);
+		Control.GetTerrain().CreateSoil(new Vector3(x-1, 0f, y-1), plant1, 1.0f, 0.9f);
+		Control.GetTerrain().CreateSoil(new Vector3(x, 0f, y+1), plant1, 1.0f, 0.9f);
+
+		Control.GetTerrain().CreateSoil(new Vector3(x+1, 0f, y), plant2, 1.0f, 0.9f);
+		Control.GetTerrain().CreateSoil(new Vector3(x+1, 0f, y+1), plant2, 1.0f, 0.9f);
+		Control.GetTerrain().CreateSoil(new Vector3(x+1, 0f, y-1), plant2, 1.0f, 0.9f);
+		Control.GetTerrain().CreateSoil(new Vector3(x, 0f, y-1), plant2, 1.0f, 0.9f);
+	}
+
+	private void CreateGrasPatch(int x, int y)
+	{
+		Control.GetItemManager().CreateItem((ItemType) 5013, new Vector3(x, 0f, y));
+		Control.GetTerrain().CreateSoil(new Vector3(x-1, 0f, y), PlantType.Gras, 1.0f, 1f);
+		Control.GetTerrain().CreateSoil(new Vector3(x-2, 0f, y), PlantType.Gras, 1.0f, 1f);
+
+		Control.GetTerrain().CreateSoil(new Vector3(x-1, 0f, y-1), PlantType.Gras, 1.0f, 1f);
+		Control.GetTerrain().CreateSoil(new Vector3(x-2, 0f, y-1), PlantType.Gras, 1.0f, 1f);
+		Control.GetTerrain().CreateSoil(new Vector3(x-1, 0f, y+1), PlantType.Gras, 1.0f, 1f);
+		Control.GetTerrain().CreateSoil(new Vector3(x-2, 0f, y+1), PlantType.Gras, 1.0f, 1f);
+
+		Control.GetTerrain().CreateSoil(new Vector3(x+1, 0f, y), PlantType.Gras, 1.0f, 1f);
+		Control.GetTerrain().CreateSoil(new Vector3(x+2, 0f, y), PlantType.Gras, 1.0f, 1f);
+
+		Control.GetTerrain().CreateSoil(new Vector3(x+1, 0f, y-1), PlantType.Gras, 1.0f, 1f);
+		Control.GetTerrain().CreateSoil(new Vector3(x+2, 0f, y-1), PlantType.Gras, 1.0f, 1f);
+		Control.GetTerrain().CreateSoil(new Vector3(x+1, 0f, y+1), PlantType.Gras, 1.0f, 1f);
+		Control.GetTerrain().CreateSoil(new Vector3(x+2, 0f, y+1), PlantType.Gras, 1.0f, 1f);
+
+		Control.GetTerrain().CreateSoil(new Vector3(x, 0f, y+1), PlantType.Gras, 1.0f, 1f);
+		Control.GetTerrain().CreateSoil(new Vector3(x, 0f, y+2), PlantType.Gras, 1.0f, 1f);
+		Control.GetTerrain().CreateSoil(new Vector3(x-1, 0f, y+2), PlantType.Gras, 1.0f, 1f);
+		Control.GetTerrain().CreateSoil(new Vector3(x+1, 0f, y+2), PlantType.Gras, 1.0f, 1f);
+
+		Control.GetTerrain().CreateSoil(new Vector3(x, 0f, y-1), PlantType.Gras, 1.0f, 1f);
+		Control.GetTerrain().CreateSoil(new Vector3(x, 0f, y-2), PlantType.Gras, 1.0f, 1f);
+		Control.GetTerrain().CreateSoil(new Vector3(x-1, 0f, y-2), PlantType.Gras, 1.0f, 1f);
+		Control.GetTerrain().CreateSoil(new Vector3(x+1, 0f, y-2), PlantType.Gras, 1.0f, 1f);
+	}
+  
+	private System.Collections.IEnumerator DestroyWeedObstaclesOnFarm()
+	{
+		while ((Object) StandardControl.GetSerializeManager().GetRegisteredObject(-73) == null) {
+			yield return null;
+		}
+		(StandardControl.GetSerializeManager().GetRegisteredObject(-73) as Component).GetComponent<EnvironmentObstacle>().Destroy();
+		(StandardControl.GetSerializeManager().GetRegisteredObject(-56) as Component).GetComponent<EnvironmentObstacle>().Destroy();
+		(StandardControl.GetSerializeManager().GetRegisteredObject(-80) as Component).GetComponent<EnvironmentObstacle>().Destroy();
+		(StandardControl.GetSerializeManager().GetRegisteredObject(-77) as Component).GetComponent<EnvironmentObstacle>().Destroy();
+		(StandardControl.GetSerializeManager().GetRegisteredObject(-52) as Component).GetComponent<EnvironmentObstacle>().Destroy();
+		(StandardControl.GetSerializeManager().GetRegisteredObject(-54) as Component).GetComponent<EnvironmentObstacle>().Destroy();
+		(StandardControl.GetSerializeManager().GetRegisteredObject(-81) as Component).GetComponent<EnvironmentObstacle>().Destroy();
+		(StandardControl.GetSerializeManager().GetRegisteredObject(-53) as Component).GetComponent<EnvironmentObstacle>().Destroy();
+		(StandardControl.GetSerializeManager().GetRegisteredObject(-98) as Component).GetComponent<EnvironmentObstacle>().Destroy();
+	}
+
+	private void CreateFence()	{
+		// create left fence wall
+		CreateFence(25, 56);
+		CreateFence(24, 56);
+		CreateFence(23, 56, 0.3f);
+		CreateFence(23, 55);
+		CreateFence(23, 54);
+		CreateFence(23, 53);
+		CreateFence(23, 52, 0.3f);
+		
+		// create right fence wall
+		CreateFence(23, 49, 0.3f);
+		CreateFence(23, 48);
+		CreateFence(23, 47);
+		CreateFence(23, 46, 0.3f);
+	}
+
+	private void CreateFence (int x, int y, float healthPercentage = 1f)
+	{
+		DebugUtil.Log(DebugType.SkipChapter);
+		GameObject fence = (GameObject) Object.Instantiate(Control.GetPrefabManager().Fence, new Vector3 (x, 0f, y), Quaternion.Euler(-90f, 0f, 0f));
+		fence.GetComponent<Fence>().OnCreate();
+		fence.GetComponent<Fence>().SetHealthPercentage(healthPercentage);
+	}
+
+	private void SetLeftForestBlocking(bool blocking)
+	{
+		SetBlocking(22, 57, blocking);
+		SetBlocking(22, 56, blocking);
+		SetBlocking(22, 55, blocking);
+		SetBlocking(22, 54, blocking);
+		SetBlocking(21, 53, blocking);
+		SetBlocking(20, 53, blocking);
+		SetBlocking(19, 53, blocking);
+		SetBlocking(18, 53, blocking);
+		SetBlocking(17, 52, blocking);
+		SetBlocking(17, 51, blocking);
+		SetBlocking(16, 50, blocking);
+		SetBlocking(16, 49, blocking);
+		SetBlocking(16, 48, blocking);
+		SetBlocking(15, 47, blocking);
+		SetBlocking(16, 46, blocking);
+		SetBlocking(17, 45, blocking);
+		SetBlocking(17, 44, blocking);
+	}
+
+	private void SetTopForestBlocking(bool blocking)
+	{
+		SetBlocking (63, 48, blocking);
+		SetBlocking (64, 48, blocking);
+		SetBlocking (65, 48, blocking);
+		SetBlocking (66, 47, blocking);
+		SetBlocking (66, 46, blocking);
+		SetBlocking (67, 45, blocking);
+		SetBlocking (67, 44, blocking);
+		SetBlocking (68, 43, blocking);
+		SetBlocking (69, 43, blocking);
+		SetBlocking (70, 42, blocking);
+		SetBlocking (71, 41, blocking);
+		SetBlocking (72, 41, blocking);
+	}
+
+	private void SetRightForestBlocking(bool blocking)
+	{
+		SetBlocking(63, 48, blocking);
+		SetBlocking(64, 48, blocking);
+		SetBlocking(65, 48, blocking);
+		SetBlocking(66, 47, blocking);
+		SetBlocking(66, 46, blocking);
+		SetBlocking(67, 45, blocking);
+		SetBlocking(67, 44, blocking);
+		SetBlocking(68, 43, blocking);
+		SetBlocking(69, 43, blocking);
+		SetBlocking(70, 42, blocking);
+		SetBlocking(71, 41, blocking);
+		SetBlocking(72, 41, blocking);
+		SetBlocking(77, 32, blocking);
+		SetBlocking(76, 31, blocking);
+		SetBlocking(75, 30, blocking);
+		SetBlocking(75, 29, blocking);
+		SetBlocking(74, 28, blocking);
+		SetBlocking(73, 27, blocking);
+		SetBlocking(72, 27, blocking);
+		SetBlocking(71, 26, blocking);
+		SetBlocking(70, 26, blocking);
+		SetBlocking(69, 26, blocking);
+		SetBlocking(68, 25, blocking);
+		SetBlocking(67, 25, blocking);
+		SetBlocking(66, 25, blocking);
+		SetBlocking(66, 24, blocking);
+		SetBlocking(65, 23, blocking);
+		SetBlocking(64, 23, blocking);
+		SetBlocking(63, 23, blocking);
+		SetBlocking(62, 23, blocking);
+		SetBlocking(61, 22, blocking);
+		SetBlocking(60, 22, blocking);
+		SetBlocking(59, 22, blocking);
+		SetBlocking(58, 22, blocking);
+		SetBlocking(57, 21, blocking);
+		SetBlocking(56, 20, blocking);
+		SetBlocking(56, 19, blocking);
+		SetBlocking(55, 18, blocking);
+		SetBlocking(61, 47, blocking);
+		SetBlocking(54, 18, blocking);
+		SetBlocking(68, 24, blocking);
+		SetBlocking(67, 23, blocking);
+		SetBlocking(66, 24, blocking);
+	}
+
+	private void SetFreeStandingTreesBlocking(bool blocking)
+	{
+		SetBlocking(62, 38, blocking);
+		SetBlocking(62, 37, blocking);
+		SetBlocking(63, 37, blocking);
+		SetBlocking(63, 38, blocking);
+		SetBlocking(63, 39, blocking);
+		SetBlocking(62, 39, blocking);
+		SetBlocking(61, 39, blocking);
+		SetBlocking(61, 38, blocking);
+		SetBlocking(61, 37, blocking);
+
+		SetBlocking(69, 38, blocking);
+		SetBlocking(70, 38, blocking);
+		SetBlocking(71, 38, blocking);
+		SetBlocking(71, 39, blocking);
+		SetBlocking(71, 40, blocking);
+		SetBlocking(70, 40, blocking);
+		SetBlocking(69, 40, blocking);
+		SetBlocking(69, 39, blocking);
+
+		SetBlocking(46, 32, blocking);
+		SetBlocking(47, 32, blocking);
+		SetBlocking(47, 31, blocking);
+		SetBlocking(47, 30, blocking);
+		SetBlocking(46, 30, blocking);
+		SetBlocking(45, 31, blocking);
+		SetBlocking(45, 30, blocking);
+		SetBlocking(45, 32, blocking);
+
+		SetBlocking(41, 32, blocking);
+		SetBlocking(42, 32, blocking);
+		SetBlocking(42, 33, blocking);
+		SetBlocking(42, 34, blocking);
+		SetBlocking(41, 34, blocking);
+		SetBlocking(40, 34, blocking);
+		SetBlocking(40, 33, blocking);
+		SetBlocking(40, 32, blocking);
+		SetBlocking(40, 31, blocking);
+		SetBlocking(39, 31, blocking);
+		SetBlocking(38, 31, blocking);
+
+		SetBlocking(40, 30, blocking);
+		SetBlocking(40, 29, blocking);
+		SetBlocking(39, 29, blocking);
+		SetBlocking(38, 29, blocking);
+		SetBlocking(38, 30, blocking);
+
+		SetBlocking(36, 33, blocking);
+		SetBlocking(37, 34, blocking);
+		SetBlocking(37, 35, blocking);
+		SetBlocking(36, 35, blocking);
+		SetBlocking(37, 33, blocking);
+		SetBlocking(35, 35, blocking);
+		SetBlocking(35, 34, blocking);
+		SetBlocking(35, 33, blocking);
+
+		SetBlocking(34, 31, blocking);
+		SetBlocking(34, 30, blocking);
+		SetBlocking(34, 29, blocking);
+		SetBlocking(33, 29, blocking);
+		SetBlocking(33, 31, blocking);
+		SetBlocking(32, 31, blocking);
+		SetBlocking(32, 30, blocking);
+		SetBlocking(32, 29, blocking);
+	}
+
+	private void SetBlocking(int x, int y, bool blocking)
+	{
+		if (blocking) {
+			AStar.Instance.AddToBlockingList(x, y);
+		}
+		else {
+			AStar.Instance.RemoveFromBlockingList(x, y);
+		}
+	}
+
+	protected override void OnCloseChapter ()
+	{
+		
+	}
+
+	protected override void OnSkipChapter ()
+	{
+		
+	}
+
+	public override DialogObject RequestDialog (BaseCharacter npc)
+	{
+		
+		return null;
+	}
+
+	protected override void OnDialogStarted (DialogObject dialog, bool isStartedForFirstTime)
+	{
+	}
+	
+	protected override void OnDialogFinished (DialogObject dialog, bool isFinishedForFirstTime)
+	{
+		
+	}
+
+	protected override void OnQuestCompleted (BaseQuest quest)
+	{
+	}
+
+	private void CreateInitialItems()
+	{
+	}
+
+	public override int GetSerializationVersion ()
+	{
+		return 1;
+	}
+	
+	public override void OnSerialize (SerializerBaseWriter writer)
+	{
+		base.OnSerialize (writer);
+	}
+
+	protected override void OnDeserialize (SerializerBaseReader reader, int version)
+	{
+		base.OnDeserialize (reader, version);
+		if (version >= 1) {
+		}
+	}
+
+	public override void OnDeserializationComplete ()
+	{
+		base.OnDeserializationComplete();
+	}
+}

@@ -1,0 +1,75 @@
+using UnityEngine;
+
+public class StoryChapter130Aftershow : BaseStoryChapter
+{
+    public override int GetChapterNumber()
+    {
+        return 130;
+    }
+
+    public override string GetName()
+    {
+        return "CHAPTER_130_AFTERSHOW";
+    }
+
+    protected override void OnRegister()
+    {
+        base.RegisterDialogsAndQuests<StoryChapter130Aftershow>();
+    }
+
+    protected override void OnOpenChapter(BaseChapter oldChapter)
+    {
+        if (!GameState.IsDeserializing)
+        {
+            this.TransferOldChapter(oldChapter as BaseStoryChapter);
+        }
+    }
+
+    protected override void OnCloseChapter()
+    {
+    }
+
+    protected override void OnSkipChapter()
+    {
+    }
+
+    public override DialogObject RequestDialog(BaseCharacter npc)
+    {
+        return null;
+    }
+
+    protected override void OnDialogStarted(DialogObject dialog, bool isStartedForFirstTime)
+    {
+    }
+
+    protected override void OnDialogFinished(DialogObject dialog, bool isFinishedForFirstTime)
+    {
+    }
+
+    protected override void OnQuestCompleted(BaseQuest quest)
+    {
+    }
+
+    public override int GetSerializationVersion()
+    {
+        return 1;
+    }
+
+    public override void OnSerialize(SerializerBaseWriter writer)
+    {
+        base.OnSerialize(writer);
+    }
+
+    protected override void OnDeserialize(SerializerBaseReader reader, int version)
+    {
+        base.OnDeserialize(reader, version);
+        if (version >= 1)
+        {
+        }
+    }
+
+    public override void OnDeserializationComplete()
+    {
+        base.OnDeserializationComplete();
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class PrefabManager : MonoBehaviour
+{
+	public GameObject Fight;
+	
+	public GameObject FightParticles;
+	
+	public GameObject StunnedStarsParticles;
+	
+	public GameObject Fence;
+}

@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public enum AttachmentPosition { Hair, FacialHair, Head, Face, Neck, Count };

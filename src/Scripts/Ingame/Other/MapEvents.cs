@@ -1,0 +1,3 @@
+using UnityEngine;
+
+public enum FightTeamType { Friend, Enemy };

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class TutorialEventClickOnObject : TutorialEventBase
+{
+
+    private void OnMouseDown()
+    {
+        Destroy();
+    }
+}
