@@ -811,8 +811,8 @@ public class StoryChapter010Preface : BaseStoryChapter
             Cow.AddTask(new GotoTask(new Vector3(30f, 0f, 44f), Cow));
             Cow.AddTask(new PlayAnimationTask("eat", 0.2f, Cow));
         }
-        Control.GetPlayer().AddTask(new GotoTask(new Vector3(35f, 0f, 47f), Control.GetPlayer()), storeCoroutine: true, restoreOldTask: false);
-        Control.GetPlayer().AddTask(new RotateTowardsTask(Quaternion.Euler(0f, 0f, 0f), 220f, Control.GetPlayer()), storeCoroutine: true, restoreOldTask: false);
+        Control.GetPlayer().AddTask(new GotoTask(new Vector3(35f, 0f, 47f), Control.GetPlayer()), true, false);
+        Control.GetPlayer().AddTask(new RotateTowardsTask(Quaternion.Euler(0f, 0f, 0f), 220f, Control.GetPlayer()), true, false);
         yield return new CM.WaitForSeconds(2f);
         Control.GetSpeechPopup().ShowText(Language.Get("TEXT_PREFACE_NEIGHBOUR_BYE_1"), Neighbour.gameObject, 5f);
         yield return new CM.WaitForSeconds(5.5f);

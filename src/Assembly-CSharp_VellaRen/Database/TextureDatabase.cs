@@ -24,6 +24,7 @@ public class CharacterTextureData
         Nose = 1002,
         Eyebrows = 1003,
 
+        DefaultShoes = 1999,
         Shoes = 2000,
         Pants = 2001,
         Shirt = 2002,

@@ -5,7 +5,7 @@ public class PlantsIrrigatedQuest : BaseQuest
 	private string Description;
 	private float Threshold;
 	
-	public PlantsIrrigatedQuest(string description, float threshold, bool cacheResult)
+	public PlantsIrrigatedQuest(string description, float threshold, bool cacheResult = true)
 		: base(cacheResult)
 	{
 		Description = description;

@@ -38,7 +38,8 @@ public abstract class BaseChapter : MonoBehaviour
 
     public enum AllowableFeatures
     {
-        PickupFences
+        PickupFences,
+        StreetAccess
     }
 
     public void Register()

@@ -106,7 +106,7 @@ public class FenceGateTrigger : MonoBehaviour
 		if(collider.tag == "Player" || collider.tag == "NPC" || collider.tag == "Zombie")
 		{
 			BaseCharacter character = collider.GetComponent<BaseCharacter>();
-			if(character.FightTeam == BaseCharacter.FightTeamType.Combatants)
+			if(character.FightTeam == FightTeamType.Friend)
 			{
 				CharactersInTrigger.Add(character);
 				
@@ -126,7 +126,7 @@ public class FenceGateTrigger : MonoBehaviour
 		if(collider.tag == "Player" || collider.tag == "NPC" || collider.tag == "Zombie")
 		{
 			BaseCharacter character = collider.GetComponent<BaseCharacter>();
-			if(character.FightTeam == BaseCharacter.FightTeamType.Combatants)
+			if(character.FightTeam == FightTeamType.Friend)
 			{
 				CharactersInTrigger.RemoveAll(item => (item == character));
 				

@@ -59,7 +59,7 @@ public abstract class BaseStoryChapter : BaseStoryCharacters
 		foreach ( GameObject tree in trees )
 		{
 			if ( visible )
-				tree.GetComponent<EnvironmentObstacle>().Restore( tag == "ObstacleWood" ? EnvironmentObstacle.GameObjectState.Open : EnvironmentObstacle.GameObjectState.Closed );
+				tree.GetComponent<EnvironmentObstacle>().Restore( 1 );
 			else
 				tree.GetComponent<EnvironmentObstacle>().Destroy();
 		}

@@ -8,7 +8,7 @@ public abstract class BaseStoryCharacters : BaseFFYLChapter
 {
 	protected BaseNpc	Mentor;
 	protected Craftsman	Craftsman;
-	protected BaseCharacter	MinionBiker;
+	protected static BaseCharacter	MinionBiker;
 	protected BaseCharacter	MinionMother;
 	protected BaseCharacter	MinionChild;
 	protected BaseCharacter	MinionStar;

@@ -12,7 +12,7 @@ public class ClosePathQuest: BaseQuest
 
 	float StartTime;
 
-    public ClosePathQuest(string description, Vector3 startPosition, Vector3 targetPosition, bool cacheResults)
+    public ClosePathQuest(string description, Vector3 startPosition, Vector3 targetPosition, bool cacheResults = true)
 		: base(cacheResults)
     {
         Description = description;

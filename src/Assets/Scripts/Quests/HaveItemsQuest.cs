@@ -20,7 +20,7 @@ public class HaveItemsQuest: BaseQuest
 
     string CheckTag2;
 
-    public HaveItemsQuest(string description, ItemType itemType, int amount, string checkTag, bool cacheResult)
+    public HaveItemsQuest(string description, ItemType itemType, int amount, string checkTag = "", bool cacheResult = true)
         :base(cacheResult)
     {
 		Description = description;

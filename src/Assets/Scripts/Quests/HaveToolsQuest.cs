@@ -8,7 +8,7 @@ public class HaveToolsQuest: BaseQuest
 
     ItemType ItemType2;
 
-    public HaveToolsQuest(string description, ItemType itemType, bool cacheResult)
+    public HaveToolsQuest(string description, ItemType itemType, bool cacheResult = true)
         :base(cacheResult)
     {
         Description  = description;

@@ -221,7 +221,7 @@ public class Inventory : Serializable
                 }
                 
                 bool mouseDown = GuiHelper.DrawItemSlot(rect.xMin + guiPadding + (Slot.width + slotMargin) * x, rect.yMin + guiPadding + (Slot.height + slotMargin) * y + headlineHeight, itemType, amount, itemType != ItemType.Brick, true, tooltip,
-                    false, -1, recipeText, recipeIcons, recipeIconStates);
+                    false, -1, recipeText, recipeIcons, null, recipeIconStates);
 
                 if (mouseDown)
                 {

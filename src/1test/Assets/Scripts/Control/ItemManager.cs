@@ -33,7 +33,7 @@ public class ItemManager : MonoBehaviour
         return data.Texture;
     }
 
-    public float GetValue(ItemType type, int itemsBought)
+    public float GetValue(ItemType type, int itemsBought = 0)
     {
         InventoryData data = Database.Data.Find(delegate(InventoryData item) { return item.ItemType == type; });
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using BubbleDirection = DialogEventTextDirection;
 
 public class TextEventBehaviour : BaseEventBehaviour {
 	private int Offset;

@@ -70,7 +70,7 @@ public class PickUpFinishedDishTask : BaseTask
     public override void UpdateEstimatedStates(ref Vector3 estimatedPosition, ref ItemType estimatedObjectInHand, ref int estimatedItemAmount)
     {
         estimatedPosition = this.TargetOven.transform.position + this.TargetOven.transform.forward;
-        if (this.TargetOven.GetState() != Oven.CookingState.Empty)
+        if (this.TargetOven.GetState() != Oven.CookingState.NotCooking)
         {
             estimatedObjectInHand = this.TargetOven.GetDish().Data.ItemType;
             estimatedItemAmount = 1;

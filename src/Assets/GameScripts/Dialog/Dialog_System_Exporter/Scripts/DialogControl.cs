@@ -176,7 +176,7 @@ public class DialogControl : MonoBehaviour
 					if (isEventSkipped){
 						skipCounter++;
 						
-						if (LastDialogSwitchTime + 1 > GameState.Time && skipCounter < 2 && dialogEvent.DurationType == DialogDurationType.Timed){
+						if (LastDialogSwitchTime + 1 > GameState.Time && skipCounter < 2 && dialogEvent.DurationType == DialogDurationType.WaitForSecondsOrButton){
 							isEventSkipped = false;
 						}
 					}					

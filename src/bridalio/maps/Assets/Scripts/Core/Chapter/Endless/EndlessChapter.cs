@@ -302,7 +302,7 @@ public class EndlessChapter : BaseFFYLChapter
 		this.Merchant.AddClothTexture("Shirts\\Body_Shirt_06.png");
 		this.Merchant.AddClothTexture("Pants\\Body_Hose_05.png");
 		this.Merchant.AddClothTexture("Shoes\\Body_Schuhe.png");
-		this.Merchant.AddAttachment("Hair\\Female\\Haare_Female_05.prefab", (int)BaseCharacter.AttachmentPoints.Head, false);
+		this.Merchant.AddAttachment("Hair\\Female\\Haare_Female_05.prefab", (int)AttachmentPosition.Head, false);
 		this.Merchant.SetMerchantType(global::Merchant.MerchantType.ScrapMerchant);
 	}
 

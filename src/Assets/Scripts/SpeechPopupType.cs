@@ -1,0 +1,8 @@
+using UnityEngine;
+
+// The bubble a SpeechPopup is drawn in.
+public enum SpeechPopupType
+{
+	Speech,
+	SpeechSmall
+}

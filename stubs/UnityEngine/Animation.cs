@@ -1,0 +1,453 @@
+// Stand-in for the Unity engine (not Unity's code): legacy Animation, AnimationState and AnimationClip.
+// They pose nothing; states keep their time, speed, weight and layer, and time runs on with game time.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum WrapMode
+	{
+		Default = 0,
+		Once = 1,
+		Clamp = 1,
+		Loop = 2,
+		PingPong = 4,
+		ClampForever = 8
+	}
+
+	public enum PlayMode
+	{
+		StopSameLayer = 0,
+		StopAll = 4
+	}
+
+	public enum AnimationCullingType
+	{
+		AlwaysAnimate = 0,
+		BasedOnRenderers = 1,
+		BasedOnClipBounds = 2,
+		BasedOnUserBounds = 3
+	}
+
+	public sealed class AnimationClip : Object
+	{
+		float m_Length = 1f;
+
+		// A clip of blank art: one second long unless set otherwise.
+		public AnimationClip()
+		{
+		}
+
+		public float length
+		{
+			get { return m_Length; }
+			set { m_Length = value; }
+		}
+
+		public float frameRate = 30f;
+		public WrapMode wrapMode = WrapMode.Default;
+	}
+
+	public sealed class AnimationState
+	{
+		readonly Animation m_Animation;
+		readonly AnimationClip m_Clip;
+		readonly string m_Name;
+		readonly List<Transform> m_Mixing = new List<Transform>();
+		bool m_Enabled;
+		float m_Time;
+		float m_Stamp;
+		float m_Weight;
+		float m_TargetWeight;
+		float m_FadeSpeed;
+		bool m_StopWhenFaded;
+		float m_Speed = 1f;
+		int m_Layer;
+		WrapMode m_WrapMode;
+
+		internal AnimationState(Animation animation, AnimationClip clip, string name)
+		{
+			m_Animation = animation;
+			m_Clip = clip;
+			m_Name = name;
+			m_WrapMode = clip.wrapMode;
+			m_Stamp = Time.time;
+		}
+
+		internal bool BelongsTo(Animation animation)
+		{
+			return ReferenceEquals(m_Animation, animation);
+		}
+
+		internal AnimationState CopyFor(Animation animation)
+		{
+			Sync();
+			AnimationState copy = new AnimationState(animation, m_Clip, m_Name);
+			copy.m_Enabled = m_Enabled;
+			copy.m_Time = m_Time;
+			copy.m_Weight = m_Weight;
+			copy.m_TargetWeight = m_TargetWeight;
+			copy.m_FadeSpeed = m_FadeSpeed;
+			copy.m_StopWhenFaded = m_StopWhenFaded;
+			copy.m_Speed = m_Speed;
+			copy.m_Layer = m_Layer;
+			copy.m_WrapMode = m_WrapMode;
+			copy.m_Mixing.AddRange(m_Mixing);
+			return copy;
+		}
+
+		// Brings time and fades up to the current game time.
+		internal void Sync()
+		{
+			float now = Time.time;
+			float dt = now - m_Stamp;
+			m_Stamp = now;
+			if (!m_Enabled || dt <= 0f || !m_Animation.enabled) return;
+
+			if (m_FadeSpeed > 0f)
+			{
+				m_Weight = Mathf.MoveTowards(m_Weight, m_TargetWeight, m_FadeSpeed * dt);
+				if (m_Weight == m_TargetWeight)
+				{
+					m_FadeSpeed = 0f;
+					if (m_StopWhenFaded && m_Weight <= 0f)
+					{
+						Stop();
+						return;
+					}
+				}
+			}
+
+			m_Time += dt * m_Speed;
+			WrapMode mode = m_WrapMode == WrapMode.Default ? m_Animation.wrapMode : m_WrapMode;
+			if ((mode == WrapMode.Once || mode == WrapMode.Default) && (m_Time >= length || m_Time < 0f))
+			{
+				Stop();
+			}
+		}
+
+		internal void Stop()
+		{
+			m_Enabled = false;
+			m_Time = 0f;
+			m_Weight = 0f;
+			m_FadeSpeed = 0f;
+			m_StopWhenFaded = false;
+		}
+
+		internal void FadeTo(float target, float fadeLength, bool stopWhenFaded)
+		{
+			Sync();
+			m_TargetWeight = target;
+			m_StopWhenFaded = stopWhenFaded;
+			if (fadeLength <= 0f)
+			{
+				m_Weight = target;
+				m_FadeSpeed = 0f;
+				if (stopWhenFaded && target <= 0f) Stop();
+			}
+			else
+			{
+				m_FadeSpeed = Math.Abs(target - m_Weight) / fadeLength;
+				if (m_FadeSpeed == 0f && stopWhenFaded && target <= 0f) Stop();
+			}
+		}
+
+		public bool enabled
+		{
+			get { Sync(); return m_Enabled; }
+			set
+			{
+				Sync();
+				m_Enabled = value;
+			}
+		}
+
+		public float weight
+		{
+			get { Sync(); return m_Weight; }
+			set { Sync(); m_Weight = value; m_FadeSpeed = 0f; }
+		}
+
+		public WrapMode wrapMode
+		{
+			get { return m_WrapMode; }
+			set { m_WrapMode = value; }
+		}
+
+		public float time
+		{
+			get { Sync(); return m_Time; }
+			set { Sync(); m_Time = value; }
+		}
+
+		public float normalizedTime
+		{
+			get { float len = length; return len > 0f ? time / len : 0f; }
+			set { time = value * length; }
+		}
+
+		public float speed
+		{
+			get { return m_Speed; }
+			set { Sync(); m_Speed = value; }
+		}
+
+		public float normalizedSpeed
+		{
+			get { float len = length; return len > 0f ? m_Speed / len : 0f; }
+			set { speed = value * length; }
+		}
+
+		public float length { get { return m_Clip.length; } }
+
+		public int layer
+		{
+			get { return m_Layer; }
+			set { m_Layer = value; }
+		}
+
+		public AnimationClip clip { get { return m_Clip; } }
+
+		public string name { get { return m_Name; } }
+
+		public void AddMixingTransform(Transform mix)
+		{
+			AddMixingTransform(mix, true);
+		}
+
+		public void AddMixingTransform(Transform mix, bool recursive)
+		{
+			if (mix != null && !m_Mixing.Contains(mix)) m_Mixing.Add(mix);
+		}
+
+		public void RemoveMixingTransform(Transform mix)
+		{
+			m_Mixing.Remove(mix);
+		}
+	}
+
+	public sealed class Animation : Behaviour, IEnumerable
+	{
+		List<AnimationState> m_States = new List<AnimationState>();
+
+		public AnimationClip clip;
+		public bool playAutomatically = true;
+		public WrapMode wrapMode = WrapMode.Default;
+		public bool animatePhysics;
+		public AnimationCullingType cullingType = AnimationCullingType.BasedOnRenderers;
+
+		// An Instantiate'd copy starts with its source's states: it takes copies of its own on first use.
+		List<AnimationState> States
+		{
+			get
+			{
+				foreach (AnimationState state in m_States)
+				{
+					if (!state.BelongsTo(this))
+					{
+						List<AnimationState> own = new List<AnimationState>();
+						foreach (AnimationState s in m_States) own.Add(s.BelongsTo(this) ? s : s.CopyFor(this));
+						m_States = own;
+						break;
+					}
+				}
+				return m_States;
+			}
+		}
+
+		public AnimationState this[string name]
+		{
+			get { return Find(name); }
+		}
+
+		AnimationState Find(string name)
+		{
+			foreach (AnimationState state in States)
+			{
+				if (state.name == name) return state;
+			}
+			return null;
+		}
+
+		public bool isPlaying
+		{
+			get
+			{
+				foreach (AnimationState state in States)
+				{
+					if (state.enabled) return true;
+				}
+				return false;
+			}
+		}
+
+		public bool IsPlaying(string name)
+		{
+			AnimationState state = Find(name);
+			return state != null && state.enabled;
+		}
+
+		public void AddClip(AnimationClip clip, string newName)
+		{
+			if (clip == null) throw new NullReferenceException("AddClip: clip is null");
+			RemoveClip(newName);
+			States.Add(new AnimationState(this, clip, newName));
+		}
+
+		public void RemoveClip(string clipName)
+		{
+			AnimationState state = Find(clipName);
+			if (state != null) States.Remove(state);
+		}
+
+		public void RemoveClip(AnimationClip clip)
+		{
+			States.RemoveAll(s => s.clip == clip);
+		}
+
+		public AnimationClip GetClip(string name)
+		{
+			AnimationState state = Find(name);
+			return state != null ? state.clip : null;
+		}
+
+		public int GetClipCount()
+		{
+			return States.Count;
+		}
+
+		public bool Play()
+		{
+			return Play(PlayMode.StopSameLayer);
+		}
+
+		public bool Play(PlayMode mode)
+		{
+			if (clip == null) return false;
+			if (Find(clip.name) == null) AddClip(clip, clip.name);
+			return Play(clip.name, mode);
+		}
+
+		public bool Play(string animation)
+		{
+			return Play(animation, PlayMode.StopSameLayer);
+		}
+
+		// Stops the others (of the same layer, or all) and plays this one at full weight; a state
+		// that is already playing is not rewound.
+		public bool Play(string animation, PlayMode mode)
+		{
+			AnimationState target = Find(animation);
+			if (target == null)
+			{
+				Debug.LogWarning("The animation state " + animation + " could not be played because it couldn't be found!");
+				return false;
+			}
+			foreach (AnimationState state in States)
+			{
+				if (state == target) continue;
+				if (mode == PlayMode.StopAll || state.layer == target.layer) state.Stop();
+			}
+			target.enabled = true;
+			target.weight = 1f;
+			return true;
+		}
+
+		public void CrossFade(string animation)
+		{
+			CrossFade(animation, 0.3f, PlayMode.StopSameLayer);
+		}
+
+		public void CrossFade(string animation, float fadeLength)
+		{
+			CrossFade(animation, fadeLength, PlayMode.StopSameLayer);
+		}
+
+		// Fades this one in and the others (same layer or all) out over fadeLength seconds.
+		public void CrossFade(string animation, float fadeLength, PlayMode mode)
+		{
+			AnimationState target = Find(animation);
+			if (target == null)
+			{
+				Debug.LogWarning("The animation state " + animation + " could not be played because it couldn't be found!");
+				return;
+			}
+			foreach (AnimationState state in States)
+			{
+				if (state == target) continue;
+				if (mode == PlayMode.StopAll || state.layer == target.layer)
+				{
+					if (state.enabled) state.FadeTo(0f, fadeLength, true);
+				}
+			}
+			if (!target.enabled)
+			{
+				target.enabled = true;
+				target.weight = 0f;
+			}
+			target.FadeTo(1f, fadeLength, false);
+		}
+
+		public void Blend(string animation)
+		{
+			Blend(animation, 1f, 0.3f);
+		}
+
+		public void Blend(string animation, float targetWeight)
+		{
+			Blend(animation, targetWeight, 0.3f);
+		}
+
+		// Fades one state towards targetWeight without touching the others.
+		public void Blend(string animation, float targetWeight, float fadeLength)
+		{
+			AnimationState target = Find(animation);
+			if (target == null)
+			{
+				Debug.LogWarning("The animation state " + animation + " could not be played because it couldn't be found!");
+				return;
+			}
+			if (!target.enabled)
+			{
+				target.enabled = true;
+				target.weight = 0f;
+			}
+			target.FadeTo(targetWeight, fadeLength, false);
+		}
+
+		public void Stop()
+		{
+			foreach (AnimationState state in States) state.Stop();
+		}
+
+		public void Stop(string name)
+		{
+			AnimationState state = Find(name);
+			if (state != null) state.Stop();
+		}
+
+		public void Rewind()
+		{
+			foreach (AnimationState state in States) state.time = 0f;
+		}
+
+		public void Rewind(string name)
+		{
+			AnimationState state = Find(name);
+			if (state != null) state.time = 0f;
+		}
+
+		// Nothing is posed; brings every state up to the current time.
+		public void Sample()
+		{
+			foreach (AnimationState state in States) state.Sync();
+		}
+
+		public IEnumerator GetEnumerator()
+		{
+			return new List<AnimationState>(States).GetEnumerator();
+		}
+	}
+}

@@ -1,0 +1,26 @@
+// Stand-in for the Unity engine (not Unity's code): TextMesh (3D text) and Font. They keep their settings and draw nothing.
+namespace UnityEngine
+{
+	public sealed class Font : Object
+	{
+		public Material material;
+
+		public Font()
+		{
+		}
+
+		public Font(string name)
+		{
+			this.name = name;
+		}
+	}
+
+	public sealed class TextMesh : Component
+	{
+		public string text = "";
+		public Font font;
+		public int fontSize;
+		public float characterSize = 1f;
+		public Color color = Color.white;
+	}
+}
