@@ -7,11 +7,6 @@ public static partial class Scenes
 	{
 	}
 
-	private static void BuildCharacterDesigner()
-	{
-		MakeCamera("Main Camera", new Vector3(0, 1.5f, -6), new Vector3(0, 1, 0));
-	}
-
 	private static void BuildGame()
 	{
 		MakeCamera("Camera Main", new Vector3(0, 10, -10), Vector3.zero);

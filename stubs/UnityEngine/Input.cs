@@ -271,7 +271,8 @@ namespace UnityEngine
 			}
 			releaseNextFrame.Clear();
 
-			bool transitioned = keysUp.Count > 0;
+			// A key released now may not go down again in the same frame; other keys may.
+			bool transitioned = false;
 			while (queue.Count > 0)
 			{
 				Queued q = queue.Peek();
@@ -282,7 +283,7 @@ namespace UnityEngine
 					queue.Dequeue();
 					continue;
 				}
-				if (transitioned)
+				if (transitioned || (q.Kind == QueuedKind.Key && keysUp.Contains(q.Key)))
 					break;
 				queue.Dequeue();
 				transitioned = true;
