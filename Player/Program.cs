@@ -56,6 +56,7 @@ public static class Driver
 						output.WriteLine(drawn);
 					foreach(string text in Scenes.VisibleTexts())
 						output.WriteLine(text);
+					output.WriteLine("resolution " + Screen.width + "x" + Screen.height + (Screen.fullScreen ? " fullscreen" : " windowed"));
 					output.WriteLine("scene " + Application.loadedLevelName);
 					break;
 				case "quit":
@@ -75,7 +76,8 @@ public static class Driver
 		Input.HostMove(float.Parse(xy[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(xy[1], System.Globalization.CultureInfo.InvariantCulture));
 	}
 
-	// the mouse moves there in one frame, the button goes down in the next and up in the one after
+	// the mouse moves there in one frame, the button goes down in the next and up in the one after; one more
+	// frame shows what the click did
 	private static void Click(string position, int button)
 	{
 		MoveTo(position);
@@ -83,6 +85,7 @@ public static class Driver
 		Input.HostButton(button, true);
 		Host.Frame();
 		Input.HostButton(button, false);
+		Host.Frame();
 		Host.Frame();
 	}
 }

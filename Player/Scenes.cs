@@ -23,6 +23,16 @@ public static partial class Scenes
 		Host.RegisterResourceType("Fonts/", typeof(Font));
 		Host.RegisterResourceType("Soil/", typeof(Material));
 		Host.RegisterResourceType("Audio/", typeof(AudioClip));
+		// blank backgrounds of the sizes the menus are laid out for
+		foreach(var background in new (string name, int width, int height)[] {
+			("MainMenu", 206, 360), ("MainMenuBig", 206, 410), ("ModalDialog", 500, 300), ("LanguageSelect", 300, 100),
+			("SerializationMenu", 742, 517), ("Options", 420, 440), ("Resolution", 420, 420), ("CharacterDesigner", 480, 860),
+			("IngameMenu", 300, 460), ("IngameMenuWoods", 300, 460), ("Inventory", 600, 400), ("Trade", 800, 500),
+			("UpgradeMenu", 800, 600), ("CookingGame", 600, 300) })
+		{
+			var b = background;
+			Host.RegisterResource("UI/Backgrounds/" + b.name, () => Blank(b.name, b.width, b.height));
+		}
 		Host.RegisterResource("Prefabs/LevelLoader", () => new GameObject("LevelLoader").AddComponent<LevelLoader>().gameObject);
 		RegisterGamePrefabs();
 	}

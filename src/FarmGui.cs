@@ -8,7 +8,7 @@ public static class FarmGui
 	public const int SmallButtonWidth = 90;
 	public const int ButtonHeight = 40;
 	public const int SquareButtonSize = 40;
-	public const int CheckboxWidth = 300;
+	public const int CheckboxWidth = 150;
 	public const int FlagButtonWidth = 60;
 
 	private static Stack<Color> BackgroundColors = new Stack<Color>();

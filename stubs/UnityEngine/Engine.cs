@@ -613,7 +613,8 @@ namespace UnityEngine
 			public int Stage;
 		}
 
-		static PendingLoad s_PendingLoad;
+		// loads requested while one is pending wait for it, in order
+		static readonly Queue<PendingLoad> s_PendingLoads = new Queue<PendingLoad>();
 
 		internal static bool HasScene(string name)
 		{
@@ -622,17 +623,17 @@ namespace UnityEngine
 
 		internal static void RequestLoad(string name, AsyncOperation op)
 		{
-			s_PendingLoad = new PendingLoad { Name = name, Operation = op };
+			s_PendingLoads.Enqueue(new PendingLoad { Name = name, Operation = op });
 		}
 
 		internal static void ProcessPendingLoad()
 		{
-			PendingLoad p = s_PendingLoad;
-			if (p == null)
+			if (s_PendingLoads.Count == 0)
 				return;
+			PendingLoad p = s_PendingLoads.Peek();
 			if (p.Operation == null)
 			{
-				s_PendingLoad = null;
+				s_PendingLoads.Dequeue();
 				LoadSceneNow(p.Name);
 				return;
 			}
@@ -644,7 +645,7 @@ namespace UnityEngine
 			}
 			if (!p.Operation.allowSceneActivation)
 				return;
-			s_PendingLoad = null;
+			s_PendingLoads.Dequeue();
 			LoadSceneNow(p.Name);
 			p.Operation.m_Progress = 1f;
 			p.Operation.m_IsDone = true;
@@ -716,7 +717,7 @@ namespace UnityEngine
 			s_Invokes.Clear();
 			s_PendingDestroy.Clear();
 			s_TimedDestroy.Clear();
-			s_PendingLoad = null;
+			s_PendingLoads.Clear();
 			s_SceneNames.Clear();
 			s_SceneBuilders.Clear();
 			s_ReportedExceptions.Clear();

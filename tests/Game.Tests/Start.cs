@@ -1,22 +1,37 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
-// Runs the start (Player) on input lines, as a player would, with its own save folder.
+// Runs the start (Player) as its own program on input lines, as a player would, with its own save folder.
 public class Start
 {
-	public readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+	public string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+	public int ExitCode;
 
 	public string[] Run(params string[] lines)
 	{
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
-		StringWriter output = new StringWriter();
-		Driver.Run(new StringReader(string.Join("\n", lines) + "\n"), output);
-		return output.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries);
+		ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + typeof(Driver).Assembly.Location + "\"")
+		{
+			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+			WorkingDirectory = AppContext.BaseDirectory
+		};
+		info.Environment["UNITY_PERSISTENT_DATA_PATH"] = DataPath;
+		using Process process = Process.Start(info);
+		process.StandardInput.Write(string.Join("\n", lines) + "\nquit\n");
+		process.StandardInput.Close();
+		var error = process.StandardError.ReadToEndAsync();
+		string output = process.StandardOutput.ReadToEnd();
+		process.WaitForExit();
+		ExitCode = process.ExitCode;
+		Errors = error.Result;
+		return output.Split('\n', StringSplitOptions.RemoveEmptyEntries);
 	}
+
+	public string Errors;
+
+	public string Settings => File.ReadAllText(Path.Combine(DataPath, "settings.txt"));
 
 	public static string Find(string[] screen, string kind, string text)
 	{
