@@ -23,7 +23,15 @@ public static partial class Scenes
 		Host.RegisterResource("Prefabs/Fence", MakeFence);
 		Host.RegisterResource("Prefabs/Cow", MakeCow);
 		Host.RegisterResource("Prefabs/Chicken", () => MakeAnimal("Chicken", typeof(Chicken)));
-		foreach(string effect in new[] { "Fight", "FightParticles", "StunnedStarsParticles", "SmileFx", "PoofFx", "DecayFx", "StoneFx", "PumpkinSplashFx", "TaskDoneFx", "WindTrail" })
+		Host.RegisterResource("Prefabs/Fight", () =>
+		{
+			Fight fight = Make("Fight", typeof(Fight)).GetComponent<Fight>();
+			fight.BackgroundTexture = Blank("FightBackground", 256, 64);
+			fight.PunchBarTexture = Blank("PunchBar", 200, 16);
+			fight.PunchBarAttackTexture = Blank("PunchBarAttack", 200, 16);
+			return fight.gameObject;
+		});
+		foreach(string effect in new[] { "FightParticles", "StunnedStarsParticles", "SmileFx", "PoofFx", "DecayFx", "StoneFx", "PumpkinSplashFx", "TaskDoneFx", "WindTrail" })
 		{
 			string name = effect;
 			Host.RegisterResource("Prefabs/" + name, () => Make(name, typeof(ParticleSystem), typeof(ParticleDestroyer)));
@@ -33,10 +41,13 @@ public static partial class Scenes
 			PlantType type = plant;
 			Host.RegisterResource("Plants/" + type, () => MakePlant(type));
 		}
-		foreach(string kind in new[] { "Shovel", "WateringCan", "Scythe", "Axe", "Hammer", "SeedBag", "Crate", "Sprinkler", "Item" })
+		// item type | name key | minimum value | maximum value | value step | prefab | flags
+		foreach(string[] entry in DataLines("Data/Items"))
 		{
-			string prefab = kind;
-			Host.RegisterResource("Items/" + prefab, () => MakeItemPrefab(prefab));
+			ItemType type = (ItemType)Enum.Parse(typeof(ItemType), entry[0]);
+			string kind = entry[5];
+			if(kind != "-")
+				Host.RegisterResource("Items/" + type, () => MakeItemPrefab(kind, type));
 		}
 	}
 
@@ -105,7 +116,7 @@ public static partial class Scenes
 			data.MinValue = float.Parse(entry[2], System.Globalization.CultureInfo.InvariantCulture);
 			data.MaxValue = float.Parse(entry[3], System.Globalization.CultureInfo.InvariantCulture);
 			data.ValueStep = float.Parse(entry[4], System.Globalization.CultureInfo.InvariantCulture);
-			data.Prefab = entry[5] == "-" ? null : ItemPrefab(entry[5], data.ItemType);
+			data.Prefab = entry[5] == "-" ? null : Prefab("Items/" + data.ItemType);
 			data.IsThrowable = entry[6].Contains("T");
 			data.HideInPlayerInventory = entry[6].Contains("H");
 			items.Database.Data.Add(data);
@@ -119,7 +130,7 @@ public static partial class Scenes
 
 		PlantManager plants = Make("Plant Manager", typeof(PlantManager)).GetComponent<PlantManager>();
 		foreach(PlantType plant in Plants)
-			typeof(PlantManager).GetField((plant == PlantType.Gras ? "Gras" : plant.ToString()) + "Prefab").SetValue(plants, Prefab("Plants/" + plant));
+			typeof(PlantManager).GetField(plant + "Prefab").SetValue(plants, Prefab("Plants/" + plant));
 
 		PrefabManager prefabs = Make("Prefab Manager", typeof(PrefabManager)).GetComponent<PrefabManager>();
 		prefabs.Fight = Prefab("Prefabs/Fight");
@@ -201,7 +212,7 @@ public static partial class Scenes
 		farm.PathAreas = new[] { new Rect(38, 38, 20, 2) };
 	}
 
-	// "Story" with every chapter on a child of its own; each public DialogObject field gets its dialog
+	// "Story" with every chapter on a child of its own; each public DialogObject field gets its dialog, each sound its clip
 	private static void MakeStory()
 	{
 		GameObject story = Make("Story", typeof(StoryTeller), typeof(FadeToBlack));
@@ -220,8 +231,12 @@ public static partial class Scenes
 					field.SetValue(component, Dialog(field.Name));
 				else if(field.FieldType == typeof(DialogObject[]))
 					field.SetValue(component, new[] { Dialog(field.Name + "0"), Dialog(field.Name + "1") });
+				else if(field.FieldType == typeof(AudioClip))
+					field.SetValue(component, Resources.Load("Audio/" + field.Name, typeof(AudioClip)));
 			}
 		}
+		// the intro lets a chicken run over the farm
+		story.GetComponentInChildren<StoryChapter020Intro>().Chicken = Prefab("Prefabs/Chicken");
 	}
 
 	private static DialogObject Dialog(string name)
@@ -237,7 +252,6 @@ public static partial class Scenes
 		PlayerSkinPreserver preserver = (PlayerSkinPreserver)UnityEngine.Object.FindObjectOfType(typeof(PlayerSkinPreserver));
 		BaseCharacter.GenderType gender = preserver != null ? preserver.Gender : BaseCharacter.GenderType.Male;
 		GameObject player = GameObject.Find("Character Manager").GetComponent<CharacterManager>().CreateCharacter(CharacterManager.CharacterType.Player, gender);
-		player.name = "Player";
 		player.transform.position = FarmStart;
 		player.GetComponent<BaseCharacter>().IsFightable = true;
 		player.GetComponent<BaseCharacter>().FightTeam = FightTeamType.Friend;
@@ -266,7 +280,7 @@ public static partial class Scenes
 	private static void MakeDaycycle()
 	{
 		Daycycle daycycle = Make("Daycycle", typeof(Daycycle)).GetComponent<Daycycle>();
-		daycycle.MinutesPerCycle = 12;
+		daycycle.MinutesPerCycle = 10;
 		daycycle.PercentageMorning = 0.25f;
 		daycycle.PercentageAfternoon = 0.25f;
 		daycycle.PercentageEvening = 0.15f;
@@ -316,7 +330,7 @@ public static partial class Scenes
 		troughMesh.transform.parent = trough.transform;
 		troughMesh.transform.localPosition = Vector3.zero;
 		troughMesh.renderer.enabled = false;
-		GameObject troughStorage = Solid("Storage", trough.transform.position, new Vector3(2, 0.5f, 1), typeof(ItemStorage), typeof(MouseOverHighlight));
+		GameObject troughStorage = Solid("Storage", trough.transform.position, new Vector3(2, 0.5f, 1), typeof(ItemStorage));
 		troughStorage.transform.parent = trough.transform;
 		troughStorage.GetComponent<ItemStorage>().ItemType = ItemType.Gras;
 		troughStorage.GetComponent<ItemStorage>().AdditionalAllowedTypes = new ItemType[0];
@@ -338,7 +352,7 @@ public static partial class Scenes
 		// the weeds on the farm that the prologue clears (fixed savegame ids), a stump and a stone beside the farm
 		for(int i = 0; i < FarmWeedIds.Length; i++)
 		{
-			GameObject weed = Solid("Weed", new Vector3(38 + i % 3, 0, 54 + i / 3), new Vector3(1, 0.5f, 1), typeof(Weed), typeof(BlockingObject), typeof(MouseOverHighlight));
+			GameObject weed = Solid("Weed", new Vector3(24 + i % 3, 0, 53 + i / 3), new Vector3(1, 0.5f, 1), typeof(Weed), typeof(BlockingObject), typeof(MouseOverHighlight));
 			weed.GetComponent<Weed>().Hitpoints = 1;
 			weed.GetComponent<BlockingObject>().Type = AStar.BlockingType.BlockViaNormalCharacters;
 			weed.GetComponent<Weed>().SetId(FarmWeedIds[i]);
@@ -375,7 +389,29 @@ public static partial class Scenes
 	private static void MakeBuildings()
 	{
 		MakeBuilding("Kirche", typeof(KircheL1), new Vector3(62, 0, 56), new Vector3(12, 4, 10));
-		MakeBuilding("Restaurant Building", typeof(RestaurantL1), new Vector3(50, 0, 44), new Vector3(10, 4, 8));
+		MakeBuilding("Restaurant Building", typeof(RestaurantL1), new Vector3(48, 0, 46), new Vector3(10, 4, 8));
+
+		// the kitchen of the restaurant, the tent of a helper, the way into the woods
+		GameObject oven = Solid("Oven", new Vector3(46, 0, 48), new Vector3(1, 1, 1), typeof(Oven), typeof(MouseOverHighlight), typeof(BlockingObject));
+		oven.tag = "Oven";
+		oven.GetComponent<CookingMenu>().enabled = false;
+		GameObject pot = Make("Pot Position", typeof(MeshFilter), typeof(MeshRenderer));
+		pot.transform.parent = oven.transform;
+		pot.transform.localPosition = new Vector3(0, 1, 0);
+		oven.GetComponent<Oven>().PotPosition = pot.transform;
+		oven.GetComponent<Oven>().CookingParticles = Make("Cooking Particles", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+		oven.GetComponent<Oven>().BurnedParticles = Make("Burned Particles", typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+		oven.GetComponent<Oven>().CookingParticles.transform.parent = oven.transform;
+		oven.GetComponent<Oven>().BurnedParticles.transform.parent = oven.transform;
+		GameObject washingPan = Solid("WashingPan", new Vector3(50, 0, 48), new Vector3(1, 1, 1), typeof(WashingPan), typeof(MouseOverHighlight), typeof(BlockingObject));
+		GameObject water = Make("Particle System", typeof(ParticleSystem));
+		water.transform.parent = washingPan.transform;
+		Make("Particle System 2", typeof(ParticleSystem)).transform.parent = water.transform;
+		Solid("Tent 4", new Vector3(60, 0, 36), new Vector3(2, 2, 2), typeof(Tent));
+		GameObject woods = Solid("Woods Entrance", new Vector3(2, 0, 45), new Vector3(1, 2, 3), typeof(SceneEntrance), typeof(MouseOverHighlight));
+		woods.transform.rotation = Quaternion.Euler(0, 90, 0);
+		woods.GetComponent<SceneEntrance>().SceneName = "Woods";
+		woods.GetComponent<SceneEntrance>().EntranceNr = 1;
 	}
 
 	private static void MakeBuilding(string name, Type type, Vector3 position, Vector3 size)
@@ -484,7 +520,6 @@ public static partial class Scenes
 	private static GameObject MakeAnimal(string name, Type type)
 	{
 		GameObject animal = Make(name, typeof(TaskQueue), typeof(Inventory), typeof(SerializableAgent), typeof(CapsuleCollider), typeof(MouseOverHighlight));
-		animal.tag = "NPC";
 		animal.AddComponent(type);
 		animal.GetComponent<CapsuleCollider>().isTrigger = true;
 		GameObject visuals = new GameObject(name + " Visuals");
@@ -497,10 +532,10 @@ public static partial class Scenes
 		return animal;
 	}
 
-	// a plant: its grow states are shown one after the other (NormalPlantData)
+	// a plant: its grow states are shown one after the other (NormalPlantData); grass is cut, not harvested
 	private static GameObject MakePlant(PlantType type)
 	{
-		GameObject plant = Make(type.ToString(), typeof(NormalPlantData), typeof(NormalPlant), typeof(SerializableAgent), typeof(BoxCollider));
+		GameObject plant = Make(type.ToString(), typeof(NormalPlantData), type == PlantType.Gras ? typeof(GrasPlant) : typeof(NormalPlant), typeof(SerializableAgent), typeof(BoxCollider));
 		plant.tag = "Plant";
 		plant.GetComponent<BoxCollider>().size = new Vector3(0.9f, 1, 0.9f);
 		plant.GetComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
@@ -523,27 +558,14 @@ public static partial class Scenes
 		return Make(name, typeof(MeshFilter), typeof(MeshRenderer));
 	}
 
-	// the prefab of an item of that kind, its copy for an item type made once
-	private static GameObject ItemPrefab(string kind, ItemType type)
+	// something carried in the hand: tools with their tool component, fertilizer, the crate, the sprinkler, or a plain thing
+	private static GameObject MakeItemPrefab(string kind, ItemType type)
 	{
-		string path = "Items/" + kind + "/" + type;
-		Host.RegisterResource(path, () =>
-		{
-			GameObject item = (GameObject)UnityEngine.Object.Instantiate(Prefab("Items/" + kind));
-			item.name = type.ToString();
-			item.GetComponent<HandHeldObject>().ItemType = type;
-			return item;
-		});
-		return Prefab(path);
-	}
-
-	// something carried in the hand: tools with their tool component, the crate, the sprinkler, or a plain thing
-	private static GameObject MakeItemPrefab(string kind)
-	{
-		GameObject item = Make(kind, typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider), typeof(MouseOverHighlight), typeof(HandHeldObject), typeof(SerializableAgent));
+		GameObject item = Make(type.ToString(), typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider), typeof(MouseOverHighlight), typeof(HandHeldObject), typeof(SerializableAgent));
 		item.GetComponent<BoxCollider>().size = new Vector3(0.8f, 0.8f, 0.8f);
 		item.GetComponent<BoxCollider>().center = new Vector3(0, 0.4f, 0);
 		HandHeldObject handHeld = item.GetComponent<HandHeldObject>();
+		handHeld.ItemType = type;
 		handHeld.CarryAnimationOverride = string.Empty;
 		switch(kind)
 		{
@@ -561,6 +583,10 @@ public static partial class Scenes
 			break;
 		case "SeedBag":
 			item.AddComponent<SeedBag>();
+			break;
+		case "Fertilizer":
+			item.AddComponent<Fertilizer>();
+			item.AddComponent<Collectable>().Amount = 10;
 			break;
 		case "WateringCan":
 			item.tag = "WateringCan";
@@ -594,6 +620,9 @@ public static partial class Scenes
 			}
 			break;
 		}
+		// goods come in stacks
+		if(Item.IsCollectable(type))
+			item.AddComponent<Collectable>().Amount = 1;
 		return item;
 	}
 

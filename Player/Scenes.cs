@@ -28,7 +28,7 @@ public static partial class Scenes
 			("MainMenu", 206, 360), ("MainMenuBig", 206, 410), ("ModalDialog", 500, 300), ("LanguageSelect", 300, 100),
 			("SerializationMenu", 742, 517), ("Options", 420, 440), ("Resolution", 420, 420), ("CharacterDesigner", 480, 860),
 			("IngameMenu", 300, 460), ("IngameMenuWoods", 300, 460), ("Inventory", 600, 400), ("Trade", 800, 500),
-			("UpgradeMenu", 800, 600), ("CookingGame", 600, 300) })
+			("UpgradeMenu", 800, 600), ("CookingGame", 600, 500) })
 		{
 			var b = background;
 			Host.RegisterResource("UI/Backgrounds/" + b.name, () => Blank(b.name, b.width, b.height));

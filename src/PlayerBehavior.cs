@@ -168,6 +168,12 @@ public class PlayerBehavior : BaseCharacter
 		AddTask(new GotoMouseDirectionTask(this), true);
 	}
 
+	// a task taken from the queue may have changed the hand (DestroyObjectInHand forgets the tasks still queued)
+	public override void OnTasksChanged()
+	{
+		UpdateEstimatedStates();
+	}
+
 	private bool IsShovel(ItemType type)
 	{
 		if(ObjectInHand != null && ObjectInHand.ItemType == type)

@@ -5,6 +5,10 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
+// Tests that run the start in the test's own process (to look at the game afterwards) share the engine's static
+// state, so no two tests may run at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 // The character designer (Story / Endless in the main menu) and its difficulty menu, run through the start.
 public class CharacterDesignerTests
 {
@@ -30,15 +34,27 @@ public class CharacterDesignerTests
 	{
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", new Start().DataPath);
 		UnityEngine.Random.seed = 3;
-		IEnumerable<Func<string>> all = lines.SelectMany(line => line as Func<string>[] ?? new[] { line as Func<string> ?? (() => (string)line) });
 		StringWriter output = new StringWriter();
-		Driver.Run(new LiveLines(all), output);
+		Driver.Run(new LiveLines(Flatten(lines)), output);
 		return output.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries);
+	}
+
+	private static IEnumerable<Func<string>> Flatten(object line)
+	{
+		if(line is System.Collections.IEnumerable list && !(line is string))
+			return list.Cast<object>().SelectMany(Flatten);
+		return new[] { line as Func<string> ?? (() => (string)line) };
 	}
 
 	private static Func<string> Click(string kind, string text)
 	{
 		return () => Start.Click(GUI.HostDrawnLines().ToArray(), kind, text);
+	}
+
+	// a toggle by its text, checked or not
+	private static Func<string> Toggle(string text)
+	{
+		return () => Start.Click(GUI.HostDrawnLines().Select(l => l.Replace("[x] ", "[ ] ")).ToArray(), "toggle", "[ ] " + text);
 	}
 
 	private static Func<string> Look(Action look)
@@ -48,7 +64,8 @@ public class CharacterDesignerTests
 
 	private static object[] ToDesigner(string mode)
 	{
-		return new object[] { "frames 90", Click("button", mode), "frames 30" };
+		// the endless game first asks whether to skip the story
+		return new object[] { "frames 90", Click("button", mode), mode == "Story" ? "frames 1" : Click("button", "Start"), "frames 30" };
 	}
 
 	// the '>' (or '<') button of a designer row, found by the row's label (column 1: the colour beside it)
@@ -111,12 +128,84 @@ public class CharacterDesignerTests
 		Dictionary<string, string> changed = LookOf(Doll("Male"));
 		foreach(string part in new[] { "Hair", "FacialHair", "Eyebrows", "Eyes", "Nose", "Mouth", "Jacket", "Shirt", "Pants", "Shoes", "Head", "Face", "Neck" })
 			Assert.True(male.GetValueOrDefault(part) != changed.GetValueOrDefault(part), part + " did not change: " + male.GetValueOrDefault(part));
-		// the colour buttons step hair and beard to their next texture, the hat to its second one
+		// the colour buttons step the hair to its next texture, the hat to its second one
 		Assert.Equal((int.Parse(male["Hair"].Split('#')[1]) + 1) % 4, int.Parse(changed["Hair"].Split('#')[1]));
 		Assert.EndsWith("#1", changed["Head"]);
 		Assert.NotEqual(female["Hair"], femaleStepped["Hair"]);
 		Assert.NotEqual(femaleStepped.OrderBy(p => p.Key), LookOf(Doll("Female")).OrderBy(p => p.Key));
 		AssertShown(Doll("Male"));
 		AssertShown(Doll("Female"));
+	}
+
+	[Fact]
+	public void StartGameAsksForANameThenTheDifficultyMenuLoadsTheGameWithTheDesignedPlayer()
+	{
+		string[] noName = null, menu = null;
+		Dictionary<string, string> look = null;
+		string[] screen = Play(ToDesigner("Story"), Click("button", "Start game"), Look(() => noName = GUI.HostDrawnLines().ToArray()),
+			Click("button", "OK"), Click("button", "Female"), "type Alice", Look(() => look = LookOf(Doll("Female"))), Click("button", "Start game"), "frames 30",
+			Look(() => menu = GUI.HostDrawnLines().ToArray()), Toggle("No, I know how to farm"), Toggle("No, leave me in peace"),
+			Click("button", "Let's go"), "frames 60", "screen");
+
+		Assert.NotNull(Start.Find(noName, "label", "Please enter a name for your character."));
+		Assert.Null(Start.Find(noName, "button", "Let's go"));
+		Assert.NotNull(Start.Find(menu, "label", "Do you want to play the tutorial?"));
+		Assert.NotNull(Start.Find(menu, "label", "Should zombies attack your farm?"));
+		Assert.Contains("scene Game", screen);
+		Assert.Equal(TutorialMode.Off, GameState.TutorialMode);
+		Assert.True(GameState.PeacefulMode);
+		Assert.Equal("Alice", GameState.PlayerName);
+
+		// the designed player (carried over by the PlayerSkinPreserver, which is done then) is the player of the farm
+		Assert.Null(UnityEngine.Object.FindObjectOfType<PlayerSkinPreserver>());
+		BaseCharacter player = GameObject.FindGameObjectWithTag("Player").GetComponent<BaseCharacter>();
+		Assert.Equal(BaseCharacter.GenderType.Female, player.Gender);
+		Assert.Equal(look.OrderBy(p => p.Key), LookOf(player).OrderBy(p => p.Key));
+		AssertShown(player);
+	}
+
+	[Fact]
+	public void ToMainMenuAsksFirst()
+	{
+		string[] asked = null, stayed = null;
+		string[] screen = Play(ToDesigner("Endless game"), Click("button", "Main menu"), Look(() => asked = GUI.HostDrawnLines().ToArray()),
+			Click("button", "No"), "frames 1", Look(() => stayed = GUI.HostDrawnLines().Append(Application.loadedLevelName).ToArray()),
+			Click("button", "Main menu"), Click("button", "Yes"), "frames 60", "screen");
+
+		Assert.NotNull(Start.Find(asked, "label", "Back to the main menu? Your character will be lost."));
+		Assert.Null(Start.Find(stayed, "label", "Back to the main menu? Your character will be lost."));
+		Assert.Equal("CharacterDesigner", stayed.Last());
+		Assert.Contains("scene MainMenu", screen);
+		Assert.NotNull(Start.Find(screen, "button", "Story"));
+	}
+
+	[Fact]
+	public void TheDifficultyMenuAsksNoTutorialQuestionForEndlessAndIsNotThereBeforeItOpens()
+	{
+		string[] screen = Play(ToDesigner("Endless game"), "type Bob", Click("button", "Start game"), "frames 30", "screen");
+		Assert.NotNull(Start.Find(screen, "label", "Farm, cook and survive as long as you can."));
+		Assert.Null(Start.Find(screen, "label", "Do you want to play the tutorial?"));
+		Assert.NotNull(Start.Find(screen, "label", "Should zombies attack your farm?"));
+
+		screen = Play(ToDesigner("Endless game"), Start.Click(screen, "button", "Let's go"), "frames 30", "screen");
+		Assert.Contains("scene CharacterDesigner", screen);
+	}
+
+	[Fact]
+	public void StepsPastTheEndTakeOffHatsAndJacketsButWrapOtherParts()
+	{
+		List<Dictionary<string, string>> looks = new List<Dictionary<string, string>>();
+		Func<string> look = Look(() => looks.Add(LookOf(Doll(looks.Count < 6 ? "Male" : "Female"))));
+		Play(ToDesigner("Story"), look, Step("Head", -1), look, Step("Head"), look, Step("Head"), look,
+			Step("Jacket"), Step("Jacket", -1), look, Enumerable.Repeat(Step("Shoes"), 3), look,
+			Click("button", "Female"), Step("Beard"), look);
+
+		Assert.False(looks[0].ContainsKey("Head"));
+		Assert.StartsWith("Assets\\Characters\\Humans\\Attachments\\Head\\Muetze_01.prefab#", looks[1]["Head"]);
+		Assert.False(looks[2].ContainsKey("Head"));
+		Assert.StartsWith("Assets\\Characters\\Humans\\Attachments\\Head\\Hut_01.prefab#", looks[3]["Head"]);
+		Assert.False(looks[4].ContainsKey("Jacket"));
+		Assert.Equal(looks[0]["Shoes"], looks[5]["Shoes"]);
+		Assert.False(looks[6].ContainsKey("FacialHair"), "no beard for her");
 	}
 }

@@ -5,7 +5,14 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
+// Tests that run the start in this process share the engine's static state: nothing runs beside them.
+[CollectionDefinition("Start in this process", DisableParallelization = true)]
+public class StartInThisProcess
+{
+}
+
 // The farm ("Game" scene), reached from the main menu through the character designer and the difficulty menu.
+[Collection("Start in this process")]
 public class GameTests
 {
 	// Input lines made when the start reads them: like a player, a line can look at what the game shows now
@@ -41,7 +48,19 @@ public class GameTests
 				all.AddRange((IEnumerable<Func<string>>)line);
 		}
 		StringWriter output = new StringWriter();
-		Driver.Run(new LiveLines(all), output);
+		StringWriter errors = new StringWriter();
+		TextWriter stderr = Console.Error;
+		Console.SetError(errors);
+		try
+		{
+			Driver.Run(new LiveLines(all), output);
+		}
+		finally
+		{
+			Console.SetError(stderr);
+		}
+		// the game's callbacks ran without faults
+		Assert.DoesNotContain("Exception in", errors.ToString());
 		return output.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries);
 	}
 
@@ -60,17 +79,22 @@ public class GameTests
 		};
 	}
 
+	// ticks the checkbox unless it is ticked already (the choices of the last game stay)
+	private static Func<string> Choose(string text)
+	{
+		return () => Start.Find(GUI.HostDrawnLines().ToArray(), "toggle", "[x] " + text) != null ? "frames 1" : Start.Click(GUI.HostDrawnLines().ToArray(), "toggle", "[ ] " + text);
+	}
+
 	// main menu → character designer (a named woman) → difficulty menu → the farm
-	private static IEnumerable<Func<string>> ToFarm(bool story, bool tutorial = false, bool peaceful = true)
+	private static IEnumerable<Func<string>> ToFarm(bool story, bool peaceful = true)
 	{
 		List<Func<string>> lines = new List<Func<string>> { () => "frames 90", ClickOn("button", story ? "Story" : "Endless game"), () => "frames 30" };
 		if(!story)
 			lines.AddRange(new[] { ClickOn("button", "Start"), () => "frames 30" });
 		lines.AddRange(new[] { () => "frames 90", ClickOn("button", "Female"), ClickOn("textfield", ""), () => "type Tom", ClickOn("button", "Start game"), () => "frames 10" });
 		if(story)
-			lines.Add(ClickOn("toggle", tutorial ? "[ ] Yes, show me how it works" : "[ ] No, I know how to farm"));
-		if(peaceful)
-			lines.Add(ClickOn("toggle", "[ ] No, leave me in peace"));
+			lines.Add(Choose("No, I know how to farm"));
+		lines.Add(Choose(peaceful ? "No, leave me in peace" : "Yes, bring on the zombies"));
 		lines.AddRange(new[] { ClickOn("button", "Let's go"), () => "frames 120" });
 		return lines;
 	}
@@ -105,8 +129,8 @@ public class GameTests
 	{
 		List<Vector3> walked = new List<Vector3>();
 		Func<string> step = () => { walked.Add(Control.GetPlayer().transform.position); return "frames 10"; };
-		// the prologue's fence runs along x = 36 from z = 42 to 53, its gap at z = 48 is closed by the cell east of it
-		string[] screen = Play(new Start(), ToFarm(story: true), AfterOpening, ClickCell(38, 50), Enumerable.Repeat(step, 12), ClickCell(36, 45), "screen");
+		// the prologue's fence runs along x = 36 from z = 42 to 53 (its gap at z = 48 is closed by the cell east of it) and along z = 42
+		string[] screen = Play(new Start(), ToFarm(story: true), AfterOpening, ClickCell(38, 50), Enumerable.Repeat(step, 12), ClickCell(33, 42), "screen");
 
 		Assert.Equal(new Vector3(38, 0, 50), walked.Last());
 		Assert.Contains(walked, position => position.z >= 53.5f);
@@ -123,16 +147,95 @@ public class GameTests
 		Func<string> hand = () => { seen.Add(Control.GetPlayer().GetObjectInHandType()); return "frames 1"; };
 		string[] screen = Play(new Start(), ToFarm(story: false), "frames 30",
 			ClickOn("texture", "Pause"), speed, ClickOn("texture", "Forward"), speed, ClickOn("texture", "Play"), speed,
-			ClickOn("texture", "Slot1"), "frames 20", hand, "key Alpha2", "frames 20", hand, (Func<string>)(() => { var p = Control.GetPlayer(); Console.WriteLine("DBG " + p.GetTaskQueue().GetLastTask()?.GetType() + p.EstimatedObjectInHand + " " + p.GetTaskQueue().GetNumberOfTasks() + " " + GameState.Mode + " " + string.Join(",", p.GetTools())); return "frames 1"; }), ClickCell(31, 53, "rclick"), (Func<string>)(() => { var p = Control.GetPlayer(); Console.WriteLine("DBG2 " + p.EstimatedObjectInHand + " " + p.GetTaskQueue().GetNumberOfTasks() + " " + GameState.Mode+ " " + Input.mousePosition); return "frames 1"; }), "frames 20", hand,
+			ClickOn("texture", "Slot1"), "frames 20", hand, "key Alpha2", "frames 20", hand, "key Alpha2", "frames 20", hand,
+			"key Alpha1", "frames 20", hand, ClickCell(31, 53, "rclick"), "frames 20", hand,
 			// the endless game leaves a stew on the farm: pick it up, put it down somewhere else
 			ClickCell(29, 49), "frames 40", hand, ClickCell(31, 53, "rclick"), "frames 40", hand,
 			"key Escape", "screen");
 
-		Assert.Equal(new object[] { 0f, 3f, 1f, ItemType.TrowelSteel, ItemType.WateringCanGreen, ItemType.None, ItemType.Scrap_Stew, ItemType.None }, seen);
+				// a slot takes the tool of another slot away; the tool in hand goes back to the tool belt on its own key and on a right click
+Assert.Equal(new object[] { 0f, 3f, 1f, ItemType.TrowelSteel, ItemType.WateringCanGreen, ItemType.None, ItemType.TrowelSteel, ItemType.None, ItemType.Scrap_Stew, ItemType.None }, seen);
 		Assert.Equal(new Vector3(31, 0, 53), GameObject.Find("Scrap_Stew(Clone)").transform.position);
 		foreach(string button in new[] { "Continue", "Save game", "Load game", "Options", "Main menu", "Quit" })
 			Assert.NotNull(Start.Find(screen, "button", button));
 		Assert.Equal(GameMode.Paused, GameState.Mode);
 		Assert.Null(Start.Find(screen, "texture", "HudCenter"));
+	}
+
+	[Fact]
+	public void TheDayGoesByAndTheLanternsBurnAtNight()
+	{
+		List<float> progress = new List<float>();
+		List<Color> sun = new List<Color>();
+		List<bool> lanterns = new List<bool>();
+		List<string> hourHand = new List<string>();
+		Func<string> look = () =>
+		{
+			progress.Add(Control.GetDaycycle().GetProgress());
+			sun.Add(GameObject.Find("Sun").GetComponent<Light>().color);
+			lanterns.Add(GameObject.Find("Lantern Light").GetComponent<Light>().enabled && GameObject.Find("Lantern Glass").renderer.material.name == "LanternNight");
+			hourHand.Add(Start.Find(GUI.HostDrawnLines().ToArray(), "texture", "Hourhand"));
+			return "frames 1";
+		};
+		// fast forward through a day (10 minutes); the mouse moves now and then, or the game would pause itself
+		string[] aWhile = Enumerable.Repeat(new[] { "move 100 100", "frames 300", "move 100 101", "frames 300" }, 3).SelectMany(line => line).ToArray();
+		Play(new Start(), ToFarm(story: false), "frames 30", look, ClickOn("texture", "Forward"), aWhile, look, aWhile, look);
+
+		Assert.True(progress[0] < progress[1] && progress[1] < 0.61f && progress[2] > 0.61f, string.Join(" ", progress));
+		Assert.Equal(new[] { false, false, true }, lanterns);
+		Assert.Equal(3, sun.Distinct().Count());
+		Assert.Equal(3, hourHand.Distinct().Count());
+		Assert.DoesNotContain(null, hourHand);
+	}
+
+	[Fact]
+	public void CameraMovesByKeysAndDraggingAndShowsTheMap()
+	{
+		List<Vector3> at = new List<Vector3>();
+		List<Camera> current = new List<Camera>();
+		Func<string> camera = () => { at.Add(Control.GetMainCamera().transform.position); current.Add(Control.GetCurrentCamera()); return "frames 1"; };
+		// the middle button goes down at the screen's centre, the mouse moves 300 pixels left, the button goes up
+		Func<string> middleDown = () => { Input.HostButton(2, true); return "move 960 540"; };
+		Func<string> middleUp = () => { Input.HostButton(2, false); return "frames 1"; };
+		Play(new Start(), ToFarm(story: false), "move 960 540", "frames 30", camera, "key D", "frames 20", camera,
+			middleDown, "move 760 540", "move 660 540", middleUp, camera, "key Tab", "frames 5", camera, "key Tab", "frames 5", camera);
+
+		Vector3 right = Control.GetMainCamera().transform.right;
+		Assert.True(Vector3.Dot(at[1] - at[0], right) > 0.1f);
+		Assert.True(Vector3.Dot(at[2] - at[1], right) > 3f);
+		Assert.Equal(at[2], at[3]);
+		Assert.Equal(new[] { "Camera Main", "Camera Main", "Camera Main", "Camera Map", "Camera Main" }, current.Select(c => c.name));
+		Assert.Equal(GameMode.Normal, GameState.Mode);
+	}
+
+	// the grid rules the walks rest on, far from the farm's own cells
+	[Fact]
+	public void PathsGoAroundBlockedCellsAndEndNextToWhatCannotBeReached()
+	{
+		AStar grid = AStar.Instance;
+		grid.ClearBlockingList();
+		for(int z = 200; z <= 204; z++)
+			grid.AddToBlockingList(205, z);
+		foreach(Vector2 cell in new[] { new Vector2(219, 219), new Vector2(220, 219), new Vector2(221, 219), new Vector2(219, 220), new Vector2(221, 220),
+			new Vector2(219, 221), new Vector2(220, 221), new Vector2(221, 221) })
+			grid.AddToBlockingList((int)cell.x, (int)cell.y, AStar.BlockingType.Grid);
+		BaseCharacterWeight walker = new BaseCharacterWeight();
+
+		IntVector2[] path = AStar.GetPath(new Vector3(203, 0, 202), new Vector3(207, 0, 202), walker);
+		Assert.Equal(new IntVector2(207, 202), path.Last());
+		Assert.Contains(path, cell => cell.x == 205 && (cell.y < 200 || cell.y > 204));
+		for(int i = 1; i < path.Length; i++)
+		{
+			Assert.False(grid.IsPositionBlocked(new Vector3(path[i].x, 0, path[i].y), walker));
+			// no corner is cut: a diagonal step needs both cells beside it free
+			Assert.False(grid.IsPositionBlocked(new Vector3(path[i].x, 0, path[i - 1].y), walker) || grid.IsPositionBlocked(new Vector3(path[i - 1].x, 0, path[i].y), walker));
+		}
+
+		// the fenced cell cannot be reached: the way ends beside the fence, and there is no path for a click
+		Assert.False(AStar.PathExists(new Vector3(210, 0, 220), new Vector3(220, 0, 220)));
+		Assert.True(AStar.PathExists(new Vector3(210, 0, 220), new Vector3(203, 0, 202)));
+		Assert.Equal(new IntVector2(218, 220), AStar.GetPath(new Vector3(210, 0, 220), new Vector3(220, 0, 220), walker).Last());
+		Assert.True(grid.IsPositionBlocked(new Vector3(300, 0, 10)));
+		grid.ClearBlockingList();
 	}
 }

@@ -19,8 +19,12 @@ public abstract class BaseAnimal : BaseCharacter
 	protected new void Start()
 	{
 		base.Start();
-		HomePosition = transform.position;
-		LastFeedingTime = GameState.Time;
+		// a loaded animal keeps its home and feeding time from the savegame
+		if (!GameState.IsDeserializing)
+		{
+			HomePosition = transform.position;
+			LastFeedingTime = GameState.Time;
+		}
 		PlayAnimation("idle", 0.1f);
 	}
 

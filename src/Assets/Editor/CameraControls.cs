@@ -139,6 +139,15 @@ public class CameraControls : Serializable
 
         if(GameState.Mode != GameMode.Play && GameState.Mode != GameMode.MapMode)
             return;
+
+        // Tab shows the whole farm from above, and goes back
+        if(Input.GetKeyDown(KeyCode.Tab))
+        {
+            bool toMap = GameState.Mode != GameMode.MapMode;
+            GameState.Mode = toMap ? GameMode.MapMode : GameMode.Play;
+            MapCamera.enabled = toMap;
+            MainCamera.enabled = !toMap;
+        }
     }
 	
     // Check for dragging events and update them

@@ -26,6 +26,8 @@ public class DifficultyMenu : MonoBehaviour {
     
     private void OnGUI()
     {
+        if (!this.IsOpen)
+            return;
         bool solid = true;
 
         GUI.depth = -20;
