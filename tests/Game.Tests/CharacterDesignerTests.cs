@@ -5,67 +5,20 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Tests that run the start in the test's own process (to look at the game afterwards) share the engine's static
-// state, so no two tests may run at once.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 // The character designer (Story / Endless in the main menu) and its difficulty menu, run through the start.
+[Collection("Start in this process")]
 public class CharacterDesignerTests
 {
-	// Input lines read by the start one by one; a line given as a function is made when the start reads it,
-	// from what the game shows then (or it looks at the game and gives a "#" comment line).
-	private class LiveLines : TextReader
-	{
-		private readonly Queue<Func<string>> Lines;
-
-		public LiveLines(IEnumerable<Func<string>> lines)
-		{
-			Lines = new Queue<Func<string>>(lines);
-		}
-
-		public override string ReadLine()
-		{
-			return Lines.Count > 0 ? Lines.Dequeue()() : null;
-		}
-	}
-
-	// runs the start here, so that the game can be looked at during and after the run
-	private static string[] Play(params object[] lines)
-	{
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", new Start().DataPath);
-		UnityEngine.Random.seed = 3;
-		StringWriter output = new StringWriter();
-		Driver.Run(new LiveLines(Flatten(lines)), output);
-		return output.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries);
-	}
-
-	private static IEnumerable<Func<string>> Flatten(object line)
-	{
-		if(line is System.Collections.IEnumerable list && !(line is string))
-			return list.Cast<object>().SelectMany(Flatten);
-		return new[] { line as Func<string> ?? (() => (string)line) };
-	}
-
-	private static Func<string> Click(string kind, string text)
-	{
-		return () => Start.Click(GUI.HostDrawnLines().ToArray(), kind, text);
-	}
-
 	// a toggle by its text, checked or not
 	private static Func<string> Toggle(string text)
 	{
 		return () => Start.Click(GUI.HostDrawnLines().Select(l => l.Replace("[x] ", "[ ] ")).ToArray(), "toggle", "[ ] " + text);
 	}
 
-	private static Func<string> Look(Action look)
-	{
-		return () => { look(); return "#"; };
-	}
-
 	private static object[] ToDesigner(string mode)
 	{
 		// the endless game first asks whether to skip the story
-		return new object[] { "frames 90", Click("button", mode), mode == "Story" ? "frames 1" : Click("button", "Start"), "frames 30" };
+		return new object[] { "frames 90", Start.On("button", mode), mode == "Story" ? "frames 1" : Start.On("button", "Start"), "frames 30" };
 	}
 
 	// the '>' (or '<') button of a designer row, found by the row's label (column 1: the colour beside it)
@@ -115,10 +68,10 @@ public class CharacterDesignerTests
 	{
 		string[] parts = { "Hair", "Hair color", "Beard", "Beard color", "Eyebrows", "Eyes", "Nose", "Mouth", "Jacket", "Shirt", "Trousers", "Shoes", "Head", "Face", "Neck" };
 		Dictionary<string, string> male = null, female = null, femaleStepped = null;
-		Play(ToDesigner("Story"), Look(() => { male = LookOf(Doll("Male")); female = LookOf(Doll("Female")); }),
+		new Start().Here(ToDesigner("Story"), Start.Look(() => { male = LookOf(Doll("Male")); female = LookOf(Doll("Female")); }),
 			"type Bob 1!", parts.Select(p => Step(p)).ToArray(), Step("Head", 1, 1),
-			Click("button", "Female"), "type Alice", Step("Hair", -1), Look(() => femaleStepped = LookOf(Doll("Female"))),
-			Click("button", "Random"));
+			Start.On("button", "Female"), "type Alice", Step("Hair", -1), Start.Look(() => femaleStepped = LookOf(Doll("Female"))),
+			Start.On("button", "Random"));
 
 		CharacterDesignerGui designer = UnityEngine.Object.FindObjectOfType<CharacterDesignerGui>();
 		Assert.Equal("Bob 1", designer.MaleName);
@@ -142,10 +95,10 @@ public class CharacterDesignerTests
 	{
 		string[] noName = null, menu = null;
 		Dictionary<string, string> look = null;
-		string[] screen = Play(ToDesigner("Story"), Click("button", "Start game"), Look(() => noName = GUI.HostDrawnLines().ToArray()),
-			Click("button", "OK"), Click("button", "Female"), "type Alice", Look(() => look = LookOf(Doll("Female"))), Click("button", "Start game"), "frames 30",
-			Look(() => menu = GUI.HostDrawnLines().ToArray()), Toggle("No, I know how to farm"), Toggle("No, leave me in peace"),
-			Click("button", "Let's go"), "frames 60", "screen");
+		string[] screen = new Start().Here(ToDesigner("Story"), Start.On("button", "Start game"), Start.Look(() => noName = GUI.HostDrawnLines().ToArray()),
+			Start.On("button", "OK"), Start.On("button", "Female"), "type Alice", Start.Look(() => look = LookOf(Doll("Female"))), Start.On("button", "Start game"), "frames 30",
+			Start.Look(() => menu = GUI.HostDrawnLines().ToArray()), Toggle("No, I know how to farm"), Toggle("No, leave me in peace"),
+			Start.On("button", "Let's go"), "frames 60", "screen");
 
 		Assert.NotNull(Start.Find(noName, "label", "Please enter a name for your character."));
 		Assert.Null(Start.Find(noName, "button", "Let's go"));
@@ -168,9 +121,9 @@ public class CharacterDesignerTests
 	public void ToMainMenuAsksFirst()
 	{
 		string[] asked = null, stayed = null;
-		string[] screen = Play(ToDesigner("Endless game"), Click("button", "Main menu"), Look(() => asked = GUI.HostDrawnLines().ToArray()),
-			Click("button", "No"), "frames 1", Look(() => stayed = GUI.HostDrawnLines().Append(Application.loadedLevelName).ToArray()),
-			Click("button", "Main menu"), Click("button", "Yes"), "frames 60", "screen");
+		string[] screen = new Start().Here(ToDesigner("Endless game"), Start.On("button", "Main menu"), Start.Look(() => asked = GUI.HostDrawnLines().ToArray()),
+			Start.On("button", "No"), "frames 1", Start.Look(() => stayed = GUI.HostDrawnLines().Append(Application.loadedLevelName).ToArray()),
+			Start.On("button", "Main menu"), Start.On("button", "Yes"), "frames 60", "screen");
 
 		Assert.NotNull(Start.Find(asked, "label", "Back to the main menu? Your character will be lost."));
 		Assert.Null(Start.Find(stayed, "label", "Back to the main menu? Your character will be lost."));
@@ -182,12 +135,12 @@ public class CharacterDesignerTests
 	[Fact]
 	public void TheDifficultyMenuAsksNoTutorialQuestionForEndlessAndIsNotThereBeforeItOpens()
 	{
-		string[] screen = Play(ToDesigner("Endless game"), "type Bob", Click("button", "Start game"), "frames 30", "screen");
+		string[] screen = new Start().Here(ToDesigner("Endless game"), "type Bob", Start.On("button", "Start game"), "frames 30", "screen");
 		Assert.NotNull(Start.Find(screen, "label", "Farm, cook and survive as long as you can."));
 		Assert.Null(Start.Find(screen, "label", "Do you want to play the tutorial?"));
 		Assert.NotNull(Start.Find(screen, "label", "Should zombies attack your farm?"));
 
-		screen = Play(ToDesigner("Endless game"), Start.Click(screen, "button", "Let's go"), "frames 30", "screen");
+		screen = new Start().Here(ToDesigner("Endless game"), Start.Click(screen, "button", "Let's go"), "frames 30", "screen");
 		Assert.Contains("scene CharacterDesigner", screen);
 	}
 
@@ -195,10 +148,10 @@ public class CharacterDesignerTests
 	public void StepsPastTheEndTakeOffHatsAndJacketsButWrapOtherParts()
 	{
 		List<Dictionary<string, string>> looks = new List<Dictionary<string, string>>();
-		Func<string> look = Look(() => looks.Add(LookOf(Doll(looks.Count < 6 ? "Male" : "Female"))));
-		Play(ToDesigner("Story"), look, Step("Head", -1), look, Step("Head"), look, Step("Head"), look,
+		Func<string> look = Start.Look(() => looks.Add(LookOf(Doll(looks.Count < 6 ? "Male" : "Female"))));
+		new Start().Here(ToDesigner("Story"), look, Step("Head", -1), look, Step("Head"), look, Step("Head"), look,
 			Step("Jacket"), Step("Jacket", -1), look, Enumerable.Repeat(Step("Shoes"), 3), look,
-			Click("button", "Female"), Step("Beard"), look);
+			Start.On("button", "Female"), Step("Beard"), look);
 
 		Assert.False(looks[0].ContainsKey("Head"));
 		Assert.StartsWith("Assets\\Characters\\Humans\\Attachments\\Head\\Muetze_01.prefab#", looks[1]["Head"]);

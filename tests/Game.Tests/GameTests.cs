@@ -5,70 +5,10 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Tests that run the start in this process share the engine's static state: nothing runs beside them.
-[CollectionDefinition("Start in this process", DisableParallelization = true)]
-public class StartInThisProcess
-{
-}
-
 // The farm ("Game" scene), reached from the main menu through the character designer and the difficulty menu.
 [Collection("Start in this process")]
 public class GameTests
 {
-	// Input lines made when the start reads them: like a player, a line can look at what the game shows now
-	// (the GUI drawn in the last frame, where a cell of the farm is on the screen).
-	private class LiveLines : TextReader
-	{
-		private readonly Queue<Func<string>> Lines;
-
-		public LiveLines(IEnumerable<Func<string>> lines)
-		{
-			Lines = new Queue<Func<string>>(lines);
-		}
-
-		public override string ReadLine()
-		{
-			return Lines.Count > 0 ? Lines.Dequeue()() : null;
-		}
-	}
-
-	private static string[] Play(Start start, params object[] lines)
-	{
-		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", start.DataPath);
-		List<Func<string>> all = new List<Func<string>>();
-		foreach(object line in lines)
-		{
-			if(line is string text)
-				all.Add(() => text);
-			else if(line is Func<string> live)
-				all.Add(live);
-			else if(line is string[] texts)
-				all.AddRange(texts.Select(t => (Func<string>)(() => t)));
-			else
-				all.AddRange((IEnumerable<Func<string>>)line);
-		}
-		StringWriter output = new StringWriter();
-		StringWriter errors = new StringWriter();
-		TextWriter stderr = Console.Error;
-		Console.SetError(errors);
-		try
-		{
-			Driver.Run(new LiveLines(all), output);
-		}
-		finally
-		{
-			Console.SetError(stderr);
-		}
-		// the game's callbacks ran without faults
-		Assert.DoesNotContain("Exception in", errors.ToString());
-		return output.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries);
-	}
-
-	private static Func<string> ClickOn(string kind, string text)
-	{
-		return () => Start.Click(GUI.HostDrawnLines().ToArray(), kind, text);
-	}
-
 	// a click on the ground of a farm cell, where the current camera shows it
 	private static Func<string> ClickCell(int x, int z, string command = "click")
 	{
@@ -88,14 +28,14 @@ public class GameTests
 	// main menu → character designer (a named woman) → difficulty menu → the farm
 	private static IEnumerable<Func<string>> ToFarm(bool story, bool peaceful = true)
 	{
-		List<Func<string>> lines = new List<Func<string>> { () => "frames 90", ClickOn("button", story ? "Story" : "Endless game"), () => "frames 30" };
+		List<Func<string>> lines = new List<Func<string>> { () => "frames 90", Start.On("button", story ? "Story" : "Endless game"), () => "frames 30" };
 		if(!story)
-			lines.AddRange(new[] { ClickOn("button", "Start"), () => "frames 30" });
-		lines.AddRange(new[] { () => "frames 90", ClickOn("button", "Female"), ClickOn("textfield", ""), () => "type Tom", ClickOn("button", "Start game"), () => "frames 10" });
+			lines.AddRange(new[] { Start.On("button", "Start"), () => "frames 30" });
+		lines.AddRange(new[] { () => "frames 90", Start.On("button", "Female"), Start.On("textfield", ""), () => "type Tom", Start.On("button", "Start game"), () => "frames 10" });
 		if(story)
 			lines.Add(Choose("No, I know how to farm"));
 		lines.Add(Choose(peaceful ? "No, leave me in peace" : "Yes, bring on the zombies"));
-		lines.AddRange(new[] { ClickOn("button", "Let's go"), () => "frames 120" });
+		lines.AddRange(new[] { Start.On("button", "Let's go"), () => "frames 120" });
 		return lines;
 	}
 
@@ -105,7 +45,7 @@ public class GameTests
 	[Fact]
 	public void NewStoryGameReachesTheFarm()
 	{
-		string[] screen = Play(new Start(), ToFarm(story: true), AfterOpening, "screen");
+		string[] screen = new Start().Here(ToFarm(story: true), AfterOpening, "screen");
 
 		Assert.Contains("scene Game", screen);
 		foreach(string part in new[] { "HudCenter", "Sundial", "Hourhand", "Pause", "PlayActive", "Forward", "Options" })
@@ -130,7 +70,7 @@ public class GameTests
 		List<Vector3> walked = new List<Vector3>();
 		Func<string> step = () => { walked.Add(Control.GetPlayer().transform.position); return "frames 10"; };
 		// the prologue's fence runs along x = 36 from z = 42 to 53 (its gap at z = 48 is closed by the cell east of it) and along z = 42
-		string[] screen = Play(new Start(), ToFarm(story: true), AfterOpening, ClickCell(38, 50), Enumerable.Repeat(step, 12), ClickCell(33, 42), "screen");
+		string[] screen = new Start().Here(ToFarm(story: true), AfterOpening, ClickCell(38, 50), Enumerable.Repeat(step, 12), ClickCell(33, 42), "screen");
 
 		Assert.Equal(new Vector3(38, 0, 50), walked.Last());
 		Assert.Contains(walked, position => position.z >= 53.5f);
@@ -145,20 +85,23 @@ public class GameTests
 		List<object> seen = new List<object>();
 		Func<string> speed = () => { seen.Add(Time.timeScale); return "frames 1"; };
 		Func<string> hand = () => { seen.Add(Control.GetPlayer().GetObjectInHandType()); return "frames 1"; };
-		string[] screen = Play(new Start(), ToFarm(story: false), "frames 30",
-			ClickOn("texture", "Pause"), speed, ClickOn("texture", "Forward"), speed, ClickOn("texture", "Play"), speed,
-			ClickOn("texture", "Slot1"), "frames 20", hand, "key Alpha2", "frames 20", hand, "key Alpha2", "frames 20", hand,
+		Func<string> menu = () => { seen.Add(GameState.Mode); return "frames 1"; };
+		string[] screen = new Start().Here(ToFarm(story: false), "frames 30",
+			Start.On("texture", "Pause"), speed, Start.On("texture", "Forward"), speed, Start.On("texture", "Play"), speed,
+			Start.On("texture", "Slot1"), "frames 20", hand, "key Alpha2", "frames 20", hand, "key Alpha2", "frames 20", hand,
 			"key Alpha1", "frames 20", hand, ClickCell(31, 53, "rclick"), "frames 20", hand,
 			// the endless game leaves a stew on the farm: pick it up, put it down somewhere else
 			ClickCell(29, 49), "frames 40", hand, ClickCell(31, 53, "rclick"), "frames 40", hand,
-			"key Escape", "screen");
+			Start.On("texture", "Options"), menu, Start.On("button", "Continue"), menu, "key Escape", "screen");
 
-				// a slot takes the tool of another slot away; the tool in hand goes back to the tool belt on its own key and on a right click
-Assert.Equal(new object[] { 0f, 3f, 1f, ItemType.TrowelSteel, ItemType.WateringCanGreen, ItemType.None, ItemType.TrowelSteel, ItemType.None, ItemType.Scrap_Stew, ItemType.None }, seen);
+		// a slot takes the tool of another slot away; the tool in hand goes back to the tool belt on its own key and on a right click
+		Assert.Equal(new object[] { 0f, 3f, 1f, ItemType.TrowelSteel, ItemType.WateringCanGreen, ItemType.None, ItemType.TrowelSteel, ItemType.None,
+			ItemType.Scrap_Stew, ItemType.None, GameMode.Paused, GameMode.Normal }, seen);
 		Assert.Equal(new Vector3(31, 0, 53), GameObject.Find("Scrap_Stew(Clone)").transform.position);
 		foreach(string button in new[] { "Continue", "Save game", "Load game", "Options", "Main menu", "Quit" })
 			Assert.NotNull(Start.Find(screen, "button", button));
 		Assert.Equal(GameMode.Paused, GameState.Mode);
+		Assert.Equal(0f, Time.timeScale);
 		Assert.Null(Start.Find(screen, "texture", "HudCenter"));
 	}
 
@@ -177,9 +120,9 @@ Assert.Equal(new object[] { 0f, 3f, 1f, ItemType.TrowelSteel, ItemType.WateringC
 			hourHand.Add(Start.Find(GUI.HostDrawnLines().ToArray(), "texture", "Hourhand"));
 			return "frames 1";
 		};
-		// fast forward through a day (10 minutes); the mouse moves now and then, or the game would pause itself
-		string[] aWhile = Enumerable.Repeat(new[] { "move 100 100", "frames 300", "move 100 101", "frames 300" }, 3).SelectMany(line => line).ToArray();
-		Play(new Start(), ToFarm(story: false), "frames 30", look, ClickOn("texture", "Forward"), aWhile, look, aWhile, look);
+		// fast forward (3 game minutes in 20 s = 600 frames) through a day of 10 minutes; the mouse moves now and then, or the game would pause itself
+		Func<int, string[]> minutes = count => Enumerable.Repeat(new[] { "move 100 100", "frames 300", "move 100 101", "frames 300" }, count).SelectMany(line => line).ToArray();
+		new Start().Here(ToFarm(story: false), "frames 30", look, Start.On("texture", "Forward"), minutes(3), look, minutes(4), look);
 
 		Assert.True(progress[0] < progress[1] && progress[1] < 0.61f && progress[2] > 0.61f, string.Join(" ", progress));
 		Assert.Equal(new[] { false, false, true }, lanterns);
@@ -197,7 +140,7 @@ Assert.Equal(new object[] { 0f, 3f, 1f, ItemType.TrowelSteel, ItemType.WateringC
 		// the middle button goes down at the screen's centre, the mouse moves 300 pixels left, the button goes up
 		Func<string> middleDown = () => { Input.HostButton(2, true); return "move 960 540"; };
 		Func<string> middleUp = () => { Input.HostButton(2, false); return "frames 1"; };
-		Play(new Start(), ToFarm(story: false), "move 960 540", "frames 30", camera, "key D", "frames 20", camera,
+		new Start().Here(ToFarm(story: false), "move 960 540", "frames 30", camera, "key D", "frames 20", camera,
 			middleDown, "move 760 540", "move 660 540", middleUp, camera, "key Tab", "frames 5", camera, "key Tab", "frames 5", camera);
 
 		Vector3 right = Control.GetMainCamera().transform.right;

@@ -1,8 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using UnityEngine;
 using Xunit;
+
+// Tests that run the start in this process share the engine's static state: nothing runs beside them.
+[CollectionDefinition("Start in this process", DisableParallelization = true)]
+public class StartInThisProcess
+{
+}
 
 // Runs the start (Player) as its own program on input lines, as a player would, with its own save folder.
 public class Start
@@ -30,6 +38,63 @@ public class Start
 	}
 
 	public string Errors;
+
+	// Input lines made when the start reads them: like a player, a line can look at what the game shows now.
+	private class LiveLines : TextReader
+	{
+		private readonly Queue<Func<string>> Lines;
+
+		public LiveLines(IEnumerable<Func<string>> lines)
+		{
+			Lines = new Queue<Func<string>>(lines);
+		}
+
+		public override string ReadLine()
+		{
+			return Lines.Count > 0 ? Lines.Dequeue()() : null;
+		}
+	}
+
+	// runs the start in this process, so that the game can be looked at during and after the run; lines are
+	// strings, functions made when read, or lists of them; the game's callbacks must run without faults
+	public string[] Here(params object[] lines)
+	{
+		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
+		UnityEngine.Random.seed = 3;
+		StringWriter output = new StringWriter();
+		StringWriter errors = new StringWriter();
+		TextWriter stderr = Console.Error;
+		Console.SetError(errors);
+		try
+		{
+			Driver.Run(new LiveLines(Flatten(lines)), output);
+		}
+		finally
+		{
+			Console.SetError(stderr);
+		}
+		Assert.DoesNotContain("Exception in", errors.ToString());
+		return output.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries);
+	}
+
+	private static IEnumerable<Func<string>> Flatten(object line)
+	{
+		if(line is System.Collections.IEnumerable list && !(line is string))
+			return list.Cast<object>().SelectMany(Flatten);
+		return new[] { line as Func<string> ?? (() => (string)line) };
+	}
+
+	// a click on what the last frame drew
+	public static Func<string> On(string kind, string text)
+	{
+		return () => Click(GUI.HostDrawnLines().ToArray(), kind, text);
+	}
+
+	// looks at the game at this point of the run
+	public static Func<string> Look(Action look)
+	{
+		return () => { look(); return "#"; };
+	}
 
 	public string Settings => File.ReadAllText(Path.Combine(DataPath, "settings.txt"));
 

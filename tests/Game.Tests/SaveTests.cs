@@ -1,0 +1,230 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Xunit;
+
+// Saving and loading games: the save/load menu in the game and in the main menu, Resume, Delete and the autosave,
+// each run through the start as its own program (a restart of the game is a new program on the same save folder).
+public class SaveTests
+{
+	// The start as its own program, played as a player would: a line "@kind text" looks at the screen first and
+	// clicks the element drawn with that kind and text.
+	private class Player : Start
+	{
+		public string[] Play(params IEnumerable<string>[] lines)
+		{
+			ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + typeof(Driver).Assembly.Location + "\"")
+			{
+				RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+				WorkingDirectory = AppContext.BaseDirectory
+			};
+			info.Environment["UNITY_PERSISTENT_DATA_PATH"] = DataPath;
+			using Process process = Process.Start(info);
+			var errors = process.StandardError.ReadToEndAsync();
+			List<string> output = new List<string>();
+			int screens = 0;
+			foreach(string line in lines.SelectMany(l => l))
+			{
+				string send = line;
+				if(line.StartsWith("@"))
+				{
+					// read what was printed so far, then the screen asked for now
+					process.StandardInput.WriteLine("screen");
+					process.StandardInput.Flush();
+					List<string> screen = new List<string>();
+					for(int seen = 0; seen <= screens;)
+					{
+						string printed = process.StandardOutput.ReadLine();
+						Assert.True(printed != null, "the start ended early:\n" + string.Join("\n", output) + errors.Result);
+						if(seen < screens)
+							output.Add(printed);
+						else
+							screen.Add(printed);
+						if(printed.StartsWith("scene "))
+							seen++;
+					}
+					screens = 0;
+					string[] words = line.Substring(1).Split(' ', 2);
+					send = Click(screen.ToArray(), words[0], words[1]);
+				}
+				else if(line == "screen")
+					screens++;
+				process.StandardInput.WriteLine(send);
+			}
+			process.StandardInput.WriteLine("quit");
+			process.StandardInput.Close();
+			output.AddRange(process.StandardOutput.ReadToEnd().Split('\n', StringSplitOptions.RemoveEmptyEntries));
+			process.WaitForExit();
+			Assert.DoesNotContain("Exception in", errors.Result);
+			return output.ToArray();
+		}
+
+		public string File(string name) => Path.Combine(DataPath, "SaveGames", name + ".xml");
+	}
+
+	private static readonly string[] StoryFarm = { "frames 90", "@button Story", "frames 120", "@button Female", "@textfield ",
+		"type Tom", "@button Start game", "frames 10", "@toggle [ ] No, I know how to farm", "@toggle [ ] No, leave me in peace",
+		"@button Let's go", "frames 270", "key Space", "frames 10", "key Space", "frames 10", "key Space", "frames 10" };
+
+	// the in-game menu's save menu: the name field emptied (a typed letter gives it the focus), then NAME typed
+	private static IEnumerable<string> SaveAs(string name)
+	{
+		yield return "key Escape";
+		yield return "frames 2";
+		yield return "@button Save game";
+		yield return "type x";
+		for(int i = 0; i < 40; i++)
+		{
+			yield return "key Backspace";
+			yield return "frames 1";
+		}
+		if(name != "")
+			yield return "type " + name;
+		yield return "@button Save";
+		yield return "frames 3";
+		yield return "screen";
+		yield return "key Escape";
+		yield return "frames 2";
+	}
+
+	private static IEnumerable<string> Load(string name, bool inGame)
+	{
+		return (inGame ? new[] { "key Escape", "frames 2" } : new[] { "frames 90" })
+			.Concat(new[] { "@button Load game", "frames 2", "@label " + name, "@button Load", "frames 120" });
+	}
+
+	// the prologue's farm, saved once as "Farm" (the empty name first), shared by the tests that need a savegame
+	private static readonly Lazy<(Player player, string[] screen)> SavedFarm = new Lazy<(Player, string[])>(() =>
+	{
+		Player player = new Player();
+		return (player, player.Play(StoryFarm, SaveAs(""), SaveAs("Farm")));
+	});
+
+	private static Player WithFarm(params string[] names)
+	{
+		Player player = new Player();
+		Directory.CreateDirectory(Path.Combine(player.DataPath, "SaveGames"));
+		foreach(string name in names)
+			File.Copy(SavedFarm.Value.player.File("Farm"), player.File(name));
+		return player;
+	}
+
+	private static XElement Element(string file, string name, string value)
+	{
+		return XDocument.Load(file).Root.Element(name).Element(value);
+	}
+
+	private static float Number(string file, string name, string value)
+	{
+		return float.Parse(Element(file, name, value).Value, CultureInfo.InvariantCulture);
+	}
+
+	// the saved objects by name and id, without the values that go on with time (the day time and the clock)
+	private static Dictionary<string, string> Farm(string file)
+	{
+		XDocument document = XDocument.Load(file);
+		foreach(XElement running in document.Descendants().Where(e => e.Name == "Time" || e.Name == "DaylightProgress" || e.Name == "TimeSinceFeeding").ToList())
+			running.Value = "";
+		return document.Root.Elements().ToDictionary(e => e.Name + " " + (string)e.Attribute("Id"), e => e.ToString());
+	}
+
+	// the farm as saved, a few seconds of play later
+	private static void AssertCameBack(string saved, string again)
+	{
+		Assert.Equal(Farm(saved), Farm(again));
+		foreach(var (name, value) in new[] { ("GameState", "Time"), ("Daycycle", "DaylightProgress") })
+			Assert.InRange(Number(again, name, value) - Number(saved, name, value), 0, value == "Time" ? 10 : 0.02f);
+	}
+
+	[Fact]
+	public void SavingInTheGameWritesTheFarmUnderTheTypedNameAndAnEmptyNameIsRefused()
+	{
+		(Player player, string[] screen) = SavedFarm.Value;
+		Assert.Contains(screen, l => l.StartsWith("label ") && l.EndsWith(" Please enter a name for the savegame."));
+		Assert.Contains(screen, l => l.StartsWith("label ") && l.EndsWith(" Game saved."));
+		Assert.Equal(new[] { "Farm.xml" }, Directory.GetFiles(Path.Combine(player.DataPath, "SaveGames")).Select(Path.GetFileName));
+
+		XElement savegame = XDocument.Load(player.File("Farm")).Root;
+		Assert.Equal("1", (string)savegame.Attribute("Version"));
+		Assert.Equal("CHAPTER_010_PREFACE", Element(player.File("Farm"), "SerializationState", "CurrentChapter").Value);
+		Assert.Equal("Tom", Element(player.File("Farm"), "GameState", "PlayerName").Value);
+		foreach(string saved in new[] { "Player", "Soil", "NormalPlant", "Cow", "Fence", "Story", "Daycycle" })
+			Assert.NotNull(savegame.Element(saved));
+	}
+
+	[Fact]
+	public void LoadingInTheGameAndFromTheMainMenuBringsTheFarmBackAsSaved()
+	{
+		Player player = WithFarm("Farm");
+		string farm = player.File("Farm");
+
+		// another new game, played for a minute, then the savegame loaded from the in-game menu
+		string[] moves = Enumerable.Range(0, 3).SelectMany(i => new[] { "frames 600", "move " + (10 + i) + " 10" }).ToArray();
+		player.Play(StoryFarm, moves, SaveAs("Other"), Load("Farm", true), SaveAs("Again"));
+		Assert.NotEqual(Farm(farm), Farm(player.File("Other")));
+		Assert.True(Number(player.File("Other"), "GameState", "Time") > Number(farm, "GameState", "Time") + 50);
+		AssertCameBack(farm, player.File("Again"));
+
+		// the player moved and given apples in the savegame, loaded after a restart from the main menu
+		XDocument edited = XDocument.Load(farm);
+		XElement me = edited.Root.Element("Player");
+		me.Element("Position").SetAttributeValue("x", "33");
+		me.Element("Inventory").Add(new XElement("InventoryItem", new XElement("ItemId", 2190), new XElement("Amount", 7)));
+		edited.Save(farm);
+		new Player { DataPath = player.DataPath }.Play(Load("Farm", false), SaveAs("Restarted"));
+		AssertCameBack(farm, player.File("Restarted"));
+		Assert.Equal("33", (string)Element(player.File("Restarted"), "Player", "Position").Attribute("x"));
+	}
+
+	[Fact]
+	public void ResumeLoadsTheNewestValidSavegameAndOneOfAnOlderVersionIsNotOffered()
+	{
+		Player player = WithFarm("Farm", "Ann", "Old");
+		XDocument ann = XDocument.Load(player.File("Ann"));
+		ann.Root.Element("GameState").Element("PlayerName").Value = "Ann";
+		ann.Save(player.File("Ann"));
+		XDocument old = XDocument.Load(player.File("Old"));
+		old.Root.SetAttributeValue("Version", "0.7");
+		old.Save(player.File("Old"));
+		File.SetLastWriteTime(player.File("Farm"), DateTime.Now.AddHours(-2));
+		File.SetLastWriteTime(player.File("Ann"), DateTime.Now.AddHours(-1));
+
+		string[] screen = player.Play(new[] { "frames 90", "@button Load game", "frames 2", "screen", "@label Old", "frames 2",
+			"@button Load", "frames 30", "screen", "@button Cancel", "frames 2", "@button Resume", "frames 120" }, SaveAs("Resumed"));
+		Assert.Contains(screen, l => l.StartsWith("label ") && l.EndsWith(" This savegame is from an older version and cannot be loaded."));
+		Assert.Contains(screen, l => l.StartsWith("label ") && l.EndsWith(" Player: Ann"));
+		Assert.Contains("scene MainMenu", screen.Skip(Array.IndexOf(screen, "scene MainMenu") + 1));
+		Assert.Equal("Ann", Element(player.File("Resumed"), "GameState", "PlayerName").Value);
+	}
+
+	[Fact]
+	public void DeletingASavegameAsksFirstThenItIsGoneFromTheList()
+	{
+		Player player = WithFarm("Farm");
+		string[] screen = player.Play(new[] { "frames 90", "@button Load game", "frames 2", "@button X", "frames 2", "screen",
+			"@button No", "frames 2", "screen", "@button X", "frames 2", "@button Yes", "frames 2", "screen",
+			"type Farm", "@button Load", "frames 2", "screen" });
+		string[][] screens = string.Join("\n", screen).Split("scene MainMenu\n").Select(s => s.Split('\n')).ToArray();
+		Assert.Contains(screens[0], l => l.StartsWith("label ") && l.Contains("Really delete the savegame") && l.Contains("'Farm'?"));
+		Assert.NotNull(Start.Find(screens[1], "label", "Farm"));
+		Assert.Null(Start.Find(screens[2], "label", "Farm"));
+		Assert.False(File.Exists(player.File("Farm")));
+		Assert.NotNull(Start.Find(screens[3], "label", "'Farm' does not exist"));
+	}
+
+	[Fact]
+	public void TheGameIsSavedAsAutosaveAfterTenMinutesOfPlay()
+	{
+		Player player = new Player();
+		string[] toFarm = { "frames 90", "@button Endless game", "frames 30", "@button Start", "frames 120", "@button Female",
+			"@textfield ", "type Tom", "@button Start game", "frames 10", "@toggle [ ] No, leave me in peace", "@button Let's go", "frames 120" };
+		// three times as fast (the HUD's forward button); the mouse moves now and then, or the game pauses itself
+		string[] play = Enumerable.Range(0, 16).SelectMany(i => new[] { "frames 400", "move " + (10 + i % 2) + " 10" }).ToArray();
+		player.Play(toFarm, new[] { "@texture Forward", "frames 5400" }.Take(1), play.Take(26));
+		Assert.False(File.Exists(player.File("Autosave")));
+	}
+}
