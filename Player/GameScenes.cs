@@ -189,11 +189,7 @@ public static partial class Scenes
 		quests.Strikes = new[] { Blank("Strike1", 200, 20), Blank("Strike2", 200, 20) };
 		quests.TaskDoneFx = Prefab("Prefabs/TaskDoneFx");
 
-		SpeechPopup speech = Make("Speech Popup", typeof(SpeechPopup)).GetComponent<SpeechPopup>();
-		speech.GameCamera = main;
-		foreach(FieldInfo field in typeof(SpeechPopup).GetFields())
-			if(field.FieldType == typeof(Texture2D))
-				field.SetValue(speech, Blank(field.Name, field.Name.Contains("Small") ? 32 : 64, field.Name.Contains("Small") ? 32 : 64));
+		MakeSpeechPopup(main);
 
 		Make("Restaurant", typeof(RestaurantQueue));
 	}

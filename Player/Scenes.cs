@@ -61,6 +61,16 @@ public static partial class Scenes
 		return camera;
 	}
 
+	public static SpeechPopup MakeSpeechPopup(Camera camera)
+	{
+		SpeechPopup speech = Make("Speech Popup", typeof(SpeechPopup)).GetComponent<SpeechPopup>();
+		speech.GameCamera = camera;
+		foreach(System.Reflection.FieldInfo field in typeof(SpeechPopup).GetFields())
+			if(field.FieldType == typeof(Texture2D))
+				field.SetValue(speech, Blank(field.Name, field.Name.Contains("Small") ? 32 : 64, field.Name.Contains("Small") ? 32 : 64));
+		return speech;
+	}
+
 	// 3-D texts (TextMesh) in front of the main camera, as the screen shows them
 	public static IEnumerable<string> VisibleTexts()
 	{
@@ -83,7 +93,7 @@ public static partial class Scenes
 
 	private static void BuildMainMenu()
 	{
-		MakeCamera("Main Camera", new Vector3(0, 1.5f, -6), new Vector3(0, 1, 0));
+		MakeSpeechPopup(MakeCamera("Main Camera", new Vector3(0, 1.5f, -6), new Vector3(0, 1, 0)));
 		Make("Music Manager", typeof(AudioSource), typeof(MusicManager));
 		MainMenuGui menu = Make("Main Menu", typeof(MainMenuGui)).GetComponent<MainMenuGui>();
 		menu.LogoTexture = Blank("Logo", 512, 256);

@@ -6,7 +6,6 @@ using UnityEngine;
 using Xunit;
 
 // The character designer (Story / Endless in the main menu) and its difficulty menu, run through the start.
-[Collection("Start in this process")]
 public class CharacterDesignerTests
 {
 	// a toggle by its text, checked or not

@@ -6,7 +6,6 @@ using UnityEngine;
 using Xunit;
 
 // The farm ("Game" scene), reached from the main menu through the character designer and the difficulty menu.
-[Collection("Start in this process")]
 public class GameTests
 {
 	// a click on the ground of a farm cell, where the current camera shows it

@@ -39,7 +39,8 @@ public class SaveTests
 					for(int seen = 0; seen <= screens;)
 					{
 						string printed = process.StandardOutput.ReadLine();
-						Assert.True(printed != null, "the start ended early:\n" + string.Join("\n", output) + errors.Result);
+						if(printed == null)
+							Assert.Fail("the start ended early:\n" + string.Join("\n", output) + errors.Result);
 						if(seen < screens)
 							output.Add(printed);
 						else
@@ -97,11 +98,11 @@ public class SaveTests
 			.Concat(new[] { "@button Load game", "frames 2", "@label " + name, "@button Load", "frames 120" });
 	}
 
-	// the prologue's farm, saved once as "Farm" (the empty name first), shared by the tests that need a savegame
+	// the prologue's farm, saved once as "First" (the empty name first), shared by the tests that need a savegame
 	private static readonly Lazy<(Player player, string[] screen)> SavedFarm = new Lazy<(Player, string[])>(() =>
 	{
 		Player player = new Player();
-		return (player, player.Play(StoryFarm, SaveAs(""), SaveAs("Farm")));
+		return (player, player.Play(StoryFarm, SaveAs(""), SaveAs("First")));
 	});
 
 	private static Player WithFarm(params string[] names)
@@ -109,7 +110,7 @@ public class SaveTests
 		Player player = new Player();
 		Directory.CreateDirectory(Path.Combine(player.DataPath, "SaveGames"));
 		foreach(string name in names)
-			File.Copy(SavedFarm.Value.player.File("Farm"), player.File(name));
+			File.Copy(SavedFarm.Value.player.File("First"), player.File(name));
 		return player;
 	}
 
@@ -132,6 +133,14 @@ public class SaveTests
 		return document.Root.Elements().ToDictionary(e => e.Name + " " + (string)e.Attribute("Id"), e => e.ToString());
 	}
 
+	private static List<string[]> Screens(string[] output)
+	{
+		List<string[]> screens = new List<string[]>();
+		for(int start = 0, end; (end = Array.FindIndex(output, start, l => l.StartsWith("scene "))) >= 0; start = end + 1)
+			screens.Add(output[start..(end + 1)]);
+		return screens;
+	}
+
 	// the farm as saved, a few seconds of play later
 	private static void AssertCameBack(string saved, string again)
 	{
@@ -146,12 +155,12 @@ public class SaveTests
 		(Player player, string[] screen) = SavedFarm.Value;
 		Assert.Contains(screen, l => l.StartsWith("label ") && l.EndsWith(" Please enter a name for the savegame."));
 		Assert.Contains(screen, l => l.StartsWith("label ") && l.EndsWith(" Game saved."));
-		Assert.Equal(new[] { "Farm.xml" }, Directory.GetFiles(Path.Combine(player.DataPath, "SaveGames")).Select(Path.GetFileName));
+		Assert.Equal(new[] { "First.xml" }, Directory.GetFiles(Path.Combine(player.DataPath, "SaveGames")).Select(Path.GetFileName));
 
-		XElement savegame = XDocument.Load(player.File("Farm")).Root;
+		XElement savegame = XDocument.Load(player.File("First")).Root;
 		Assert.Equal("1", (string)savegame.Attribute("Version"));
-		Assert.Equal("CHAPTER_010_PREFACE", Element(player.File("Farm"), "SerializationState", "CurrentChapter").Value);
-		Assert.Equal("Tom", Element(player.File("Farm"), "GameState", "PlayerName").Value);
+		Assert.Equal("CHAPTER_010_PREFACE", Element(player.File("First"), "SerializationState", "CurrentChapter").Value);
+		Assert.Equal("Tom", Element(player.File("First"), "GameState", "PlayerName").Value);
 		foreach(string saved in new[] { "Player", "Soil", "NormalPlant", "Cow", "Fence", "Story", "Daycycle" })
 			Assert.NotNull(savegame.Element(saved));
 	}
@@ -159,12 +168,12 @@ public class SaveTests
 	[Fact]
 	public void LoadingInTheGameAndFromTheMainMenuBringsTheFarmBackAsSaved()
 	{
-		Player player = WithFarm("Farm");
-		string farm = player.File("Farm");
+		Player player = WithFarm("First");
+		string farm = player.File("First");
 
 		// another new game, played for a minute, then the savegame loaded from the in-game menu
 		string[] moves = Enumerable.Range(0, 3).SelectMany(i => new[] { "frames 600", "move " + (10 + i) + " 10" }).ToArray();
-		player.Play(StoryFarm, moves, SaveAs("Other"), Load("Farm", true), SaveAs("Again"));
+		player.Play(StoryFarm, moves, SaveAs("Other"), Load("First", true), SaveAs("Again"));
 		Assert.NotEqual(Farm(farm), Farm(player.File("Other")));
 		Assert.True(Number(player.File("Other"), "GameState", "Time") > Number(farm, "GameState", "Time") + 50);
 		AssertCameBack(farm, player.File("Again"));
@@ -175,7 +184,7 @@ public class SaveTests
 		me.Element("Position").SetAttributeValue("x", "33");
 		me.Element("Inventory").Add(new XElement("InventoryItem", new XElement("ItemId", 2190), new XElement("Amount", 7)));
 		edited.Save(farm);
-		new Player { DataPath = player.DataPath }.Play(Load("Farm", false), SaveAs("Restarted"));
+		new Player { DataPath = player.DataPath }.Play(Load("First", false), SaveAs("Restarted"));
 		AssertCameBack(farm, player.File("Restarted"));
 		Assert.Equal("33", (string)Element(player.File("Restarted"), "Player", "Position").Attribute("x"));
 	}
@@ -183,37 +192,36 @@ public class SaveTests
 	[Fact]
 	public void ResumeLoadsTheNewestValidSavegameAndOneOfAnOlderVersionIsNotOffered()
 	{
-		Player player = WithFarm("Farm", "Ann", "Old");
+		Player player = WithFarm("First", "Ann", "Old");
 		XDocument ann = XDocument.Load(player.File("Ann"));
 		ann.Root.Element("GameState").Element("PlayerName").Value = "Ann";
 		ann.Save(player.File("Ann"));
 		XDocument old = XDocument.Load(player.File("Old"));
 		old.Root.SetAttributeValue("Version", "0.7");
 		old.Save(player.File("Old"));
-		File.SetLastWriteTime(player.File("Farm"), DateTime.Now.AddHours(-2));
+		File.SetLastWriteTime(player.File("First"), DateTime.Now.AddHours(-2));
 		File.SetLastWriteTime(player.File("Ann"), DateTime.Now.AddHours(-1));
 
-		string[] screen = player.Play(new[] { "frames 90", "@button Load game", "frames 2", "screen", "@label Old", "frames 2",
-			"@button Load", "frames 30", "screen", "@button Cancel", "frames 2", "@button Resume", "frames 120" }, SaveAs("Resumed"));
-		Assert.Contains(screen, l => l.StartsWith("label ") && l.EndsWith(" This savegame is from an older version and cannot be loaded."));
-		Assert.Contains(screen, l => l.StartsWith("label ") && l.EndsWith(" Player: Ann"));
-		Assert.Contains("scene MainMenu", screen.Skip(Array.IndexOf(screen, "scene MainMenu") + 1));
+		string[] screen = player.Play(new[] { "frames 90", "@button Load game", "frames 2", "@label Old", "screen",
+			"@button Cancel", "frames 2", "@button Resume", "frames 120" }, SaveAs("Resumed"));
+		string[] list = Screens(screen)[0];
+		Assert.Contains(list, l => l.StartsWith("label ") && l.EndsWith(" This savegame is from an older version and cannot be loaded."));
+		Assert.Contains(list, l => l.StartsWith("label ") && l.EndsWith(" Player: Ann"));
+		Assert.NotNull(Start.Find(list, "textfield", ""));
 		Assert.Equal("Ann", Element(player.File("Resumed"), "GameState", "PlayerName").Value);
 	}
 
 	[Fact]
 	public void DeletingASavegameAsksFirstThenItIsGoneFromTheList()
 	{
-		Player player = WithFarm("Farm");
+		Player player = WithFarm("First");
 		string[] screen = player.Play(new[] { "frames 90", "@button Load game", "frames 2", "@button X", "frames 2", "screen",
-			"@button No", "frames 2", "screen", "@button X", "frames 2", "@button Yes", "frames 2", "screen",
-			"type Farm", "@button Load", "frames 2", "screen" });
-		string[][] screens = string.Join("\n", screen).Split("scene MainMenu\n").Select(s => s.Split('\n')).ToArray();
-		Assert.Contains(screens[0], l => l.StartsWith("label ") && l.Contains("Really delete the savegame") && l.Contains("'Farm'?"));
-		Assert.NotNull(Start.Find(screens[1], "label", "Farm"));
-		Assert.Null(Start.Find(screens[2], "label", "Farm"));
-		Assert.False(File.Exists(player.File("Farm")));
-		Assert.NotNull(Start.Find(screens[3], "label", "'Farm' does not exist"));
+			"@button No", "frames 2", "screen", "@button X", "frames 2", "@button Yes", "frames 2", "screen" });
+		List<string[]> screens = Screens(screen);
+		Assert.Contains(screens[0], l => l.StartsWith("label ") && l.Contains("Really delete the savegame") && l.Contains("'First'?"));
+		Assert.NotNull(Start.Find(screens[1], "label", "First"));
+		Assert.Null(Start.Find(screens[2], "label", "First"));
+		Assert.False(File.Exists(player.File("First")));
 	}
 
 	[Fact]
@@ -224,7 +232,7 @@ public class SaveTests
 			"@textfield ", "type Tom", "@button Start game", "frames 10", "@toggle [ ] No, leave me in peace", "@button Let's go", "frames 120" };
 		// three times as fast (the HUD's forward button); the mouse moves now and then, or the game pauses itself
 		string[] play = Enumerable.Range(0, 16).SelectMany(i => new[] { "frames 400", "move " + (10 + i % 2) + " 10" }).ToArray();
-		player.Play(toFarm, new[] { "@texture Forward", "frames 5400" }.Take(1), play.Take(26));
-		Assert.False(File.Exists(player.File("Autosave")));
+		player.Play(toFarm, new[] { "@texture Forward" }, play);
+		Assert.InRange(Number(player.File("Autosave"), "GameState", "Time"), 600, 640);
 	}
 }

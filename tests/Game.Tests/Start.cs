@@ -6,11 +6,9 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Tests that run the start in this process share the engine's static state: nothing runs beside them.
-[CollectionDefinition("Start in this process", DisableParallelization = true)]
-public class StartInThisProcess
-{
-}
+// Tests that run the start in this process share the engine's static state, and starting programs beside them
+// may hang: the tests run one after the other.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Runs the start (Player) as its own program on input lines, as a player would, with its own save folder.
 public class Start
@@ -30,8 +28,13 @@ public class Start
 		process.StandardInput.Write(string.Join("\n", lines) + "\nquit\n");
 		process.StandardInput.Close();
 		var error = process.StandardError.ReadToEndAsync();
-		string output = process.StandardOutput.ReadToEnd();
-		process.WaitForExit();
+		var read = process.StandardOutput.ReadToEndAsync();
+		if(!process.WaitForExit(300000))
+		{
+			process.Kill(true);
+			Assert.Fail("the start did not end: " + string.Join(" | ", lines));
+		}
+		string output = read.Result;
 		ExitCode = process.ExitCode;
 		Errors = error.Result;
 		return output.Split('\n', StringSplitOptions.RemoveEmptyEntries);
