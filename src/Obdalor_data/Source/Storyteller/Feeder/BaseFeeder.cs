@@ -71,6 +71,21 @@ public abstract class BaseFeeder
         EventQueue.Add(CreateMoveOutEvent(DialogEventTextDirection.Left, DialogDurationType.WaitForSecondsOrButton));
     }
 
+    // the text events of the owner's dialog, said before the feeder's own events
+    protected void AddDialogTextEvents(DialogObject dialog)
+    {
+        Control.GetStoryteller().OnDialogStarted(dialog);
+        foreach (DialogEvent ev in dialog.Events)
+        {
+            if (ev.Type == DialogEventType.Text)
+            {
+                AddTextEvent(ev.LanguageId, string.Empty,
+                    ev.Direction, ev.Duration, ev.DurationType);
+            }
+        }
+        Control.GetStoryteller().OnDialogFinished(dialog);
+    }
+
     protected void AddTextEvent(string languageId, string languageTextOverride, DialogEventTextDirection direction, float duration = 3, DialogDurationType durationType = DialogDurationType.WaitForSecondsOrButton)
     {
         var dialogEvent = new DialogEvent();

@@ -13,16 +13,7 @@ public class CraftsmanFeeder : BaseFeeder
         if (dialog != null)
         {
             Dialog = dialog;
-            Control.GetStoryteller().OnDialogStarted(Dialog);
-            foreach (DialogEvent ev in dialog.Events)
-            {
-                if (ev.Type == DialogEventType.Text)
-                {
-                    AddTextEvent(ev.LanguageId, string.Empty,
-                        ev.Direction, ev.Duration, ev.DurationType);
-                }
-            }
-            Control.GetStoryteller().OnDialogFinished(Dialog);
+            AddDialogTextEvents(Dialog);
         }
         AddCraftEvent();
         AddMoveOutEvents();

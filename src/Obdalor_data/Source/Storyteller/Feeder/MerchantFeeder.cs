@@ -16,16 +16,7 @@ public class MerchantFeeder : TradeFeeder
         if (dialog != null)
         {
             Dialog = dialog;
-            Control.GetStoryteller().OnDialogStarted(Dialog);
-            foreach (DialogEvent ev in dialog.Events)
-            {
-                if (ev.Type == DialogEventType.Text)
-                {
-                    AddTextEvent(ev.LanguageId, string.Empty,
-                        ev.Direction, ev.Duration, ev.DurationType);
-                }
-            }
-            Control.GetStoryteller().OnDialogFinished(Dialog);
+            AddDialogTextEvents(Dialog);
         }
         AddTradeEvent(new List<InventoryItem>(), new List<InventoryItem>());
     }
