@@ -23,16 +23,10 @@ public class MenuTests
 	public void OptionsChangeTheGameAndTheLanguageSurvivesARestart()
 	{
 		Start start = new Start();
-		string[] menu = start.Run(Boot);
-		string[] options = start.Run(Boot.Concat(new[] { Start.Click(menu, "button", "Options"), "screen" }).ToArray());
-		string[] screen = start.Run(Boot.Concat(new[] { Start.Click(menu, "button", "Options"),
-			Start.Click(options, "toggle", "[x] Tutorial hints"), Start.Click(options, "toggle", "[ ] Peaceful mode (no zombies)"),
-			Start.Click(options, "button", "Language"), "screen" }).ToArray());
+		string[] screen = start.Run("frames 90", "@button Options", "@toggle [x] Tutorial hints", "@toggle [ ] Peaceful mode (no zombies)",
+			"screen", "@button Language", "@button DE", "screen");
 		Assert.NotNull(Start.Find(screen, "toggle", "[ ] Tutorial hints"));
 		Assert.NotNull(Start.Find(screen, "toggle", "[x] Peaceful mode (no zombies)"));
-
-		screen = start.Run(Boot.Concat(new[] { Start.Click(menu, "button", "Options"), Start.Click(options, "button", "Language"),
-			Start.Click(screen, "button", "DE"), "screen" }).ToArray());
 		Assert.NotNull(Start.Find(screen, "button", "Sprache"));
 		Assert.NotNull(Start.Find(new Start { DataPath = start.DataPath }.Run(Boot), "button", "Geschichte"));
 	}
@@ -41,16 +35,9 @@ public class MenuTests
 	public void AResolutionAppliedInTheOptionsIsUsedAtTheNextBoot()
 	{
 		Start start = new Start();
-		string[] menu = start.Run(Boot);
-		string[] options = start.Run(Boot.Concat(new[] { Start.Click(menu, "button", "Options"), "screen" }).ToArray());
-		string[] toOptions = { Start.Click(menu, "button", "Options"), Start.Click(options, "button", "Resolution") };
-		string[] resolutions = start.Run(Boot.Concat(toOptions).Concat(new[] { "screen" }).ToArray());
-		string[] fourThree = start.Run(Boot.Concat(toOptions).Concat(new[] { Start.Click(resolutions, "toggle", "[ ] 4:3"), "screen" }).ToArray());
-		Assert.Null(Start.Find(fourThree, "toggle", "[x] 1920x1080"));
-		start.Run(Boot.Concat(toOptions).Concat(new[] { Start.Click(resolutions, "toggle", "[ ] 4:3"),
-			Start.Click(fourThree, "toggle", "[ ] 1024x768"), Start.Click(fourThree, "toggle", "[x] Fullscreen"),
-			Start.Click(fourThree, "button", "Apply") }).ToArray());
-
+		string[] screen = start.Run("frames 90", "@button Options", "@button Resolution", "@toggle [ ] 4:3", "screen",
+			"@toggle [ ] 1024x768", "@toggle [x] Fullscreen", "@button Apply");
+		Assert.Null(Start.Find(screen, "toggle", "[x] 1920x1080"));
 		Assert.Contains("resolution 1024x768 windowed", new Start { DataPath = start.DataPath }.Run(Boot));
 	}
 
@@ -60,40 +47,30 @@ public class MenuTests
 		Start start = new Start();
 		Directory.CreateDirectory(start.DataPath);
 		File.WriteAllText(Path.Combine(start.DataPath, "settings.txt"), "Int Width=800\nInt Height=600\n");
-		string[] screen = start.Run(Boot);
-		Assert.Contains("scene Boot", screen);
-		Assert.Contains(screen, l => l.StartsWith("label ") && l.Contains("The screen resolution is too low"));
-		string[] resolutions = start.Run(Boot.Concat(new[] { Start.Click(screen, "button", "Resolution"), "screen" }).ToArray());
-		screen = start.Run(Boot.Concat(new[] { Start.Click(screen, "button", "Resolution"),
-			Start.Click(resolutions, "toggle", "[ ] 1280x960"), Start.Click(resolutions, "button", "Apply"), "frames 90", "screen" }).ToArray());
-		Assert.Contains("scene MainMenu", screen);
-		Assert.Contains("resolution 1280x960 windowed", screen);
+		string[] screen = start.Run("frames 90", "screen", "@button Resolution", "@toggle [ ] 1280x960", "@button Apply", "frames 90", "screen");
+		int boot = Array.IndexOf(screen, "scene Boot");
+		Assert.Contains(screen.Take(boot), l => l.StartsWith("label ") && l.Contains("The screen resolution is too low"));
+		Assert.Equal(new[] { "resolution 1280x960 windowed", "scene MainMenu" }, screen.TakeLast(2));
 	}
 
 	[Fact]
 	public void EndlessAsksFirstWhenTheTutorialWasNeverPlayedAndStoryGoesToTheDesigner()
 	{
-		Start start = new Start();
-		string[] menu = start.Run(Boot);
-		string[] dialog = start.Run(Boot.Concat(new[] { Start.Click(menu, "button", "Endless game"), "screen" }).ToArray());
-		Assert.Contains("scene MainMenu", dialog);
-		string[] screen = start.Run(Boot.Concat(new[] { Start.Click(menu, "button", "Endless game"), Start.Click(dialog, "button", "Cancel"), "frames 1", "screen" }).ToArray());
-		Assert.Null(Start.Find(screen, "button", "Cancel"));
-		Assert.Contains("scene MainMenu", screen);
+		string[] screen = new Start().Run("frames 90", "@button Endless game", "screen", "@button Cancel", "frames 1", "screen",
+			"@button Endless game", "@button Start", "frames 60", "screen");
+		string[] dialog = screen.Take(Array.IndexOf(screen, "scene MainMenu")).ToArray();
+		Assert.NotNull(Start.Find(dialog, "button", "Cancel"));
+		string[] closed = screen.Skip(dialog.Length + 1).TakeWhile(l => l != "scene MainMenu").ToArray();
+		Assert.Null(Start.Find(closed, "button", "Cancel"));
+		Assert.Equal("scene CharacterDesigner", screen.Last());
 
-		screen = start.Run(Boot.Concat(new[] { Start.Click(menu, "button", "Endless game"), Start.Click(dialog, "button", "Start"), "frames 60", "screen" }).ToArray());
-		Assert.Contains("scene CharacterDesigner", screen);
-
-		screen = start.Run(Boot.Concat(new[] { Start.Click(menu, "button", "Story"), "frames 60", "screen" }).ToArray());
-		Assert.Contains("scene CharacterDesigner", screen);
+		Assert.Equal("scene CharacterDesigner", new Start().Run("frames 90", "@button Story", "frames 60", "screen").Last());
 	}
 
 	[Fact]
 	public void CreditsShowTheirTextsAndReturnToTheMainMenu()
 	{
-		Start start = new Start();
-		string[] menu = start.Run(Boot);
-		string[] screen = start.Run(Boot.Concat(new[] { Start.Click(menu, "button", "Credits"), "frames 90", "screen", "frames 3900", "screen" }).ToArray());
+		string[] screen = new Start().Run("frames 90", "@button Credits", "frames 90", "screen", "frames 3900", "screen");
 		int credits = Array.IndexOf(screen, "scene Credits");
 		Assert.Contains(screen.Take(credits), l => l.StartsWith("text3d ") && l.EndsWith(" Credits"));
 		Assert.Equal("scene MainMenu", screen.Last());
@@ -103,10 +80,9 @@ public class MenuTests
 	public void ExitEndsTheStart()
 	{
 		Start start = new Start();
-		string[] menu = start.Run(Boot);
-		string[] screen = start.Run(Boot.Concat(new[] { Start.Click(menu, "button", "Exit"), "screen" }).ToArray());
+		string[] screen = start.Run("frames 90", "@button Exit", "screen");
 		Assert.Equal(0, start.ExitCode);
-		Assert.DoesNotContain("scene MainMenu", screen.Skip(menu.Length));
+		Assert.Empty(screen);
 	}
 
 	// the PellaRa build is another build of the game: it is built apart and started as a program

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -11,62 +10,6 @@ using Xunit;
 // each run through the start as its own program (a restart of the game is a new program on the same save folder).
 public class SaveTests
 {
-	// The start as its own program, played as a player would: a line "@kind text" looks at the screen first and
-	// clicks the element drawn with that kind and text.
-	private class Player : Start
-	{
-		public string[] Play(params IEnumerable<string>[] lines)
-		{
-			ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + typeof(Driver).Assembly.Location + "\"")
-			{
-				RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
-				WorkingDirectory = AppContext.BaseDirectory
-			};
-			info.Environment["UNITY_PERSISTENT_DATA_PATH"] = DataPath;
-			using Process process = Process.Start(info);
-			var errors = process.StandardError.ReadToEndAsync();
-			List<string> output = new List<string>();
-			int screens = 0;
-			foreach(string line in lines.SelectMany(l => l))
-			{
-				string send = line;
-				if(line.StartsWith("@"))
-				{
-					// read what was printed so far, then the screen asked for now
-					process.StandardInput.WriteLine("screen");
-					process.StandardInput.Flush();
-					List<string> screen = new List<string>();
-					for(int seen = 0; seen <= screens;)
-					{
-						string printed = process.StandardOutput.ReadLine();
-						if(printed == null)
-							Assert.Fail("the start ended early:\n" + string.Join("\n", output) + errors.Result);
-						if(seen < screens)
-							output.Add(printed);
-						else
-							screen.Add(printed);
-						if(printed.StartsWith("scene "))
-							seen++;
-					}
-					screens = 0;
-					string[] words = line.Substring(1).Split(' ', 2);
-					send = Click(screen.ToArray(), words[0], words[1]);
-				}
-				else if(line == "screen")
-					screens++;
-				process.StandardInput.WriteLine(send);
-			}
-			process.StandardInput.WriteLine("quit");
-			process.StandardInput.Close();
-			output.AddRange(process.StandardOutput.ReadToEnd().Split('\n', StringSplitOptions.RemoveEmptyEntries));
-			process.WaitForExit();
-			Assert.DoesNotContain("Exception in", errors.Result);
-			return output.ToArray();
-		}
-
-		public string File(string name) => Path.Combine(DataPath, "SaveGames", name + ".xml");
-	}
-
 	private static readonly string[] StoryFarm = { "frames 90", "@button Story", "frames 120", "@button Female", "@textfield ",
 		"type Tom", "@button Start game", "frames 10", "@toggle [ ] No, I know how to farm", "@toggle [ ] No, leave me in peace",
 		"@button Let's go", "frames 270", "key Space", "frames 10", "key Space", "frames 10", "key Space", "frames 10" };
@@ -99,15 +42,15 @@ public class SaveTests
 	}
 
 	// the prologue's farm, saved once as "First" (the empty name first), shared by the tests that need a savegame
-	private static readonly Lazy<(Player player, string[] screen)> SavedFarm = new Lazy<(Player, string[])>(() =>
+	private static readonly Lazy<(Start player, string[] screen)> SavedFarm = new Lazy<(Start, string[])>(() =>
 	{
-		Player player = new Player();
+		Start player = new Start();
 		return (player, player.Play(StoryFarm, SaveAs(""), SaveAs("First")));
 	});
 
-	private static Player WithFarm(params string[] names)
+	private static Start WithFarm(params string[] names)
 	{
-		Player player = new Player();
+		Start player = new Start();
 		Directory.CreateDirectory(Path.Combine(player.DataPath, "SaveGames"));
 		foreach(string name in names)
 			File.Copy(SavedFarm.Value.player.File("First"), player.File(name));
@@ -152,7 +95,7 @@ public class SaveTests
 	[Fact]
 	public void SavingInTheGameWritesTheFarmUnderTheTypedNameAndAnEmptyNameIsRefused()
 	{
-		(Player player, string[] screen) = SavedFarm.Value;
+		(Start player, string[] screen) = SavedFarm.Value;
 		Assert.Contains(screen, l => l.StartsWith("label ") && l.EndsWith(" Please enter a name for the savegame."));
 		Assert.Contains(screen, l => l.StartsWith("label ") && l.EndsWith(" Game saved."));
 		Assert.Equal(new[] { "First.xml" }, Directory.GetFiles(Path.Combine(player.DataPath, "SaveGames")).Select(Path.GetFileName));
@@ -168,7 +111,7 @@ public class SaveTests
 	[Fact]
 	public void LoadingInTheGameAndFromTheMainMenuBringsTheFarmBackAsSaved()
 	{
-		Player player = WithFarm("First");
+		Start player = WithFarm("First");
 		string farm = player.File("First");
 
 		// another new game, played for a minute, then the savegame loaded from the in-game menu
@@ -184,7 +127,7 @@ public class SaveTests
 		me.Element("Position").SetAttributeValue("x", "33");
 		me.Element("Inventory").Add(new XElement("InventoryItem", new XElement("ItemId", 2190), new XElement("Amount", 7)));
 		edited.Save(farm);
-		new Player { DataPath = player.DataPath }.Play(Load("First", false), SaveAs("Restarted"));
+		new Start { DataPath = player.DataPath }.Play(Load("First", false), SaveAs("Restarted"));
 		AssertCameBack(farm, player.File("Restarted"));
 		Assert.Equal("33", (string)Element(player.File("Restarted"), "Player", "Position").Attribute("x"));
 	}
@@ -192,7 +135,7 @@ public class SaveTests
 	[Fact]
 	public void ResumeLoadsTheNewestValidSavegameAndOneOfAnOlderVersionIsNotOffered()
 	{
-		Player player = WithFarm("First", "Ann", "Old");
+		Start player = WithFarm("First", "Ann", "Old");
 		XDocument ann = XDocument.Load(player.File("Ann"));
 		ann.Root.Element("GameState").Element("PlayerName").Value = "Ann";
 		ann.Save(player.File("Ann"));
@@ -214,7 +157,7 @@ public class SaveTests
 	[Fact]
 	public void DeletingASavegameAsksFirstThenItIsGoneFromTheList()
 	{
-		Player player = WithFarm("First");
+		Start player = WithFarm("First");
 		string[] screen = player.Play(new[] { "frames 90", "@button Load game", "frames 2", "@button X", "frames 2", "screen",
 			"@button No", "frames 2", "screen", "@button X", "frames 2", "@button Yes", "frames 2", "screen" });
 		List<string[]> screens = Screens(screen);
@@ -227,7 +170,7 @@ public class SaveTests
 	[Fact]
 	public void TheGameIsSavedAsAutosaveAfterTenMinutesOfPlay()
 	{
-		Player player = new Player();
+		Start player = new Start();
 		string[] toFarm = { "frames 90", "@button Endless game", "frames 30", "@button Start", "frames 120", "@button Female",
 			"@textfield ", "type Tom", "@button Start game", "frames 10", "@toggle [ ] No, leave me in peace", "@button Let's go", "frames 120" };
 		// three times as fast (the HUD's forward button); the mouse moves now and then, or the game pauses itself

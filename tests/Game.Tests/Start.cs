@@ -18,6 +18,13 @@ public class Start
 
 	public string[] Run(params string[] lines)
 	{
+		return Play(lines);
+	}
+
+	// The start as its own program, played as a player would: a line "@kind text" looks at the screen first and
+	// clicks the element drawn with that kind and text. The game's callbacks must run without faults.
+	public string[] Play(params IEnumerable<string>[] lines)
+	{
 		ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + typeof(Driver).Assembly.Location + "\"")
 		{
 			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
@@ -25,20 +32,54 @@ public class Start
 		};
 		info.Environment["UNITY_PERSISTENT_DATA_PATH"] = DataPath;
 		using Process process = Process.Start(info);
-		process.StandardInput.Write(string.Join("\n", lines) + "\nquit\n");
+		var errors = process.StandardError.ReadToEndAsync();
+		List<string> output = new List<string>();
+		int screens = 0;
+		foreach(string line in lines.SelectMany(l => l))
+		{
+			string send = line;
+			if(line.StartsWith("@"))
+			{
+				// read what was printed so far, then the screen asked for now
+				process.StandardInput.WriteLine("screen");
+				process.StandardInput.Flush();
+				List<string> screen = new List<string>();
+				for(int seen = 0; seen <= screens;)
+				{
+					string printed = process.StandardOutput.ReadLine();
+					if(printed == null)
+						Assert.Fail("the start ended early:\n" + string.Join("\n", output) + errors.Result);
+					if(seen < screens)
+						output.Add(printed);
+					else
+						screen.Add(printed);
+					if(printed.StartsWith("scene "))
+						seen++;
+				}
+				screens = 0;
+				string[] words = line.Substring(1).Split(' ', 2);
+				send = Click(screen.ToArray(), words[0], words[1]);
+			}
+			else if(line == "screen")
+				screens++;
+			process.StandardInput.WriteLine(send);
+		}
+		process.StandardInput.WriteLine("quit");
 		process.StandardInput.Close();
-		var error = process.StandardError.ReadToEndAsync();
-		var read = process.StandardOutput.ReadToEndAsync();
+		var rest = process.StandardOutput.ReadToEndAsync();
 		if(!process.WaitForExit(300000))
 		{
 			process.Kill(true);
-			Assert.Fail("the start did not end: " + string.Join(" | ", lines));
+			Assert.Fail("the start did not end");
 		}
-		string output = read.Result;
+		output.AddRange(rest.Result.Split('\n', StringSplitOptions.RemoveEmptyEntries));
 		ExitCode = process.ExitCode;
-		Errors = error.Result;
-		return output.Split('\n', StringSplitOptions.RemoveEmptyEntries);
+		Errors = errors.Result;
+		Assert.DoesNotContain("Exception in", Errors);
+		return output.ToArray();
 	}
+
+	public string File(string name) => Path.Combine(DataPath, "SaveGames", name + ".xml");
 
 	public string Errors;
 
@@ -99,7 +140,7 @@ public class Start
 		return () => { look(); return "#"; };
 	}
 
-	public string Settings => File.ReadAllText(Path.Combine(DataPath, "settings.txt"));
+	public string Settings => System.IO.File.ReadAllText(Path.Combine(DataPath, "settings.txt"));
 
 	public static string Find(string[] screen, string kind, string text)
 	{
