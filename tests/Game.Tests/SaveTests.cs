@@ -155,6 +155,16 @@ public class SaveTests
 	}
 
 	[Fact]
+	public void AfterTheStoryEndsTheCreditsGoBackToTheAutosave()
+	{
+		Start player = WithFarm("Autosave");
+		File.WriteAllText(Path.Combine(player.DataPath, "settings.txt"), "Bool GotoGameAfterCredits=True\n");
+		string[] screen = player.Play(new[] { "frames 90", "@button Credits", "frames 3900", "screen" }, SaveAs("Back"));
+		Assert.Contains("scene Game", screen);
+		Assert.Equal("Tom", Element(player.File("Back"), "GameState", "PlayerName").Value);
+	}
+
+	[Fact]
 	public void DeletingASavegameAsksFirstThenItIsGoneFromTheList()
 	{
 		Start player = WithFarm("First");

@@ -50,6 +50,7 @@ public class Credits : MonoBehaviour
 
     void Quit()
     {
+        enabled = false; // once: Update would quit again each frame until the next scene is loaded
         // If user decided to restart immediately when gameover happened he gets here with key set.
         if (Settings.HasKey("GotoGameAfterCredits"))
         {
