@@ -25,9 +25,7 @@ namespace UnityEngine
 	public enum AnimationCullingType
 	{
 		AlwaysAnimate = 0,
-		BasedOnRenderers = 1,
-		BasedOnClipBounds = 2,
-		BasedOnUserBounds = 3
+		BasedOnRenderers = 1
 	}
 
 	public sealed class AnimationClip : Object
@@ -45,7 +43,6 @@ namespace UnityEngine
 			set { m_Length = value; }
 		}
 
-		public float frameRate = 30f;
 		public WrapMode wrapMode = WrapMode.Default;
 	}
 
@@ -170,12 +167,6 @@ namespace UnityEngine
 			set { Sync(); m_Weight = value; m_FadeSpeed = 0f; }
 		}
 
-		public WrapMode wrapMode
-		{
-			get { return m_WrapMode; }
-			set { m_WrapMode = value; }
-		}
-
 		public float time
 		{
 			get { Sync(); return m_Time; }
@@ -192,12 +183,6 @@ namespace UnityEngine
 		{
 			get { return m_Speed; }
 			set { Sync(); m_Speed = value; }
-		}
-
-		public float normalizedSpeed
-		{
-			get { float len = length; return len > 0f ? m_Speed / len : 0f; }
-			set { speed = value * length; }
 		}
 
 		public float length { get { return m_Clip.length; } }
@@ -233,9 +218,7 @@ namespace UnityEngine
 		List<AnimationState> m_States = new List<AnimationState>();
 
 		public AnimationClip clip;
-		public bool playAutomatically = true;
 		public WrapMode wrapMode = WrapMode.Default;
-		public bool animatePhysics;
 		public AnimationCullingType cullingType = AnimationCullingType.BasedOnRenderers;
 
 		// An Instantiate'd copy starts with its source's states: it takes copies of its own on first use.
@@ -271,24 +254,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public bool isPlaying
-		{
-			get
-			{
-				foreach (AnimationState state in States)
-				{
-					if (state.enabled) return true;
-				}
-				return false;
-			}
-		}
-
-		public bool IsPlaying(string name)
-		{
-			AnimationState state = Find(name);
-			return state != null && state.enabled;
-		}
-
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			if (clip == null) throw new NullReferenceException("AddClip: clip is null");
@@ -300,11 +265,6 @@ namespace UnityEngine
 		{
 			AnimationState state = Find(clipName);
 			if (state != null) States.Remove(state);
-		}
-
-		public void RemoveClip(AnimationClip clip)
-		{
-			States.RemoveAll(s => s.clip == clip);
 		}
 
 		public AnimationClip GetClip(string name)
@@ -355,11 +315,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public void CrossFade(string animation)
-		{
-			CrossFade(animation, 0.3f, PlayMode.StopSameLayer);
-		}
-
 		public void CrossFade(string animation, float fadeLength)
 		{
 			CrossFade(animation, fadeLength, PlayMode.StopSameLayer);
@@ -390,16 +345,6 @@ namespace UnityEngine
 			target.FadeTo(1f, fadeLength, false);
 		}
 
-		public void Blend(string animation)
-		{
-			Blend(animation, 1f, 0.3f);
-		}
-
-		public void Blend(string animation, float targetWeight)
-		{
-			Blend(animation, targetWeight, 0.3f);
-		}
-
 		// Fades one state towards targetWeight without touching the others.
 		public void Blend(string animation, float targetWeight, float fadeLength)
 		{
@@ -415,28 +360,6 @@ namespace UnityEngine
 				target.weight = 0f;
 			}
 			target.FadeTo(targetWeight, fadeLength, false);
-		}
-
-		public void Stop()
-		{
-			foreach (AnimationState state in States) state.Stop();
-		}
-
-		public void Stop(string name)
-		{
-			AnimationState state = Find(name);
-			if (state != null) state.Stop();
-		}
-
-		public void Rewind()
-		{
-			foreach (AnimationState state in States) state.time = 0f;
-		}
-
-		public void Rewind(string name)
-		{
-			AnimationState state = Find(name);
-			if (state != null) state.time = 0f;
 		}
 
 		// Nothing is posed; brings every state up to the current time.

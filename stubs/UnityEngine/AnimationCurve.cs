@@ -20,14 +20,6 @@ namespace UnityEngine
 			m_OutTangent = 0f;
 		}
 
-		public Keyframe(float time, float value, float inTangent, float outTangent)
-		{
-			m_Time = time;
-			m_Value = value;
-			m_InTangent = inTangent;
-			m_OutTangent = outTangent;
-		}
-
 		public float time { get { return m_Time; } set { m_Time = value; } }
 		public float value { get { return m_Value; } set { m_Value = value; } }
 		public float inTangent { get { return m_InTangent; } set { m_InTangent = value; } }
@@ -60,30 +52,6 @@ namespace UnityEngine
 				m_Keys = new List<Keyframe>(value ?? new Keyframe[0]);
 				m_Keys.Sort((a, b) => a.time.CompareTo(b.time));
 			}
-		}
-
-		public int length { get { return m_Keys.Count; } }
-
-		public Keyframe this[int index] { get { return m_Keys[index]; } }
-
-		public int AddKey(float time, float value)
-		{
-			return AddKey(new Keyframe(time, value));
-		}
-
-		// Returns the index of the new key, or -1 when a key already sits at that time.
-		public int AddKey(Keyframe key)
-		{
-			int i = 0;
-			while (i < m_Keys.Count && m_Keys[i].time < key.time) i++;
-			if (i < m_Keys.Count && m_Keys[i].time == key.time) return -1;
-			m_Keys.Insert(i, key);
-			return i;
-		}
-
-		public void RemoveKey(int index)
-		{
-			m_Keys.RemoveAt(index);
 		}
 
 		public float Evaluate(float time)
@@ -132,17 +100,6 @@ namespace UnityEngine
 				default:
 					return time;
 			}
-		}
-
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
 		}
 	}
 }

@@ -6,17 +6,9 @@ namespace UnityEngine
 {
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0,
 		OSXPlayer = 1,
 		WindowsPlayer = 2,
-		OSXWebPlayer = 3,
-		OSXDashboardPlayer = 4,
-		WindowsWebPlayer = 5,
-		WindowsEditor = 7,
-		IPhonePlayer = 8,
-		Android = 11,
-		LinuxPlayer = 13,
-		LinuxEditor = 16
+		LinuxPlayer = 13
 	}
 
 	public static class Application
@@ -27,16 +19,6 @@ namespace UnityEngine
 		public static string loadedLevelName
 		{
 			get { return s_LoadedLevelName; }
-		}
-
-		public static int loadedLevel
-		{
-			get { return s_LoadedLevel; }
-		}
-
-		public static int levelCount
-		{
-			get { return Engine.s_SceneNames.Count; }
 		}
 
 		public static bool isPlaying
@@ -84,26 +66,6 @@ namespace UnityEngine
 
 		public static int targetFrameRate = -1;
 
-		public static void LoadLevel(string name)
-		{
-			if (!Engine.HasScene(name))
-			{
-				Debug.LogError("Level '" + name + "' couldn't be loaded because it has not been registered.");
-				return;
-			}
-			Engine.RequestLoad(name, null);
-		}
-
-		public static void LoadLevel(int index)
-		{
-			if (index < 0 || index >= Engine.s_SceneNames.Count)
-			{
-				Debug.LogError("Level " + index + " couldn't be loaded because it has not been registered.");
-				return;
-			}
-			Engine.RequestLoad(Engine.s_SceneNames[index], null);
-		}
-
 		public static AsyncOperation LoadLevelAsync(string name)
 		{
 			if (!Engine.HasScene(name))
@@ -114,16 +76,6 @@ namespace UnityEngine
 			AsyncOperation op = new AsyncOperation();
 			Engine.RequestLoad(name, op);
 			return op;
-		}
-
-		public static AsyncOperation LoadLevelAsync(int index)
-		{
-			if (index < 0 || index >= Engine.s_SceneNames.Count)
-			{
-				Debug.LogError("Level " + index + " couldn't be loaded because it has not been registered.");
-				return null;
-			}
-			return LoadLevelAsync(Engine.s_SceneNames[index]);
 		}
 
 		// Sends OnApplicationQuit, saves PlayerPrefs and tells the host to stop.
@@ -139,11 +91,6 @@ namespace UnityEngine
 		public static void OpenURL(string url)
 		{
 			Host.OpenedUrls.Add(url);
-		}
-
-		public static void CaptureScreenshot(string filename)
-		{
-			CaptureScreenshot(filename, 0);
 		}
 
 		// Nothing is rendered, so nothing is written; the request is recorded for the host.

@@ -19,18 +19,7 @@ namespace UnityEngine
 			m_Frequency = frequency;
 		}
 
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
-		{
-			AudioClip clip = new AudioClip(lengthSamples, channels, frequency);
-			clip.name = name;
-			return clip;
-		}
-
 		public float length { get { return m_Frequency > 0 ? (float)m_Samples / m_Frequency : 0f; } }
-		public int samples { get { return m_Samples; } }
-		public int channels { get { return m_Channels; } }
-		public int frequency { get { return m_Frequency; } }
-		public bool isReadyToPlay { get { return true; } }
 	}
 
 	public sealed class AudioListener : Behaviour
@@ -42,8 +31,6 @@ namespace UnityEngine
 			get { return s_Volume; }
 			set { s_Volume = Mathf.Clamp01(value); }
 		}
-
-		public static bool pause;
 	}
 
 	// Sound runs in real time (not game time), faster or slower by pitch.
@@ -55,11 +42,9 @@ namespace UnityEngine
 		bool m_Paused;
 		float m_Time;
 		float m_Stamp;
-		float m_OneShotsEnd;
 
 		public AudioClip clip;
 		public bool loop;
-		public bool mute;
 
 		public float volume
 		{
@@ -95,21 +80,6 @@ namespace UnityEngine
 			}
 		}
 
-		public float time
-		{
-			get { Sync(); return m_Time; }
-			set { Sync(); m_Time = value; }
-		}
-
-		public bool isPlaying
-		{
-			get
-			{
-				Sync();
-				return (m_Playing && !m_Paused) || Time.realtimeSinceStartup < m_OneShotsEnd;
-			}
-		}
-
 		public void Play()
 		{
 			Sync();
@@ -119,38 +89,10 @@ namespace UnityEngine
 			m_Time = 0f;
 		}
 
-		public void Stop()
-		{
-			Sync();
-			m_Playing = false;
-			m_Paused = false;
-			m_Time = 0f;
-			m_OneShotsEnd = 0f;
-		}
-
 		public void Pause()
 		{
 			Sync();
 			if (m_Playing) m_Paused = true;
-		}
-
-		public void PlayOneShot(AudioClip clip)
-		{
-			PlayOneShot(clip, 1f);
-		}
-
-		// Plays beside the main clip: the source counts as playing until the longest one-shot ends.
-		public void PlayOneShot(AudioClip clip, float volumeScale)
-		{
-			if (clip == null) return;
-			float pitch = m_Pitch > 0f ? m_Pitch : 1f;
-			float end = Time.realtimeSinceStartup + clip.length / pitch;
-			if (end > m_OneShotsEnd) m_OneShotsEnd = end;
-		}
-
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
-		{
-			PlayClipAtPoint(clip, position, 1f);
 		}
 
 		// Like Unity: a temporary "One shot audio" object plays the clip there and is destroyed when it ends.

@@ -61,88 +61,11 @@ namespace UnityEngine
 			Encapsulate(bounds.center + bounds.extents);
 		}
 
-		public void Expand(float amount)
-		{
-			amount *= 0.5f;
-			m_Extents += new Vector3(amount, amount, amount);
-		}
-
-		public void Expand(Vector3 amount)
-		{
-			m_Extents += amount * 0.5f;
-		}
-
-		public bool Contains(Vector3 point)
-		{
-			Vector3 lo = min;
-			Vector3 hi = max;
-			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-		}
-
 		public bool Intersects(Bounds bounds)
 		{
 			Vector3 lo = min, hi = max, olo = bounds.min, ohi = bounds.max;
 			return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
 		}
-
-		public Vector3 ClosestPoint(Vector3 point)
-		{
-			Vector3 lo = min, hi = max;
-			return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
-		}
-
-		public float SqrDistance(Vector3 point)
-		{
-			return (ClosestPoint(point) - point).sqrMagnitude;
-		}
-
-		public bool IntersectRay(Ray ray)
-		{
-			float distance;
-			return IntersectRay(ray, out distance);
-		}
-
-		// Slab test. distance is where the ray enters the box (0 when it starts inside).
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			Vector3 lo = min, hi = max;
-			Vector3 o = ray.origin, d = ray.direction;
-			float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-			for (int i = 0; i < 3; i++)
-			{
-				if (Math.Abs(d[i]) < 1E-12f)
-				{
-					if (o[i] < lo[i] || o[i] > hi[i])
-					{
-						distance = 0f;
-						return false;
-					}
-				}
-				else
-				{
-					float t1 = (lo[i] - o[i]) / d[i];
-					float t2 = (hi[i] - o[i]) / d[i];
-					if (t1 > t2)
-					{
-						float tmp = t1;
-						t1 = t2;
-						t2 = tmp;
-					}
-					if (t1 > tmin) tmin = t1;
-					if (t2 < tmax) tmax = t2;
-				}
-			}
-			if (tmin > tmax || tmax < 0f)
-			{
-				distance = 0f;
-				return false;
-			}
-			distance = tmin < 0f ? 0f : tmin;
-			return true;
-		}
-
-		public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.center == rhs.center && lhs.extents == rhs.extents; }
-		public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
 
 		public override bool Equals(object other)
 		{

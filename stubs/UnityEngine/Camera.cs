@@ -10,7 +10,6 @@ namespace UnityEngine
 		public float orthographicSize = 5f;
 		public float depth;
 		public int cullingMask = -1;
-		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 		float customAspect;
 
@@ -26,16 +25,6 @@ namespace UnityEngine
 			get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); }
 		}
 
-		public float pixelWidth
-		{
-			get { return pixelRect.width; }
-		}
-
-		public float pixelHeight
-		{
-			get { return pixelRect.height; }
-		}
-
 		// Width / height of the camera's view: from the screen unless set.
 		public float aspect
 		{
@@ -47,11 +36,6 @@ namespace UnityEngine
 				return p.height > 0f ? p.width / p.height : 1f;
 			}
 			set { customAspect = value; }
-		}
-
-		public void ResetAspect()
-		{
-			customAspect = 0f;
 		}
 
 		// The first enabled camera tagged "MainCamera" on an active object, else the first enabled camera.
@@ -71,21 +55,6 @@ namespace UnityEngine
 						first = c;
 				}
 				return first;
-			}
-		}
-
-		public static Camera[] allCameras
-		{
-			get
-			{
-				System.Collections.Generic.List<Camera> list = new System.Collections.Generic.List<Camera>();
-				foreach (Object o in Object.FindObjectsOfType(typeof(Camera)))
-				{
-					Camera c = o as Camera;
-					if (c != null && c.enabled && c.gameObject.activeInHierarchy)
-						list.Add(c);
-				}
-				return list.ToArray();
 			}
 		}
 
@@ -143,11 +112,6 @@ namespace UnityEngine
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
 			return ViewportToScreenPoint(WorldToViewportPoint(position));
-		}
-
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			return ViewportToWorldPoint(ScreenToViewportPoint(position));
 		}
 
 		public Ray ViewportPointToRay(Vector3 position)

@@ -17,11 +17,8 @@ namespace UnityEngine
 		}
 
 		public Vector3 point { get { return hitPoint; } set { hitPoint = value; } }
-		public Vector3 normal { get { return hitNormal; } set { hitNormal = value; } }
 		public float distance { get { return hitDistance; } set { hitDistance = value; } }
 		public Collider collider { get { return hitCollider; } }
-		public Transform transform { get { return hitCollider != null ? hitCollider.transform : null; } }
-		public Rigidbody rigidbody { get { return hitCollider != null ? hitCollider.attachedRigidbody : null; } }
 	}
 
 	public class Collision
@@ -30,10 +27,6 @@ namespace UnityEngine
 		internal Vector3 relative;
 
 		public Collider collider { get { return other; } }
-		public GameObject gameObject { get { return other != null ? other.gameObject : null; } }
-		public Transform transform { get { return other != null ? other.transform : null; } }
-		public Rigidbody rigidbody { get { return other != null ? other.attachedRigidbody : null; } }
-		public Vector3 relativeVelocity { get { return relative; } }
 	}
 
 	public class Collider : Component
@@ -92,11 +85,6 @@ namespace UnityEngine
 			if (!IsLive)
 				return false;
 			return RayTest(new Ray(ray.origin, ray.direction.normalized), maxDistance, out hitInfo);
-		}
-
-		public Vector3 ClosestPointOnBounds(Vector3 position)
-		{
-			return bounds.ClosestPoint(position);
 		}
 
 		// --- shared shapes ---
@@ -208,7 +196,6 @@ namespace UnityEngine
 	public class MeshCollider : Collider
 	{
 		public Mesh sharedMesh;
-		public bool convex;
 
 		void LocalBox(out Vector3 center, out Vector3 size)
 		{

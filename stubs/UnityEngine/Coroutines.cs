@@ -43,8 +43,6 @@ namespace UnityEngine
 		}
 
 		public bool allowSceneActivation = true;
-
-		public int priority;
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -248,17 +246,6 @@ namespace UnityEngine
 					Advance(co);
 			}
 			s_All.RemoveAll(c => c.m_Done);
-		}
-
-		internal static void Stop(MonoBehaviour owner, string methodName, IEnumerator routine, Coroutine coroutine)
-		{
-			foreach (Coroutine co in s_All)
-			{
-				if ((object)co.m_Owner != owner || co.m_Done)
-					continue;
-				if ((coroutine != null && co == coroutine) || (routine != null && co.m_Routine == routine) || (methodName != null && co.m_MethodName == methodName))
-					co.m_Done = true;
-			}
 		}
 
 		internal static void StopAll(MonoBehaviour owner)

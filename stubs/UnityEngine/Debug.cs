@@ -16,11 +16,6 @@ namespace UnityEngine
 				Console.Error.WriteLine(level + ": " + (message == null ? "Null" : message.ToString()));
 		}
 
-		public static bool isDebugBuild
-		{
-			get { return false; }
-		}
-
 		public static void Log(object message)
 		{
 			Write("Log", message);
@@ -36,27 +31,12 @@ namespace UnityEngine
 			Write("Warning", message);
 		}
 
-		public static void LogWarning(object message, Object context)
-		{
-			Write("Warning", message);
-		}
-
 		public static void LogError(object message)
 		{
 			Write("Error", message);
 		}
 
-		public static void LogError(object message, Object context)
-		{
-			Write("Error", message);
-		}
-
 		public static void LogException(Exception exception)
-		{
-			Write("Exception", exception);
-		}
-
-		public static void LogException(Exception exception, Object context)
 		{
 			Write("Exception", exception);
 		}

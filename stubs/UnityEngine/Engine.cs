@@ -88,34 +88,6 @@ namespace UnityEngine
 			return result;
 		}
 
-		static readonly Dictionary<string, Type> s_TypesByName = new Dictionary<string, Type>();
-
-		internal static Type FindTypeByName(string name)
-		{
-			Type found;
-			if (s_TypesByName.TryGetValue(name, out found))
-				return found;
-			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				Type[] types;
-				try { types = a.GetTypes(); }
-				catch (ReflectionTypeLoadException e) { types = e.Types; }
-				foreach (Type t in types)
-				{
-					if (t != null && (t.Name == name || t.FullName == name) && typeof(Component).IsAssignableFrom(t))
-					{
-						found = t;
-						break;
-					}
-				}
-				if (found != null)
-					break;
-			}
-			if (found != null)
-				s_TypesByName[name] = found;
-			return found;
-		}
-
 		// ---- components and life cycle ----
 
 		internal static Component AddComponent(GameObject go, Type type)
@@ -407,14 +379,6 @@ namespace UnityEngine
 				if ((object)e.Target == target && (method == null || e.Method == method))
 					e.Cancelled = true;
 			s_Invokes.RemoveAll(e => e.Cancelled);
-		}
-
-		internal static bool IsInvoking(MonoBehaviour target, string method)
-		{
-			foreach (InvokeEntry e in s_Invokes)
-				if (!e.Cancelled && (object)e.Target == target && (method == null || e.Method == method))
-					return true;
-			return false;
 		}
 
 		internal static void RunInvokes()

@@ -5,21 +5,17 @@ namespace UnityEngine
 	{
 		MouseDown = 0,
 		MouseUp = 1,
-		MouseMove = 2,
 		MouseDrag = 3,
 		KeyDown = 4,
 		KeyUp = 5,
-		ScrollWheel = 6,
 		Repaint = 7,
-		Layout = 8,
-		Used = 12,
-		Ignore = 11
+		Used = 12
 	}
 
 	[System.Flags]
 	public enum EventModifiers
 	{
-		None = 0, Shift = 1, Control = 2, Alt = 4, Command = 8, Numeric = 16, CapsLock = 32, FunctionKey = 64
+		None = 0, Shift = 1, Control = 2, Alt = 4
 	}
 
 	public class Event
@@ -41,18 +37,6 @@ namespace UnityEngine
 		{
 		}
 
-		public Event(Event other)
-		{
-			screenMouse = other.screenMouse;
-			eventType = other.eventType;
-			keyCode = other.keyCode;
-			character = other.character;
-			button = other.button;
-			clickCount = other.clickCount;
-			delta = other.delta;
-			modifiers = other.modifiers;
-		}
-
 		public static Event current
 		{
 			get { return currentEvent; }
@@ -65,45 +49,9 @@ namespace UnityEngine
 			set { eventType = value; }
 		}
 
-		public EventType rawType
-		{
-			get { return eventType; }
-		}
-
-		public Vector2 mousePosition
-		{
-			get { return GUI.ScreenToGuiPoint(screenMouse); }
-			set { screenMouse = GUI.GuiToScreenPoint(value); }
-		}
-
 		internal Vector2 ScreenMousePosition
 		{
 			get { return screenMouse; }
-		}
-
-		public bool shift
-		{
-			get { return (modifiers & EventModifiers.Shift) != 0; }
-		}
-
-		public bool control
-		{
-			get { return (modifiers & EventModifiers.Control) != 0; }
-		}
-
-		public bool alt
-		{
-			get { return (modifiers & EventModifiers.Alt) != 0; }
-		}
-
-		public bool isMouse
-		{
-			get { return eventType == EventType.MouseDown || eventType == EventType.MouseUp || eventType == EventType.MouseDrag || eventType == EventType.MouseMove; }
-		}
-
-		public bool isKey
-		{
-			get { return eventType == EventType.KeyDown || eventType == EventType.KeyUp; }
 		}
 
 		// Marks the event as taken: controls drawn after this see EventType.Used.

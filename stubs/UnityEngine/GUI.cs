@@ -4,12 +4,8 @@ using System.Globalization;
 
 namespace UnityEngine
 {
-	public enum FocusType { Native, Keyboard, Passive }
-
 	public static class GUI
 	{
-		public delegate void WindowFunction(int id);
-
 		// One group / scroll view level: where its (0,0) is and what it clips, both in absolute GUI space (before GUI.matrix).
 		struct Clip
 		{
@@ -67,18 +63,6 @@ namespace UnityEngine
 			set { guiColor = value; }
 		}
 
-		public static Color backgroundColor
-		{
-			get { return guiBackgroundColor; }
-			set { guiBackgroundColor = value; }
-		}
-
-		public static Color contentColor
-		{
-			get { return guiContentColor; }
-			set { guiContentColor = value; }
-		}
-
 		public static Matrix4x4 matrix
 		{
 			get { return guiMatrix; }
@@ -95,20 +79,6 @@ namespace UnityEngine
 					return clips[clips.Count - 1];
 				return new Clip { Origin = Vector2.zero, Area = new Rect(0, 0, Screen.width, Screen.height) };
 			}
-		}
-
-		// Current group space -> absolute screen pixels (top-left origin).
-		internal static Vector2 GuiToScreenPoint(Vector2 local)
-		{
-			Vector2 abs = local + Top.Origin;
-			return guiMatrix.MultiplyPoint3x4(new Vector3(abs.x, abs.y, 0f));
-		}
-
-		// Absolute screen pixels -> current group space.
-		internal static Vector2 ScreenToGuiPoint(Vector2 screen)
-		{
-			Vector2 abs = guiMatrix.inverse.MultiplyPoint3x4(new Vector3(screen.x, screen.y, 0f));
-			return abs - Top.Origin;
 		}
 
 		// The point in absolute GUI space (groups applied, matrix not), as GUIUtility.RotateAroundPivot needs.
@@ -191,11 +161,6 @@ namespace UnityEngine
 			return ++nextControlId;
 		}
 
-		internal static int GetControlID()
-		{
-			return NextControlId();
-		}
-
 		// ---------------- button logic ----------------
 
 		// A press inside makes the control hot and takes the event; the release inside the control that was
@@ -262,36 +227,6 @@ namespace UnityEngine
 				Record("label", position, text);
 		}
 
-		public static void Box(Rect position, string text)
-		{
-			Box(position, new GUIContent(text), skin.box);
-		}
-
-		public static void Box(Rect position, Texture image)
-		{
-			Box(position, new GUIContent(image), skin.box);
-		}
-
-		public static void Box(Rect position, GUIContent content)
-		{
-			Box(position, content, skin.box);
-		}
-
-		public static void Box(Rect position, string text, GUIStyle style)
-		{
-			Box(position, new GUIContent(text), style);
-		}
-
-		public static void Box(Rect position, Texture image, GUIStyle style)
-		{
-			Box(position, new GUIContent(image), style);
-		}
-
-		public static void Box(Rect position, GUIContent content, GUIStyle style)
-		{
-			Record("box", position, Describe(content, style));
-		}
-
 		public static bool Button(Rect position, string text)
 		{
 			return Button(position, new GUIContent(text), skin.button);
@@ -324,70 +259,6 @@ namespace UnityEngine
 			return ClickLogic(id, position);
 		}
 
-		public static bool RepeatButton(Rect position, string text)
-		{
-			return RepeatButton(position, new GUIContent(text), skin.button);
-		}
-
-		public static bool RepeatButton(Rect position, GUIContent content)
-		{
-			return RepeatButton(position, content, skin.button);
-		}
-
-		public static bool RepeatButton(Rect position, string text, GUIStyle style)
-		{
-			return RepeatButton(position, new GUIContent(text), style);
-		}
-
-		// True on every frame the button is held down over it.
-		public static bool RepeatButton(Rect position, GUIContent content, GUIStyle style)
-		{
-			int id = NextControlId();
-			Record("button", position, Describe(content, style));
-			if (!enabled)
-				return false;
-			Event e = Event.current;
-			bool inside = MouseIn(position);
-			if (e.type == EventType.MouseDown && inside)
-			{
-				GUIUtility.hotControl = id;
-				e.Use();
-				return true;
-			}
-			if (e.type == EventType.MouseUp && GUIUtility.hotControl == id)
-			{
-				GUIUtility.hotControl = 0;
-				e.Use();
-				return false;
-			}
-			return GUIUtility.hotControl == id && inside && (Input.GetMouseButton(0) || Input.GetMouseButton(1) || Input.GetMouseButton(2));
-		}
-
-		public static bool Toggle(Rect position, bool value, string text)
-		{
-			return Toggle(position, value, new GUIContent(text), skin.toggle);
-		}
-
-		public static bool Toggle(Rect position, bool value, Texture image)
-		{
-			return Toggle(position, value, new GUIContent(image), skin.toggle);
-		}
-
-		public static bool Toggle(Rect position, bool value, GUIContent content)
-		{
-			return Toggle(position, value, content, skin.toggle);
-		}
-
-		public static bool Toggle(Rect position, bool value, string text, GUIStyle style)
-		{
-			return Toggle(position, value, new GUIContent(text), style);
-		}
-
-		public static bool Toggle(Rect position, bool value, Texture image, GUIStyle style)
-		{
-			return Toggle(position, value, new GUIContent(image), style);
-		}
-
 		public static bool Toggle(Rect position, bool value, GUIContent content, GUIStyle style)
 		{
 			int id = NextControlId();
@@ -414,26 +285,6 @@ namespace UnityEngine
 		public static string TextField(Rect position, string text, int maxLength, GUIStyle style)
 		{
 			return DoTextField(position, text, maxLength, style, false);
-		}
-
-		public static string TextArea(Rect position, string text)
-		{
-			return DoTextField(position, text, -1, skin.textArea, true);
-		}
-
-		public static string TextArea(Rect position, string text, int maxLength)
-		{
-			return DoTextField(position, text, maxLength, skin.textArea, true);
-		}
-
-		public static string TextArea(Rect position, string text, GUIStyle style)
-		{
-			return DoTextField(position, text, -1, style, true);
-		}
-
-		public static string TextArea(Rect position, string text, int maxLength, GUIStyle style)
-		{
-			return DoTextField(position, text, maxLength, style, true);
 		}
 
 		// Focus: the field last clicked (GUIUtility.keyboardControl); typed text with no field focused goes to the first one drawn.
@@ -496,16 +347,6 @@ namespace UnityEngine
 			return DoSlider(position, value, leftValue, rightValue, thumb, true);
 		}
 
-		public static float VerticalSlider(Rect position, float value, float topValue, float bottomValue)
-		{
-			return VerticalSlider(position, value, topValue, bottomValue, skin.verticalSlider, skin.verticalSliderThumb);
-		}
-
-		public static float VerticalSlider(Rect position, float value, float topValue, float bottomValue, GUIStyle slider, GUIStyle thumb)
-		{
-			return DoSlider(position, value, topValue, bottomValue, thumb, false);
-		}
-
 		// A press inside (and dragging while held) puts the thumb under the mouse.
 		static float DoSlider(Rect position, float value, float start, float end, GUIStyle thumb, bool horizontal)
 		{
@@ -560,11 +401,6 @@ namespace UnityEngine
 			DrawTexture(position, image, scaleMode, true, 0f);
 		}
 
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend)
-		{
-			DrawTexture(position, image, scaleMode, alphaBlend, 0f);
-		}
-
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend, float imageAspect)
 		{
 			if (image == null)
@@ -596,24 +432,6 @@ namespace UnityEngine
 		public static void BeginGroup(Rect position)
 		{
 			PushClip(position, new Vector2(position.x, position.y));
-		}
-
-		public static void BeginGroup(Rect position, GUIStyle style)
-		{
-			BeginGroup(position, GUIContent.none, style);
-		}
-
-		public static void BeginGroup(Rect position, string text)
-		{
-			BeginGroup(position, new GUIContent(text), GUIStyle.none);
-		}
-
-		public static void BeginGroup(Rect position, GUIContent content, GUIStyle style)
-		{
-			string text = Describe(content, style);
-			if (text.Length > 0)
-				Record("box", position, text);
-			BeginGroup(position);
 		}
 
 		public static void EndGroup()
@@ -716,39 +534,6 @@ namespace UnityEngine
 			PopClip();
 		}
 
-		public static void EndScrollView(bool handleScrollWheel)
-		{
-			PopClip();
-		}
-
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text)
-		{
-			return Window(id, clientRect, func, new GUIContent(text), skin.window);
-		}
-
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, GUIContent content)
-		{
-			return Window(id, clientRect, func, content, skin.window);
-		}
-
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text, GUIStyle style)
-		{
-			return Window(id, clientRect, func, new GUIContent(text), style);
-		}
-
-		// The window is drawn where it is called; its function draws inside it as in a group.
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, GUIContent content, GUIStyle style)
-		{
-			Record("window", clientRect, Describe(content, style));
-			int openClips = clips.Count;
-			BeginGroup(clientRect);
-			if (func != null)
-				func(id);
-			while (clips.Count > openClips)
-				PopClip();
-			return clientRect;
-		}
-
 		// ---------------- host side ----------------
 
 		// Before the frame's OnGUI pass: this frame's event from the input, a fresh drawing list.
@@ -820,16 +605,6 @@ namespace UnityEngine
 		public static int hotControl;
 		public static int keyboardControl;
 
-		public static int GetControlID(FocusType focus)
-		{
-			return GUI.GetControlID();
-		}
-
-		public static int GetControlID(int hint, FocusType focus)
-		{
-			return GUI.GetControlID();
-		}
-
 		// Rotates what is drawn after this by angle degrees around a point of the current group.
 		public static void RotateAroundPivot(float angle, Vector2 pivotPoint)
 		{
@@ -837,24 +612,6 @@ namespace UnityEngine
 			Vector3 pivot = new Vector3(p.x, p.y, 0f);
 			Matrix4x4 around = Matrix4x4.TRS(pivot, Quaternion.Euler(0f, 0f, angle), Vector3.one) * Matrix4x4.TRS(-pivot, Quaternion.identity, Vector3.one);
 			GUI.matrix = around * GUI.matrix;
-		}
-
-		public static void ScaleAroundPivot(Vector2 scale, Vector2 pivotPoint)
-		{
-			Vector2 p = GUI.Unclip(pivotPoint);
-			Vector3 pivot = new Vector3(p.x, p.y, 0f);
-			Matrix4x4 around = Matrix4x4.TRS(pivot, Quaternion.identity, new Vector3(scale.x, scale.y, 1f)) * Matrix4x4.TRS(-pivot, Quaternion.identity, Vector3.one);
-			GUI.matrix = around * GUI.matrix;
-		}
-
-		public static Vector2 GUIToScreenPoint(Vector2 guiPoint)
-		{
-			return GUI.GuiToScreenPoint(guiPoint);
-		}
-
-		public static Vector2 ScreenToGUIPoint(Vector2 screenPoint)
-		{
-			return GUI.ScreenToGuiPoint(screenPoint);
 		}
 	}
 }

@@ -10,8 +10,6 @@ namespace UnityEngine
 		Texture contentImage;
 		string contentTooltip = "";
 
-		public static GUIContent none = new GUIContent("");
-
 		public GUIContent()
 		{
 		}
@@ -31,30 +29,11 @@ namespace UnityEngine
 		{
 		}
 
-		public GUIContent(string text, string tooltip)
-			: this(text, null, tooltip)
-		{
-		}
-
-		public GUIContent(Texture image, string tooltip)
-			: this("", image, tooltip)
-		{
-		}
-
 		public GUIContent(string text, Texture image, string tooltip)
 		{
 			this.text = text;
 			this.image = image;
 			this.tooltip = tooltip;
-		}
-
-		public GUIContent(GUIContent src)
-		{
-			if (src == null)
-				return;
-			text = src.text;
-			image = src.image;
-			tooltip = src.tooltip;
 		}
 
 		public string text

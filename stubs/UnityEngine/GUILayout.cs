@@ -8,16 +8,6 @@ namespace UnityEngine
 			GUI.BeginGroup(screenRect);
 		}
 
-		public static void BeginArea(Rect screenRect, GUIStyle style)
-		{
-			GUI.BeginGroup(screenRect, style);
-		}
-
-		public static void BeginArea(Rect screenRect, string text)
-		{
-			GUI.BeginGroup(screenRect, text);
-		}
-
 		public static void EndArea()
 		{
 			GUI.EndGroup();

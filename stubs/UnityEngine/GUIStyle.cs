@@ -49,16 +49,6 @@ namespace UnityEngine
 			get { return top + bottom; }
 		}
 
-		public Rect Add(Rect rect)
-		{
-			return new Rect(rect.x - left, rect.y - top, rect.width + horizontal, rect.height + vertical);
-		}
-
-		public Rect Remove(Rect rect)
-		{
-			return new Rect(rect.x + left, rect.y + top, rect.width - horizontal, rect.height - vertical);
-		}
-
 		internal RectOffset Copy()
 		{
 			return new RectOffset(left, right, top, bottom);
@@ -157,11 +147,6 @@ namespace UnityEngine
 		{
 		}
 
-		public static implicit operator GUIStyle(string styleName)
-		{
-			return GUI.skin.GetStyle(styleName);
-		}
-
 		public static GUIStyle none
 		{
 			get
@@ -175,15 +160,9 @@ namespace UnityEngine
 		public GUIStyleState normal { get { return normalState; } set { normalState = value ?? new GUIStyleState(); } }
 		public GUIStyleState hover { get { return hoverState; } set { hoverState = value ?? new GUIStyleState(); } }
 		public GUIStyleState active { get { return activeState; } set { activeState = value ?? new GUIStyleState(); } }
-		public GUIStyleState focused { get { return focusedState; } set { focusedState = value ?? new GUIStyleState(); } }
-		public GUIStyleState onNormal { get { return onNormalState; } set { onNormalState = value ?? new GUIStyleState(); } }
-		public GUIStyleState onHover { get { return onHoverState; } set { onHoverState = value ?? new GUIStyleState(); } }
-		public GUIStyleState onActive { get { return onActiveState; } set { onActiveState = value ?? new GUIStyleState(); } }
-		public GUIStyleState onFocused { get { return onFocusedState; } set { onFocusedState = value ?? new GUIStyleState(); } }
 		public RectOffset border { get { return borderOffset; } set { borderOffset = value ?? new RectOffset(); } }
 		public RectOffset margin { get { return marginOffset; } set { marginOffset = value ?? new RectOffset(); } }
 		public RectOffset padding { get { return paddingOffset; } set { paddingOffset = value ?? new RectOffset(); } }
-		public RectOffset overflow { get { return overflowOffset; } set { overflowOffset = value ?? new RectOffset(); } }
 
 		// --- the text metric: a character is fontSize * 0.6 wide, a line fontSize * 1.2 high (fontSize 0 = 12) ---
 
@@ -320,12 +299,6 @@ namespace UnityEngine
 			minWidth = longestWord + ImageSize(content).x + padding.horizontal;
 		}
 
-		public Vector2 CalcScreenSize(Vector2 contentSize)
-		{
-			return new Vector2(fixedWidth > 0f ? fixedWidth : contentSize.x + padding.horizontal,
-				fixedHeight > 0f ? fixedHeight : contentSize.y + padding.vertical);
-		}
-
 		public override string ToString()
 		{
 			return "GUIStyle '" + name + "'";
@@ -335,7 +308,6 @@ namespace UnityEngine
 	// The set of styles GUI controls draw with when no style is passed.
 	public class GUISkin : ScriptableObject
 	{
-		public Font font;
 		public GUIStyle box = Make("box", TextAnchor.UpperCenter, true, new RectOffset(4, 4, 4, 4));
 		public GUIStyle label = Make("label", TextAnchor.UpperLeft, true, new RectOffset(2, 2, 1, 2));
 		public GUIStyle textField = Make("textfield", TextAnchor.UpperLeft, false, new RectOffset(3, 3, 3, 3));

@@ -42,11 +42,6 @@ namespace UnityEngine
 				AddComponent(t);
 		}
 
-		public GameObject gameObject
-		{
-			get { return this; }
-		}
-
 		public Transform transform
 		{
 			get { return m_Transform; }
@@ -56,11 +51,6 @@ namespace UnityEngine
 		{
 			get { return m_Tag; }
 			set { m_Tag = string.IsNullOrEmpty(value) ? "Untagged" : value; }
-		}
-
-		public bool CompareTag(string tag)
-		{
-			return m_Tag == tag;
 		}
 
 		public int layer
@@ -99,13 +89,6 @@ namespace UnityEngine
 			}
 		}
 
-		// Unity 4: reading gives activeInHierarchy, writing is SetActive.
-		public bool active
-		{
-			get { return activeInHierarchy; }
-			set { SetActive(value); }
-		}
-
 		public void SetActive(bool value)
 		{
 			if (m_ActiveSelf == value || m_Destroyed)
@@ -117,13 +100,8 @@ namespace UnityEngine
 		// ---- Unity 4 shortcut properties ----
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
 		public Animation animation { get { return GetComponent<Animation>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Light light { get { return GetComponent<Light>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
 		// ---- components ----
 
@@ -135,17 +113,6 @@ namespace UnityEngine
 		public Component AddComponent(Type componentType)
 		{
 			return Engine.AddComponent(this, componentType);
-		}
-
-		public Component AddComponent(string className)
-		{
-			Type t = Engine.FindTypeByName(className);
-			if (t == null)
-			{
-				Debug.LogError("AddComponent: no script class named '" + className + "'");
-				return null;
-			}
-			return AddComponent(t);
 		}
 
 		public Component GetComponent(Type type)
@@ -162,23 +129,6 @@ namespace UnityEngine
 			return (object)c == null ? default(T) : (T)(object)c;
 		}
 
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_Components)
-				if (!c.m_Destroyed && (c.GetType().Name == type || c.GetType().FullName == type))
-					return c;
-			return null;
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> list = new List<Component>();
-			foreach (Component c in m_Components)
-				if (!c.m_Destroyed && type.IsInstanceOfType(c))
-					list.Add(c);
-			return list.ToArray();
-		}
-
 		public T[] GetComponents<T>()
 		{
 			List<T> list = new List<T>();
@@ -186,11 +136,6 @@ namespace UnityEngine
 				if (!c.m_Destroyed && c is T)
 					list.Add((T)(object)c);
 			return list.ToArray();
-		}
-
-		public Component GetComponentInChildren(Type type)
-		{
-			return GetComponentInChildren(type, false);
 		}
 
 		public Component GetComponentInChildren(Type type, bool includeInactive)
@@ -218,24 +163,6 @@ namespace UnityEngine
 			return (object)c == null ? default(T) : (T)(object)c;
 		}
 
-		public Component[] GetComponentsInChildren(Type type)
-		{
-			return GetComponentsInChildren(type, false);
-		}
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-		{
-			List<Component> list = new List<Component>();
-			foreach (Transform t in Engine.Subtree(m_Transform))
-			{
-				GameObject go = t.m_GameObject;
-				if (!includeInactive && !go.activeInHierarchy)
-					continue;
-				list.AddRange(go.GetComponents(type));
-			}
-			return list.ToArray();
-		}
-
 		public T[] GetComponentsInChildren<T>()
 		{
 			return GetComponentsInChildren<T>(false);
@@ -254,81 +181,13 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = m_Transform; (object)t != null; t = t.m_Parent)
-			{
-				if (!t.m_GameObject.activeInHierarchy)
-					continue;
-				Component c = t.m_GameObject.GetComponent(type);
-				if ((object)c != null)
-					return c;
-			}
-			return null;
-		}
-
-		public T GetComponentInParent<T>()
-		{
-			Component c = GetComponentInParent(typeof(T));
-			return (object)c == null ? default(T) : (T)(object)c;
-		}
-
 		// ---- messages ----
-
-		public void SendMessage(string methodName)
-		{
-			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			SendMessage(methodName, null, options);
-		}
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool received = Engine.SendMessageTo(this, methodName, value);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void SendMessageUpwards(string methodName)
-		{
-			SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessageUpwards(string methodName, object value)
-		{
-			SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessageUpwards(string methodName, SendMessageOptions options)
-		{
-			SendMessageUpwards(methodName, null, options);
-		}
-
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			bool received = false;
-			for (Transform t = m_Transform; (object)t != null; t = t.m_Parent)
-				received |= Engine.SendMessageTo(t.m_GameObject, methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void BroadcastMessage(string methodName)
-		{
-			BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter)
-		{
-			BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
 		}
 
 		public void BroadcastMessage(string methodName, SendMessageOptions options)
@@ -385,11 +244,6 @@ namespace UnityEngine
 					return go;
 			}
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
 		}
 
 		public static GameObject FindGameObjectWithTag(string tag)

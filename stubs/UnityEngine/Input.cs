@@ -66,19 +66,6 @@ namespace UnityEngine
 			get { return new Vector3(guiX, Screen.height - guiY, 0f); }
 		}
 
-		public static bool anyKey
-		{
-			get
-			{
-				if (keysHeld.Count > 0)
-					return true;
-				for (int i = 0; i < buttonHeld.Length; i++)
-					if (buttonHeld[i])
-						return true;
-				return false;
-			}
-		}
-
 		public static bool anyKeyDown
 		{
 			get
@@ -107,12 +94,6 @@ namespace UnityEngine
 		{
 			int b = MouseIndex(key);
 			return b >= 0 ? buttonDown[b] : keysDown.Contains(key);
-		}
-
-		public static bool GetKeyUp(KeyCode key)
-		{
-			int b = MouseIndex(key);
-			return b >= 0 ? buttonUp[b] : keysUp.Contains(key);
 		}
 
 		public static bool GetMouseButton(int button)

@@ -11,26 +11,6 @@ namespace UnityEngine
 			"", "", "", "", "", "", "", ""
 		};
 
-		int mask;
-
-		public int value
-		{
-			get { return mask; }
-			set { mask = value; }
-		}
-
-		public static implicit operator int(LayerMask layerMask)
-		{
-			return layerMask.mask;
-		}
-
-		public static implicit operator LayerMask(int intVal)
-		{
-			LayerMask m = new LayerMask();
-			m.mask = intVal;
-			return m;
-		}
-
 		// -1 for a name no layer has.
 		public static int NameToLayer(string layerName)
 		{
@@ -47,20 +27,6 @@ namespace UnityEngine
 			if (layer < 0 || layer >= Names.Length)
 				return "";
 			return Names[layer];
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int result = 0;
-			if (layerNames == null)
-				return result;
-			foreach (string n in layerNames)
-			{
-				int layer = NameToLayer(n);
-				if (layer >= 0)
-					result |= 1 << layer;
-			}
-			return result;
 		}
 	}
 }

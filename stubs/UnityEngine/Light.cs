@@ -4,8 +4,6 @@ namespace UnityEngine
 	public sealed class Light : Behaviour
 	{
 		public Color color = Color.white;
-		public float intensity = 1f;
-		public float range = 10f;
 		public float shadowStrength = 1f;
 	}
 }

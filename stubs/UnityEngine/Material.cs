@@ -14,8 +14,6 @@ namespace UnityEngine
 		{
 		}
 
-		public bool isSupported { get { return true; } }
-
 		// Every shader name is known: the same name gives the same Shader.
 		public static Shader Find(string name)
 		{
@@ -33,12 +31,6 @@ namespace UnityEngine
 		public static void SetGlobalFloat(string propertyName, float value)
 		{
 			s_GlobalFloats[propertyName] = value;
-		}
-
-		public static float GetGlobalFloat(string propertyName)
-		{
-			float value;
-			return s_GlobalFloats.TryGetValue(propertyName, out value) ? value : 0f;
 		}
 	}
 
@@ -118,11 +110,6 @@ namespace UnityEngine
 			set { m_RenderQueue = value; }
 		}
 
-		public bool HasProperty(string propertyName)
-		{
-			return m_Colors.ContainsKey(propertyName) || m_Floats.ContainsKey(propertyName) || m_Vectors.ContainsKey(propertyName) || m_Textures.ContainsKey(propertyName);
-		}
-
 		public void SetColor(string propertyName, Color color) { m_Colors[propertyName] = color; }
 
 		public Color GetColor(string propertyName)
@@ -132,20 +119,6 @@ namespace UnityEngine
 		}
 
 		public void SetFloat(string propertyName, float value) { m_Floats[propertyName] = value; }
-
-		public float GetFloat(string propertyName)
-		{
-			float f;
-			return m_Floats.TryGetValue(propertyName, out f) ? f : 0f;
-		}
-
-		public void SetVector(string propertyName, Vector4 vector) { m_Vectors[propertyName] = vector; }
-
-		public Vector4 GetVector(string propertyName)
-		{
-			Vector4 v;
-			return m_Vectors.TryGetValue(propertyName, out v) ? v : Vector4.zero;
-		}
 
 		public void SetTexture(string propertyName, Texture texture) { m_Textures[propertyName] = texture; }
 

@@ -67,8 +67,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
-
 		public static Matrix4x4 identity
 		{
 			get
@@ -82,26 +80,7 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isIdentity { get { return this == identity; } }
-
 		public Vector4 GetColumn(int i) { return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]); }
-		public Vector4 GetRow(int i) { return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]); }
-
-		public void SetColumn(int i, Vector4 v)
-		{
-			this[0, i] = v.x;
-			this[1, i] = v.y;
-			this[2, i] = v.z;
-			this[3, i] = v.w;
-		}
-
-		public void SetRow(int i, Vector4 v)
-		{
-			this[i, 0] = v.x;
-			this[i, 1] = v.y;
-			this[i, 2] = v.z;
-			this[i, 3] = v.w;
-		}
 
 		public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)
 		{
@@ -116,15 +95,6 @@ namespace UnityEngine
 			return r;
 		}
 
-		public static Vector4 operator *(Matrix4x4 lhs, Vector4 v)
-		{
-			return new Vector4(
-				lhs.m00 * v.x + lhs.m01 * v.y + lhs.m02 * v.z + lhs.m03 * v.w,
-				lhs.m10 * v.x + lhs.m11 * v.y + lhs.m12 * v.z + lhs.m13 * v.w,
-				lhs.m20 * v.x + lhs.m21 * v.y + lhs.m22 * v.z + lhs.m23 * v.w,
-				lhs.m30 * v.x + lhs.m31 * v.y + lhs.m32 * v.z + lhs.m33 * v.w);
-		}
-
 		public static bool operator ==(Matrix4x4 lhs, Matrix4x4 rhs)
 		{
 			for (int i = 0; i < 16; i++)
@@ -136,57 +106,12 @@ namespace UnityEngine
 
 		public static bool operator !=(Matrix4x4 lhs, Matrix4x4 rhs) { return !(lhs == rhs); }
 
-		// Full projective transform, divided by w.
-		public Vector3 MultiplyPoint(Vector3 v)
-		{
-			float x = m00 * v.x + m01 * v.y + m02 * v.z + m03;
-			float y = m10 * v.x + m11 * v.y + m12 * v.z + m13;
-			float z = m20 * v.x + m21 * v.y + m22 * v.z + m23;
-			float w = m30 * v.x + m31 * v.y + m32 * v.z + m33;
-			if (w != 0f) w = 1f / w;
-			return new Vector3(x * w, y * w, z * w);
-		}
-
 		public Vector3 MultiplyPoint3x4(Vector3 v)
 		{
 			return new Vector3(
 				m00 * v.x + m01 * v.y + m02 * v.z + m03,
 				m10 * v.x + m11 * v.y + m12 * v.z + m13,
 				m20 * v.x + m21 * v.y + m22 * v.z + m23);
-		}
-
-		public Vector3 MultiplyVector(Vector3 v)
-		{
-			return new Vector3(
-				m00 * v.x + m01 * v.y + m02 * v.z,
-				m10 * v.x + m11 * v.y + m12 * v.z,
-				m20 * v.x + m21 * v.y + m22 * v.z);
-		}
-
-		public Matrix4x4 transpose
-		{
-			get
-			{
-				Matrix4x4 r = new Matrix4x4();
-				for (int row = 0; row < 4; row++)
-				{
-					for (int col = 0; col < 4; col++) r[row, col] = this[col, row];
-				}
-				return r;
-			}
-		}
-
-		public static Matrix4x4 Transpose(Matrix4x4 m) { return m.transpose; }
-		public static Matrix4x4 Inverse(Matrix4x4 m) { return m.inverse; }
-
-		public float determinant
-		{
-			get
-			{
-				double[] a = ToArray();
-				double[] inv = Cofactors(a);
-				return (float)(a[0] * inv[0] + a[1] * inv[4] + a[2] * inv[8] + a[3] * inv[12]);
-			}
 		}
 
 		// Inverse by cofactors; a singular matrix gives the zero matrix like Unity.
@@ -236,16 +161,6 @@ namespace UnityEngine
 			return inv;
 		}
 
-		public static Matrix4x4 Scale(Vector3 v)
-		{
-			Matrix4x4 m = new Matrix4x4();
-			m.m00 = v.x;
-			m.m11 = v.y;
-			m.m22 = v.z;
-			m.m33 = 1f;
-			return m;
-		}
-
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
 		{
 			Vector3 r = q * new Vector3(s.x, 0f, 0f);
@@ -256,34 +171,6 @@ namespace UnityEngine
 			m.m10 = r.y; m.m11 = u.y; m.m12 = f.y; m.m13 = pos.y;
 			m.m20 = r.z; m.m21 = u.z; m.m22 = f.z; m.m23 = pos.z;
 			m.m33 = 1f;
-			return m;
-		}
-
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
-
-		// OpenGL-style projection like Unity's: camera looks down -z in view space, clip z in [-1, 1].
-		public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
-		{
-			float cot = 1f / (float)Math.Tan(fov * Mathf.Deg2Rad * 0.5f);
-			float depth = zNear - zFar;
-			Matrix4x4 m = new Matrix4x4();
-			m.m00 = cot / aspect;
-			m.m11 = cot;
-			m.m22 = (zFar + zNear) / depth;
-			m.m23 = 2f * zFar * zNear / depth;
-			m.m32 = -1f;
-			return m;
-		}
-
-		public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
-		{
-			Matrix4x4 m = identity;
-			m.m00 = 2f / (right - left);
-			m.m11 = 2f / (top - bottom);
-			m.m22 = -2f / (zFar - zNear);
-			m.m03 = -(right + left) / (right - left);
-			m.m13 = -(top + bottom) / (top - bottom);
-			m.m23 = -(zFar + zNear) / (zFar - zNear);
 			return m;
 		}
 

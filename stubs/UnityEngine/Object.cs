@@ -23,11 +23,6 @@ namespace UnityEngine
 			set { m_Name = value ?? ""; }
 		}
 
-		public int GetInstanceID()
-		{
-			return m_InstanceID;
-		}
-
 		public override string ToString()
 		{
 			return name + " (" + GetType().FullName + ")";
@@ -123,18 +118,6 @@ namespace UnityEngine
 			if (!IsAlive(obj))
 				return;
 			Engine.ScheduleDestroy(obj, t);
-		}
-
-		public static void DestroyImmediate(Object obj)
-		{
-			if (!IsAlive(obj))
-				return;
-			Engine.DestroyNow(obj);
-		}
-
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-		{
-			DestroyImmediate(obj);
 		}
 
 		public static void DontDestroyOnLoad(Object target)

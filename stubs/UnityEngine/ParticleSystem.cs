@@ -17,8 +17,6 @@ namespace UnityEngine
 		public bool enableEmission = true;
 		public float emissionRate = 10f;
 		public Color startColor = Color.white;
-		public float startSize = 1f;
-		public float startSpeed = 5f;
 		public float startLifetime = 5f;
 		public float duration = 5f;
 		public bool loop = true;
@@ -64,23 +62,6 @@ namespace UnityEngine
 			if (death > now && m_Alive.Count < maxParticles) m_Alive.Add(death);
 		}
 
-		public bool isPlaying { get { Sync(); return m_Playing && !m_Paused; } }
-		public bool isPaused { get { Sync(); return m_Paused; } }
-		public bool isStopped { get { Sync(); return !m_Playing && !m_Paused && m_Alive.Count == 0; } }
-		public int particleCount { get { Sync(); return m_Alive.Count; } }
-
-		public float time
-		{
-			get { Sync(); return m_PlayTime; }
-			set { Sync(); m_PlayTime = value; }
-		}
-
-		public bool IsAlive()
-		{
-			Sync();
-			return m_Playing || m_Alive.Count > 0;
-		}
-
 		public void Play()
 		{
 			Sync();
@@ -89,30 +70,10 @@ namespace UnityEngine
 			m_Paused = false;
 		}
 
-		// Emission stops; living particles live on.
-		public void Stop()
-		{
-			Sync();
-			m_Playing = false;
-			m_Paused = false;
-		}
-
 		public void Pause()
 		{
 			Sync();
 			m_Paused = true;
-		}
-
-		public void Clear()
-		{
-			Sync();
-			m_Alive.Clear();
-		}
-
-		public void Emit(int count)
-		{
-			Sync();
-			for (int i = 0; i < count; i++) AddParticle(Time.time + startLifetime, Time.time);
 		}
 	}
 }

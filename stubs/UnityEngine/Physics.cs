@@ -8,7 +8,6 @@ namespace UnityEngine
 	{
 		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = -1;
 
 		static readonly Vector3 DefaultGravity = new Vector3(0f, -9.81f, 0f);
 
@@ -106,93 +105,6 @@ namespace UnityEngine
 			List<RaycastHit> hits = AllHits(ray, maxDistance, layerMask);
 			hitInfo = hits.Count > 0 ? hits[0] : new RaycastHit();
 			return hits.Count > 0;
-		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-		{
-			return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers);
-		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
-		{
-			return Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers);
-		}
-
-		public static bool Raycast(Ray ray, float maxDistance, int layerMask)
-		{
-			RaycastHit hit;
-			return Raycast(ray, out hit, maxDistance, layerMask);
-		}
-
-		public static bool Raycast(Ray ray, float maxDistance)
-		{
-			return Raycast(ray, maxDistance, DefaultRaycastLayers);
-		}
-
-		public static bool Raycast(Ray ray)
-		{
-			return Raycast(ray, Mathf.Infinity, DefaultRaycastLayers);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
-		{
-			return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
-		{
-			return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, DefaultRaycastLayers);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo)
-		{
-			return Raycast(new Ray(origin, direction), out hitInfo, Mathf.Infinity, DefaultRaycastLayers);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
-		{
-			return Raycast(new Ray(origin, direction), maxDistance, layerMask);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance)
-		{
-			return Raycast(new Ray(origin, direction), maxDistance, DefaultRaycastLayers);
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction)
-		{
-			return Raycast(new Ray(origin, direction), Mathf.Infinity, DefaultRaycastLayers);
-		}
-
-		// Every hit along the ray, nearest first.
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
-		{
-			return AllHits(ray, maxDistance, layerMask).ToArray();
-		}
-
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance)
-		{
-			return RaycastAll(ray, maxDistance, DefaultRaycastLayers);
-		}
-
-		public static RaycastHit[] RaycastAll(Ray ray)
-		{
-			return RaycastAll(ray, Mathf.Infinity, DefaultRaycastLayers);
-		}
-
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
-		{
-			return RaycastAll(new Ray(origin, direction), maxDistance, layerMask);
-		}
-
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance)
-		{
-			return RaycastAll(new Ray(origin, direction), maxDistance, DefaultRaycastLayers);
-		}
-
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction)
-		{
-			return RaycastAll(new Ray(origin, direction), Mathf.Infinity, DefaultRaycastLayers);
 		}
 
 		// ---------------- host: the physics step ----------------

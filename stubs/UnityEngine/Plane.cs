@@ -18,50 +18,9 @@ namespace UnityEngine
 			m_Distance = d;
 		}
 
-		public Plane(Vector3 a, Vector3 b, Vector3 c)
-		{
-			m_Normal = Vector3.Normalize(Vector3.Cross(b - a, c - a));
-			m_Distance = -Vector3.Dot(m_Normal, a);
-		}
-
-		public Vector3 normal
-		{
-			get { return m_Normal; }
-			set { m_Normal = value; }
-		}
-
-		public float distance
-		{
-			get { return m_Distance; }
-			set { m_Distance = value; }
-		}
-
-		public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint)
-		{
-			m_Normal = inNormal.normalized;
-			m_Distance = -Vector3.Dot(inNormal, inPoint);
-		}
-
-		public void Set3Points(Vector3 a, Vector3 b, Vector3 c)
-		{
-			this = new Plane(a, b, c);
-		}
-
-		public float GetDistanceToPoint(Vector3 inPt)
-		{
-			return Vector3.Dot(m_Normal, inPt) + m_Distance;
-		}
-
 		public bool GetSide(Vector3 inPt)
 		{
 			return Vector3.Dot(m_Normal, inPt) + m_Distance > 0f;
-		}
-
-		public bool SameSide(Vector3 inPt0, Vector3 inPt1)
-		{
-			float d0 = GetDistanceToPoint(inPt0);
-			float d1 = GetDistanceToPoint(inPt1);
-			return (d0 > 0f && d1 > 0f) || (d0 <= 0f && d1 <= 0f);
 		}
 
 		// Distance along the ray to the plane; false when parallel or when the plane lies behind the ray

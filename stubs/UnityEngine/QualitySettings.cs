@@ -8,11 +8,6 @@ namespace UnityEngine
 		static readonly string[] s_Names = { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
 		static int s_Level;
 
-		public static string[] names
-		{
-			get { return (string[])s_Names.Clone(); }
-		}
-
 		public static int GetQualityLevel()
 		{
 			return s_Level;

@@ -20,11 +20,6 @@ namespace UnityEngine
 			set { Seed(value); }
 		}
 
-		public static void InitState(int seed)
-		{
-			Seed(seed);
-		}
-
 		static void Seed(int value)
 		{
 			s_Seed = value;
@@ -63,37 +58,6 @@ namespace UnityEngine
 			if (min == max) return min;
 			if (min < max) return min + (int)(Next() % (uint)(max - min));
 			return min - (int)(Next() % (uint)(min - max));
-		}
-
-		public static Vector3 insideUnitSphere
-		{
-			get
-			{
-				Vector3 dir = onUnitSphere;
-				float r = (float)Math.Pow(value, 1.0 / 3.0);
-				return dir * r;
-			}
-		}
-
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				float z = Range(-1f, 1f);
-				float angle = Range(0f, 2f * Mathf.PI);
-				float r = (float)Math.Sqrt(Math.Max(0f, 1f - z * z));
-				return new Vector3(r * (float)Math.Cos(angle), r * (float)Math.Sin(angle), z);
-			}
-		}
-
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				float angle = Range(0f, 2f * Mathf.PI);
-				float r = (float)Math.Sqrt(value);
-				return new Vector2(r * (float)Math.Cos(angle), r * (float)Math.Sin(angle));
-			}
 		}
 	}
 }

@@ -7,7 +7,6 @@ namespace UnityEngine
 		Material[] m_Materials;
 
 		public bool castShadows = true;
-		public bool receiveShadows = true;
 
 		public bool enabled
 		{
@@ -94,34 +93,6 @@ namespace UnityEngine
 			slots[0] = value;
 			m_Materials = slots;
 		}
-
-		// The world box of a unit cube under the transform.
-		public Bounds bounds
-		{
-			get
-			{
-				Bounds b = new Bounds(transform.position, Vector3.zero);
-				for (int i = 0; i < 8; i++)
-				{
-					Vector3 corner = new Vector3((i & 1) == 0 ? -0.5f : 0.5f, (i & 2) == 0 ? -0.5f : 0.5f, (i & 4) == 0 ? -0.5f : 0.5f);
-					b.Encapsulate(transform.TransformPoint(corner));
-				}
-				return b;
-			}
-		}
-
-		// Seen by the main camera: enabled, active, and its center in front of the camera inside the view.
-		public bool isVisible
-		{
-			get
-			{
-				if (!m_Enabled || !gameObject.activeInHierarchy) return false;
-				Camera cam = Camera.main;
-				if (cam == null) return false;
-				Vector3 v = cam.WorldToViewportPoint(bounds.center);
-				return v.z > 0f && v.x >= 0f && v.x <= 1f && v.y >= 0f && v.y <= 1f;
-			}
-		}
 	}
 
 	public class MeshRenderer : Renderer
@@ -135,8 +106,5 @@ namespace UnityEngine
 	public sealed class TrailRenderer : Renderer
 	{
 		public float time = 5f;
-		public float startWidth = 1f;
-		public float endWidth = 1f;
-		public bool autodestruct;
 	}
 }

@@ -35,11 +35,6 @@ namespace UnityEngine
 			get { return m_Text; }
 		}
 
-		public byte[] bytes
-		{
-			get { return m_Bytes; }
-		}
-
 		public override string ToString()
 		{
 			return m_Text;
@@ -58,11 +53,6 @@ namespace UnityEngine
 		public static Object Load(string path)
 		{
 			return Load(path, typeof(Object));
-		}
-
-		public static T Load<T>(string path) where T : Object
-		{
-			return Load(path, typeof(T)) as T;
 		}
 
 		public static Object Load(string path, Type systemTypeInstance)

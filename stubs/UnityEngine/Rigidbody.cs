@@ -25,18 +25,6 @@ namespace UnityEngine
 		Vector3 pendingAcceleration;
 		Vector3 pendingAngularAcceleration;
 
-		public Vector3 position
-		{
-			get { return transform.position; }
-			set { transform.position = value; }
-		}
-
-		public Quaternion rotation
-		{
-			get { return transform.rotation; }
-			set { transform.rotation = value; }
-		}
-
 		float SafeMass
 		{
 			get { return mass > 1e-7f ? mass : 1e-7f; }
@@ -45,16 +33,6 @@ namespace UnityEngine
 		public void AddForce(Vector3 force)
 		{
 			AddForce(force, ForceMode.Force);
-		}
-
-		public void AddForce(float x, float y, float z)
-		{
-			AddForce(new Vector3(x, y, z), ForceMode.Force);
-		}
-
-		public void AddForce(float x, float y, float z, ForceMode mode)
-		{
-			AddForce(new Vector3(x, y, z), mode);
 		}
 
 		public void AddForce(Vector3 force, ForceMode mode)
@@ -76,22 +54,6 @@ namespace UnityEngine
 					velocity += force;
 					break;
 			}
-		}
-
-		public void AddRelativeForce(Vector3 force, ForceMode mode)
-		{
-			AddForce(transform.rotation * force, mode);
-		}
-
-		public void AddRelativeForce(Vector3 force)
-		{
-			AddRelativeForce(force, ForceMode.Force);
-		}
-
-		// Torque acts on an inertia equal to the mass (a simple body), in radians per second.
-		public void AddTorque(Vector3 torque)
-		{
-			AddTorque(torque, ForceMode.Force);
 		}
 
 		public void AddTorque(float x, float y, float z)
@@ -124,16 +86,6 @@ namespace UnityEngine
 					break;
 			}
 			angularVelocity = Vector3.ClampMagnitude(angularVelocity, maxAngularVelocity);
-		}
-
-		public void MovePosition(Vector3 position)
-		{
-			transform.position = position;
-		}
-
-		public void MoveRotation(Quaternion rot)
-		{
-			transform.rotation = rot;
 		}
 
 		// One physics step of dt seconds: gravity and gathered forces change the velocity, drag slows it, the body moves.

@@ -27,15 +27,5 @@ namespace UnityEngine
 		{
 			return (T)CreateInstance(typeof(T));
 		}
-
-		public static ScriptableObject CreateInstance(string className)
-		{
-			foreach (System.Reflection.Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-				foreach (Type t in a.GetTypes())
-					if (t.Name == className && typeof(ScriptableObject).IsAssignableFrom(t))
-						return CreateInstance(t);
-			Debug.LogError("Instance of " + className + " couldn't be created because there is no script with that name.");
-			return null;
-		}
 	}
 }

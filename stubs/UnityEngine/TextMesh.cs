@@ -3,8 +3,6 @@ namespace UnityEngine
 {
 	public sealed class Font : Object
 	{
-		public Material material;
-
 		public Font()
 		{
 		}
@@ -18,9 +16,6 @@ namespace UnityEngine
 	public sealed class TextMesh : Component
 	{
 		public string text = "";
-		public Font font;
-		public int fontSize;
 		public float characterSize = 1f;
-		public Color color = Color.white;
 	}
 }

@@ -26,26 +26,6 @@ namespace UnityEngine
 			get { return s_InFixedStep ? s_FixedDeltaTime : s_DeltaTime; }
 		}
 
-		public static float smoothDeltaTime
-		{
-			get { return deltaTime; }
-		}
-
-		public static float unscaledTime
-		{
-			get { return (float)s_UnscaledTime; }
-		}
-
-		public static float unscaledDeltaTime
-		{
-			get { return s_UnscaledDeltaTime; }
-		}
-
-		public static float fixedTime
-		{
-			get { return (float)s_FixedTime; }
-		}
-
 		public static float fixedDeltaTime
 		{
 			get { return s_FixedDeltaTime; }

@@ -37,12 +37,6 @@ namespace UnityEngine
 			set { m_LocalScale = value; }
 		}
 
-		public Vector3 localEulerAngles
-		{
-			get { return m_LocalRotation.eulerAngles; }
-			set { m_LocalRotation = Quaternion.Euler(value); }
-		}
-
 		// ---- world values ----
 
 		public Vector3 position
@@ -55,12 +49,6 @@ namespace UnityEngine
 		{
 			get { return (object)m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
 			set { m_LocalRotation = (object)m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
-		}
-
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
 		}
 
 		public Vector3 lossyScale
@@ -92,41 +80,11 @@ namespace UnityEngine
 			return (object)m_Parent == null ? p : m_Parent.TransformPoint(p);
 		}
 
-		public Vector3 TransformPoint(float x, float y, float z)
-		{
-			return TransformPoint(new Vector3(x, y, z));
-		}
-
 		public Vector3 InverseTransformPoint(Vector3 position)
 		{
 			Vector3 p = (object)m_Parent == null ? position : m_Parent.InverseTransformPoint(position);
 			p = Quaternion.Inverse(m_LocalRotation) * (p - m_LocalPosition);
 			return new Vector3(SafeDivide(p.x, m_LocalScale.x), SafeDivide(p.y, m_LocalScale.y), SafeDivide(p.z, m_LocalScale.z));
-		}
-
-		public Vector3 InverseTransformPoint(float x, float y, float z)
-		{
-			return InverseTransformPoint(new Vector3(x, y, z));
-		}
-
-		public Vector3 TransformDirection(Vector3 direction)
-		{
-			return rotation * direction;
-		}
-
-		public Vector3 TransformDirection(float x, float y, float z)
-		{
-			return TransformDirection(new Vector3(x, y, z));
-		}
-
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
-		}
-
-		public Vector3 InverseTransformDirection(float x, float y, float z)
-		{
-			return InverseTransformDirection(new Vector3(x, y, z));
 		}
 
 		static float SafeDivide(float v, float s)
@@ -140,11 +98,6 @@ namespace UnityEngine
 		{
 			get { return m_Parent; }
 			set { SetParent(value, true); }
-		}
-
-		public void SetParent(Transform parent)
-		{
-			SetParent(parent, true);
 		}
 
 		public void SetParent(Transform parent, bool worldPositionStays)
@@ -197,11 +150,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int childCount
-		{
-			get { return m_Children.Count; }
-		}
-
 		public int GetChildCount()
 		{
 			return m_Children.Count;
@@ -239,25 +187,6 @@ namespace UnityEngine
 			return current;
 		}
 
-		public Transform FindChild(string name)
-		{
-			return Find(name);
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform child in m_Children.ToArray())
-				child.SetParent(null, true);
-		}
-
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; (object)t != null; t = t.m_Parent)
-				if ((object)t == (object)parent)
-					return true;
-			return false;
-		}
-
 		public IEnumerator GetEnumerator()
 		{
 			for (int i = 0; i < m_Children.Count; i++)
@@ -265,29 +194,6 @@ namespace UnityEngine
 		}
 
 		// ---- movement ----
-
-		public void Translate(Vector3 translation)
-		{
-			Translate(translation, Space.Self);
-		}
-
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			if (relativeTo == Space.World)
-				position = position + translation;
-			else
-				position = position + TransformDirection(translation);
-		}
-
-		public void Translate(float x, float y, float z)
-		{
-			Translate(new Vector3(x, y, z), Space.Self);
-		}
-
-		public void Translate(float x, float y, float z, Space relativeTo)
-		{
-			Translate(new Vector3(x, y, z), relativeTo);
-		}
 
 		public void Rotate(Vector3 eulerAngles)
 		{
@@ -313,27 +219,6 @@ namespace UnityEngine
 			Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
 		}
 
-		public void Rotate(Vector3 axis, float angle)
-		{
-			Rotate(axis, angle, Space.Self);
-		}
-
-		public void Rotate(Vector3 axis, float angle, Space relativeTo)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			if (relativeTo == Space.Self)
-				m_LocalRotation = m_LocalRotation * q;
-			else
-				rotation = q * rotation;
-		}
-
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
-
 		// Unity 4 (obsolete): turns about a world-space axis through the own position, angle in radians.
 		public void RotateAround(Vector3 axis, float angle)
 		{
@@ -349,11 +234,6 @@ namespace UnityEngine
 		public void LookAt(Transform target)
 		{
 			LookAt(target.position, Vector3.up);
-		}
-
-		public void LookAt(Transform target, Vector3 worldUp)
-		{
-			LookAt(target.position, worldUp);
 		}
 
 		public void LookAt(Vector3 worldPosition)

@@ -4,7 +4,5 @@ using UnityEngine;
 
 public class iTweenPath : MonoBehaviour
 {
-	public string pathName = "";
-	public Color pathColor = Color.cyan;
 	public List<Vector3> nodes = new List<Vector3>() { Vector3.zero, Vector3.zero };
 }
