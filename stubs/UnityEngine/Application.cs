@@ -78,14 +78,13 @@ namespace UnityEngine
 			return op;
 		}
 
-		// Sends OnApplicationQuit, saves PlayerPrefs and tells the host to stop.
+		// Sends OnApplicationQuit and tells the host to stop.
 		public static void Quit()
 		{
 			if (Host.QuitRequested)
 				return;
 			Host.QuitRequested = true;
 			Engine.SendToAll("OnApplicationQuit");
-			PlayerPrefs.Save();
 		}
 
 		public static void OpenURL(string url)

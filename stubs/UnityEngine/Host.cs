@@ -173,7 +173,6 @@ namespace UnityEngine
 			Time.ResetAll();
 			Application.ResetAll();
 			QualitySettings.ResetAll();
-			PlayerPrefs.ResetCache();
 			s_FixedAccumulator = 0;
 			FrameTime = 1f / 30f;
 			QuitRequested = false;

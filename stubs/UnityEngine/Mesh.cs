@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (not Unity's code): Mesh (vertex data and bounds; nothing is uploaded or drawn) and MeshFilter.
+// Stand-in for the Unity engine (not Unity's code): Mesh (its bounds; nothing is uploaded or drawn) and MeshFilter.
 using System;
 
 namespace UnityEngine
