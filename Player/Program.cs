@@ -56,6 +56,8 @@ public static class Driver
 						output.WriteLine(drawn);
 					foreach(string text in Scenes.VisibleTexts())
 						output.WriteLine(text);
+					foreach(string thing in Scenes.VisibleObjects())
+						output.WriteLine(thing);
 					output.WriteLine("resolution " + Screen.width + "x" + Screen.height + (Screen.fullScreen ? " fullscreen" : " windowed"));
 					output.WriteLine("scene " + Application.loadedLevelName);
 					break;

@@ -80,9 +80,36 @@ public static partial class Scenes
 		foreach(TextMesh text in UnityEngine.Object.FindObjectsOfType<TextMesh>())
 		{
 			Vector3 screen = camera.WorldToScreenPoint(text.transform.position);
-			if(screen.z > 0 && screen.x >= 0 && screen.x <= Screen.width && screen.y >= 0 && screen.y <= Screen.height && !string.IsNullOrEmpty(text.text))
-				yield return "text3d " + Mathf.RoundToInt(screen.x) + "," + Mathf.RoundToInt(Screen.height - screen.y) + " " + text.text.Replace("\n", " / ");
+			if(InView(screen) && !string.IsNullOrEmpty(text.text))
+				yield return "text3d " + GuiPoint(screen) + " " + text.text.Replace("\n", " / ");
 		}
+	}
+
+	// the objects in front of the main camera that a click reaches (an enabled collider on an active object, on a
+	// layer the camera's mouse ray takes), at the GUI pixel of the collider's centre
+	public static IEnumerable<string> VisibleObjects()
+	{
+		Camera camera = Camera.main;
+		if(camera == null)
+			yield break;
+		foreach(Collider collider in UnityEngine.Object.FindObjectsOfType<Collider>())
+		{
+			if(!collider.enabled || !collider.gameObject.activeInHierarchy || (camera.cullingMask & Physics.DefaultRaycastLayers & (1 << collider.gameObject.layer)) == 0)
+				continue;
+			Vector3 screen = camera.WorldToScreenPoint(collider.bounds.center);
+			if(InView(screen))
+				yield return "object " + GuiPoint(screen) + " " + collider.name;
+		}
+	}
+
+	private static bool InView(Vector3 screen)
+	{
+		return screen.z > 0 && screen.x >= 0 && screen.x <= Screen.width && screen.y >= 0 && screen.y <= Screen.height;
+	}
+
+	private static string GuiPoint(Vector3 screen)
+	{
+		return Mathf.RoundToInt(screen.x) + "," + Mathf.RoundToInt(Screen.height - screen.y);
 	}
 
 	private static void BuildBoot()

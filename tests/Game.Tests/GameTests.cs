@@ -64,6 +64,20 @@ public class GameTests
 	}
 
 	[Fact]
+	public void ScreenShowsThePeopleInViewAndAClickThereTalksToThem()
+	{
+		StoryChapter010Preface preface = null;
+		string[] screen = new Start().Here(ToFarm(story: true), AfterOpening, "screen",
+			Start.Look(() => preface = (StoryChapter010Preface)Control.GetStoryteller().CurrentChapter), Start.On("object", "Mentor"), "frames 300");
+
+		// only what stands in front of the camera: the mentor and the pump, not the zombies' spawn points far off
+		Assert.NotNull(Start.Find(screen, "object", "Mentor"));
+		Assert.NotNull(Start.Find(screen, "object", "Wasserpumpe"));
+		Assert.Null(Start.Find(screen, "object", "Tent 4"));
+		Assert.True(preface.IsDialogFinished(preface.MentorWelcomeNeighbour));
+	}
+
+	[Fact]
 	public void ClickOnTheGroundWalksAroundBlockedCellsOrSaysThereIsNoPath()
 	{
 		List<Vector3> walked = new List<Vector3>();

@@ -131,7 +131,7 @@ public class Start
 	// a click on what the last frame drew
 	public static Func<string> On(string kind, string text)
 	{
-		return () => Click(GUI.HostDrawnLines().ToArray(), kind, text);
+		return () => Click(GUI.HostDrawnLines().Concat(Scenes.VisibleObjects()).ToArray(), kind, text);
 	}
 
 	// looks at the game at this point of the run
@@ -147,12 +147,12 @@ public class Start
 		return screen.LastOrDefault(l => l.StartsWith(kind + " ") && l.EndsWith(" " + text));
 	}
 
-	// "click X Y" at the centre of the element last printed with that kind and text
+	// "click X Y" at the centre of the element last printed with that kind and text (an object's line gives its centre)
 	public static string Click(string[] screen, string kind, string text)
 	{
 		string line = Find(screen, kind, text);
 		Assert.True(line != null, kind + " '" + text + "' is not on the screen:\n" + string.Join("\n", screen));
 		int[] rect = line.Split(' ')[1].Split(',').Select(int.Parse).ToArray();
-		return "click " + (rect[0] + rect[2] / 2) + " " + (rect[1] + rect[3] / 2);
+		return rect.Length == 2 ? "click " + rect[0] + " " + rect[1] : "click " + (rect[0] + rect[2] / 2) + " " + (rect[1] + rect[3] / 2);
 	}
 }
