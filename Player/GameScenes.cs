@@ -41,6 +41,13 @@ public static partial class Scenes
 			PlantType type = plant;
 			Host.RegisterResource("Plants/" + type, () => MakePlant(type));
 		}
+		RegisterFarmingPrefabs();
+		RegisterStoragePrefabs();
+		RegisterAnimalPrefabs();
+		RegisterKitchenPrefabs();
+		RegisterTradingPrefabs();
+		RegisterStoryPrefabs();
+		RegisterZombiePrefabs();
 		// item type | name key | minimum value | maximum value | value step | prefab | flags
 		foreach(string[] entry in DataLines("Data/Items"))
 		{
@@ -95,7 +102,30 @@ public static partial class Scenes
 		MakeFarm();
 		MakeBuildings();
 		MakeDecoration();
+		// what the jobs of each part of the game click, each part in a file of its own
+		MakeFarming();
+		MakeStorages();
+		MakeAnimals();
+		MakeKitchen();
+		MakeTrading();
+		MakeStoryPlaces();
+		MakeZombies();
 	}
+
+	static partial void MakeFarming();
+	static partial void MakeStorages();
+	static partial void MakeAnimals();
+	static partial void MakeKitchen();
+	static partial void MakeTrading();
+	static partial void MakeStoryPlaces();
+	static partial void MakeZombies();
+	static partial void RegisterFarmingPrefabs();
+	static partial void RegisterStoragePrefabs();
+	static partial void RegisterAnimalPrefabs();
+	static partial void RegisterKitchenPrefabs();
+	static partial void RegisterTradingPrefabs();
+	static partial void RegisterStoryPrefabs();
+	static partial void RegisterZombiePrefabs();
 
 	private static void MakeManagers(Camera main)
 	{
@@ -620,15 +650,5 @@ public static partial class Scenes
 		if(Item.IsCollectable(type))
 			item.AddComponent<Collectable>().Amount = 1;
 		return item;
-	}
-
-	private static void BuildCookingGame()
-	{
-		MakeCamera("Main Camera", new Vector3(0, 0, -10), Vector3.zero);
-	}
-
-	private static void BuildWoods()
-	{
-		MakeCamera("Camera Main", new Vector3(0, 10, -10), Vector3.zero);
 	}
 }

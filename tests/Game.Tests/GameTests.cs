@@ -9,7 +9,7 @@ using Xunit;
 public class GameTests
 {
 	// a click on the ground of a farm cell, where the current camera shows it
-	private static Func<string> ClickCell(int x, int z, string command = "click")
+	internal static Func<string> ClickCell(int x, int z, string command = "click")
 	{
 		return () =>
 		{
@@ -19,13 +19,13 @@ public class GameTests
 	}
 
 	// ticks the checkbox unless it is ticked already (the choices of the last game stay)
-	private static Func<string> Choose(string text)
+	internal static Func<string> Choose(string text)
 	{
 		return () => Start.Find(GUI.HostDrawnLines().ToArray(), "toggle", "[x] " + text) != null ? "frames 1" : Start.Click(GUI.HostDrawnLines().ToArray(), "toggle", "[ ] " + text);
 	}
 
 	// main menu → character designer (a named woman) → difficulty menu → the farm
-	private static IEnumerable<Func<string>> ToFarm(bool story, bool peaceful = true)
+	internal static IEnumerable<Func<string>> ToFarm(bool story, bool peaceful = true)
 	{
 		List<Func<string>> lines = new List<Func<string>> { () => "frames 90", Start.On("button", story ? "Story" : "Endless game"), () => "frames 30" };
 		if(!story)
@@ -39,7 +39,7 @@ public class GameTests
 	}
 
 	// the prologue's opening: the camera flies in, the mentor speaks three times
-	private static readonly string[] AfterOpening = { "frames 150", "key Space", "frames 10", "key Space", "frames 10", "key Space", "frames 10" };
+	internal static readonly string[] AfterOpening = { "frames 150", "key Space", "frames 10", "key Space", "frames 10", "key Space", "frames 10" };
 
 	[Fact]
 	public void NewStoryGameReachesTheFarm()
