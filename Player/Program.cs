@@ -43,6 +43,11 @@ public static class Driver
 					MoveTo(rest);
 					Host.Frame();
 					break;
+				case "press":
+				case "release":
+					Input.HostButton(0, words[0] == "press");
+					Host.Frame();
+					break;
 				case "key":
 					Input.HostKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true));
 					Host.Frame();

@@ -35,6 +35,7 @@ public static partial class Scenes
 		}
 		Host.RegisterResource("Prefabs/LevelLoader", () => new GameObject("LevelLoader").AddComponent<LevelLoader>().gameObject);
 		RegisterGamePrefabs();
+		RegisterCookingGamePrefabs();
 	}
 
 	public static Texture2D Blank(string name, int width, int height)
