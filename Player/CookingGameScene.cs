@@ -55,8 +55,9 @@ public static partial class Scenes
 		border.GetComponent<BoxCollider>().size = new Vector3(40, 1, 10);
 	}
 
-	// one level a dish of the dish table whose ingredients all fly in the game: each ingredient in turn, from the
-	// left and the right, and one fruit that is not in the recipe; two slices of each ingredient fill the pot
+	// one level a dish of the dish table: its ingredients that fly in the game in turn, from the left and the right, and
+	// one fruit that is not in the recipe; two slices of each ingredient fill the pot (a dish with an ingredient that
+	// does not fly cannot be finished: its Skip button gives the one-star time)
 	private static List<CookingGameLevel> CookingGameLevels()
 	{
 		List<CookingGameLevel> levels = new List<CookingGameLevel>();
@@ -67,18 +68,9 @@ public static partial class Scenes
 			CookingGameLevel level = new CookingGameLevel { Dish = (ItemType)Enum.Parse(typeof(ItemType), entry[1]), NumberOfFruitsPerType = 2 };
 			List<CookingGame.FruitType> fruits = new List<CookingGame.FruitType>();
 			foreach(string ingredient in entry[2].Split(','))
-			{
-				CookingGame.FruitType fruit;
-				if(!FruitOf((ItemType)Enum.Parse(typeof(ItemType), ingredient), out fruit))
-				{
-					fruits = null;
-					break;
-				}
-				if(!fruits.Contains(fruit))
-					fruits.Add(fruit);
-			}
-			if(fruits == null)
-				continue;
+				foreach(CookingGame.FruitType fruit in Enum.GetValues(typeof(CookingGame.FruitType)))
+					if((ItemType)Enum.Parse(typeof(ItemType), fruit.ToString(), true) == (ItemType)Enum.Parse(typeof(ItemType), ingredient) && !fruits.Contains(fruit))
+						fruits.Add(fruit);
 			foreach(CookingGame.FruitType fruit in Enum.GetValues(typeof(CookingGame.FruitType)))
 			{
 				if(!fruits.Contains(fruit))
@@ -93,21 +85,6 @@ public static partial class Scenes
 			levels.Add(level);
 		}
 		return levels;
-	}
-
-	// the fruit of the game that is the item (the names of CookingGame.FruitType are those of the items)
-	private static bool FruitOf(ItemType item, out CookingGame.FruitType fruit)
-	{
-		foreach(CookingGame.FruitType type in Enum.GetValues(typeof(CookingGame.FruitType)))
-		{
-			if((ItemType)Enum.Parse(typeof(ItemType), type.ToString(), true) == item)
-			{
-				fruit = type;
-				return true;
-			}
-		}
-		fruit = CookingGame.FruitType.Wheat;
-		return false;
 	}
 
 	static partial void RegisterCookingGamePrefabs();
