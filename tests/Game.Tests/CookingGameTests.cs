@@ -26,16 +26,18 @@ public class CookingGameTests
 		List<float> cookingTimes = new List<float>();
 		Func<string> cookingTime = Start.Look(() => cookingTimes.Add(Control.GetDishManager().GetDish(ItemType.Pasta).CookingTime));
 		List<string[]> screens = new List<string[]>();
+		int splatters = 0;
 		Func<string> screen = () => { screens.Add(GUI.HostDrawnLines().Concat(Scenes.VisibleObjects()).Append("scene " + Application.loadedLevelName).ToArray()); return "#"; };
 		// the spaghetti are offered to who has corn (Dish.IsAvailableToPlayer): the merchant's corn, put in the inventory here
 		new Start().Here(GameTests.ToFarm(story: false), Start.Look(() => Control.GetPlayer().GetInventory().PutItem(ItemType.Corn, 1, false)),
 			Start.On("object", "Oven"), "frames 200", cookingTime, Start.On("button", "Learn"), "frames 145",
-			Cut("Wheat"), "frames 45", Cut("Tomato"), "frames 20", screen, Start.On("button", "Back to the farm"), "frames 60", cookingTime,
-			screen, Start.On("button", "Practice"), "frames 60", "key Escape", Start.On("button", "Restart"), "frames 30", screen,
+			Cut("Wheat"), "frames 45", Cut("Tomato"), "frames 20", screen, Start.Look(() => splatters = UnityEngine.Object.FindObjectsOfType<CookingGameSplatter>().Length),
+			Start.On("button", "Back to the farm"), "frames 60", cookingTime, screen, Start.On("button", "Practice"), "frames 60", "key Escape", Start.On("button", "Restart"), "frames 30", screen,
 			"key Escape", Start.On("button", "Stop cooking"), "frames 60", cookingTime, screen);
 
 		// both halves of each fruit fell into the pot in 3.4 seconds: three stars, and the oven cooks the dish in its three-star time
 		Assert.NotNull(Start.Find(screens[0], "label", "Perfect! Three stars."));
+		Assert.True(splatters > 0);
 		Assert.Equal(new[] { -1f, 30f, 30f }, cookingTimes);
 		// back on the farm, the player stands at the oven's menu again (the saved CookMenuTask) with the dish's time
 		Assert.Contains("scene Game", screens[1]);
