@@ -33,12 +33,13 @@ public class CookingGameTests
 			Start.On("object", "Oven"), "frames 200", cookingTime, Start.On("button", "Learn"), "frames 145",
 			Cut("Wheat"), "frames 45", Cut("Tomato"), "frames 20", screen, Start.Look(() => splatters = UnityEngine.Object.FindObjectsOfType<CookingGameSplatter>().Length),
 			Start.On("button", "Back to the farm"), "frames 60", cookingTime, screen, Start.On("button", "Practice"), "frames 60", "key Escape", Start.On("button", "Restart"), "frames 30", screen,
-			"key Escape", Start.On("button", "Stop cooking"), "frames 60", cookingTime, screen);
+			Start.On("button", "Skip"), "frames 60", cookingTime, Start.On("button", "Practice"), "frames 30", "key Escape", Start.On("button", "Stop cooking"), "frames 60", cookingTime, screen);
 
-		// both halves of each fruit fell into the pot in 3.4 seconds: three stars, and the oven cooks the dish in its three-star time
+		// both halves of each fruit fell into the pot in 3.4 seconds: three stars
 		Assert.NotNull(Start.Find(screens[0], "label", "Perfect! Three stars."));
 		Assert.True(splatters > 0);
-		Assert.Equal(new[] { -1f, 30f, 30f }, cookingTimes);
+		// learned in three-star time; a later Skip earns the one-star time (60 s), which does not take the better one away
+		Assert.Equal(new[] { -1f, 30f, 30f, 30f }, cookingTimes);
 		// back on the farm, the player stands at the oven's menu again (the saved CookMenuTask) with the dish's time
 		Assert.Contains("scene Game", screens[1]);
 		Assert.NotNull(Start.Find(screens[1], "label", "30s"));
