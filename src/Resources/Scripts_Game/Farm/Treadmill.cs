@@ -22,6 +22,7 @@ public class Treadmill : MonoBehaviour {
 			TreadingZombie.LookForTargets = false;
 			TreadingZombie.Health = TreadingZombie.GetMaxHealth(); // zombie is still alive
 			TreadingZombie.IsFightable = false; 
+			if(Control.GetPlayer().GetInventory().GetAmount(ItemType.Electricity) == 0) Control.GetPlayer().GetInventory().PutItem(ItemType.Electricity); // the treading zombie makes electricity for the juicers
 		}
 		
 		
