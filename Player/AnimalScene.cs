@@ -1,6 +1,7 @@
 // The animals' part of the farm: the feeding places of the trough and the treadmill ("Laufband") the zombie is lured onto.
 // The cow and chicken prefabs are registered with the farm's (GameScenes.cs); the trough itself is made in MakeFarm.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 public static partial class Scenes
@@ -48,5 +49,18 @@ public static partial class Scenes
 			built.EnableScriptsOnUpgrade = new MonoBehaviour[0];
 			built.DisableScriptsOnUpgrade = new MonoBehaviour[0];
 		}
+		// the professor's hair (the Trading part's professor): its model, which he colours himself, is named after its file
+		List<CharacterAttachmentData> attachments = Control.GetCharacterManager().AttachmentDatabase.Data;
+		attachments.Find(data => data.Filename.EndsWith("\\Haare_Male_06.prefab")).Prefab = Prefab("Characters/Attachments/Haare_Male_06");
+	}
+
+	static partial void RegisterAnimalPrefabs()
+	{
+		Host.RegisterResource("Characters/Attachments/Haare_Male_06", () =>
+		{
+			GameObject hair = Make("Hair");
+			Make("Haare_Male_06", typeof(MeshFilter), typeof(MeshRenderer)).transform.parent = hair.transform;
+			return hair;
+		});
 	}
 }

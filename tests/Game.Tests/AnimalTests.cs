@@ -34,4 +34,93 @@ public class AnimalTests
 		Assert.Equal(ItemType.Milk, hand[11]);
 		Assert.Equal(5, Control.GetPlayer().ObjectInHand.GetComponent<Collectable>().Amount);
 	}
+
+	// fast forward; the mouse moves now and then, or the game would pause itself
+	private static object[] Minutes(int looks, Func<string> look)
+	{
+		return new object[] { Start.On("texture", "Forward"), Enumerable.Repeat(new object[] { "move 100 100", look, "move 100 101", look }, looks / 2) };
+	}
+
+	// a cow as the cow trough's deed brings her (BaseFFYLChapter.OnTradeFinished) grazes the gras beside her, and when she is
+	// hungry eats the gras the player stored in the trough; her overlay shows her milk
+	[Fact]
+	public void TheCowGrazesAndEatsTheStoredGrasAtTheTrough()
+	{
+		Cow cow = null;
+		List<Tuple<string, float, int>> seen = new List<Tuple<string, float, int>>();
+		List<bool> overlay = new List<bool>();
+		Func<string> farm = () =>
+		{
+			cow = Control.GetCharacterManager().CreateCow(new Vector3(33, 0, 33)).GetComponent<Cow>();
+			// gras grown beside her as the prologue sows it, and one gras in the player's store
+			Control.GetTerrain().CreateSoil(new Vector3(35, 0, 36), PlantType.Gras, 1f, 1f);
+			Control.GetPlayer().GetInventory().PutItem(ItemType.Gras, 1);
+			return "frames 1";
+		};
+		Func<string> look = () =>
+		{
+			BaseTask task = cow.GetTaskQueue().GetCurrentTask();
+			seen.Add(Tuple.Create(task == null ? "" : task.GetType().Name, cow.GetMilkLevel(), Control.GetPlayer().GetInventory().GetAmount(ItemType.Gras)));
+			overlay.Add(Start.Find(GUI.HostDrawnLines().ToArray(), "texture", "MilkBackground") != null && Start.Find(GUI.HostDrawnLines().ToArray(), "texture", "MilkOverlay") != null);
+			return "frames 50";
+		};
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", farm, Minutes(30, look));
+
+		int grazing = seen.FindIndex(look => look.Item1 == "EatGrasTask"), fed = seen.FindIndex(look => look.Item1 == "EatAtThroughTask");
+		Assert.True(grazing >= 0 && fed > grazing, string.Join(", ", seen));
+		// the gras gave a quarter of her milk (a little of it is gone again), the trough's gras half of it, and the store is empty
+		Assert.InRange(seen[seen.FindIndex(grazing, look => look.Item1 != "EatGrasTask")].Item2, 0.24f, 0.25f);
+		Assert.Equal(1, seen[fed - 1].Item3);
+		int done = seen.FindIndex(fed, look => look.Item1 != "EatAtThroughTask");
+		Assert.InRange(seen[done].Item2 - seen[fed - 1].Item2, 0.45f, 0.5f);
+		Assert.Equal(0, seen[done].Item3);
+		Assert.Contains(overlay, drawn => drawn);
+	}
+
+	// a chicken as the chicken coop's deed brings her strolls about her place on the farm and lays an egg now and then
+	[Fact]
+	public void ChickensWanderAboutTheFarmAndLayEggs()
+	{
+		Chicken chicken = null;
+		HashSet<Vector3> at = new HashSet<Vector3>();
+		Func<string> farm = () => { chicken = Control.GetCharacterManager().CreateChicken(new Vector3(45, 0, 36)).GetComponent<Chicken>(); return "frames 1"; };
+		Func<string> look = () => { at.Add(chicken.transform.position); return "frames 50"; };
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", farm, Minutes(20, look));
+
+		Assert.True(at.Count >= 5, string.Join(" ", at));
+		Assert.All(at, position => Assert.True(Mathf.Abs(position.x - 45) <= 5 && Mathf.Abs(position.z - 36) <= 5, position.ToString()));
+		HandHeldObject egg = ((HandHeldObject[])UnityEngine.Object.FindObjectsOfType(typeof(HandHeldObject))).Single(item => item.ItemType == ItemType.Egg);
+		Assert.True(Vector3.Distance(egg.transform.position, new Vector3(45, 0, 36)) < 8);
+	}
+
+	// the treadmill the craftsman built beside the professor: its corn lures a zombie coming for the player onto it, where
+	// the zombie runs and makes the electricity the juicers need
+	[Fact]
+	public void TheTreadmillsCornLuresAZombieWhoseRunningMakesElectricity()
+	{
+		Treadmill treadmill = null;
+		Zombie zombie = null;
+		Func<string> story = () =>
+		{
+			// what the chapters and the craftsman do: the professor comes, the treadmill is built, a zombie comes out of the woods
+			Control.GetStoryteller().SpawnProfessor("WoodNorthEast");
+			treadmill = GameObject.FindGameObjectWithTag("Laufband").GetComponent<Treadmill>();
+			treadmill.GetComponent<Upgrade>().OnUpgrade();
+			zombie = Control.GetStoryteller().SpawnZombie("WoodEast2", 1, 1).GetComponent<Zombie>();
+			return "frames 1";
+		};
+		int electricityBefore = -1;
+		Func<string> look = () => { if(electricityBefore < 0) electricityBefore = Control.GetPlayer().GetInventory().GetAmount(ItemType.Electricity); return "frames 50"; };
+		// the player drags the camera to the treadmill and walks there
+		Func<string> middleDown = () => { Input.HostButton(2, true); return "move 960 540"; };
+		Func<string> middleUp = () => { Input.HostButton(2, false); return "frames 1"; };
+		object[] drag = { middleDown, "move 560 540", "move 160 540", middleUp, "frames 1" };
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", story, drag, drag, drag, drag, GameTests.ClickCell(60, 18), Minutes(12, look));
+
+		Assert.Equal(0, electricityBefore);
+		Assert.Same(zombie, treadmill.GetTreadingZombie());
+		Assert.Equal(new Vector3(63, 0.6f, 13), zombie.transform.position);
+		Assert.Equal(1, Control.GetPlayer().GetInventory().GetAmount(ItemType.Electricity));
+		Assert.False(GameObject.Find("Mais_Fruit_UV").GetComponent<Collider>().enabled);
+	}
 }
