@@ -77,6 +77,47 @@ public class AnimalTests
 		Assert.Contains(overlay, drawn => drawn);
 	}
 
+	// the player takes the trough's gras away while the hungry cow is on her way: she finds it empty, shows a cross, gets no milk,
+	// and stays away from the empty trough
+	[Fact]
+	public void AHungryCowFindingTheTroughEmptyShowsACrossAndStaysAway()
+	{
+		Cow cow = null;
+		float milkWhenTaken = -1;
+		bool cross = false;
+		int tripsAfterwards = 0;
+		Func<string> farm = () =>
+		{
+			cow = Control.GetCharacterManager().CreateCow(new Vector3(33, 0, 33)).GetComponent<Cow>();
+			Control.GetPlayer().GetInventory().PutItem(ItemType.Gras, 1);
+			return "frames 1";
+		};
+		Func<string> look = () =>
+		{
+			bool eating = cow.GetTaskQueue().GetCurrentTask() is EatAtThroughTask;
+			if(milkWhenTaken < 0 && eating)
+			{
+				// what taking it out of the trough's storage does
+				Control.GetPlayer().GetInventory().TakeItem(ItemType.Gras, 1);
+				milkWhenTaken = cow.GetMilkLevel();
+			}
+			else if(milkWhenTaken >= 0)
+			{
+				cross |= Start.Find(GUI.HostDrawnLines().ToArray(), "texture", "CrossImage") != null;
+				if(cross && eating)
+					tripsAfterwards++;
+			}
+			return "frames 10";
+		};
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", farm, Minutes(180, look));
+
+		Assert.True(milkWhenTaken >= 0);
+		Assert.True(cross);
+		Assert.Equal(0, tripsAfterwards);
+		Assert.True(cow.GetMilkLevel() <= milkWhenTaken);
+		Assert.True(GameObject.Find("Feeding Trough Preface").GetComponent<FeedingTrough>().IsPositionAvailable());
+	}
+
 	// a chicken as the chicken coop's deed brings her strolls about her place on the farm and lays an egg now and then
 	[Fact]
 	public void ChickensWanderAboutTheFarmAndLayEggs()
