@@ -1,6 +1,5 @@
 // The animals' part of the farm: the feeding places of the trough and the treadmill ("Laufband") the zombie is lured onto.
 // The cow and chicken prefabs are registered with the farm's (GameScenes.cs); the trough itself is made in MakeFarm.
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -31,27 +30,26 @@ public static partial class Scenes
 		lure.transform.parent = corn.transform;
 		lure.transform.position = new Vector3(62, 1, 13);
 		lure.GetComponent<SphereCollider>().isTrigger = true;
-		Upgrade upgrade = treadmill.AddComponent<Upgrade>();
-		upgrade.ShowObjectsOnUpgrade = new[] { treadmill };
+		MakeShownOnUpgrade(treadmill);
+
+		// the professor's bench (the Trading part builds it; Professor looks it up by its tag): the least it needs here
+		GameObject bench = Solid("Labortisch", new Vector3(65, 0, 17), new Vector3(2, 1, 1));
+		bench.tag = "Labortisch";
+		MakeShownOnUpgrade(bench);
+		// the professor's hair (the Trading part's professor): its model, which he colours himself, is named after its file
+		List<CharacterAttachmentData> attachments = Control.GetCharacterManager().AttachmentDatabase.Data;
+		attachments.Find(data => data.Filename.EndsWith("\\Haare_Male_06.prefab")).Prefab = Prefab("Characters/Attachments/Haare_Male_06");
+	}
+
+	// an Upgrade that shows the object (its art and colliders) once it is built
+	private static void MakeShownOnUpgrade(GameObject go)
+	{
+		Upgrade upgrade = go.AddComponent<Upgrade>();
+		upgrade.ShowObjectsOnUpgrade = new[] { go };
 		upgrade.HideObjectsOnUpgrade = new GameObject[0];
 		upgrade.DontShowObjectsOnOtherUpgrade = new UpgradeException[0];
 		upgrade.EnableScriptsOnUpgrade = new MonoBehaviour[0];
 		upgrade.DisableScriptsOnUpgrade = new MonoBehaviour[0];
-
-		// the professor's bench (the Trading part builds it; Professor looks it up by its tag): the least it needs here
-		{
-			GameObject bench = Solid("Labortisch", new Vector3(65, 0, 17), new Vector3(2, 1, 1));
-			bench.tag = "Labortisch";
-			Upgrade built = bench.AddComponent<Upgrade>();
-			built.ShowObjectsOnUpgrade = new[] { bench };
-			built.HideObjectsOnUpgrade = new GameObject[0];
-			built.DontShowObjectsOnOtherUpgrade = new UpgradeException[0];
-			built.EnableScriptsOnUpgrade = new MonoBehaviour[0];
-			built.DisableScriptsOnUpgrade = new MonoBehaviour[0];
-		}
-		// the professor's hair (the Trading part's professor): its model, which he colours himself, is named after its file
-		List<CharacterAttachmentData> attachments = Control.GetCharacterManager().AttachmentDatabase.Data;
-		attachments.Find(data => data.Filename.EndsWith("\\Haare_Male_06.prefab")).Prefab = Prefab("Characters/Attachments/Haare_Male_06");
 	}
 
 	static partial void RegisterAnimalPrefabs()
