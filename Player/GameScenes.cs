@@ -265,13 +265,6 @@ public static partial class Scenes
 		story.GetComponentInChildren<StoryChapter020Intro>().Chicken = Prefab("Prefabs/Chicken");
 	}
 
-	private static DialogObject Dialog(string name)
-	{
-		DialogObject dialog = ScriptableObject.CreateInstance<DialogObject>();
-		dialog.name = name;
-		return dialog;
-	}
-
 	// The player, made as CharacterManager makes it; the character designer's look is put on it by PlayerSkinPreserver
 	private static void MakePlayer()
 	{
