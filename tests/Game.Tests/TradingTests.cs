@@ -60,4 +60,43 @@ public class TradingTests
 		Assert.Equal("-", seen.Last());
 		Assert.Empty(Figures());
 	}
+
+	// the endless game's farm scrolled to the right (the mouse at the screen's right edge), where the merchant and the craftsman stand
+	internal static readonly string[] ScrollRight = { "move 1919 540", "frames 30", "move 960 540", "frames 10" };
+
+	// a click on the first item of that kind the newest trade screen shows on the merchant's side of the table
+	private static Func<string> OwnerOffer(string item)
+	{
+		return () =>
+		{
+			List<string> lines = GUI.HostDrawnLines().ToList();
+			int offer = lines.FindLastIndex(line => line.StartsWith("label ") && line.EndsWith(" Offer"));
+			return Start.Click(new[] { lines.Skip(offer).First(line => line.StartsWith("texture ") && line.EndsWith(" " + item)) }, "texture", item);
+		};
+	}
+
+	[Fact]
+	public void MerchantTakesAFairOfferRefusesAGreedyOneAndLeavingEndsTheTrade()
+	{
+		List<string> scales = new List<string>();
+		Func<string> scale = () => { scales.Add(GUI.HostDrawnLines().Last(line => line.Contains(" Scale")).Split(' ').Last()); return "frames 1"; };
+		Inventory player = null, merchant = null;
+		GameMode mode = GameMode.Dialog;
+		// the stew the endless game leaves on the farm goes into the storage box, that is, into the player's goods
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", GameTests.ClickCell(29, 49), "frames 40", Start.On("object", "Player Storage"), "frames 80",
+			ScrollRight, Start.On("object", "Merchant"), "frames 400",
+			Start.On("texture", "Scrap_Stew"), "frames 2", scale, Start.On("texture", "Apple"), "frames 2", Start.On("texture", "Apple"), "frames 2", scale,
+			Start.On("button", "Make offer"), "frames 5", scale, OwnerOffer("Apple"), "frames 2", scale,
+			Start.On("button", "Make offer"), "frames 5", scale,
+			Start.Look(() => { player = Control.GetPlayer().GetInventory(); merchant = GameObject.Find("Merchant").GetComponent<Inventory>(); }),
+			Start.On("button", "Leave"), "frames 30", Start.Look(() => mode = GameState.Mode));
+
+		// the stew alone, two apples for it (too much: refused, the offer comes back), one apple (fair: taken), the empty table
+		Assert.Equal(new[] { "Scale-2_empty", "Scale2", "Scale2", "Scale0_1", "Scale0" }, scales);
+		Assert.Equal(1, player.GetAmount(ItemType.Apple));
+		Assert.Equal(0, player.GetAmount(ItemType.Scrap_Stew));
+		Assert.Equal(49, merchant.GetAmount(ItemType.Apple));
+		Assert.Equal(1, merchant.GetAmount(ItemType.Scrap_Stew));
+		Assert.Equal(GameMode.Normal, mode);
+	}
 }
