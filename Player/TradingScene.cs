@@ -17,6 +17,44 @@ public static partial class Scenes
 
 	static partial void MakeTrading()
 	{
+		// the professor's laboratory bench beside where he works (Professor.WorkAtBenchPosition)
+		Solid("Labortisch", new Vector3(65, 0, 17), new Vector3(1, 1, 1)).tag = "Labortisch";
+		// until the animals' and the kitchen's parts build them: the treadmill and the tents as far as the upgrades need them
+		if(GameObject.Find("Laufband") == null)
+		{
+			GameObject treadmill = Solid("Laufband", new Vector3(63, 0, 13), new Vector3(1, 1, 1), typeof(Treadmill));
+			treadmill.tag = "Laufband";
+			treadmill.GetComponent<BoxCollider>().isTrigger = true;
+		}
+		for(int i = 1; i <= 3; i++)
+			if(GameObject.Find("Tent " + i) == null)
+				Solid("Tent " + i, new Vector3(60, 0, 20 + 4 * i), new Vector3(2, 2, 2), typeof(Tent));
+
+		// id | required upgrade | cost | menu position | object with the Upgrade | objects it shows
+		UpgradeDatabase database = Control.GetUpgradeDatabase();
+		foreach(string[] entry in DataLines("Data/Upgrades"))
+		{
+			GameObject carrier = GameObject.Find(entry[4]) ?? Make(entry[4], typeof(MeshFilter), typeof(MeshRenderer));
+			Upgrade upgrade = carrier.GetComponent<Upgrade>() ?? carrier.AddComponent<Upgrade>();
+			List<GameObject> shows = new List<GameObject> { carrier };
+			if(entry[5] != "-")
+				foreach(string name in entry[5].Split(','))
+					if(GameObject.Find(name) != null)
+						shows.Add(GameObject.Find(name));
+			upgrade.ShowObjectsOnUpgrade = upgrade.ShowObjectsOnUpgrade ?? shows.ToArray();
+			upgrade.HideObjectsOnUpgrade = upgrade.HideObjectsOnUpgrade ?? new GameObject[0];
+			upgrade.DontShowObjectsOnOtherUpgrade = upgrade.DontShowObjectsOnOtherUpgrade ?? new UpgradeException[0];
+			upgrade.DisableScriptsOnUpgrade = upgrade.DisableScriptsOnUpgrade ?? new MonoBehaviour[0];
+			upgrade.EnableScriptsOnUpgrade = upgrade.EnableScriptsOnUpgrade ?? new MonoBehaviour[0];
+
+			UpgradeData data = new UpgradeData { UniqueId = entry[0], RequiresUpgrade = entry[1] == "-" ? string.Empty : entry[1], Upgrade = upgrade,
+				BuyableItem = ItemType.Nothing, Cost = new List<ItemAmountPair>(), UpgradeTexture = Blank(entry[0], 40, 40) };
+			foreach(string cost in entry[2].Split(','))
+				data.Cost.Add(new ItemAmountPair { ItemType = (ItemType)Enum.Parse(typeof(ItemType), cost.Split(':')[0]), Count = int.Parse(cost.Split(':')[1]) });
+			string[] position = entry[3].Split(',');
+			data.MenuPosition = new Vector2(float.Parse(position[0]), float.Parse(position[1]));
+			database.Data.Add(data);
+		}
 	}
 
 	// a dialog of Data/Dialogs: the owner and the player move in, the owner says the text, both move out

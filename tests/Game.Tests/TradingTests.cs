@@ -99,4 +99,34 @@ public class TradingTests
 		Assert.Equal(1, merchant.GetAmount(ItemType.Scrap_Stew));
 		Assert.Equal(GameMode.Normal, mode);
 	}
+
+	[Fact]
+	public void CraftsmanBuildsWhatIsPaidForAndRefusesWhatIsNot()
+	{
+		List<string> events = new List<string>();
+		Func<string> look = () => { events.Add(DialogState()); return "frames 1"; };
+		UpgradeDatabase upgrades = null;
+		EndlessChapter chapter = null;
+		// the stew goes into the player's goods; the farm scrolled to the right and up shows the craftsman
+		string[] screen = new Start().Here(GameTests.ToFarm(story: false), "frames 30", GameTests.ClickCell(29, 49), "frames 40", Start.On("object", "Player Storage"), "frames 80",
+			"move 1919 540", "frames 20", "move 1500 0", "frames 15", "move 960 540", "frames 10", Start.On("object", "Craftsman"), "frames 300", "screen",
+			// the seats need the kitchen, the first tent a wrench the player has not; the kitchen costs the stew
+			Start.On("texture", "UPGRADE_SEATS"), "frames 2", Start.On("texture", "UPGRADE_TENT1"), "frames 2", look,
+			Start.On("texture", "UPGRADE_KITCHEN"), "frames 2", look, "frames 200",
+			Start.Look(() => { upgrades = Control.GetUpgradeDatabase(); chapter = (EndlessChapter)Control.GetStoryteller().CurrentChapter; }));
+
+		// the tree shows what the endless game allows (no laboratory without the professor)
+		foreach(string upgrade in new[] { "KITCHEN", "SEATS", "APPLE_JUICER", "GRAPE_JUICER", "TENT1", "TENT2", "TENT3", "TENT4", "CHICKEN_COOP", "COW_TROUGH", "MILK_MACHINE" })
+			Assert.NotNull(Start.Find(screen, "texture", "UPGRADE_" + upgrade));
+		Assert.Null(Start.Find(screen, "texture", "UPGRADE_LABORATORY_BENCH"));
+		// the refused ones left the menu open; the kitchen was built, paid with the stew, and the chapter gave its seeds and its dialog
+		Assert.Equal(new[] { "Craft 2", "MoveOut 2" }, events);
+		Assert.True(upgrades.WasUpgraded("UPGRADE_KITCHEN"));
+		Assert.True(GameObject.Find("Kitchen").renderer.enabled);
+		Assert.False(upgrades.WasUpgraded("UPGRADE_SEATS"));
+		Assert.False(upgrades.WasUpgraded("UPGRADE_TENT1"));
+		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.Scrap_Stew));
+		Assert.Equal(3, Control.GetPlayer().GetInventory().GetAmount(ItemType.SEED_CUCUMBER));
+		Assert.True(chapter.IsDialogFinished(chapter.CraftsmanKitchenBuilt));
+	}
 }
