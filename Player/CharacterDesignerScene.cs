@@ -67,8 +67,8 @@ public static partial class Scenes
 			CharacterAttachmentData data = new CharacterAttachmentData();
 			data.Layer = (AttachmentPosition)System.Enum.Parse(typeof(AttachmentPosition), entry[0]);
 			data.Filename = "Assets\\Characters\\Humans\\Attachments\\" + entry[1];
-			data.Prefab = (GameObject)Resources.Load("Characters/Attachments/" + entry[0]);
 			string name = System.IO.Path.GetFileNameWithoutExtension(entry[1].Replace('\\', '/'));
+			data.Prefab = (GameObject)Resources.Load("Characters/Attachments/" + name);
 			data.Textures = new List<Texture2D>();
 			for(int i = 0; i < int.Parse(entry[2]); i++)
 				data.Textures.Add(Blank(name + "_" + i, 4, 4));
@@ -116,8 +116,17 @@ public static partial class Scenes
 			plane.layer = LayerMask.NameToLayer("ShadowPlane");
 			return plane;
 		});
-		foreach(string position in new[] { "Hair", "FacialHair", "Head", "Face", "Neck" })
-			Host.RegisterResource("Characters/Attachments/" + position, () => Make(position, typeof(MeshFilter), typeof(MeshRenderer)));
+		// an attachment's mesh is named as its file (the professor gives his hair its texture by that name)
+		foreach(string[] entry in DataLines("Data/CharacterAttachments"))
+		{
+			string name = System.IO.Path.GetFileNameWithoutExtension(entry[1].Replace('\\', '/'));
+			Host.RegisterResource("Characters/Attachments/" + name, () =>
+			{
+				GameObject attachment = Make(entry[0], typeof(MeshFilter), typeof(MeshRenderer));
+				Make(name, typeof(MeshFilter), typeof(MeshRenderer)).transform.parent = attachment.transform;
+				return attachment;
+			});
+		}
 	}
 
 	// The visuals of a character: the object holding the Attachments, its first child the animated model, whose first

@@ -129,4 +129,21 @@ public class TradingTests
 		Assert.Equal(3, Control.GetPlayer().GetInventory().GetAmount(ItemType.SEED_CUCUMBER));
 		Assert.True(chapter.IsDialogFinished(chapter.CraftsmanKitchenBuilt));
 	}
+
+	// The professor comes to the endless farm when 87 dishes were cooked and three helpers live in tents (EndlessChapter.OnDishCooked):
+	// out of a short test's reach, so the test has the storyteller spawn him where the chapter does.
+	[Fact]
+	public void ProfessorsIntroWaitsForTheClickThenHeAsksForATent()
+	{
+		List<string> seen = new List<string>();
+		Func<string> look = () => { seen.Add(DialogState()); return "frames 1"; };
+		string[] screen = new Start().Here(GameTests.ToFarm(story: false), "frames 30",
+			Start.Look(() => Control.GetStoryteller().SpawnProfessor("WoodNorthEast")), "frames 600",
+			"move 1919 540", "frames 20", "move 1500 0", "frames 15", "move 960 540", "frames 10", Start.On("object", "Professor"), "frames 300", look,
+			"click 960 300", "frames 30", look, Start.On("object", "Professor"), "frames 60", "screen");
+
+		// his intro stood past its 4 seconds until the click; without a tent he asks for one
+		Assert.Equal(new[] { "Text 2", "-" }, seen);
+		Assert.Contains(screen, line => line.StartsWith("label ") && line.EndsWith(" I'd love to stay, but there is no free tent."));
+	}
 }
