@@ -93,6 +93,11 @@ namespace UnityEngine
 			Engine.AddInvoke(this, methodName, time, repeatRate);
 		}
 
+		public void CancelInvoke()
+		{
+			Engine.CancelInvokes(this, null);
+		}
+
 		// ---- coroutines ----
 
 		public Coroutine StartCoroutine(IEnumerator routine)

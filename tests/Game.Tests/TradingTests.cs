@@ -112,7 +112,7 @@ public class TradingTests
 			"move 1919 540", "frames 20", "move 1500 0", "frames 15", "move 960 540", "frames 10", Start.On("object", "Craftsman"), "frames 300", "screen",
 			// the seats need the kitchen, the first tent a wrench the player has not; the kitchen costs the stew
 			Start.On("texture", "UPGRADE_SEATS"), "frames 2", Start.On("texture", "UPGRADE_TENT1"), "frames 2", look,
-			Start.On("texture", "UPGRADE_KITCHEN"), "frames 2", look, "frames 200",
+			Start.On("texture", "UPGRADE_KITCHEN"), "frames 2", look, "frames 40", look, "frames 160",
 			Start.Look(() => { upgrades = Control.GetUpgradeDatabase(); chapter = (EndlessChapter)Control.GetStoryteller().CurrentChapter; }));
 
 		// the tree shows what the endless game allows (no laboratory without the professor)
@@ -120,7 +120,8 @@ public class TradingTests
 			Assert.NotNull(Start.Find(screen, "texture", "UPGRADE_" + upgrade));
 		Assert.Null(Start.Find(screen, "texture", "UPGRADE_LABORATORY_BENCH"));
 		// the refused ones left the menu open; the kitchen was built, paid with the stew, and the chapter gave its seeds and its dialog
-		Assert.Equal(new[] { "Craft 2", "MoveOut 2" }, events);
+		// (the craftsman's figures in view again: the end of the last dialog does not take them away)
+		Assert.Equal(new[] { "Craft 2", "MoveOut 2", "Text 2" }, events);
 		Assert.True(upgrades.WasUpgraded("UPGRADE_KITCHEN"));
 		Assert.True(GameObject.Find("Kitchen").renderer.enabled);
 		Assert.False(upgrades.WasUpgraded("UPGRADE_SEATS"));

@@ -244,6 +244,7 @@ public class DialogControl : MonoBehaviour
 	}
 	
 	private void GotoDialogCamera(){
+		CancelInvoke();
 		DialogCamera.camera.enabled = true;
 		
 		StartCoroutine(FadeBlurRoutine(0, 0.5f));
@@ -283,10 +284,11 @@ public class DialogControl : MonoBehaviour
 		
 		GameState.MouseDownUsed();
 		
-		Feeder.OnFinished();
+		BaseFeeder feeder = Feeder;
 		Feeder = null;
 		
 		DialogEvents.Clear();
+		feeder.OnFinished();
 	}
 	
 	private void DeleteCharacters(){
