@@ -61,8 +61,10 @@ public class TradingTests
 		Assert.Empty(Figures());
 	}
 
-	// the endless game's farm scrolled to the right (the mouse at the screen's right edge), where the merchant and the craftsman stand
-	internal static readonly string[] ScrollRight = { "move 1919 540", "frames 30", "move 960 540", "frames 10" };
+	// the endless game's farm scrolled to the right (the mouse at the screen's right edge), where the merchant stands, and
+	// further up (at the top edge), where the craftsman stands and the professor waits for a tent
+	private static readonly string[] ToMerchant = { "move 1919 540", "frames 30", "move 960 540", "frames 10" };
+	private static readonly string[] ToCraftsman = { "move 1919 540", "frames 20", "move 1500 0", "frames 15", "move 960 540", "frames 10" };
 
 	// a click on the first item of that kind the newest trade screen shows on the merchant's side of the table
 	private static Func<string> OwnerOffer(string item)
@@ -84,7 +86,7 @@ public class TradingTests
 		GameMode mode = GameMode.Dialog;
 		// the stew the endless game leaves on the farm goes into the storage box, that is, into the player's goods
 		new Start().Here(GameTests.ToFarm(story: false), "frames 30", GameTests.ClickCell(29, 49), "frames 40", Start.On("object", "Player Storage"), "frames 80",
-			ScrollRight, Start.On("object", "Merchant"), "frames 400",
+			ToMerchant, Start.On("object", "Merchant"), "frames 400",
 			Start.On("texture", "Scrap_Stew"), "frames 2", scale, Start.On("texture", "Apple"), "frames 2", Start.On("texture", "Apple"), "frames 2", scale,
 			Start.On("button", "Make offer"), "frames 5", scale, OwnerOffer("Apple"), "frames 2", scale,
 			Start.On("button", "Make offer"), "frames 5", scale,
@@ -107,9 +109,9 @@ public class TradingTests
 		Func<string> look = () => { events.Add(DialogState()); return "frames 1"; };
 		UpgradeDatabase upgrades = null;
 		EndlessChapter chapter = null;
-		// the stew goes into the player's goods; the farm scrolled to the right and up shows the craftsman
+		// the stew goes into the player's goods
 		string[] screen = new Start().Here(GameTests.ToFarm(story: false), "frames 30", GameTests.ClickCell(29, 49), "frames 40", Start.On("object", "Player Storage"), "frames 80",
-			"move 1919 540", "frames 20", "move 1500 0", "frames 15", "move 960 540", "frames 10", Start.On("object", "Craftsman"), "frames 300", "screen",
+			ToCraftsman, Start.On("object", "Craftsman"), "frames 300", "screen",
 			// the seats need the kitchen, the first tent a wrench the player has not; the kitchen costs the stew
 			Start.On("texture", "UPGRADE_SEATS"), "frames 2", Start.On("texture", "UPGRADE_TENT1"), "frames 2", look,
 			Start.On("texture", "UPGRADE_KITCHEN"), "frames 2", look, "frames 40", look, "frames 160",
@@ -140,7 +142,7 @@ public class TradingTests
 		Func<string> look = () => { seen.Add(DialogState()); return "frames 1"; };
 		string[] screen = new Start().Here(GameTests.ToFarm(story: false), "frames 30",
 			Start.Look(() => Control.GetStoryteller().SpawnProfessor("WoodNorthEast")), "frames 600",
-			"move 1919 540", "frames 20", "move 1500 0", "frames 15", "move 960 540", "frames 10", Start.On("object", "Professor"), "frames 300", look,
+			ToCraftsman, Start.On("object", "Professor"), "frames 300", look,
 			"click 960 300", "frames 30", look, Start.On("object", "Professor"), "frames 60", "screen");
 
 		// his intro stood past its 4 seconds until the click; without a tent he asks for one
