@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Dialogs, trading with the merchant, the craftsman's upgrades and the professor, played from the start.
+public class TradingTests
+{
+	// what the dialog shows this frame: the current event's type (or "-" outside a dialog) and the figures in the dialog view
+	private static string DialogState()
+	{
+		if(GameState.Mode != GameMode.Dialog)
+			return "-";
+		DialogEvent current = Dialog.GetControl().GetCurrentEvent();
+		return (current == null ? "none" : current.Type.ToString()) + " " + Figures().Count();
+	}
+
+	// the figures moved into the dialog view (children of the dialog camera beside its fade plane), by their side
+	private static IEnumerable<float> Figures()
+	{
+		return GameObject.Find("Camera Dialog").transform.Cast<Transform>().Where(t => t.name != "FadeOutPlane").Select(t => t.localPosition.x);
+	}
+
+	[Fact]
+	public void MentorsDialogMovesTheFiguresInWaitsForItsTimeAndIsSkippedBySpace()
+	{
+		List<string> seen = new List<string>();
+		List<float> figures = new List<float>();
+		int textFrames = 0;
+		// each frame: what the dialog shows; Space once the text has stood for 45 frames (1.5 s of its 3 s)
+		Func<string> frame = () =>
+		{
+			seen.Add(DialogState());
+			if(seen.Last().StartsWith("Text"))
+			{
+				textFrames++;
+				if(textFrames == 10)
+					figures.AddRange(Figures());
+				if(textFrames == 45)
+					return "key Space";
+			}
+			return "frames 1";
+		};
+		StoryChapter010Preface preface = null;
+		string[] screen = null;
+		new Start().Here(GameTests.ToFarm(story: true), GameTests.AfterOpening,
+			Start.Look(() => preface = (StoryChapter010Preface)Control.GetStoryteller().CurrentChapter), Start.On("object", "Mentor"),
+			Enumerable.Repeat(frame, 60), Start.Look(() => screen = GUI.HostDrawnLines().ToArray()), Enumerable.Repeat(frame, 60));
+
+		// the text under the dialog's key, in a bubble of the owner on the right
+		Assert.Contains(screen, line => line.StartsWith("label ") && line.EndsWith(" Welcome, neighbour! Go and say hello to the farmer next door."));
+		Assert.NotNull(Start.Find(screen, "texture", "ArrowRight"));
+		// mentor and player moved in (two figures in the dialog view), the text waited without a click, Space ended it
+		List<string> dialog = seen.Where(s => s != "-").Distinct().ToList();
+		Assert.Equal(new[] { "MoveIn 1", "MoveIn 2", "Text 2", "MoveOut 2" }, dialog);
+		Assert.Equal(45, textFrames);
+		Assert.Equal(new[] { -2.9f, 2.9f }, figures.OrderBy(x => x));
+		Assert.True(preface.IsDialogFinished(preface.MentorWelcomeNeighbour));
+		Assert.Equal("-", seen.Last());
+		Assert.Empty(Figures());
+	}
+
+	// the endless game's farm scrolled to the right (the mouse at the screen's right edge), where the merchant stands, and
+	// further up (at the top edge), where the craftsman stands and the professor waits for a tent
+	private static readonly string[] ToMerchant = { "move 1919 540", "frames 30", "move 960 540", "frames 10" };
+	private static readonly string[] ToCraftsman = { "move 1919 540", "frames 20", "move 1500 0", "frames 15", "move 960 540", "frames 10" };
+
+	// a click on the first item of that kind the newest trade screen shows on the merchant's side of the table
+	private static Func<string> OwnerOffer(string item)
+	{
+		return () =>
+		{
+			List<string> lines = GUI.HostDrawnLines().ToList();
+			int offer = lines.FindLastIndex(line => line.StartsWith("label ") && line.EndsWith(" Offer"));
+			return Start.Click(new[] { lines.Skip(offer).First(line => line.StartsWith("texture ") && line.EndsWith(" " + item)) }, "texture", item);
+		};
+	}
+
+	[Fact]
+	public void MerchantTakesAFairOfferRefusesAGreedyOneAndLeavingEndsTheTrade()
+	{
+		List<string> scales = new List<string>();
+		Func<string> scale = () => { scales.Add(GUI.HostDrawnLines().Last(line => line.Contains(" Scale")).Split(' ').Last()); return "frames 1"; };
+		Inventory player = null, merchant = null;
+		GameMode mode = GameMode.Dialog;
+		// the stew the endless game leaves on the farm goes into the storage box, that is, into the player's goods
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", GameTests.ClickCell(29, 49), "frames 40", Start.On("object", "Player Storage"), "frames 80",
+			ToMerchant, Start.On("object", "Merchant"), "frames 400",
+			Start.On("texture", "Scrap_Stew"), "frames 2", scale, Start.On("texture", "Apple"), "frames 2", Start.On("texture", "Apple"), "frames 2", scale,
+			Start.On("button", "Make offer"), "frames 5", scale, OwnerOffer("Apple"), "frames 2", scale,
+			Start.On("button", "Make offer"), "frames 5", scale,
+			Start.Look(() => { player = Control.GetPlayer().GetInventory(); merchant = GameObject.Find("Merchant").GetComponent<Inventory>(); }),
+			Start.On("button", "Leave"), "frames 30", Start.Look(() => mode = GameState.Mode));
+
+		// the stew alone, two apples for it (too much: refused, the offer comes back), one apple (fair: taken), the empty table
+		Assert.Equal(new[] { "Scale-2_empty", "Scale2", "Scale2", "Scale0_1", "Scale0" }, scales);
+		Assert.Equal(1, player.GetAmount(ItemType.Apple));
+		Assert.Equal(0, player.GetAmount(ItemType.Scrap_Stew));
+		Assert.Equal(49, merchant.GetAmount(ItemType.Apple));
+		Assert.Equal(1, merchant.GetAmount(ItemType.Scrap_Stew));
+		Assert.Equal(GameMode.Normal, mode);
+	}
+
+	[Fact]
+	public void CraftsmanBuildsWhatIsPaidForAndRefusesWhatIsNot()
+	{
+		List<string> events = new List<string>();
+		Func<string> look = () => { events.Add(DialogState()); return "frames 1"; };
+		UpgradeDatabase upgrades = null;
+		EndlessChapter chapter = null;
+		// the stew goes into the player's goods
+		string[] screen = new Start().Here(GameTests.ToFarm(story: false), "frames 30", GameTests.ClickCell(29, 49), "frames 40", Start.On("object", "Player Storage"), "frames 80",
+			ToCraftsman, Start.On("object", "Craftsman"), "frames 300", "screen",
+			// the seats need the kitchen, the first tent a wrench the player has not; the kitchen costs the stew
+			Start.On("texture", "UPGRADE_SEATS"), "frames 2", Start.On("texture", "UPGRADE_TENT1"), "frames 2", look,
+			Start.On("texture", "UPGRADE_KITCHEN"), "frames 2", look, "frames 40", look, "frames 160",
+			Start.Look(() => { upgrades = Control.GetUpgradeDatabase(); chapter = (EndlessChapter)Control.GetStoryteller().CurrentChapter; }));
+
+		// the tree shows what the endless game allows (no laboratory without the professor)
+		foreach(string upgrade in new[] { "KITCHEN", "SEATS", "APPLE_JUICER", "GRAPE_JUICER", "TENT1", "TENT2", "TENT3", "TENT4", "CHICKEN_COOP", "COW_TROUGH", "MILK_MACHINE" })
+			Assert.NotNull(Start.Find(screen, "texture", "UPGRADE_" + upgrade));
+		Assert.Null(Start.Find(screen, "texture", "UPGRADE_LABORATORY_BENCH"));
+		// the refused ones left the menu open; the kitchen was built, paid with the stew, and the chapter gave its seeds and its dialog
+		// (the craftsman's figures in view again: the end of the last dialog does not take them away)
+		Assert.Equal(new[] { "Craft 2", "MoveOut 2", "Text 2" }, events);
+		Assert.True(upgrades.WasUpgraded("UPGRADE_KITCHEN"));
+		Assert.True(GameObject.Find("Kitchen").renderer.enabled);
+		Assert.False(upgrades.WasUpgraded("UPGRADE_SEATS"));
+		Assert.False(upgrades.WasUpgraded("UPGRADE_TENT1"));
+		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.Scrap_Stew));
+		Assert.Equal(3, Control.GetPlayer().GetInventory().GetAmount(ItemType.SEED_CUCUMBER));
+		Assert.True(chapter.IsDialogFinished(chapter.CraftsmanKitchenBuilt));
+	}
+
+	// The professor comes to the endless farm when 87 dishes were cooked and three helpers live in tents (EndlessChapter.OnDishCooked):
+	// out of a short test's reach, so the test has the storyteller spawn him where the chapter does.
+	[Fact]
+	public void ProfessorsIntroWaitsForTheClickThenHeAsksForATent()
+	{
+		List<string> seen = new List<string>();
+		Func<string> look = () => { seen.Add(DialogState()); return "frames 1"; };
+		string[] screen = new Start().Here(GameTests.ToFarm(story: false), "frames 30",
+			Start.Look(() => Control.GetStoryteller().SpawnProfessor("WoodNorthEast")), "frames 600",
+			ToCraftsman, Start.On("object", "Professor"), "frames 300", look,
+			"click 960 300", "frames 30", look, Start.On("object", "Professor"), "frames 60", "screen");
+
+		// his intro stood past its 4 seconds until the click; without a tent he asks for one
+		Assert.Equal(new[] { "Text 2", "-" }, seen);
+		Assert.Contains(screen, line => line.StartsWith("label ") && line.EndsWith(" I'd love to stay, but there is no free tent."));
+	}
+}
