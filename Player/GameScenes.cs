@@ -54,7 +54,7 @@ public static partial class Scenes
 			ItemType type = (ItemType)Enum.Parse(typeof(ItemType), entry[0]);
 			string kind = entry[5];
 			if(kind != "-")
-				Host.RegisterResource("Items/" + type, () => MakeItemPrefab(kind, type));
+				Host.RegisterResource("Items/" + type, () => kind == "Collectable" ? MakeCollectable(type) : MakeItemPrefab(kind, type));
 		}
 	}
 
@@ -587,7 +587,12 @@ public static partial class Scenes
 	// something carried in the hand: tools with their tool component, fertilizer, the crate, the sprinkler, or a plain thing
 	private static GameObject MakeItemPrefab(string kind, ItemType type)
 	{
-		GameObject item = Make(type.ToString(), typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider), typeof(MouseOverHighlight), typeof(HandHeldObject), typeof(SerializableAgent));
+		// a crate takes the produce in hand on a click before it would be picked up (Crate.OnMouseDown before HandHeldObject's)
+		GameObject item = Make(type.ToString(), typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider), typeof(MouseOverHighlight));
+		if(kind == "Crate")
+			item.AddComponent<Crate>();
+		item.AddComponent<HandHeldObject>();
+		item.AddComponent<SerializableAgent>();
 		item.GetComponent<BoxCollider>().size = new Vector3(0.8f, 0.8f, 0.8f);
 		item.GetComponent<BoxCollider>().center = new Vector3(0, 0.4f, 0);
 		HandHeldObject handHeld = item.GetComponent<HandHeldObject>();
@@ -632,7 +637,7 @@ public static partial class Scenes
 			item.tag = "Crate";
 			handHeld.HandPosition = HandHeldObject.HandPositionType.BothNoAttach;
 			handHeld.CarryAnimationOverride = "carryCrate";
-			Crate crate = item.AddComponent<Crate>();
+			Crate crate = item.GetComponent<Crate>();
 			crate.Contents = new GameObject("Contents").transform;
 			crate.Contents.parent = item.transform;
 			foreach(string fruit in new[] { "Corn", "Carrot", "Grape", "Pumpkin", "Sugarbeet", "Tomato", "Wheat", "Salad", "Potato", "Apple", "Egg" })

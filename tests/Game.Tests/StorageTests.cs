@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Items, the inventory and the storages of the farm, played from a new endless game.
+public class StorageTests
+{
+	private static int Shown(string storage)
+	{
+		return GameObject.Find(storage).GetComponentsInChildren<MeshRenderer>().Count(r => r.enabled && r.gameObject.name != storage);
+	}
+
+	// the stew the endless game leaves on the farm goes into the player's storage and comes back out through its menu;
+	// the tool cupboard has nothing to give yet
+	[Fact]
+	public void StoreInThePlayersStorageTakeBackThroughTheMenuAndFromAnEmptyCupboard()
+	{
+		List<object> seen = new List<object>();
+		Func<string> look = () => { seen.Add(Control.GetPlayer().GetObjectInHandType()); seen.Add(Control.GetPlayer().GetInventory().GetAmount(ItemType.Scrap_Stew)); return "frames 1"; };
+		string[] menu = null;
+		string[] screen = new Start().Here(GameTests.ToFarm(story: false), "frames 30",
+			Start.On("object", "Scrap_Stew(Clone)"), "frames 60", look, Start.On("object", "Player Storage"), "frames 60", look,
+			Start.On("object", "Player Storage"), "frames 2", "screen", Start.Look(() => menu = GUI.HostDrawnLines().ToArray()), Start.On("texture", "Scrap_Stew"), "frames 60", look,
+			Start.On("object", "Tool Cupboard"), "frames 60", "screen", look);
+
+		Assert.Equal(new object[] { ItemType.Scrap_Stew, 0, ItemType.None, 1, ItemType.Scrap_Stew, 0, ItemType.Scrap_Stew, 0 }, seen);
+		Assert.NotNull(Start.Find(menu, "label", "Your inventory"));
+		Assert.NotNull(Start.Find(screen, "texture", "CrossImage"));
+		Assert.NotNull(Start.Find(screen, "texture", "Scythe"));
+		Assert.Null(GameObject.Find("Player Storage").GetComponent<InventoryMenu>().enabled ? "open" : null);
+	}
+}
