@@ -31,4 +31,23 @@ public class StorageTests
 		Assert.NotNull(Start.Find(screen, "texture", "Scythe"));
 		Assert.Null(GameObject.Find("Player Storage").GetComponent<InventoryMenu>().enabled ? "open" : null);
 	}
+
+	// the bundle of corn flies into the corn storage, whose pieces show what it holds; a corn taken out goes into the
+	// crate on the farm; the empty tomato storage has nothing to give
+	[Fact]
+	public void CollectIntoAnItemStorageTakeOutAndPutIntoTheCrate()
+	{
+		List<object> seen = new List<object>();
+		Func<string> look = () => { seen.Add(Control.GetPlayer().GetObjectInHandType()); seen.Add(Control.GetPlayer().GetInventory().GetAmount(ItemType.Corn)); seen.Add(Shown("Corn Storage")); return "frames 1"; };
+		string[] screen = new Start().Here(GameTests.ToFarm(story: false), "frames 30",
+			Start.On("object", "Corn"), "frames 90", look, Start.On("object", "Corn Storage"), "frames 90", look,
+			Start.On("object", "Crate(Clone)"), "frames 90", look, Start.On("object", "Tomato Storage"), "frames 60", "screen", look);
+
+		Assert.Equal(new object[] { ItemType.None, 3, 3, ItemType.Corn, 2, 2, ItemType.None, 2, 2, ItemType.None, 2, 2 }, seen);
+		Assert.Null(GameObject.Find("Corn"));
+		Assert.Equal(ItemType.Corn, GameObject.Find("Crate(Clone)").GetComponent<Crate>().GetItems()[0]);
+		Assert.True(GameObject.Find("Crate(Clone)").transform.Find("Contents/Corn 1").renderer.enabled);
+		Assert.NotNull(Start.Find(screen, "texture", "CrossImage"));
+		Assert.NotNull(Start.Find(screen, "texture", "Tomato"));
+	}
 }
