@@ -43,6 +43,7 @@ public static partial class Scenes
 		// the cart: the player pulls it behind and puts it down again; chapter 1 switches its upgrade
 		GameObject karren = Solid("Karren", new Vector3(34, 0, 46), new Vector3(1, 1, 1), typeof(Cart), typeof(Upgrade));
 		Cart cart = karren.GetComponent<Cart>();
+		cart.ItemType = ItemType.Cart;
 		cart.HandPosition = HandHeldObject.HandPositionType.BothNoAttach;
 		cart.UpdatePositionOnDrop = false;
 		cart.CarryAnimationOverride = string.Empty;

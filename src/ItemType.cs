@@ -51,6 +51,8 @@ public enum ItemType
 
 	// single things carried in the hand
 	Crate = 150, CrateWithItem, Generator, Sprinkler, PickFenceGate, Gold, Surveillance, SpriteSheet, Giraffe,
+	// the cart "Karren" the player pulls (Cart): its prefab's value, which the code never names
+	Cart = 170,
 
 	// potions and the healing herb
 	// the throwable potion (Professor gives Potion1; carried into the Woods as PotionPick)

@@ -50,4 +50,22 @@ public class StorageTests
 		Assert.NotNull(Start.Find(screen, "texture", "CrossImage"));
 		Assert.NotNull(Start.Find(screen, "texture", "Tomato"));
 	}
+
+	// the player takes the cart's shaft and pulls it along, then puts it down: it stays where it stood and blocks its cell
+	[Fact]
+	public void TheCartIsPulledAndPutDown()
+	{
+		List<object> seen = new List<object>();
+		GameObject karren = null;
+		Func<string> look = () => { seen.Add(Control.GetPlayer().GetObjectInHandType()); seen.Add(karren.transform.position); seen.Add(AStar.Instance.IsPositionBlocked(karren.transform.position)); return "frames 1"; };
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Start.Look(() => karren = GameObject.Find("Karren")),
+			Start.On("object", "Karren"), "frames 60", look, GameTests.ClickCell(30, 46), "frames 90", look, GameTests.ClickCell(28, 44, "rclick"), "frames 90", look);
+
+		// the cart follows a step behind the player, who ends on the cell clicked; put down, it blocks the cell it stands on
+		Assert.Equal(new object[] { ItemType.Cart, new Vector3(34, 0, 46), false, ItemType.Cart }, seen.Take(4).ToArray());
+		Assert.InRange(((Vector3)seen[4]).x, 30.5f, 31f);
+		Assert.Equal(new object[] { ItemType.None, true }, new[] { seen[6], seen[8] });
+		Assert.Equal(new Vector3(29, 0, 45), Helper.GetGridPosition((Vector3)seen[7]));
+		Assert.Equal(new Vector3(28, 0, 44), Control.GetPlayer().transform.position);
+	}
 }
