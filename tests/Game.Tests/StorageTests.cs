@@ -68,4 +68,37 @@ public class StorageTests
 		Assert.Equal(new Vector3(29, 0, 45), Helper.GetGridPosition((Vector3)seen[7]));
 		Assert.Equal(new Vector3(28, 0, 44), Control.GetPlayer().transform.position);
 	}
+
+	// digging with the golden trowel now and then turns up an egg or a stone: the loot dropper throws it a cell or two
+	// away, where it lies until the player walks over it and it flies into the player's storage
+	[Fact]
+	public void DiggingScattersLootThatIsCollectedIntoThePlayersStorage()
+	{
+		Vector3 dug = Vector3.zero, landed = Vector3.zero;
+		CollectableObject loot = null;
+		List<object> lines = new List<object> { GameTests.ToFarm(story: false), "frames 30", "key Alpha1", "frames 20" };
+		foreach(int z in new[] { 48, 47, 45, 44, 43, 42, 41, 40 })
+			foreach(int x in new[] { 31, 32 })
+			{
+				Func<string> dig = () => loot == null ? GameTests.ClickCell(x, z)() : "frames 1";
+				// the loot is seen while it flies and where it lands
+				Func<string> watch = () =>
+				{
+					loot = loot ?? UnityEngine.Object.FindObjectsOfType<CollectableObject>().FirstOrDefault(c => c.name != "Corn");
+					if(loot != null && dug == Vector3.zero)
+						dug = new Vector3(x, 0, z);
+					if(loot != null && loot.IsCollectable && landed == Vector3.zero)
+						landed = loot.transform.position;
+					return "frames 10";
+				};
+				lines.AddRange(new object[] { dig, dig, Enumerable.Repeat(watch, 15) });
+			}
+		lines.AddRange(new object[] { Start.On("object", "Egg(Clone)"), "frames 150" });
+		new Start().Here(lines.ToArray());
+
+		Assert.True(Vector3.Distance(dug, landed) >= 1 && Vector3.Distance(dug, landed) < 2.5f, dug + " " + landed);
+		Assert.True(Vector3.Distance(landed, Helper.GetGridPosition(landed)) < 0.01f);
+		Assert.True(loot == null);
+		Assert.Equal(1, Control.GetPlayer().GetInventory().GetAmount(ItemType.Egg));
+	}
 }
