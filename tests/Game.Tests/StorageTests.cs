@@ -101,4 +101,26 @@ public class StorageTests
 		Assert.True(loot == null);
 		Assert.Equal(1, Control.GetPlayer().GetInventory().GetAmount(ItemType.Egg));
 	}
+
+	// the inventory menu draws a slot for each kind the player has, with its count, sorted by kind (resources before
+	// produce), empty slots after them; the mouse over a slot shows the item's name
+	[Fact]
+	public void TheInventoryCountsSortsAndDrawsItsSlotsWithTooltips()
+	{
+		string[] menu = null;
+		string[] screen = new Start().Here(GameTests.ToFarm(story: false), "frames 30", Start.On("object", "Corn"), "frames 90",
+			Start.On("object", "Scrap_Stew(Clone)"), "frames 60", Start.On("object", "Player Storage"), "frames 60",
+			Start.On("object", "Player Storage"), "frames 2", Start.Look(() => menu = GUI.HostDrawnLines().ToArray()),
+			() => { string[] corn = Start.Find(menu, "texture", "Corn").Split(' ')[1].Split(','); return "move " + (int.Parse(corn[0]) + 20) + " " + (int.Parse(corn[1]) + 20); }, "frames 2", "screen");
+
+		int[] stew = Start.Find(menu, "texture", "Scrap_Stew").Split(' ')[1].Split(',').Select(int.Parse).ToArray();
+		int[] corn = Start.Find(menu, "texture", "Corn").Split(' ')[1].Split(',').Select(int.Parse).ToArray();
+		Assert.Equal(stew[1], corn[1]);
+		Assert.Equal(stew[0] + 70, corn[0]);
+		Assert.Equal(16, menu.Count(line => line.StartsWith("texture ") && line.EndsWith(" Slot")) + menu.Count(line => line.EndsWith(" SlotHover")));
+		Assert.Contains(menu, line => line.StartsWith("label " + (corn[0] + 1) + ",") && line.EndsWith(" 3"));
+		Assert.Null(Start.Find(menu, "label", "Corn"));
+		Assert.NotNull(Start.Find(screen, "label", "Corn"));
+		Assert.NotNull(Start.Find(screen, "texture", "SlotHover"));
+	}
 }
