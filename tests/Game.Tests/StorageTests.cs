@@ -12,6 +12,43 @@ public class StorageTests
 		return GameObject.Find(storage).GetComponentsInChildren<MeshRenderer>().Count(r => r.enabled && r.gameObject.name != storage);
 	}
 
+	// the stew the endless game leaves on the farm is picked up; a right click on a dug patch puts it down beside the
+	// patch, on the nearest cell without soil
+	[Fact]
+	public void PickUpAndDropBesideTheSoil()
+	{
+		List<object> seen = new List<object>();
+		Func<string> look = () => { seen.Add(Control.GetPlayer().GetObjectInHandType()); return "frames 1"; };
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", "key Alpha1", "frames 20", GameTests.ClickCell(31, 50), GameTests.ClickCell(31, 50), "frames 150",
+			"key Alpha1", "frames 20", look, Start.On("object", "Scrap_Stew(Clone)"), "frames 60", look, GameTests.ClickCell(31, 50, "rclick"), "frames 90", look);
+
+		Assert.True(Control.GetTerrain().HasSoil(new Vector3(31, 0, 50)));
+		Assert.Equal(new object[] { ItemType.None, ItemType.Scrap_Stew, ItemType.None }, seen);
+		Assert.Equal(new Vector3(30, 0, 49), GameObject.Find("Scrap_Stew(Clone)").transform.position);
+	}
+
+	// what the player gets pops up over the player's head: a second gain of the same item soon after joins the first
+	// popup, a loss shows with a minus; the popups go after two seconds (Stone, Stump and trades show them)
+	[Fact]
+	public void ItemPopupsJoinGainsOfOneItemAndGoAway()
+	{
+		List<string[]> screens = new List<string[]>();
+		Func<string> look = () => { screens.Add(GUI.HostDrawnLines().ToArray()); return "frames 1"; };
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30",
+			Start.Look(() => { Control.GetPlayer().GetInventory().PutItem(ItemType.Wood, 2, true); ItemPopup.Show(ItemType.Coins, -4, Control.GetPlayer()); }), "frames 10",
+			Start.Look(() => Control.GetPlayer().GetInventory().PutItem(ItemType.Wood, 1, true)), "frames 2", look, "frames 70", look);
+
+		Assert.Single(screens[0], l => l.StartsWith("texture ") && l.EndsWith(" Wood"));
+		Assert.Contains(screens[0], l => l.StartsWith("label ") && l.EndsWith(" 3"));
+		Assert.NotNull(Start.Find(screens[0], "texture", "SlotPlus"));
+		Assert.NotNull(Start.Find(screens[0], "texture", "Coins"));
+		Assert.NotNull(Start.Find(screens[0], "texture", "SlotMinus"));
+		Assert.Null(Start.Find(screens[1], "texture", "Wood"));
+		Assert.Null(Start.Find(screens[1], "texture", "Coins"));
+		Assert.Empty(GameObject.FindGameObjectsWithTag("ItemPopup"));
+		Assert.Equal(3, Control.GetPlayer().GetInventory().GetAmount(ItemType.Wood));
+	}
+
 	// the stew the endless game leaves on the farm goes into the player's storage and comes back out through its menu;
 	// the tool cupboard has nothing to give yet
 	[Fact]
