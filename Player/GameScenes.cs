@@ -54,7 +54,7 @@ public static partial class Scenes
 			ItemType type = (ItemType)Enum.Parse(typeof(ItemType), entry[0]);
 			string kind = entry[5];
 			if(kind != "-")
-				Host.RegisterResource("Items/" + type, () => kind == "Collectable" ? MakeCollectable(type) : MakeItemPrefab(kind, type));
+				Host.RegisterResource("Items/" + type, () => kind == "Collectable" ? MakeCollectable(type) : kind == "Cart" ? MakeCart(type) : MakeItemPrefab(kind, type));
 		}
 	}
 

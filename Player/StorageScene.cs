@@ -1,12 +1,13 @@
-// The storages of the farm: the produce storages the prologue fills (ItemStorage), the tool cupboard, a crate, a bundle
-// that is collected into its storage, the cart "Karren"; and the prefab of the goods that are collected, not carried.
+// The storages of the farm: the produce storages the prologue fills (ItemStorage), the tool cupboard, a crate, stones
+// that are collected into the player's storage, the cart and its upgrade "Karren"; and the prefabs of the goods that are
+// collected, not carried, and of the cart.
 using UnityEngine;
 
 public static partial class Scenes
 {
-	// the produce the prologue asks two of each of (StoryChapter010Preface), each in a storage of its own
-	private static readonly ItemType[] StoredProduce = { ItemType.Corn, ItemType.Potato, ItemType.Tomato, ItemType.Salad, ItemType.Wheat };
-	private static readonly string[] StoredProduceNames = { "Corn", "Potato", "Tomato", "Salad", "Wheat" };
+	// the produce the prologue asks two of each of (StoryChapter010Preface) and the eggs, each in a storage of its own
+	private static readonly ItemType[] StoredProduce = { ItemType.Corn, ItemType.Potato, ItemType.Tomato, ItemType.Salad, ItemType.Wheat, ItemType.Egg };
+	private static readonly string[] StoredProduceNames = { "Corn", "Potato", "Tomato", "Salad", "Wheat", "Egg" };
 
 	static partial void MakeStorages()
 	{
@@ -33,42 +34,19 @@ public static partial class Scenes
 		// the cupboard the scythe is taken from once the neighbour has given it (it goes into the player's inventory)
 		Solid("Tool Cupboard", new Vector3(26, 0, 50), new Vector3(1, 2, 1), typeof(Cupboard), typeof(MouseOverHighlight)).GetComponent<Cupboard>().ItemType = ItemType.Scythe;
 
-		// a crate standing on the farm, and a bundle of corn that flies into the corn storage when the player gets there
+		// a crate standing on the farm, stones that fly into the player's storage when the player gets there, the cart
 		Control.GetItemManager().CreateItem(ItemType.Crate, new Vector3(33, 0, 49));
-		GameObject corn = MakeCollectable(ItemType.Corn);
-		corn.name = "Corn";
-		corn.transform.position = new Vector3(27, 0, 47);
-		corn.GetComponent<CollectableObject>().Amount = 3;
+		Control.GetItemManager().CreateItem(ItemType.Stone, new Vector3(27, 0, 47)).GetComponent<CollectableObject>().Amount = 3;
+		Control.GetItemManager().CreateItem(ItemType.Cart, new Vector3(34, 0, 46));
 
-		// the cart: the player pulls it behind and puts it down again; chapter 1 switches its upgrade
-		GameObject karren = Solid("Karren", new Vector3(34, 0, 46), new Vector3(1, 1, 1), typeof(Cart), typeof(Upgrade));
-		Cart cart = karren.GetComponent<Cart>();
-		cart.ItemType = ItemType.Cart;
-		cart.HandPosition = HandHeldObject.HandPositionType.BothNoAttach;
-		cart.UpdatePositionOnDrop = false;
-		cart.CarryAnimationOverride = string.Empty;
-		cart.Karren = Make("Karren Wagon", typeof(MeshFilter), typeof(MeshRenderer)).transform;
-		cart.Karren.parent = karren.transform;
-		foreach(string wheel in new[] { "Wheel Left", "Wheel Right" })
-		{
-			GameObject go = Make("Karren " + wheel, typeof(MeshFilter), typeof(MeshRenderer));
-			go.transform.parent = cart.Karren;
-			go.transform.localPosition = new Vector3(wheel == "Wheel Left" ? -0.5f : 0.5f, 0.3f, 0);
-		}
-		cart.WheelLeft = cart.Karren.Find("Karren Wheel Left");
-		cart.WheelRight = cart.Karren.Find("Karren Wheel Right");
-		cart.IdleXRotation = new AnimationCurve(new Keyframe(0, -2), new Keyframe(0.5f, 2), new Keyframe(1, -2));
-		cart.RunXRotation = new AnimationCurve(new Keyframe(0, -6), new Keyframe(0.5f, 6), new Keyframe(1, -6));
-		Upgrade upgrade = karren.GetComponent<Upgrade>();
+		// what chapter 1 switches when the traveller brings the wood for the cart
+		Upgrade upgrade = Make("Karren", typeof(Upgrade)).GetComponent<Upgrade>();
+		upgrade.transform.position = new Vector3(34, 0, 46);
 		upgrade.HideObjectsOnUpgrade = new GameObject[0];
 		upgrade.ShowObjectsOnUpgrade = new GameObject[0];
 		upgrade.DontShowObjectsOnOtherUpgrade = new UpgradeException[0];
 		upgrade.DisableScriptsOnUpgrade = new MonoBehaviour[0];
 		upgrade.EnableScriptsOnUpgrade = new MonoBehaviour[0];
-	}
-
-	static partial void RegisterStoragePrefabs()
-	{
 	}
 
 	// goods that are not carried but fly into the nearest storage that takes them when the player walks over them
@@ -86,6 +64,31 @@ public static partial class Scenes
 		// no storage of the farm is kept for loot: it flies into the player's storage
 		collectable.FlyToMainStorage = true;
 		Make(type + " Icon", typeof(MeshFilter), typeof(MeshRenderer)).transform.parent = item.transform;
+		return item;
+	}
+
+	// the cart: the player pulls it by its shaft (it is not carried in a hand) and leaves it where it stands; the wagon
+	// rocks as the puller walks, its wheels turn
+	private static GameObject MakeCart(ItemType type)
+	{
+		GameObject item = Make(type.ToString(), typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider), typeof(Cart), typeof(SerializableAgent));
+		item.GetComponent<BoxCollider>().size = new Vector3(1, 1, 1);
+		item.GetComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
+		Cart cart = item.GetComponent<Cart>();
+		cart.ItemType = type;
+		cart.HandPosition = HandHeldObject.HandPositionType.BothNoAttach;
+		cart.UpdatePositionOnDrop = false;
+		cart.CarryAnimationOverride = string.Empty;
+		cart.Karren = Make("Wagon", typeof(MeshFilter), typeof(MeshRenderer)).transform;
+		cart.Karren.parent = item.transform;
+		cart.WheelLeft = Make("Wheel Left", typeof(MeshFilter), typeof(MeshRenderer)).transform;
+		cart.WheelRight = Make("Wheel Right", typeof(MeshFilter), typeof(MeshRenderer)).transform;
+		cart.WheelLeft.parent = cart.Karren;
+		cart.WheelRight.parent = cart.Karren;
+		cart.WheelLeft.localPosition = new Vector3(-0.5f, 0.3f, 0);
+		cart.WheelRight.localPosition = new Vector3(0.5f, 0.3f, 0);
+		cart.IdleXRotation = new AnimationCurve(new Keyframe(0, -2), new Keyframe(0.5f, 2), new Keyframe(1, -2));
+		cart.RunXRotation = new AnimationCurve(new Keyframe(0, -6), new Keyframe(0.5f, 6), new Keyframe(1, -6));
 		return item;
 	}
 }

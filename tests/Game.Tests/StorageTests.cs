@@ -49,43 +49,26 @@ public class StorageTests
 		Assert.Equal(3, Control.GetPlayer().GetInventory().GetAmount(ItemType.Wood));
 	}
 
-	// the stew the endless game leaves on the farm goes into the player's storage and comes back out through its menu;
-	// the tool cupboard has nothing to give yet
+	// the stones lying on the farm fly into the player's storage when the player gets there; the stew the endless game
+	// leaves on the farm is stored there and comes back out through its menu; the tool cupboard has nothing to give yet
 	[Fact]
 	public void StoreInThePlayersStorageTakeBackThroughTheMenuAndFromAnEmptyCupboard()
 	{
 		List<object> seen = new List<object>();
 		Func<string> look = () => { seen.Add(Control.GetPlayer().GetObjectInHandType()); seen.Add(Control.GetPlayer().GetInventory().GetAmount(ItemType.Scrap_Stew)); return "frames 1"; };
 		string[] menu = null;
-		string[] screen = new Start().Here(GameTests.ToFarm(story: false), "frames 30",
+		string[] screen = new Start().Here(GameTests.ToFarm(story: false), "frames 30", Start.On("object", "Stone(Clone)"), "frames 90",
+			Start.Look(() => seen.Add(Control.GetPlayer().GetInventory().GetAmount(ItemType.Stone))),
 			Start.On("object", "Scrap_Stew(Clone)"), "frames 60", look, Start.On("object", "Player Storage"), "frames 60", look,
 			Start.On("object", "Player Storage"), "frames 2", "screen", Start.Look(() => menu = GUI.HostDrawnLines().ToArray()), Start.On("texture", "Scrap_Stew"), "frames 60", look,
 			Start.On("object", "Tool Cupboard"), "frames 60", "screen", look);
 
-		Assert.Equal(new object[] { ItemType.Scrap_Stew, 0, ItemType.None, 1, ItemType.Scrap_Stew, 0, ItemType.Scrap_Stew, 0 }, seen);
+		Assert.Equal(new object[] { 3, ItemType.Scrap_Stew, 0, ItemType.None, 1, ItemType.Scrap_Stew, 0, ItemType.Scrap_Stew, 0 }, seen);
+		Assert.Null(GameObject.Find("Stone(Clone)"));
 		Assert.NotNull(Start.Find(menu, "label", "Your inventory"));
 		Assert.NotNull(Start.Find(screen, "texture", "CrossImage"));
 		Assert.NotNull(Start.Find(screen, "texture", "Scythe"));
 		Assert.Null(GameObject.Find("Player Storage").GetComponent<InventoryMenu>().enabled ? "open" : null);
-	}
-
-	// the bundle of corn flies into the corn storage, whose pieces show what it holds; a corn taken out goes into the
-	// crate on the farm; the empty tomato storage has nothing to give
-	[Fact]
-	public void CollectIntoAnItemStorageTakeOutAndPutIntoTheCrate()
-	{
-		List<object> seen = new List<object>();
-		Func<string> look = () => { seen.Add(Control.GetPlayer().GetObjectInHandType()); seen.Add(Control.GetPlayer().GetInventory().GetAmount(ItemType.Corn)); seen.Add(Shown("Corn Storage")); return "frames 1"; };
-		string[] screen = new Start().Here(GameTests.ToFarm(story: false), "frames 30",
-			Start.On("object", "Corn"), "frames 90", look, Start.On("object", "Corn Storage"), "frames 90", look,
-			Start.On("object", "Crate(Clone)"), "frames 90", look, Start.On("object", "Tomato Storage"), "frames 60", "screen", look);
-
-		Assert.Equal(new object[] { ItemType.None, 3, 3, ItemType.Corn, 2, 2, ItemType.None, 2, 2, ItemType.None, 2, 2 }, seen);
-		Assert.Null(GameObject.Find("Corn"));
-		Assert.Equal(ItemType.Corn, GameObject.Find("Crate(Clone)").GetComponent<Crate>().GetItems()[0]);
-		Assert.True(GameObject.Find("Crate(Clone)").transform.Find("Contents/Corn 1").renderer.enabled);
-		Assert.NotNull(Start.Find(screen, "texture", "CrossImage"));
-		Assert.NotNull(Start.Find(screen, "texture", "Tomato"));
 	}
 
 	// the player takes the cart's shaft and pulls it along, then puts it down: it stays where it stood and blocks its cell
@@ -95,8 +78,8 @@ public class StorageTests
 		List<object> seen = new List<object>();
 		GameObject karren = null;
 		Func<string> look = () => { seen.Add(Control.GetPlayer().GetObjectInHandType()); seen.Add(karren.transform.position); seen.Add(AStar.Instance.IsPositionBlocked(karren.transform.position)); return "frames 1"; };
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Start.Look(() => karren = GameObject.Find("Karren")),
-			Start.On("object", "Karren"), "frames 60", look, GameTests.ClickCell(30, 46), "frames 90", look, GameTests.ClickCell(28, 44, "rclick"), "frames 90", look);
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Start.Look(() => karren = GameObject.Find("Cart(Clone)")),
+			Start.On("object", "Cart(Clone)"), "frames 60", look, GameTests.ClickCell(30, 46), "frames 90", look, GameTests.ClickCell(28, 44, "rclick"), "frames 90", look);
 
 		// the cart follows a step behind the player, who ends on the cell clicked; put down, it blocks the cell it stands on
 		Assert.Equal(new object[] { ItemType.Cart, new Vector3(34, 0, 46), false, ItemType.Cart }, seen.Take(4).ToArray());
@@ -106,13 +89,16 @@ public class StorageTests
 		Assert.Equal(new Vector3(28, 0, 44), Control.GetPlayer().transform.position);
 	}
 
-	// digging with the golden trowel now and then turns up an egg or a stone: the loot dropper throws it a cell or two
-	// away, where it lies until the player walks over it and it flies into the player's storage
+	// digging with the golden trowel now and then turns up an egg: the loot dropper throws it a cell or two away. Picked
+	// up, it goes into the egg storage, whose pieces show how many it holds, comes back out and into the crate on the
+	// farm; the empty tomato storage has nothing to give
 	[Fact]
-	public void DiggingScattersLootThatIsCollectedIntoThePlayersStorage()
+	public void DugUpLootIsScatteredStoredTakenOutAndPutIntoTheCrate()
 	{
 		Vector3 dug = Vector3.zero, landed = Vector3.zero;
-		CollectableObject loot = null;
+		HandHeldObject loot = null;
+		List<object> seen = new List<object>();
+		Func<string> look = () => { seen.Add(Control.GetPlayer().GetObjectInHandType()); seen.Add(Control.GetPlayer().GetInventory().GetAmount(ItemType.Egg)); seen.Add(Shown("Egg Storage")); return "frames 1"; };
 		List<object> lines = new List<object> { GameTests.ToFarm(story: false), "frames 30", "key Alpha1", "frames 20" };
 		foreach(int z in new[] { 48, 47, 45, 44, 43, 42, 41, 40 })
 			foreach(int x in new[] { 31, 32 })
@@ -121,43 +107,48 @@ public class StorageTests
 				// the loot is seen while it flies and where it lands
 				Func<string> watch = () =>
 				{
-					loot = loot ?? UnityEngine.Object.FindObjectsOfType<CollectableObject>().FirstOrDefault(c => c.name != "Corn");
+					loot = loot ?? UnityEngine.Object.FindObjectsOfType<HandHeldObject>().FirstOrDefault(h => h.ItemType == ItemType.Egg);
 					if(loot != null && dug == Vector3.zero)
 						dug = new Vector3(x, 0, z);
-					if(loot != null && loot.IsCollectable && landed == Vector3.zero)
+					if(loot != null)
 						landed = loot.transform.position;
 					return "frames 10";
 				};
 				lines.AddRange(new object[] { dig, dig, Enumerable.Repeat(watch, 15) });
 			}
-		lines.AddRange(new object[] { Start.On("object", "Egg(Clone)"), "frames 150" });
-		new Start().Here(lines.ToArray());
+		lines.AddRange(new object[] { "key Alpha1", "frames 20", Start.On("object", "Egg(Clone)"), "frames 90", look,
+			Start.On("object", "Egg Storage"), "frames 120", look, Start.On("object", "Egg Storage"), "frames 60", look,
+			Start.On("object", "Crate(Clone)"), "frames 90", look, Start.On("object", "Tomato Storage"), "frames 60", "screen", look });
+		string[] screen = new Start().Here(lines.ToArray());
 
 		Assert.True(Vector3.Distance(dug, landed) >= 1 && Vector3.Distance(dug, landed) < 2.5f, dug + " " + landed);
 		Assert.True(Vector3.Distance(landed, Helper.GetGridPosition(landed)) < 0.01f);
-		Assert.True(loot == null);
-		Assert.Equal(1, Control.GetPlayer().GetInventory().GetAmount(ItemType.Egg));
+		Assert.Equal(new object[] { ItemType.Egg, 0, 0, ItemType.None, 1, 1, ItemType.Egg, 0, 0, ItemType.None, 0, 0, ItemType.None, 0, 0 }, seen);
+		Assert.Equal(ItemType.Egg, GameObject.Find("Crate(Clone)").GetComponent<Crate>().GetItems()[0]);
+		Assert.True(GameObject.Find("Crate(Clone)").transform.Find("Contents/Egg 1").renderer.enabled);
+		Assert.NotNull(Start.Find(screen, "texture", "CrossImage"));
+		Assert.NotNull(Start.Find(screen, "texture", "Tomato"));
 	}
 
-	// the inventory menu draws a slot for each kind the player has, with its count, sorted by kind (resources before
-	// produce), empty slots after them; the mouse over a slot shows the item's name
+	// the inventory menu draws a slot for each kind the player has, with its count, sorted by kind and within a kind by
+	// value (the stones before the stew stored earlier), empty slots after them; the mouse over a slot shows the item's name
 	[Fact]
 	public void TheInventoryCountsSortsAndDrawsItsSlotsWithTooltips()
 	{
 		string[] menu = null;
-		string[] screen = new Start().Here(GameTests.ToFarm(story: false), "frames 30", Start.On("object", "Corn"), "frames 90",
-			Start.On("object", "Scrap_Stew(Clone)"), "frames 60", Start.On("object", "Player Storage"), "frames 60",
+		string[] screen = new Start().Here(GameTests.ToFarm(story: false), "frames 30",
+			Start.On("object", "Scrap_Stew(Clone)"), "frames 60", Start.On("object", "Player Storage"), "frames 60", Start.On("object", "Stone(Clone)"), "frames 90",
 			Start.On("object", "Player Storage"), "frames 2", Start.Look(() => menu = GUI.HostDrawnLines().ToArray()),
-			() => { string[] corn = Start.Find(menu, "texture", "Corn").Split(' ')[1].Split(','); return "move " + (int.Parse(corn[0]) + 20) + " " + (int.Parse(corn[1]) + 20); }, "frames 2", "screen");
+			() => { string[] stone = Start.Find(menu, "texture", "Stone").Split(' ')[1].Split(','); return "move " + (int.Parse(stone[0]) + 20) + " " + (int.Parse(stone[1]) + 20); }, "frames 2", "screen");
 
 		int[] stew = Start.Find(menu, "texture", "Scrap_Stew").Split(' ')[1].Split(',').Select(int.Parse).ToArray();
-		int[] corn = Start.Find(menu, "texture", "Corn").Split(' ')[1].Split(',').Select(int.Parse).ToArray();
-		Assert.Equal(stew[1], corn[1]);
-		Assert.Equal(stew[0] + 70, corn[0]);
+		int[] stone = Start.Find(menu, "texture", "Stone").Split(' ')[1].Split(',').Select(int.Parse).ToArray();
+		Assert.Equal(stew[1], stone[1]);
+		Assert.Equal(stone[0] + 70, stew[0]);
 		Assert.Equal(16, menu.Count(line => line.StartsWith("texture ") && line.EndsWith(" Slot")) + menu.Count(line => line.EndsWith(" SlotHover")));
-		Assert.Contains(menu, line => line.StartsWith("label " + (corn[0] + 1) + ",") && line.EndsWith(" 3"));
-		Assert.Null(Start.Find(menu, "label", "Corn"));
-		Assert.NotNull(Start.Find(screen, "label", "Corn"));
+		Assert.Contains(menu, line => line.StartsWith("label " + (stone[0] + 1) + ",") && line.EndsWith(" 3"));
+		Assert.Null(Start.Find(menu, "label", "Stone"));
+		Assert.NotNull(Start.Find(screen, "label", "Stone"));
 		Assert.NotNull(Start.Find(screen, "texture", "SlotHover"));
 	}
 }
