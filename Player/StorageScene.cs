@@ -32,11 +32,12 @@ public static partial class Scenes
 		}
 
 		// the cupboard the scythe is taken from once the neighbour has given it (it goes into the player's inventory)
-		Solid("Tool Cupboard", new Vector3(26, 0, 50), new Vector3(1, 2, 1), typeof(Cupboard), typeof(MouseOverHighlight)).GetComponent<Cupboard>().ItemType = ItemType.Scythe;
+		Solid("Tool Cupboard", new Vector3(27, 0, 53), new Vector3(1, 2, 1), typeof(Cupboard), typeof(MouseOverHighlight)).GetComponent<Cupboard>().ItemType = ItemType.Scythe;
 
-		// a crate standing on the farm, stones that fly into the player's storage when the player gets there, the cart
-		Control.GetItemManager().CreateItem(ItemType.Crate, new Vector3(33, 0, 49));
-		Control.GetItemManager().CreateItem(ItemType.Stone, new Vector3(27, 0, 47)).GetComponent<CollectableObject>().Amount = 3;
+		// a crate standing on the farm, stones that fly into the player's storage when the player gets there, the cart (beside
+		// the patches the prologue plants)
+		Control.GetItemManager().CreateItem(ItemType.Crate, new Vector3(31, 0, 53));
+		Control.GetItemManager().CreateItem(ItemType.Stone, new Vector3(29, 0, 46)).GetComponent<CollectableObject>().Amount = 3;
 		Control.GetItemManager().CreateItem(ItemType.Cart, new Vector3(34, 0, 46));
 
 		// what chapter 1 switches when the traveller brings the wood for the cart
