@@ -118,14 +118,18 @@ public class StorageTests
 			}
 		lines.AddRange(new object[] { "key Alpha1", "frames 20", Start.On("object", "Egg(Clone)"), "frames 90", look,
 			Start.On("object", "Egg Storage"), "frames 120", look, Start.On("object", "Egg Storage"), "frames 60", look,
-			Start.On("object", "Crate(Clone)"), "frames 90", look, Start.On("object", "Tomato Storage"), "frames 60", "screen", look });
+			Start.On("object", "Crate(Clone)"), "frames 90", look, Start.On("object", "Tomato Storage"), "frames 60", "screen", look,
+			Start.Look(() => seen.Add(GameObject.Find("Crate(Clone)").GetComponent<Crate>().GetItems()[0])), Start.On("object", "Crate(Clone)"), "frames 60",
+			Start.On("object", "Player Storage"), "frames 120", look });
 		string[] screen = new Start().Here(lines.ToArray());
 
 		Assert.True(Vector3.Distance(dug, landed) >= 1 && Vector3.Distance(dug, landed) < 2.5f, dug + " " + landed);
 		Assert.True(Vector3.Distance(landed, Helper.GetGridPosition(landed)) < 0.01f);
-		Assert.Equal(new object[] { ItemType.Egg, 0, 0, ItemType.None, 1, 1, ItemType.Egg, 0, 0, ItemType.None, 0, 0, ItemType.None, 0, 0 }, seen);
-		Assert.Equal(ItemType.Egg, GameObject.Find("Crate(Clone)").GetComponent<Crate>().GetItems()[0]);
-		Assert.True(GameObject.Find("Crate(Clone)").transform.Find("Contents/Egg 1").renderer.enabled);
+		// the crate is carried to the player's storage, which takes the egg out of it
+		Assert.Equal(new object[] { ItemType.Egg, 0, 0, ItemType.None, 1, 1, ItemType.Egg, 0, 0, ItemType.None, 0, 0, ItemType.None, 0, 0,
+			ItemType.Egg, ItemType.Crate, 1, 1 }, seen);
+		Assert.True(GameObject.Find("Crate(Clone)").GetComponent<Crate>().IsEmpty());
+		Assert.False(GameObject.Find("Crate(Clone)").transform.Find("Contents/Egg 1").renderer.enabled);
 		Assert.NotNull(Start.Find(screen, "texture", "CrossImage"));
 		Assert.NotNull(Start.Find(screen, "texture", "Tomato"));
 	}

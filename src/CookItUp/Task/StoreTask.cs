@@ -73,7 +73,7 @@ public class StoreTask : BaseTask {
 
                 Crate crate = Owner.ObjectInHand.GetComponent<Crate>();
                 int failCount = 0;
-                foreach (ItemType type in crate.GetItems())
+                foreach (ItemType type in crate.GetItems().ToArray())
                 {
                     if (type != ItemType.Invalid)
                     {
