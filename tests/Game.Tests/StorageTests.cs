@@ -27,8 +27,9 @@ public class StorageTests
 		Assert.Equal(new Vector3(30, 0, 49), GameObject.Find("Scrap_Stew(Clone)").transform.position);
 	}
 
-	// what the player gets pops up over the player's head: a second gain of the same item soon after joins the first
-	// popup, a loss shows with a minus; the popups go after two seconds (Stone, Stump and trades show them)
+	// the rules of the popups over the player's head (the farm's stones and stumps, the pole and trades show them, none
+	// of them in reach of a new game): a second gain of an item soon after joins the first popup, a loss shows with a
+	// minus; the popups go after two seconds
 	[Fact]
 	public void ItemPopupsJoinGainsOfOneItemAndGoAway()
 	{
@@ -68,7 +69,7 @@ public class StorageTests
 		Assert.NotNull(Start.Find(menu, "label", "Your inventory"));
 		Assert.NotNull(Start.Find(screen, "texture", "CrossImage"));
 		Assert.NotNull(Start.Find(screen, "texture", "Scythe"));
-		Assert.Null(GameObject.Find("Player Storage").GetComponent<InventoryMenu>().enabled ? "open" : null);
+		Assert.False(GameObject.Find("Player Storage").GetComponent<InventoryMenu>().enabled);
 	}
 
 	// the player takes the cart's shaft and pulls it along, then puts it down: it stays where it stood and blocks its cell
@@ -91,7 +92,7 @@ public class StorageTests
 
 	// digging with the golden trowel now and then turns up an egg: the loot dropper throws it a cell or two away. Picked
 	// up, it goes into the egg storage, whose pieces show how many it holds, comes back out and into the crate on the
-	// farm; the empty tomato storage has nothing to give
+	// farm; the empty tomato storage has nothing to give; the crate carried to the player's storage is emptied there
 	[Fact]
 	public void DugUpLootIsScatteredStoredTakenOutAndPutIntoTheCrate()
 	{
