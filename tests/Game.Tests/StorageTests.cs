@@ -51,7 +51,8 @@ public class StorageTests
 	}
 
 	// the stones lying on the farm fly into the player's storage when the player gets there; the stew the endless game
-	// leaves on the farm is stored there and comes back out through its menu; the tool cupboard has nothing to give yet
+	// leaves on the farm is stored there (a click on the corn storage sends it there) and comes back out through its menu;
+	// the tool cupboard has nothing to give yet
 	[Fact]
 	public void StoreInThePlayersStorageTakeBackThroughTheMenuAndFromAnEmptyCupboard()
 	{
@@ -60,11 +61,12 @@ public class StorageTests
 		string[] menu = null;
 		string[] screen = new Start().Here(GameTests.ToFarm(story: false), "frames 30", Start.On("object", "Stone(Clone)"), "frames 90",
 			Start.Look(() => seen.Add(Control.GetPlayer().GetInventory().GetAmount(ItemType.Stone))),
-			Start.On("object", "Scrap_Stew(Clone)"), "frames 60", look, Start.On("object", "Player Storage"), "frames 60", look,
-			Start.On("object", "Player Storage"), "frames 2", "screen", Start.Look(() => menu = GUI.HostDrawnLines().ToArray()), Start.On("texture", "Scrap_Stew"), "frames 60", look,
+			Start.On("object", "Scrap_Stew(Clone)"), "frames 60", look, Start.On("object", "Corn Storage"), "frames 90", look,
+			Start.Look(() => seen.Add(Control.GetPlayer().transform.position)), Start.On("object", "Player Storage"), "frames 2", "screen", Start.Look(() => menu = GUI.HostDrawnLines().ToArray()), Start.On("texture", "Scrap_Stew"), "frames 60", look,
 			Start.On("object", "Tool Cupboard"), "frames 60", "screen", look);
 
-		Assert.Equal(new object[] { 3, ItemType.Scrap_Stew, 0, ItemType.None, 1, ItemType.Scrap_Stew, 0, ItemType.Scrap_Stew, 0 }, seen);
+		// the corn storage does not take the stew: the player takes it to the player's storage
+		Assert.Equal(new object[] { 3, ItemType.Scrap_Stew, 0, ItemType.None, 1, new Vector3(28, 0, 51), ItemType.Scrap_Stew, 0, ItemType.Scrap_Stew, 0 }, seen);
 		Assert.Null(GameObject.Find("Stone(Clone)"));
 		Assert.NotNull(Start.Find(menu, "label", "Your inventory"));
 		Assert.NotNull(Start.Find(screen, "texture", "CrossImage"));
