@@ -50,9 +50,12 @@ public enum ItemType
 	Fertilizer = 130, FertilizerBucket = Fertilizer, FertilizerCan = Fertilizer, BucketOfWater = Fertilizer,
 
 	// single things carried in the hand
-	Crate = 150, CrateWithItem, Generator, Sprinkler, PickFenceGate, Gold, Surveillance, SpriteSheet, Giraffe,
+	Crate = 150, CrateWithItem, Generator, PickFenceGate = 154, Gold, Surveillance, SpriteSheet,
 	// the cart "Karren" the player pulls (Cart): its prefab's value, which the code never names
 	Cart = 170,
+	// crafting objects (5000..5999: one bought from the merchant is handed over into the hand, TradeEventBehaviour);
+	// StoryChapter015IntroSetup places the sprinkler and the giraffe by these numbers
+	Sprinkler = 5005, Giraffe = 5013,
 
 	// potions and the healing herb
 	// the throwable potion (Professor gives Potion1; carried into the Woods as PotionPick)
