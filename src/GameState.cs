@@ -21,7 +21,7 @@ public static class GameState
 	public const int GridSize = 256;
 
 	// a plant withers below this humidity, and is hungry below this fertility
-	public const float WitheredThreshold = 0.2f;
+	public const float WitheredThreshold = 0.25f;
 
 	// fresh soil that is poorer than the minimum gets a fertility between these two
 	public const float MinimumInitialFertility = 0.5f;

@@ -228,9 +228,10 @@ namespace UnityEngine
 			}
 		}
 
+		// a behaviour destroyed during this frame gets no more messages (its removal waits for the frame's end)
 		internal static bool IsRunning(MonoBehaviour mb)
 		{
-			return !mb.m_Destroyed && mb.m_Started && mb.m_Enabled && mb.m_GameObject.activeInHierarchy;
+			return !mb.m_Destroyed && mb.m_Started && mb.m_Enabled && mb.m_GameObject.activeInHierarchy && !s_PendingDestroy.Contains(mb);
 		}
 
 		internal static List<MonoBehaviour> RunningWith(string message)

@@ -1,0 +1,41 @@
+// The story's places on the farm (the trigger volumes the chapters listen to) and the tutorial's highlight prefabs.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public static partial class Scenes
+{
+	// the volumes StoryTrigger reports to the current chapter: the bikers' huddle and the place the mentor runs to when the zombies come (chapter 020)
+	static partial void MakeStoryPlaces()
+	{
+		MakeStoryTrigger("BikerHuddle", new Vector3(66, 0, 20), new Vector3(8, 3, 8));
+		MakeStoryTrigger("MentorEnter", new Vector3(44, 0, 39), new Vector3(2, 3, 2));
+	}
+
+	private static void MakeStoryTrigger(string id, Vector3 position, Vector3 size)
+	{
+		GameObject trigger = Make("Story Trigger " + id, typeof(BoxCollider), typeof(StoryTrigger));
+		trigger.layer = 2;
+		trigger.transform.position = position;
+		BoxCollider volume = trigger.GetComponent<BoxCollider>();
+		volume.isTrigger = true;
+		volume.center = new Vector3(0, size.y / 2, 0);
+		volume.size = size;
+		trigger.GetComponent<StoryTrigger>().TriggerId = id;
+	}
+
+	// the tutorial's marked patches of ground (Tutorial.ClickOnArea / RightClickOnArea): a flat box a click reaches
+	static partial void RegisterStoryPrefabs()
+	{
+		Host.RegisterResource("HighlightArea", () => MakeHighlightArea("HighlightArea", typeof(TutorialEventDoubleclickArea)));
+		Host.RegisterResource("HighlightAreaRightClick", () => MakeHighlightArea("HighlightAreaRightClick", typeof(TutorialEventRightclickArea)));
+	}
+
+	private static GameObject MakeHighlightArea(string name, Type tutorialEvent)
+	{
+		GameObject area = Make(name, typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider), typeof(MouseOverHighlight));
+		area.GetComponent<BoxCollider>().size = new Vector3(1, 0.05f, 1);
+		area.AddComponent(tutorialEvent);
+		return area;
+	}
+}

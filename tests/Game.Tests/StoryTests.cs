@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+// The story's chapters, their quests, the tutorial and the endless game, played from the main menu.
+public class StoryTests
+{
+	private readonly ITestOutputHelper Log;
+
+	public StoryTests(ITestOutputHelper log)
+	{
+		Log = log;
+	}
+
+	// main menu → character designer → difficulty menu with the tutorial's choice → the farm of a new story game
+	internal static IEnumerable<Func<string>> ToStory(bool tutorial, bool peaceful = true)
+	{
+		List<Func<string>> lines = new List<Func<string>> { () => "frames 90", Start.On("button", "Story"), () => "frames 120",
+			Start.On("button", "Female"), Start.On("textfield", ""), () => "type Tom", Start.On("button", "Start game"), () => "frames 10",
+			GameTests.Choose(tutorial ? "Yes, show me how it works" : "No, I know how to farm"),
+			GameTests.Choose(peaceful ? "No, leave me in peace" : "Yes, bring on the zombies"), Start.On("button", "Let's go"), () => "frames 120" };
+		return lines;
+	}
+
+	// a click on a world object where the main camera shows it
+	internal static Func<string> ClickObject(Func<GameObject> target, string command = "click")
+	{
+		return () =>
+		{
+			GameObject go = target();
+			Collider box = go.GetComponent<Collider>();
+			Vector3 center = box != null ? box.bounds.center : go.transform.position;
+			Vector3 screen = Control.GetCurrentCamera().WorldToScreenPoint(center);
+			return command + " " + Mathf.RoundToInt(screen.x) + " " + Mathf.RoundToInt(Screen.height - screen.y);
+		};
+	}
+
+	private static StoryChapter010Preface Preface()
+	{
+		return (StoryChapter010Preface)Control.GetStoryteller().CurrentChapter;
+	}
+
+	private static T Field<T>(object owner, string name)
+	{
+		return (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public).GetValue(owner);
+	}
+
+	// the next plant of the prologue that needs water (not the wheat under the sprinkler, not the grass)
+	private static GameObject DrySoil()
+	{
+		foreach(GameObject plant in GameObject.FindGameObjectsWithTag("Plant"))
+		{
+			NormalPlantData data = plant.GetComponent<NormalPlantData>();
+			Soil soil = plant.GetComponent<NormalPlant>().GetSoil();
+			if(data.Type != PlantType.Wheat && data.Type != PlantType.Gras && soil.GetHumidity() < GameState.WitheredThreshold)
+				return plant;
+		}
+		return null;
+	}
+
+	// pumps water into the can when it is empty, else waters the next dry plant
+	private static string WaterNextPlant()
+	{
+		GameObject dry = DrySoil();
+		if(dry == null)
+			return "frames 1";
+		if(UnityEngine.Object.FindObjectOfType<WateringCan>().CurrentTank == 0)
+			return ClickObject(() => GameObject.Find("Wasserpumpe"))();
+		return ClickObject(() => dry)();
+	}
+
+	// the prologue's first quest: the mentor hands over the can and the plants dry up; watered, the quest is done and the harvest's quest follows
+	[Fact]
+	public void PrologueQuestShowsAndIsDoneWhenAllPlantsAreWatered()
+	{
+		List<string[]> screens = new List<string[]>();
+		Func<string> look = () => { screens.Add(GUI.HostDrawnLines().ToArray()); return "frames 1"; };
+		List<object> lines = new List<object> { ToStory(tutorial: false), GameTests.AfterOpening, look,
+			ClickObject(() => Field<BaseCharacter>(Preface(), "Neighbour").gameObject), "frames 60",
+			ClickObject(() => Field<BaseCharacter>(Preface(), "Mentor").gameObject), "frames 200", look };
+		for(int i = 0; i < 26; i++)
+			lines.AddRange(new object[] { (Func<string>)WaterNextPlant, "frames 100" });
+		new Start().Here(lines, "frames 30", look);
+
+		// the tutorial is off: no hint on the neighbour nor on the pump
+		Assert.Null(Start.Find(screens[0], "label", "Click a person to talk"));
+		Assert.Null(Start.Find(screens[1], "label", "Click the water pump to fill your watering can"));
+		Assert.NotNull(Start.Find(screens[1], "label", "Water all plants"));
+		Assert.Null(DrySoil());
+		Assert.Null(Start.Find(screens[2], "label", "Water all plants"));
+		Assert.NotNull(Start.Find(screens[2], "label", "Have two of every fruit (0/10)"));
+		Assert.Equal("CHAPTER_010_PREFACE", Control.GetStoryteller().CurrentChapter.GetName());
+	}
+
+	// with the tutorial chosen, the prologue points at the neighbour and stops the game until the player clicks there; the mentor's talk then points at the pump
+	[Fact]
+	public void TutorialPointsAtWhatToClickAndGoesOnWhenClicked()
+	{
+		List<object> seen = new List<object>();
+		Func<string> look = () =>
+		{
+			seen.Add(GameState.Mode);
+			seen.Add(Start.Find(GUI.HostDrawnLines().ToArray(), "label", "Click a person to talk") != null);
+			seen.Add(Start.Find(GUI.HostDrawnLines().ToArray(), "label", "Click the water pump to fill your watering can") != null);
+			seen.Add(Start.Find(GUI.HostDrawnLines().ToArray(), "label", "Click the plant to water it") != null);
+			return "frames 1";
+		};
+		new Start().Here(ToStory(tutorial: true), GameTests.AfterOpening, "frames 30", look,
+			ClickObject(() => UnityEngine.Object.FindObjectOfType<TutorialEventClickOnObject>().gameObject), "frames 60", look,
+			ClickObject(() => Field<BaseCharacter>(Preface(), "Mentor").gameObject), "frames 200", look,
+			ClickObject(() => GameObject.Find("Wasserpumpe")), "frames 200", look,
+			ClickObject(() => UnityEngine.Object.FindObjectOfType<TutorialEventClickOnObject>().gameObject), "frames 150", look);
+
+		Assert.Equal(new object[] { GameMode.TutorialPause, true, false, false, GameMode.Normal, false, false, false, GameMode.TutorialPause, false, true, false,
+			GameMode.TutorialPause, false, false, true, GameMode.Normal, false, false, false }, seen);
+		Assert.True(Preface().IsDialogFinished(Preface().NeighbourIntro));
+	}
+}
