@@ -118,4 +118,33 @@ public class StoryTests
 			GameMode.TutorialPause, false, false, true, GameMode.Normal, false, false, false }, seen);
 		Assert.True(Preface().IsDialogFinished(Preface().NeighbourIntro));
 	}
+
+	// the endless game: the merchant, the craftsman and the first things on the farm; zombies come in the evening as the
+	// dish progress says (one a night before any dish is accepted), and a new day begins
+	[Fact]
+	public void EndlessGameStartsWithItsPeopleAndBringsZombiesAtNightAndNewDays()
+	{
+		List<(float progress, int day, int zombies)> seen = new List<(float, int, int)>();
+		Func<string> look = () =>
+		{
+			seen.Add((Control.GetDaycycle().GetProgress(), Field<int>(Control.GetStoryteller().CurrentChapter, "DayNumber"), UnityEngine.Object.FindObjectsOfType<Zombie>().Length));
+			return "frames 1";
+		};
+		List<object> lines = new List<object> { GameTests.ToFarm(story: false, peaceful: false), "frames 30", look, Start.On("texture", "Forward") };
+		for(int i = 0; i < 11; i++)
+			lines.AddRange(new object[] { "move 100 100", "frames 300", "move 100 101", "frames 300", look });
+		new Start().Here(lines);
+
+		Assert.Equal("CHAPTER_ENDLESS", Control.GetStoryteller().CurrentChapter.GetName());
+		Assert.Equal(new Vector3(56, 0, 31), UnityEngine.Object.FindObjectOfType<Merchant>().transform.position);
+		Assert.Equal(new Vector3(56, 0, 47), UnityEngine.Object.FindObjectOfType<Craftsman>().transform.position);
+		foreach(string item in new[] { "StoneTop(Clone)", "Scrap_Stew(Clone)", "Scrap_Wrench(Clone)" })
+			Assert.NotNull(GameObject.Find(item));
+		foreach(ItemType tool in new[] { ItemType.GoldenShovel, ItemType.Watercan, ItemType.Fertilizer, ItemType.GemRake })
+			Assert.True(Control.GetPlayer().HasTool(tool), tool.ToString());
+		Assert.All(seen.Where(s => s.day == 1 && s.progress < 0.64f), s => Assert.Equal(0, s.zombies));
+		Assert.Contains(seen, s => s.day == 1 && s.progress > 0.64f && s.zombies == 1);
+		Assert.Equal(2, seen.Last().day);
+		Assert.True(seen.Last().progress < 0.2f);
+	}
 }

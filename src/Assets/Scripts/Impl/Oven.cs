@@ -325,6 +325,7 @@ public class Oven : Serializable {
 					if(itemType == ItemType.Empty || itemType == Dish.Data.ItemType)
 					{
 						Control.GetStoryteller().CurrentChapter.OnDishCooked(this.Dish.Data.ItemType);
+						Control.GetStoryteller().OnUpgradeBuilt(this.Dish.Data.Name);
 					}
 				}
 				break;
