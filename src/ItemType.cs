@@ -90,7 +90,8 @@ public enum ItemType
 	Cucumber = 2200, Strawberry, Steak, Paprika, Onion, Kabas, Pineapple, Pea, Burdock, Turnip,
 	PigMeat, Fish, OxMeat, PurpleMeat, ChickenMeat, Chicken, Eel, Frog, Cheese, Sheep, Butter, Jam, Pickles,
 	Mango, Snapdragon, Sunflower, Chilli, SweetPotato, DuckEgg, Peppermint, Ketchup, Oregano, PoisonPotato, Cannas,
-	FruitAppleGreen, FruitAppleRed, FruitBanana, FruitPlumRed, FruitSwampCoconut,
+	// the prologue's five fruits (HaveTwoOfEveryFruitQuest: two each of what the neighbour takes)
+	FruitAppleGreen = Corn, FruitAppleRed = Potato, FruitBanana = Tomato, FruitPlumRed = Lettuce, FruitSwampCoconut = Wheat,
 
 	// drinks and glasses
 	AppleJuice = 2300, AppelSaft = AppleJuice,

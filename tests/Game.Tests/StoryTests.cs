@@ -72,18 +72,38 @@ public class StoryTests
 		return ClickObject(() => dry)();
 	}
 
-	// the prologue's first quest: the mentor hands over the can and the plants dry up; watered, the quest is done and the harvest's quest follows
+	// harvests the next ripe plant of a fruit the player has less than two of (the grass is not harvested now)
+	private static string HarvestNextFruit()
+	{
+		foreach(GameObject plant in GameObject.FindGameObjectsWithTag("Plant"))
+		{
+			NormalPlantData data = plant.GetComponent<NormalPlantData>();
+			ItemType fruit = Control.GetPlantManager().GetItemTypeFromPlantType(data.Type);
+			if(data.Type != PlantType.Gras && plant.GetComponent<NormalPlant>().IsFullyGrown() && Control.GetPlayer().GetInventory().GetAmount(fruit) < 2)
+				return ClickObject(() => plant)();
+		}
+		return "frames 1";
+	}
+
+	// the prologue's quests one after the other on the quest sheet: the mentor hands over the can and the plants dry up;
+	// watered, the harvest's quest follows; two of every fruit in the box, the neighbour gives the scythe for the grass
 	[Fact]
-	public void PrologueQuestShowsAndIsDoneWhenAllPlantsAreWatered()
+	public void PrologueQuestsShowAndAreDoneWhenTheirConditionHolds()
 	{
 		List<string[]> screens = new List<string[]>();
 		Func<string> look = () => { screens.Add(GUI.HostDrawnLines().ToArray()); return "frames 1"; };
+		Func<string> store = () => Control.GetPlayer().ObjectInHand == null ? "frames 1" : ClickObject(() => GameObject.FindGameObjectWithTag("PlayerStorage"))();
 		List<object> lines = new List<object> { ToStory(tutorial: false), GameTests.AfterOpening, look,
 			ClickObject(() => Field<BaseCharacter>(Preface(), "Neighbour").gameObject), "frames 60",
 			ClickObject(() => Field<BaseCharacter>(Preface(), "Mentor").gameObject), "frames 200", look };
 		for(int i = 0; i < 26; i++)
 			lines.AddRange(new object[] { (Func<string>)WaterNextPlant, "frames 100" });
-		new Start().Here(lines, "frames 30", look);
+		lines.AddRange(new object[] { "frames 120", look, "key Alpha2", "frames 30" });
+		for(int i = 0; i < 10; i++)
+			lines.AddRange(new object[] { (Func<string>)HarvestNextFruit, "frames 150", store, "frames 150" });
+		lines.AddRange(new object[] { look, ClickObject(() => Field<BaseCharacter>(Preface(), "Neighbour").gameObject), "frames 100", look,
+			ClickObject(() => GameObject.FindGameObjectWithTag("PlayerStorage")), "frames 100", Start.On("texture", "Scythe"), "frames 100", look });
+		new Start().Here(lines);
 
 		// the tutorial is off: no hint on the neighbour nor on the pump
 		Assert.Null(Start.Find(screens[0], "label", "Click a person to talk"));
@@ -92,6 +112,14 @@ public class StoryTests
 		Assert.Null(DrySoil());
 		Assert.Null(Start.Find(screens[2], "label", "Water all plants"));
 		Assert.NotNull(Start.Find(screens[2], "label", "Have two of every fruit (0/10)"));
+		Assert.NotNull(Start.Find(screens[3], "label", "Have two of every fruit (10/10)"));
+		// the neighbour took the fruit and gave the scythe: it waits in the box
+		Assert.Null(Start.Find(screens[4], "label", "Have two of every fruit (10/10)"));
+		Assert.NotNull(Start.Find(screens[4], "label", "Get the scythe"));
+		Assert.NotNull(Start.Find(screens[4], "label", "Cut grass (0/6)"));
+		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.Corn));
+		Assert.True(Control.GetPlayer().HasTool(ItemType.Scythe));
+		Assert.Equal(ItemType.Scythe, Control.GetPlayer().GetObjectInHandType());
 		Assert.Equal("CHAPTER_010_PREFACE", Control.GetStoryteller().CurrentChapter.GetName());
 	}
 
