@@ -3,18 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 // The story's chapters, their quests, the tutorial and the endless game, played from the main menu.
 public class StoryTests
 {
-	private readonly ITestOutputHelper Log;
-
-	public StoryTests(ITestOutputHelper log)
-	{
-		Log = log;
-	}
-
 	// main menu → character designer → difficulty menu with the tutorial's choice → the farm of a new story game
 	internal static IEnumerable<Func<string>> ToStory(bool tutorial, bool peaceful = true)
 	{
