@@ -136,7 +136,7 @@ public static partial class Scenes
 		mesh.renderer.materials = new[] { body, head };
 
 		Transform spine = Bone("CATRigSpine4", Bone("CATRigPelvis", model.transform));
-		Bone("Head", Bone("Neck", spine));
+		Bone("CATRigHub003", Bone("Head", Bone("Neck", spine)));
 		Bone("CATRigRPalmBone001", Bone("CATRigRArmCollarbone", spine));
 		Bone("CATRigLPalmBone001", Bone("CATRigLArmCollarbone", spine));
 		return visuals;

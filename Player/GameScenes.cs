@@ -126,6 +126,7 @@ public static partial class Scenes
 	static partial void RegisterTradingPrefabs();
 	static partial void RegisterStoryPrefabs();
 	static partial void RegisterZombiePrefabs();
+	static partial void MakeZombieItem(string kind, GameObject item);
 
 	private static void MakeManagers(Camera main)
 	{
@@ -649,6 +650,7 @@ public static partial class Scenes
 		// goods come in stacks
 		if(Item.IsCollectable(type))
 			item.AddComponent<Collectable>().Amount = 1;
+		MakeZombieItem(kind, item);
 		return item;
 	}
 }

@@ -51,6 +51,8 @@ public enum ItemType
 
 	// single things carried in the hand
 	Crate = 150, CrateWithItem, Generator, Sprinkler, PickFenceGate, Gold, Surveillance, SpriteSheet, Giraffe,
+	// turrets, put down as hand-held items
+	CornCannon = 170, PumpkinCatapult, Slingshot,
 
 	// potions and the healing herb
 	// the throwable potion (Professor gives Potion1; carried into the Woods as PotionPick)

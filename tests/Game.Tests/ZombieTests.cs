@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Zombies on the farm of an endless game with zombies: they come in the evening, eat fruit, fight, are hit and turned back.
+public class ZombieTests
+{
+	// fast forward into the evening, when the endless chapter sends its zombies; the mouse moves now and then, or the
+	// game would pause itself; look runs between the steps of 20 frames (2 s of game time)
+	internal static IEnumerable<object> ToEvening(Func<string> look, int steps)
+	{
+		yield return GameTests.ToFarm(story: false, peaceful: false);
+		yield return "frames 30";
+		yield return Start.On("texture", "Forward");
+		for(int i = 0; i < steps; i++)
+		{
+			if(i % 3 == 0)
+				yield return "move 100 " + (100 + i % 2);
+			yield return "frames 20";
+			yield return look;
+		}
+	}
+
+	private static Zombie FirstZombie()
+	{
+		return UnityEngine.Object.FindObjectsOfType<Zombie>().FirstOrDefault();
+	}
+
+	[Fact]
+	public void ZombiesComeInTheEveningAtTheSpawnersForTheFarmAndEatTheFruitTheyFind()
+	{
+		Zombie zombie = null;
+		float progress = 0;
+		Vector3 spawned = Vector3.zero;
+		int level = 0;
+		List<string> tasks = new List<string>();
+		int applesPickedUp = 0;
+		Func<string> look = () =>
+		{
+			if(zombie == null && FirstZombie() != null)
+			{
+				zombie = FirstZombie();
+				progress = Control.GetDaycycle().GetProgress();
+				spawned = zombie.transform.position;
+				level = zombie.GetLevel();
+			}
+			if(zombie != null)
+			{
+				tasks.Add(zombie.GetTaskQueue().GetCurrentTask()?.GetType().Name);
+				if(zombie.ObjectInHand != null && zombie.ObjectInHand.ItemType == ItemType.Apple)
+					applesPickedUp++;
+			}
+			// it went back into the woods
+			return progress > 0 && zombie == null ? "quit" : "frames 1";
+		};
+		new Start().Here(ToEvening(look, 285));
+
+		// the first comes in the evening from one of the spawners, with the level of its keyframe list
+		Assert.InRange(progress, 0.64f, 0.84f);
+		Assert.Contains(GameObject.FindGameObjectsWithTag("ZombieSpawner"), spawner => Vector3.Distance(spawner.transform.position, spawned) < 2);
+		Assert.Equal(1, level);
+		// it went for the apples of the farm's tree, ate one and went back into the woods
+		Assert.True(applesPickedUp > 0, string.Join(",", tasks));
+		Assert.Contains("ZombieEatFruitTask", tasks);
+		Assert.True(zombie == null);
+	}
+}
