@@ -66,4 +66,34 @@ public class ZombieTests
 		Assert.Contains("ZombieEatFruitTask", tasks);
 		Assert.True(zombie == null);
 	}
+
+	[Fact]
+	public void AClickOnAZombieTakesThePlayerToItAndTheFightStunsTheLoser()
+	{
+		bool clicked = false;
+		List<string> seen = new List<string>();
+		Func<string> look = () =>
+		{
+			PlayerBehavior player = Control.GetPlayer();
+			if(!clicked && Scenes.VisibleObjects().Any(o => o.EndsWith(" Zombie")))
+			{
+				clicked = true;
+				return Start.On("object", "Zombie")();
+			}
+			if(clicked)
+			{
+				string state = player.IsFighting != null ? "fight" : player.GetIsStunned() ? "stunned" : player.GetTaskQueue().GetCurrentTask()?.GetType().Name ?? "-";
+				if(seen.Count == 0 || seen.Last() != state)
+					seen.Add(state);
+			}
+			return seen.Contains("stunned") ? "quit" : "frames 1";
+		};
+		new Start().Here(ToEvening(look, 300));
+
+		// the player walked to the zombie, fought it and lost: a fight with the player ends with the zombie as its winner
+		Assert.Equal(new[] { "GotoZombieTask", "fight", "stunned" }, seen);
+		Zombie zombie = FirstZombie();
+		Assert.False(zombie.GetIsStunned());
+		Assert.Null(zombie.IsFighting);
+	}
 }
