@@ -23,6 +23,7 @@ public static partial class Scenes
 			return pumpkin;
 		});
 		Host.RegisterResource("Prefabs/LoadedPumpkin", () => Make("Loaded Pumpkin", typeof(MeshFilter), typeof(MeshRenderer)));
+		RegisterWoodsPrefabs();
 	}
 
 	static partial void MakeZombies()

@@ -31,6 +31,8 @@ public class Weed : EnvironmentObstacle {
 	
 	protected override void OnGotHit() {
 		Control.GetAudio().GetOneShotManager().PlayWeedImpact(transform.position);
+		if (Application.loadedLevelName == "Woods")
+			(Control.GetStoryteller().CurrentChapter as WoodsChapter).AddItem(ItemType.Weed, 1);
 	}
 	
 	#endregion

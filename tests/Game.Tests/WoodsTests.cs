@@ -1,0 +1,43 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The woods: the farm's scene entrance leads there with the player's tools; what is gathered there comes back to the farm.
+public class WoodsTests
+{
+	// drags the view with the middle button by (dx, dy) pixels
+	internal static IEnumerable<Func<string>> Drag(int dx, int dy)
+	{
+		yield return () => { Input.HostButton(2, true); return "move 960 540"; };
+		yield return () => "move " + (960 + dx / 2) + " " + (540 + dy / 2);
+		yield return () => "move " + (960 + dx) + " " + (540 + dy);
+		yield return () => { Input.HostButton(2, false); return "frames 1"; };
+	}
+
+	[Fact]
+	public void TheWoodsTakeThePlayersToolsGiveStonesAndZombiesAndTheWayBackBringsTheStonesHome()
+	{
+		List<object> seen = new List<object>();
+		Func<string> woods = () =>
+		{
+			seen.Add(Application.loadedLevelName + " " + Control.GetPlayer().transform.position + " " + string.Join(",", Control.GetPlayer().GetTools())
+				+ " zombies " + UnityEngine.Object.FindObjectsOfType<ZombieWoods>().Length);
+			return "frames 1";
+		};
+		Func<string> stones = () => { seen.Add(((WoodsChapter)Control.GetStoryteller().CurrentChapter).GetStoneCounter()); return "frames 1"; };
+		// the endless game's golden shovel digs up the golden hammer in the woods, which breaks the stones
+		string[] screen = new Start().Here(GameTests.ToFarm(story: false), "frames 30", Drag(440, -490), Drag(440, -490), "frames 30",
+			Start.On("object", "Woods Entrance"), "frames 600", woods, "key Alpha1", "frames 30", GameTests.ClickCell(52, 19), GameTests.ClickCell(52, 19), "frames 300",
+			Start.On("object", "GoldHammer(Clone)"), "frames 200", Start.On("object", "Stone"), "frames 600", stones,
+			// a click on a zombie of the woods: the player loses the fight and half of the stones
+			Start.On("object", "Zombie"), "frames 300", stones, Start.On("object", "Farm Entrance"), "frames 600", "screen");
+
+		Assert.Equal(new object[] { "Woods (50.0, 0.0, 9.0) ShovelGolden zombies 2", 3, 2 }, seen);
+		Assert.Contains("scene Game", screen);
+		Assert.Equal(new Vector3(3, 0, 45), Control.GetPlayer().transform.position);
+		Assert.Equal(2, Control.GetPlayer().GetInventory().GetAmount(ItemType.Stone));
+		Assert.True(Control.GetPlayer().HasTool(ItemType.GoldenShovel));
+	}
+}
