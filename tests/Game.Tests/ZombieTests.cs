@@ -96,4 +96,50 @@ public class ZombieTests
 		Assert.False(zombie.GetIsStunned());
 		Assert.Null(zombie.IsFighting);
 	}
+
+	// a click where the main camera shows the object
+	private static string ClickOn(Component thing)
+	{
+		Vector3 screen = Camera.main.WorldToScreenPoint(thing.collider.bounds.center);
+		return "click " + Mathf.RoundToInt(screen.x) + " " + Mathf.RoundToInt(Screen.height - screen.y);
+	}
+
+	[Fact]
+	public void AnAppleInHandIsThrownAtTheClickedZombieAndHitsIt()
+	{
+		List<string> seen = new List<string>();
+		Zombie target = null;
+		Func<string> look = () =>
+		{
+			PlayerBehavior player = Control.GetPlayer();
+			if(target == null && player.GetObjectInHandType() == ItemType.None && player.GetTaskQueue().IsEmpty())
+			{
+				// a fallen apple of the farm's tree
+				HandHeldObject apple = UnityEngine.Object.FindObjectsOfType<HandHeldObject>().FirstOrDefault(item => item.ItemType == ItemType.Apple && item.enabled && item.transform.position.y == 0);
+				if(apple != null)
+					return ClickOn(apple);
+			}
+			// a zombie in view, above the HUD
+			if(target == null && player.GetObjectInHandType() == ItemType.Apple && FirstZombie() != null && Scenes.VisibleObjects().Any(o => o.EndsWith(" Zombie"))
+				&& Camera.main.WorldToScreenPoint(FirstZombie().collider.bounds.center).y > 250)
+			{
+				target = FirstZombie();
+				seen.Add("health " + target.Health);
+				return ClickOn(target);
+			}
+			if(target != null)
+			{
+				string state = player.GetTaskQueue().GetCurrentTask()?.GetType().Name + (player.ObjectInHand != null ? " holding" : " thrown") + (target.GetIsStunned() ? " stunned " + target.Health : "");
+				if(seen.Last() != state)
+					seen.Add(state);
+				if(target.GetIsStunned())
+					return "quit";
+			}
+			return "frames 1";
+		};
+		new Start().Here(ToEvening(look, 700));
+
+		// the player threw the apple at the zombie: it hit for 3 of its 6 health and stunned it
+		Assert.Equal(new[] { "health 6", "ThrowAtZombieTask holding", "TaskQueueTask thrown stunned 3" }, seen);
+	}
 }
