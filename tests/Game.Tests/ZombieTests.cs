@@ -9,9 +9,9 @@ public class ZombieTests
 {
 	// fast forward into the evening, when the endless chapter sends its zombies; the mouse moves now and then, or the
 	// game would pause itself; look runs between the steps of 20 frames (2 s of game time)
-	internal static IEnumerable<object> ToEvening(Func<string> look, int steps)
+	internal static IEnumerable<object> ToEvening(Func<string> look, int steps, bool peaceful = false)
 	{
-		yield return GameTests.ToFarm(story: false, peaceful: false);
+		yield return GameTests.ToFarm(story: false, peaceful: peaceful);
 		yield return "frames 30";
 		yield return Start.On("texture", "Forward");
 		for(int i = 0; i < steps; i++)
@@ -141,5 +141,22 @@ public class ZombieTests
 
 		// the player threw the apple at the zombie: it hit for 3 of its 6 health and stunned it
 		Assert.Equal(new[] { "health 6", "ThrowAtZombieTask holding", "TaskQueueTask thrown stunned 3" }, seen);
+	}
+
+	[Fact]
+	public void PeacefulModeKeepsTheZombiesAway()
+	{
+		float progress = 0;
+		int zombies = 0;
+		Func<string> look = () =>
+		{
+			progress = Control.GetDaycycle().GetProgress();
+			zombies += UnityEngine.Object.FindObjectsOfType<Zombie>().Length;
+			return progress > 0.85f ? "quit" : "frames 1";
+		};
+		new Start().Here(ToEvening(look, 300, peaceful: true));
+
+		Assert.True(progress > 0.85f);
+		Assert.Equal(0, zombies);
 	}
 }

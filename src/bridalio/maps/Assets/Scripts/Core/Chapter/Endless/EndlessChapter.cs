@@ -172,6 +172,8 @@ public class EndlessChapter : BaseFFYLChapter
 	
 	protected override float GetNumberOfZombies()
 	{
+		if (GameState.PeacefulMode)
+			return base.GetNumberOfZombies();
 		float result = Control.GetDishManager().ProgressDatabase.GetNumberOfZombies(GameState.DishesAccepted);
 		
 		if (DayNumber >= 2)
