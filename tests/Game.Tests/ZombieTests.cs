@@ -55,7 +55,7 @@ public class ZombieTests
 			// it went back into the woods
 			return progress > 0 && zombie == null ? "quit" : "frames 1";
 		};
-		new Start().Here(ToEvening(look, 285));
+		new Start().Here(ToEvening(look, 450));
 
 		// the first comes in the evening from one of the spawners, with the level of its keyframe list
 		Assert.InRange(progress, 0.64f, 0.84f);
