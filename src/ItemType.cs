@@ -53,6 +53,8 @@ public enum ItemType
 	Crate = 150, CrateWithItem, Generator, PickFenceGate = 154, Gold, Surveillance, SpriteSheet,
 	// the cart "Karren" the player pulls (Cart): its prefab's value, which the code never names
 	Cart = 170,
+	// turrets, put down as hand-held items
+	CornCannon = 171, PumpkinCatapult, Slingshot,
 	// crafting objects (5000..5999: one bought from the merchant is handed over into the hand, TradeEventBehaviour);
 	// StoryChapter015IntroSetup places the sprinkler and the giraffe by these numbers
 	Sprinkler = 5005, Giraffe = 5013,
