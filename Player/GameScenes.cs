@@ -443,6 +443,7 @@ public static partial class Scenes
 	private static void MakeBuilding(string name, Type type, Vector3 position, Vector3 size)
 	{
 		GameObject building = Make(name, typeof(BoxCollider), type);
+		building.layer = 2; // Ignore Raycast: a click reaches what stands inside
 		building.transform.position = position;
 		BoxCollider inside = building.GetComponent<BoxCollider>();
 		inside.isTrigger = true;

@@ -21,6 +21,7 @@ public class Dish
             case ItemType.AppleDish: dishIngredient = ItemType.Apple; break;
             case ItemType.Sushi: dishIngredient = ItemType.Mango; break;
             case ItemType.SweetPotatoDish: dishIngredient = ItemType.SweetPotato; break;
+            case ItemType.BakedCorn: dishIngredient = ItemType.Corn; break;
         }
         return (Control.GetPlayer().GetInventory().GetAmount(dishIngredient) > 0);
     }

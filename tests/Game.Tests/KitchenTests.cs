@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The kitchen and the restaurant on the farm: oven, juicer, plates, customers and minions.
+public class KitchenTests
+{
+	// what the farm, the merchant and the cooking game (other parts) hand over: corn (it unlocks the baked corn) and peppermint
+	private static Func<string> Give(params ItemType[] items)
+	{
+		return Start.Look(() => { foreach(ItemType item in items) Control.GetPlayer().GetInventory().PutItem(item, 1, false); });
+	}
+
+	private static Func<string> InHand(ItemType item, int amount)
+	{
+		return Start.Look(() => { Control.GetPlayer().CreateObjectInHand(item); Control.GetPlayer().ObjectInHand.GetComponent<Collectable>().Amount = amount; });
+	}
+
+	// the cooking game's Skip: one star's cooking time, back to the autosave
+	private static readonly Func<string> SkipCookingGame = Start.Look(() => { Settings.SetFloat("CookingGameTime", 30f); LevelLoader.LoadSavegame("Autosave"); });
+
+	// a click on the button of the cooking menu's row of that dish
+	private static Func<string> OnRow(string dish, string button)
+	{
+		return () =>
+		{
+			string[] screen = GUI.HostDrawnLines().ToArray();
+			int y = int.Parse(Start.Find(screen, "label", dish).Split(' ')[1].Split(',')[1]);
+			string line = screen.Last(l => l.StartsWith("button ") && l.EndsWith(" " + button) && Math.Abs(int.Parse(l.Split(' ')[1].Split(',')[1]) - y) < 20);
+			int[] rect = line.Split(' ')[1].Split(',').Select(int.Parse).ToArray();
+			return "click " + (rect[0] + rect[2] / 2) + " " + (rect[1] + rect[3] / 2);
+		};
+	}
+
+	// Learn (the cooking game skipped), then Cook: the empty hand is turned down, an ingredient goes in and comes back out
+	// with Abort, both go in, the egg timer runs and the baked corn is picked up
+	[Fact]
+	public void OvenCooksWhatThePlayerLearnedAndBrings()
+	{
+		List<object> seen = new List<object>();
+		Func<Oven> oven = () => GameObject.Find("Oven").GetComponent<Oven>();
+		Func<string> state = () => { seen.Add(oven().GetState()); seen.Add(Control.GetPlayer().GetObjectInHandType()); return "frames 1"; };
+		string[] menu = null;
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Give(ItemType.Corn, ItemType.Peppermint),
+			Start.On("object", "Oven"), "frames 240", Start.Look(() => menu = GUI.HostDrawnLines().ToArray()), OnRow("Baked corn", "Learn"), "frames 30", SkipCookingGame, "frames 60",
+			Start.On("object", "Oven"), "frames 60", OnRow("Baked corn", "Cook"), "frames 10",
+			Start.On("object", "Oven"), "frames 30", state, InHand(ItemType.Corn, 1), Start.On("object", "Oven"), "frames 30", state,
+			() => Start.On("object", "Oven")().Replace("click", "rclick"), "frames 30", state,
+			Start.On("object", "Oven"), "frames 30", InHand(ItemType.Corn, 1), Start.On("object", "Oven"), "frames 30", state,
+			Start.Look(() => seen.Add(oven().GetComponent<EggTimer>().enabled)), "frames 900", state, Start.On("object", "Oven"), "frames 30", state);
+
+		Assert.NotNull(Start.Find(menu, "label", "Baked corn"));
+		Assert.Null(Start.Find(menu, "label", "Mixed vegetables"));
+		Assert.Equal(new object[] { Oven.CookingState.NeedIngredient1, ItemType.None, Oven.CookingState.NeedIngredient2, ItemType.None,
+			Oven.CookingState.NeedIngredient1, ItemType.Corn, Oven.CookingState.Cooking, ItemType.None, true,
+			Oven.CookingState.Done, ItemType.None, Oven.CookingState.NotCooking, ItemType.BakedCorn }, seen);
+	}
+}
