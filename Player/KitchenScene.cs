@@ -44,10 +44,28 @@ public static partial class Scenes
 			for(int i = 0; i < dish.States.Length && i < pots.Length; i++)
 				dish.States[i].PotPrefab = Prefab("Pots/" + pots[i]);
 		}
+
+		// the juicers in the kitchen: electricity and a fruit make a glass of juice where the glass stands
+		MakeJuicer("Apple Juicer", new Vector3(44, 0, 47), ItemType.Apple, ItemType.AppleJuice);
+		MakeJuicer("Grape Juicer", new Vector3(44, 0, 45), ItemType.Grape, ItemType.GrapeJuice);
 		ItemManager items = GameObject.Find("Item Manager").GetComponent<ItemManager>();
 		foreach(string[] entry in DataLines("Data/Items"))
 			if(entry[5] == "Plate" || entry[5] == "Glass")
 				items.Database.Data.Find(data => data.ItemType == (ItemType)Enum.Parse(typeof(ItemType), entry[0])).Prefab = Prefab("Kitchen/" + entry[0]);
+	}
+
+	private static void MakeJuicer(string name, Vector3 position, ItemType fruit, ItemType juice)
+	{
+		GameObject juicer = Solid(name, position, new Vector3(1, 1, 1), typeof(EggTimer), typeof(Juicer), typeof(MouseOverHighlight), typeof(BlockingObject));
+		juicer.tag = "Juicer";
+		juicer.GetComponent<EggTimer>().enabled = false;
+		Juicer component = juicer.GetComponent<Juicer>();
+		component.ResourceTypeNeeded = fruit;
+		component.GlasTypeCreated = juice;
+		component.Duration = 10;
+		GameObject glass = Make("Glass");
+		glass.transform.parent = juicer.transform;
+		glass.transform.localPosition = new Vector3(0.3f, 1, 0);
 	}
 
 	// a dish on its plate, or the dirty plate: it decays when left on a table

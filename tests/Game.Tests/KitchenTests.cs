@@ -57,4 +57,20 @@ public class KitchenTests
 			Oven.CookingState.NeedIngredient1, ItemType.Corn, Oven.CookingState.Cooking, ItemType.None, true,
 			Oven.CookingState.Done, ItemType.None, Oven.CookingState.NotCooking, ItemType.BakedCorn }, seen);
 	}
+
+	// without electricity the juicer turns the player down; with it, an apple and a glass make apple juice, picked up
+	[Fact]
+	public void JuicerMakesAGlassOfJuice()
+	{
+		List<object> seen = new List<object>();
+		Func<Juicer> juicer = () => GameObject.Find("Apple Juicer").GetComponent<Juicer>();
+		Func<string> state = () => { seen.Add(juicer().IsJuicing()); seen.Add(juicer().HasFinishedGlass()); seen.Add(Control.GetPlayer().GetObjectInHandType()); return "frames 1"; };
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Give(ItemType.Apple, ItemType.EmptyGlass),
+			Start.On("object", "Apple Juicer"), "frames 240", state, Give(ItemType.Electricity), Start.On("object", "Apple Juicer"), "frames 30", state,
+			"frames 300", state, Start.On("object", "Apple Juicer"), "frames 30", state);
+
+		Assert.Equal(new object[] { false, false, ItemType.None, true, false, ItemType.None, false, true, ItemType.None, false, false, ItemType.AppleJuice }, seen);
+		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.Apple));
+		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.EmptyGlass));
+	}
 }
