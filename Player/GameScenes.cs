@@ -189,6 +189,8 @@ public static partial class Scenes
 		// dish name key | item type | ingredients; progress: list | dishes cooked:number ...
 		foreach(string[] entry in DataLines("Data/Dishes"))
 		{
+			if(entry[0] == "Dishes" || entry[0] == "Drinks")
+				continue;
 			if(entry[0] == "Progress")
 			{
 				List<ProgressFloatKeyframe> keyframes = (List<ProgressFloatKeyframe>)typeof(DishProgressDatabase).GetField(entry[1]).GetValue(dishes.ProgressDatabase);

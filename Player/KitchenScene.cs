@@ -11,7 +11,7 @@ public static partial class Scenes
 		// the pots of the dishes (Data/Dishes: the pot after each ingredient), and the empty pot every dish starts with
 		HashSet<string> pots = new HashSet<string> { "PotEmpty" };
 		foreach(string[] entry in DataLines("Data/Dishes"))
-			if(entry[0] != "Progress" && entry.Length > 3)
+			if(entry[0] != "Progress" && entry[0] != "Dishes" && entry[0] != "Drinks" && entry.Length > 3)
 				pots.UnionWith(entry[3].Split(','));
 		foreach(string pot in pots)
 		{
@@ -26,7 +26,7 @@ public static partial class Scenes
 			if(entry[5] == "Plate")
 				Host.RegisterResource(path, () => MakePlate(type));
 			else if(entry[5] == "Glass")
-				Host.RegisterResource(path, () => MakeItemPrefab("Glass", type));
+				Host.RegisterResource(path, () => MakePlate(type));
 		}
 	}
 
@@ -36,7 +36,9 @@ public static partial class Scenes
 		DishManager dishes = GameObject.Find("Dish Manager").GetComponent<DishManager>();
 		foreach(string[] entry in DataLines("Data/Dishes"))
 		{
-			if(entry[0] == "Progress" || entry.Length < 4)
+			if(entry[0] == "Dishes" || entry[0] == "Drinks")
+				(entry[0] == "Dishes" ? dishes.ProgressDatabase.Keyframes : dishes.ProgressDatabase.DrinkKeyframes).Add(MakeKeyframe(dishes, entry));
+			if(entry[0] == "Progress" || entry[0] == "Dishes" || entry[0] == "Drinks" || entry.Length < 4)
 				continue;
 			DishData dish = dishes.Database.Dishes.Find(data => data.Name == entry[0]);
 			dish.EmptyPotPrefab = Prefab("Pots/PotEmpty");
@@ -48,10 +50,41 @@ public static partial class Scenes
 		// the juicers in the kitchen: electricity and a fruit make a glass of juice where the glass stands
 		MakeJuicer("Apple Juicer", new Vector3(44, 0, 47), ItemType.Apple, ItemType.AppleJuice);
 		MakeJuicer("Grape Juicer", new Vector3(44, 0, 45), ItemType.Grape, ItemType.GrapeJuice);
+
+		// the restaurant's tables, each with a chair south of it; the seats upgrade adds a chair north of each
+		RestaurantQueue restaurant = GameObject.Find("Restaurant").GetComponent<RestaurantQueue>();
+		GameObject seats = Make("Seats Upgrade");
+		foreach(int x in new[] { 49, 51 })
+		{
+			Solid("Table", new Vector3(x, 0, 45), new Vector3(1, 0.9f, 1), typeof(BlockingObject));
+			restaurant.Chairs.Add(MakeChair(new Vector3(x, 0, 44), 0).GetComponent<Chair>());
+			GameObject extra = MakeChair(new Vector3(x, 0, 46), 180);
+			extra.transform.parent = seats.transform;
+			restaurant.Chairs.Add(extra.GetComponent<Chair>());
+		}
+
+		// the tents the minions live in (the fourth stands already)
+		for(int i = 1; i <= 3; i++)
+			Solid("Tent " + i, new Vector3(56 + i, 0, 33), new Vector3(1, 2, 1), typeof(Tent));
 		ItemManager items = GameObject.Find("Item Manager").GetComponent<ItemManager>();
 		foreach(string[] entry in DataLines("Data/Items"))
 			if(entry[5] == "Plate" || entry[5] == "Glass")
 				items.Database.Data.Find(data => data.ItemType == (ItemType)Enum.Parse(typeof(ItemType), entry[0])).Prefab = Prefab("Kitchen/" + entry[0]);
+	}
+
+	// dishes (or drinks) accepted | the dish waited for | type:percentage ...: the percentages follow the dishes (drinks) of the manager
+	private static DishProgressKeyframe MakeKeyframe(DishManager dishes, string[] entry)
+	{
+		bool isDish = entry[0] == "Dishes";
+		List<ItemType> types = isDish ? dishes.Database.Dishes.ConvertAll(dish => dish.ItemType) : new List<ItemType>(dishes.Drinks);
+		DishProgressKeyframe keyframe = new DishProgressKeyframe { NumberOfDishesCooked = int.Parse(entry[1]), Percentages = new float[types.Count] };
+		keyframe.WaitForDish = isDish ? (ItemType)Enum.Parse(typeof(ItemType), entry[2]) : ItemType.None;
+		for(int i = isDish ? 3 : 2; i < entry.Length; i++)
+		{
+			string[] percentage = entry[i].Split(':');
+			keyframe.Percentages[types.IndexOf((ItemType)Enum.Parse(typeof(ItemType), percentage[0]))] = float.Parse(percentage[1], System.Globalization.CultureInfo.InvariantCulture);
+		}
+		return keyframe;
 	}
 
 	private static void MakeJuicer(string name, Vector3 position, ItemType fruit, ItemType juice)
@@ -68,11 +101,20 @@ public static partial class Scenes
 		glass.transform.localPosition = new Vector3(0.3f, 1, 0);
 	}
 
+	private static GameObject MakeChair(Vector3 position, float angle)
+	{
+		GameObject chair = Solid("Chair", position, new Vector3(0.8f, 0.5f, 0.8f), typeof(MouseOverHighlight), typeof(Chair));
+		chair.transform.rotation = Quaternion.Euler(0, angle, 0);
+		return chair;
+	}
+
 	// a dish on its plate, or the dirty plate: it decays when left on a table
 	private static GameObject MakePlate(ItemType type)
 	{
 		GameObject plate = MakeItemPrefab("Plate", type);
-		plate.AddComponent<Plate>().DecayColor = new Color(0.4f, 0.5f, 0.2f);
+		Plate component = plate.AddComponent<Plate>();
+		component.IsDecaying = true;
+		component.DecayColor = new Color(0.4f, 0.5f, 0.2f);
 		return plate;
 	}
 }

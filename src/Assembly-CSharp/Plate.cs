@@ -143,7 +143,7 @@ public class Plate : Serializable
 		if (this.OtherPlate == null)
 		{
 			ItemType itemType = base.GetComponent<HandHeldObject>().ItemType;
-			if (itemType == ItemType.Pasta || itemType == ItemType.Ketchup || itemType == ItemType.Cola || itemType == ItemType.Cheers || itemType == ItemType.Oregano)
+			if (itemType == ItemType.UsedDish || itemType == ItemType.UsedGlass)
 			{
 				if (this.Chair != null)
 				{

@@ -73,4 +73,54 @@ public class KitchenTests
 		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.Apple));
 		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.EmptyGlass));
 	}
+
+	// what the craftsman (another part) builds: the kitchen and the seats, as his craft event does it
+	private static Func<string> Built(params string[] upgrades)
+	{
+		return Start.Look(() =>
+		{
+			foreach(string id in upgrades)
+			{
+				Upgrade upgrade = new GameObject(id).AddComponent<Upgrade>();
+				upgrade.HideObjectsOnUpgrade = upgrade.ShowObjectsOnUpgrade = new GameObject[0];
+				upgrade.DontShowObjectsOnOtherUpgrade = new UpgradeException[0];
+				upgrade.DisableScriptsOnUpgrade = upgrade.EnableScriptsOnUpgrade = new MonoBehaviour[0];
+				Control.GetUpgradeDatabase().Data.Add(new UpgradeData { UniqueId = id, RequiresUpgrade = string.Empty, Upgrade = upgrade });
+				upgrade.OnUpgrade();
+				Control.GetStoryteller().OnUpgradeBuilt(id);
+			}
+		});
+	}
+
+	// the camera dragged with the middle button so that the restaurant is in view
+	private static readonly object[] ToRestaurant = { "move 1600 200", Start.Look(() => Input.HostButton(2, true)), "move 1600 200", "move 1300 350", "move 1000 500", "move 900 540", Start.Look(() => Input.HostButton(2, false)), "frames 1" };
+
+	// the restaurant open, a customer comes, queues, orders in the trade dialog (accepted), sits, is served the dish
+	// he ordered (a dish accepted), leaves; the player takes the used plate from the table and washes it
+	[Fact]
+	public void CustomerQueuesOrdersIsServedAndLeavesThePlateIsWashed()
+	{
+		List<object> seen = new List<object>();
+		BaseNpc customer = null;
+		Func<string> wait = () => customer == null ? "frames 60" : "#";
+		Func<string> state = () => { seen.Add(customer.State); return "frames 1"; };
+		string[] screen = null;
+		Func<string> dialog = () => { screen = GUI.HostDrawnLines().ToArray(); return "frames 1"; };
+		string[] lines = new Start().Here(GameTests.ToFarm(story: false), "frames 30", Built("UPGRADE_KITCHEN", "UPGRADE_SEATS"), "frames 30", Start.On("texture", "Forward"),
+			Enumerable.Range(0, 40).Select<int, Func<string>>(i => () => { customer = customer ?? GameObject.FindGameObjectsWithTag("NPC").Select(n => n.GetComponent<BaseNpc>()).FirstOrDefault(n => n != null && n.State == BaseNpc.CustomerState.Enqueued); return customer == null ? "move 100 " + (100 + i % 2) : "#"; }).SelectMany(move => new[] { move, wait }),
+			"move 100 100", ToRestaurant, state, Start.On("object", "Customer"), "frames 150", dialog, Start.On("button", "Accept"), "frames 150", state,
+			Start.Look(() => seen.Add(GameState.DishesAccepted)),
+			// the dish he wants, cooked as in the oven's test, stands beside the tables: the player picks it up and serves it
+			Start.Look(() => Control.GetItemManager().CreateItem(customer.WantsFoodType, 53, 44).GetComponent<Plate>().OnWasCooked()), "frames 1", () => Start.On("object", customer.WantsFoodType + "(Clone)")(), "frames 120",
+			Start.On("object", "Customer"), "frames 120", state,
+			"move 100 100", "frames 300", "move 100 101", "frames 300", state, "frames 60",
+			Start.On("object", "UsedDish(Clone)"), "frames 150", Start.Look(() => seen.Add(Control.GetPlayer().GetObjectInHandType())), Start.On("object", "WashingPan"), "frames 150", "screen");
+
+		Assert.NotNull(Start.Find(screen, "button", "Decline"));
+		Assert.Equal(new object[] { BaseNpc.CustomerState.Enqueued, BaseNpc.CustomerState.Sitting, 1, BaseNpc.CustomerState.Eating,
+			BaseNpc.CustomerState.Leaving, ItemType.UsedDish }, seen);
+		Assert.Equal(1, Control.GetPlayer().GetInventory().GetAmount(ItemType.Plate));
+		Assert.Equal(ItemType.None, Control.GetPlayer().GetObjectInHandType());
+		Assert.True(GameObject.Find("Restaurant").GetComponent<RestaurantQueue>().HasAvailableChairs());
+	}
 }
