@@ -21,14 +21,14 @@ public class KitchenTests
 	// the cooking game's Skip: one star's cooking time, back to the autosave
 	private static readonly Func<string> SkipCookingGame = Start.Look(() => { Settings.SetFloat("CookingGameTime", 30f); LevelLoader.LoadSavegame("Autosave"); });
 
-	// a click on the button of the cooking menu's row of that dish
+	// a click on the button (any when null) of a menu's row: the cooking menu's dish, the minion's work
 	private static Func<string> OnRow(string dish, string button)
 	{
 		return () =>
 		{
 			string[] screen = GUI.HostDrawnLines().ToArray();
 			int y = int.Parse(Start.Find(screen, "label", dish).Split(' ')[1].Split(',')[1]);
-			string line = screen.Last(l => l.StartsWith("button ") && l.EndsWith(" " + button) && Math.Abs(int.Parse(l.Split(' ')[1].Split(',')[1]) - y) < 20);
+			string line = screen.Last(l => l.StartsWith("button ") && (button == null || l.EndsWith(" " + button)) && Math.Abs(int.Parse(l.Split(' ')[1].Split(',')[1]) - y) < 20);
 			int[] rect = line.Split(' ')[1].Split(',').Select(int.Parse).ToArray();
 			return "click " + (rect[0] + rect[2] / 2) + " " + (rect[1] + rect[3] / 2);
 		};
@@ -74,14 +74,16 @@ public class KitchenTests
 		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.EmptyGlass));
 	}
 
-	// what the craftsman (another part) builds: the kitchen and the seats, as his craft event does it
+	// what the craftsman (another part) builds: the kitchen and the seats, as his craft event does it; an upgrade
+	// id=name stands on the object of that name
 	private static Func<string> Built(params string[] upgrades)
 	{
 		return Start.Look(() =>
 		{
-			foreach(string id in upgrades)
+			foreach(string entry in upgrades)
 			{
-				Upgrade upgrade = new GameObject(id).AddComponent<Upgrade>();
+				string id = entry.Split('=')[0];
+				Upgrade upgrade = (entry.Contains('=') ? GameObject.Find(entry.Split('=')[1]) : new GameObject(id)).AddComponent<Upgrade>();
 				upgrade.HideObjectsOnUpgrade = upgrade.ShowObjectsOnUpgrade = new GameObject[0];
 				upgrade.DontShowObjectsOnOtherUpgrade = new UpgradeException[0];
 				upgrade.DisableScriptsOnUpgrade = upgrade.EnableScriptsOnUpgrade = new MonoBehaviour[0];
@@ -122,5 +124,41 @@ public class KitchenTests
 		Assert.Equal(1, Control.GetPlayer().GetInventory().GetAmount(ItemType.Plate));
 		Assert.Equal(ItemType.None, Control.GetPlayer().GetObjectInHandType());
 		Assert.True(GameObject.Find("Restaurant").GetComponent<RestaurantQueue>().HasAvailableChairs());
+	}
+
+	// a minion (as the endless game sends one after 15 dishes) is hired into the first tent (the other upgrades are not
+	// built); in his menu he is set to cook, then to farm, and harvests the ripe corn and carries it to the storage
+	[Fact]
+	public void MinionIsHiredAndWorksTheFields()
+	{
+		Minion minion = null;
+		List<string[]> menus = new List<string[]>();
+		Func<string> menu = () => { menus.Add(GUI.HostDrawnLines().Where(l => l.StartsWith("button 730")).ToArray()); return "frames 1"; };
+		int moved = 0;
+		Func<string> moves = () => "move 100 " + (100 + moved++ % 2);
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Built("UPGRADE_TENT1=Tent 1"),
+			Start.Look(() => { foreach(string id in new[] { "UPGRADE_TENT2", "UPGRADE_TENT3", "UPGRADE_TENT4", "UPGRADE_APPLE_JUICER", "UPGRADE_GRAPE_JUICER", "UPGRADE_MILK_MACHINE" })
+				Control.GetUpgradeDatabase().Data.Add(new UpgradeData { UniqueId = id, RequiresUpgrade = string.Empty, Upgrade = NotBuilt() }); }),
+			Start.Look(() => minion = Control.GetStoryteller().SpawnMinion("WoodNorthEast").GetComponent<Minion>()), ToRestaurant,
+			Enumerable.Repeat(new[] { moves, () => "frames 100" }, 8).SelectMany(l => l), Start.On("object", "Minion"), "frames 20",
+			Start.On("object", "Minion"), "frames 2", menu, OnRow("Work in the kitchen", null), "frames 2", menu, OnRow("Work on the fields", null), "frames 2", menu,
+			Start.On("button", "CloseButton"), "frames 2", Start.Look(() => Control.GetTerrain().CreateSoil(new Vector3(50, 0, 36), PlantType.Corn, 1f, 1f)),
+			Enumerable.Repeat(new[] { moves, () => "frames 100" }, 4).SelectMany(l => l));
+
+		Assert.Equal(GameObject.Find("Tent 1").GetComponent<Tent>(), minion.GetHomeTent());
+		Assert.Equal(minion.GetComponent<BaseCharacter>(), minion.GetHomeTent().GetInhabitant());
+		// the marked work: fields, kitchen, fields
+		Assert.Equal(new[] { "CloseButton", "RadioButton", "CloseButton" }, menus.Select(lines => lines[0].Split(' ')[2]));
+		Assert.Equal(ItemType.Corn, minion.GetComponent<BaseCharacter>().GetObjectInHandType());
+		Assert.IsType<StoreTask>(minion.GetComponent<BaseCharacter>().GetTaskQueue().GetCurrentTask());
+	}
+
+	private static Upgrade NotBuilt()
+	{
+		Upgrade upgrade = new GameObject("Upgrade").AddComponent<Upgrade>();
+		upgrade.HideObjectsOnUpgrade = upgrade.ShowObjectsOnUpgrade = new GameObject[0];
+		upgrade.DontShowObjectsOnOtherUpgrade = new UpgradeException[0];
+		upgrade.DisableScriptsOnUpgrade = upgrade.EnableScriptsOnUpgrade = new MonoBehaviour[0];
+		return upgrade;
 	}
 }
