@@ -98,7 +98,7 @@ public class KitchenTests
 	private static readonly object[] ToRestaurant = { "move 1600 200", Start.Look(() => Input.HostButton(2, true)), "move 1600 200", "move 1300 350", "move 1000 500", "move 900 540", Start.Look(() => Input.HostButton(2, false)), "frames 1" };
 
 	// the restaurant open, a customer comes, queues, orders in the trade dialog (accepted), sits, is served the dish
-	// he ordered (a dish accepted), leaves; the player takes the used plate from the table and washes it
+	// he ordered (a dish accepted), leaves; the player takes the used plate from the table, washes it and sits down
 	[Fact]
 	public void CustomerQueuesOrdersIsServedAndLeavesThePlateIsWashed()
 	{
@@ -116,7 +116,9 @@ public class KitchenTests
 			Start.Look(() => Control.GetItemManager().CreateItem(customer.WantsFoodType, 53, 44).GetComponent<Plate>().OnWasCooked()), "frames 1", () => Start.On("object", customer.WantsFoodType + "(Clone)")(), "frames 120",
 			Start.On("object", "Customer"), "frames 120", state,
 			"move 100 100", "frames 300", "move 100 101", "frames 300", state, "frames 60",
-			Start.On("object", "UsedDish(Clone)"), "frames 150", Start.Look(() => seen.Add(Control.GetPlayer().GetObjectInHandType())), Start.On("object", "WashingPan"), "frames 150", "screen");
+			Start.On("object", "UsedDish(Clone)"), "frames 150", Start.Look(() => seen.Add(Control.GetPlayer().GetObjectInHandType())), Start.On("object", "WashingPan"), "frames 150",
+			// the player sits down on a free chair too
+			Start.On("object", "Chair"), "frames 150", "screen");
 
 		Assert.NotNull(Start.Find(screen, "button", "Decline"));
 		Assert.Equal(new object[] { BaseNpc.CustomerState.Enqueued, BaseNpc.CustomerState.Sitting, 1, BaseNpc.CustomerState.Eating,
@@ -124,6 +126,7 @@ public class KitchenTests
 		Assert.Equal(1, Control.GetPlayer().GetInventory().GetAmount(ItemType.Plate));
 		Assert.Equal(ItemType.None, Control.GetPlayer().GetObjectInHandType());
 		Assert.True(GameObject.Find("Restaurant").GetComponent<RestaurantQueue>().HasAvailableChairs());
+		Assert.Contains(GameObject.FindObjectsOfType<Chair>(), chair => chair.transform.position == Control.GetPlayer().transform.position);
 	}
 
 	// a minion (as the endless game sends one after 15 dishes) is hired into the first tent (the other upgrades are not
