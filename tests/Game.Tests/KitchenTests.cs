@@ -156,6 +156,31 @@ public class KitchenTests
 		Assert.IsType<StoreTask>(minion.GetComponent<BaseCharacter>().GetTaskQueue().GetCurrentTask());
 	}
 
+	// a cooked dish left on a table at a chair decays after four minutes: it turns into an empty dish the player can take,
+	// and taken it holds the chair no longer
+	[Fact]
+	public void PlateLeftOnATableDecaysAndLetsItsChairGo()
+	{
+		Plate plate = null;
+		Chair chair = null;
+		List<object> seen = new List<object>();
+		int moved = 0;
+		Func<string> moves = () => "move 100 " + (100 + moved++ % 2);
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", ToRestaurant, Start.Look(() =>
+			{
+				chair = GameObject.FindObjectsOfType<Chair>().First(c => c.transform.position == new Vector3(49, 0, 44));
+				plate = Control.GetItemManager().CreateItem(ItemType.BakedCorn, new Vector3(49, 0.93f, 45)).GetComponent<Plate>();
+				plate.OnWasCooked();
+				plate.SetChair(chair);
+			}), "frames 2", Start.On("texture", "Forward"), Start.Look(() => seen.Add(plate.IsDecayed())),
+			Enumerable.Repeat(new[] { moves, () => "frames 100" }, 26).SelectMany(l => l), Start.Look(() => { seen.Add(plate.IsDecayed()); seen.Add(plate.tag); seen.Add(plate.GetChair() == chair); }),
+			Start.On("texture", "Play"), Start.On("object", "BakedCorn(Clone)"), "frames 200");
+
+		Assert.Equal(new object[] { false, true, "EmptyDish", true }, seen);
+		Assert.Equal(ItemType.BakedCorn, Control.GetPlayer().GetObjectInHandType());
+		Assert.Null(plate.GetChair());
+	}
+
 	private static Upgrade NotBuilt()
 	{
 		Upgrade upgrade = new GameObject("Upgrade").AddComponent<Upgrade>();
