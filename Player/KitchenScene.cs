@@ -23,10 +23,8 @@ public static partial class Scenes
 		{
 			ItemType type = (ItemType)Enum.Parse(typeof(ItemType), entry[0]);
 			string path = "Kitchen/" + entry[0];
-			if(entry[5] == "Plate")
-				Host.RegisterResource(path, () => MakePlate(type));
-			else if(entry[5] == "Glass")
-				Host.RegisterResource(path, () => MakePlate(type));
+			if(entry[5] == "Plate" || entry[5] == "Glass" || entry[5] == "Tableware")
+				Host.RegisterResource(path, () => MakePlate(type, entry[5] == "Plate"));
 		}
 	}
 
@@ -68,7 +66,7 @@ public static partial class Scenes
 			Solid("Tent " + i, new Vector3(56 + i, 0, 33), new Vector3(1, 2, 1), typeof(Tent));
 		ItemManager items = GameObject.Find("Item Manager").GetComponent<ItemManager>();
 		foreach(string[] entry in DataLines("Data/Items"))
-			if(entry[5] == "Plate" || entry[5] == "Glass")
+			if(entry[5] == "Plate" || entry[5] == "Glass" || entry[5] == "Tableware")
 				items.Database.Data.Find(data => data.ItemType == (ItemType)Enum.Parse(typeof(ItemType), entry[0])).Prefab = Prefab("Kitchen/" + entry[0]);
 	}
 
@@ -108,12 +106,12 @@ public static partial class Scenes
 		return chair;
 	}
 
-	// a dish on its plate, or the dirty plate: it decays when left on a table
-	private static GameObject MakePlate(ItemType type)
+	// a dish on its plate (it decays when left on a table), a glass of juice, a used or clean plate or glass
+	private static GameObject MakePlate(ItemType type, bool isDecaying)
 	{
 		GameObject plate = MakeItemPrefab("Plate", type);
 		Plate component = plate.AddComponent<Plate>();
-		component.IsDecaying = true;
+		component.IsDecaying = isDecaying;
 		component.DecayColor = new Color(0.4f, 0.5f, 0.2f);
 		return plate;
 	}

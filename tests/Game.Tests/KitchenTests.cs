@@ -108,7 +108,7 @@ public class KitchenTests
 		Func<string> state = () => { seen.Add(customer.State); return "frames 1"; };
 		string[] screen = null;
 		Func<string> dialog = () => { screen = GUI.HostDrawnLines().ToArray(); return "frames 1"; };
-		string[] lines = new Start().Here(GameTests.ToFarm(story: false), "frames 30", Built("UPGRADE_KITCHEN", "UPGRADE_SEATS"), "frames 30", Start.On("texture", "Forward"),
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Built("UPGRADE_KITCHEN", "UPGRADE_SEATS"), "frames 30", Start.On("texture", "Forward"),
 			Enumerable.Range(0, 40).Select<int, Func<string>>(i => () => { customer = customer ?? GameObject.FindGameObjectsWithTag("NPC").Select(n => n.GetComponent<BaseNpc>()).FirstOrDefault(n => n != null && n.State == BaseNpc.CustomerState.Enqueued); return customer == null ? "move 100 " + (100 + i % 2) : "#"; }).SelectMany(move => new[] { move, wait }),
 			"move 100 100", ToRestaurant, state, Start.On("object", "Customer"), "frames 150", dialog, Start.On("button", "Accept"), "frames 150", state,
 			Start.Look(() => seen.Add(GameState.DishesAccepted)),
@@ -125,7 +125,8 @@ public class KitchenTests
 			BaseNpc.CustomerState.Leaving, ItemType.UsedDish }, seen);
 		Assert.Equal(1, Control.GetPlayer().GetInventory().GetAmount(ItemType.Plate));
 		Assert.Equal(ItemType.None, Control.GetPlayer().GetObjectInHandType());
-		Assert.True(GameObject.Find("Restaurant").GetComponent<RestaurantQueue>().HasAvailableChairs());
+		// the customer's chair is free again since his used plate was taken
+		Assert.Equal(4, ((List<Chair>)typeof(RestaurantQueue).GetField("AvailableChairs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GameObject.Find("Restaurant").GetComponent<RestaurantQueue>())).Count);
 		Assert.Contains(GameObject.FindObjectsOfType<Chair>(), chair => chair.transform.position == Control.GetPlayer().transform.position);
 	}
 
