@@ -1,0 +1,193 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The kitchen and the restaurant on the farm: oven, juicer, plates, customers and minions.
+public class KitchenTests
+{
+	// what the farm, the merchant and the cooking game (other parts) hand over: corn (it unlocks the baked corn) and peppermint
+	private static Func<string> Give(params ItemType[] items)
+	{
+		return Start.Look(() => { foreach(ItemType item in items) Control.GetPlayer().GetInventory().PutItem(item, 1, false); });
+	}
+
+	private static Func<string> InHand(ItemType item, int amount)
+	{
+		return Start.Look(() => { Control.GetPlayer().CreateObjectInHand(item); Control.GetPlayer().ObjectInHand.GetComponent<Collectable>().Amount = amount; });
+	}
+
+	// the cooking game's Skip: one star's cooking time, back to the autosave
+	private static readonly Func<string> SkipCookingGame = Start.Look(() => { Settings.SetFloat("CookingGameTime", 30f); LevelLoader.LoadSavegame("Autosave"); });
+
+	// a click on the button (any when null) of a menu's row: the cooking menu's dish, the minion's work
+	private static Func<string> OnRow(string dish, string button)
+	{
+		return () =>
+		{
+			string[] screen = GUI.HostDrawnLines().ToArray();
+			int y = int.Parse(Start.Find(screen, "label", dish).Split(' ')[1].Split(',')[1]);
+			string line = screen.Last(l => l.StartsWith("button ") && (button == null || l.EndsWith(" " + button)) && Math.Abs(int.Parse(l.Split(' ')[1].Split(',')[1]) - y) < 20);
+			int[] rect = line.Split(' ')[1].Split(',').Select(int.Parse).ToArray();
+			return "click " + (rect[0] + rect[2] / 2) + " " + (rect[1] + rect[3] / 2);
+		};
+	}
+
+	// Learn (the cooking game skipped), then Cook: the empty hand is turned down, an ingredient goes in and comes back out
+	// with Abort, both go in, the egg timer runs and the baked corn is picked up
+	[Fact]
+	public void OvenCooksWhatThePlayerLearnedAndBrings()
+	{
+		List<object> seen = new List<object>();
+		Func<Oven> oven = () => GameObject.Find("Oven").GetComponent<Oven>();
+		Func<string> state = () => { seen.Add(oven().GetState()); seen.Add(Control.GetPlayer().GetObjectInHandType()); return "frames 1"; };
+		string[] menu = null;
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Give(ItemType.Corn, ItemType.Peppermint),
+			Start.On("object", "Oven"), "frames 240", Start.Look(() => menu = GUI.HostDrawnLines().ToArray()), OnRow("Baked corn", "Learn"), "frames 30", SkipCookingGame, "frames 60",
+			Start.On("object", "Oven"), "frames 60", OnRow("Baked corn", "Cook"), "frames 10",
+			Start.On("object", "Oven"), "frames 30", state, InHand(ItemType.Corn, 1), Start.On("object", "Oven"), "frames 30", state,
+			() => Start.On("object", "Oven")().Replace("click", "rclick"), "frames 30", state,
+			Start.On("object", "Oven"), "frames 30", InHand(ItemType.Corn, 1), Start.On("object", "Oven"), "frames 30", state,
+			Start.Look(() => seen.Add(oven().GetComponent<EggTimer>().enabled)), "frames 900", state, Start.On("object", "Oven"), "frames 30", state);
+
+		Assert.NotNull(Start.Find(menu, "label", "Baked corn"));
+		Assert.Null(Start.Find(menu, "label", "Mixed vegetables"));
+		Assert.Equal(new object[] { Oven.CookingState.NeedIngredient1, ItemType.None, Oven.CookingState.NeedIngredient2, ItemType.None,
+			Oven.CookingState.NeedIngredient1, ItemType.Corn, Oven.CookingState.Cooking, ItemType.None, true,
+			Oven.CookingState.Done, ItemType.None, Oven.CookingState.NotCooking, ItemType.BakedCorn }, seen);
+	}
+
+	// without electricity the juicer turns the player down; with it, an apple and a glass make apple juice, picked up
+	[Fact]
+	public void JuicerMakesAGlassOfJuice()
+	{
+		List<object> seen = new List<object>();
+		Func<Juicer> juicer = () => GameObject.Find("Apple Juicer").GetComponent<Juicer>();
+		Func<string> state = () => { seen.Add(juicer().IsJuicing()); seen.Add(juicer().HasFinishedGlass()); seen.Add(Control.GetPlayer().GetObjectInHandType()); return "frames 1"; };
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Give(ItemType.Apple, ItemType.EmptyGlass),
+			Start.On("object", "Apple Juicer"), "frames 240", state, Give(ItemType.Electricity), Start.On("object", "Apple Juicer"), "frames 30", state,
+			"frames 300", state, Start.On("object", "Apple Juicer"), "frames 30", state);
+
+		Assert.Equal(new object[] { false, false, ItemType.None, true, false, ItemType.None, false, true, ItemType.None, false, false, ItemType.AppleJuice }, seen);
+		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.Apple));
+		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.EmptyGlass));
+	}
+
+	// what the craftsman (another part) builds: the kitchen and the seats, as his craft event does it; an upgrade
+	// id=name stands on the object of that name
+	private static Func<string> Built(params string[] upgrades)
+	{
+		return Start.Look(() =>
+		{
+			foreach(string entry in upgrades)
+			{
+				string id = entry.Split('=')[0];
+				Upgrade upgrade = (entry.Contains('=') ? GameObject.Find(entry.Split('=')[1]) : new GameObject(id)).AddComponent<Upgrade>();
+				upgrade.HideObjectsOnUpgrade = upgrade.ShowObjectsOnUpgrade = new GameObject[0];
+				upgrade.DontShowObjectsOnOtherUpgrade = new UpgradeException[0];
+				upgrade.DisableScriptsOnUpgrade = upgrade.EnableScriptsOnUpgrade = new MonoBehaviour[0];
+				Control.GetUpgradeDatabase().Data.Add(new UpgradeData { UniqueId = id, RequiresUpgrade = string.Empty, Upgrade = upgrade });
+				upgrade.OnUpgrade();
+				Control.GetStoryteller().OnUpgradeBuilt(id);
+			}
+		});
+	}
+
+	// the camera dragged with the middle button so that the restaurant is in view
+	private static readonly object[] ToRestaurant = { "move 1600 200", Start.Look(() => Input.HostButton(2, true)), "move 1600 200", "move 1300 350", "move 1000 500", "move 900 540", Start.Look(() => Input.HostButton(2, false)), "frames 1" };
+
+	// the restaurant open, a customer comes, queues, orders in the trade dialog (accepted), sits, is served the dish
+	// he ordered (a dish accepted), leaves; the player takes the used plate from the table, washes it and sits down
+	[Fact]
+	public void CustomerQueuesOrdersIsServedAndLeavesThePlateIsWashed()
+	{
+		List<object> seen = new List<object>();
+		BaseNpc customer = null;
+		Func<string> wait = () => customer == null ? "frames 60" : "#";
+		Func<string> state = () => { seen.Add(customer.State); return "frames 1"; };
+		string[] screen = null;
+		Func<string> dialog = () => { screen = GUI.HostDrawnLines().ToArray(); return "frames 1"; };
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Built("UPGRADE_KITCHEN", "UPGRADE_SEATS"), "frames 30", Start.On("texture", "Forward"),
+			Enumerable.Range(0, 40).Select<int, Func<string>>(i => () => { customer = customer ?? GameObject.FindGameObjectsWithTag("NPC").Select(n => n.GetComponent<BaseNpc>()).FirstOrDefault(n => n != null && n.State == BaseNpc.CustomerState.Enqueued); return customer == null ? "move 100 " + (100 + i % 2) : "#"; }).SelectMany(move => new[] { move, wait }),
+			"move 100 100", ToRestaurant, state, Start.On("object", "Customer"), "frames 150", dialog, Start.On("button", "Accept"), "frames 150", state,
+			Start.Look(() => seen.Add(GameState.DishesAccepted)),
+			// the dish he wants, cooked as in the oven's test, stands beside the tables: the player picks it up and serves it
+			Start.Look(() => Control.GetItemManager().CreateItem(customer.WantsFoodType, 53, 44).GetComponent<Plate>().OnWasCooked()), "frames 1", () => Start.On("object", customer.WantsFoodType + "(Clone)")(), "frames 120",
+			Start.On("object", "Customer"), "frames 120", state,
+			"move 100 100", "frames 300", "move 100 101", "frames 300", state, "frames 60",
+			Start.On("object", "UsedDish(Clone)"), "frames 150", Start.Look(() => seen.Add(Control.GetPlayer().GetObjectInHandType())), Start.On("object", "WashingPan"), "frames 150",
+			// the player sits down on a free chair too
+			Start.On("object", "Chair"), "frames 150", "screen");
+
+		Assert.NotNull(Start.Find(screen, "button", "Decline"));
+		Assert.Equal(new object[] { BaseNpc.CustomerState.Enqueued, BaseNpc.CustomerState.Sitting, 1, BaseNpc.CustomerState.Eating,
+			BaseNpc.CustomerState.Leaving, ItemType.UsedDish }, seen);
+		Assert.Equal(1, Control.GetPlayer().GetInventory().GetAmount(ItemType.Plate));
+		Assert.Equal(ItemType.None, Control.GetPlayer().GetObjectInHandType());
+		// the customer's chair is free again since his used plate was taken
+		Assert.Equal(4, ((List<Chair>)typeof(RestaurantQueue).GetField("AvailableChairs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GameObject.Find("Restaurant").GetComponent<RestaurantQueue>())).Count);
+		Assert.Contains(GameObject.FindObjectsOfType<Chair>(), chair => chair.transform.position == Control.GetPlayer().transform.position);
+	}
+
+	// a minion (as the endless game sends one after 15 dishes) is hired into the first tent (the other upgrades are not
+	// built); in his menu he is set to cook, then to farm, and harvests the ripe corn and carries it to the storage
+	[Fact]
+	public void MinionIsHiredAndWorksTheFields()
+	{
+		Minion minion = null;
+		List<string[]> menus = new List<string[]>();
+		Func<string> menu = () => { menus.Add(GUI.HostDrawnLines().Where(l => l.StartsWith("button 730")).ToArray()); return "frames 1"; };
+		int moved = 0;
+		Func<string> moves = () => "move 100 " + (100 + moved++ % 2);
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Built("UPGRADE_TENT1=Tent 1"),
+			Start.Look(() => { foreach(string id in new[] { "UPGRADE_TENT2", "UPGRADE_TENT3", "UPGRADE_TENT4", "UPGRADE_APPLE_JUICER", "UPGRADE_GRAPE_JUICER", "UPGRADE_MILK_MACHINE" })
+				Control.GetUpgradeDatabase().Data.Add(new UpgradeData { UniqueId = id, RequiresUpgrade = string.Empty, Upgrade = NotBuilt() }); }),
+			Start.Look(() => minion = Control.GetStoryteller().SpawnMinion("WoodNorthEast").GetComponent<Minion>()), ToRestaurant,
+			Enumerable.Repeat(new[] { moves, () => "frames 100" }, 8).SelectMany(l => l), Start.On("object", "Minion"), "frames 20",
+			Start.On("object", "Minion"), "frames 2", menu, OnRow("Work in the kitchen", null), "frames 2", menu, OnRow("Work on the fields", null), "frames 2", menu,
+			Start.On("button", "CloseButton"), "frames 2", Start.Look(() => Control.GetTerrain().CreateSoil(new Vector3(50, 0, 36), PlantType.Corn, 1f, 1f)),
+			Enumerable.Repeat(new[] { moves, () => "frames 100" }, 4).SelectMany(l => l));
+
+		Assert.Equal(GameObject.Find("Tent 1").GetComponent<Tent>(), minion.GetHomeTent());
+		Assert.Equal(minion.GetComponent<BaseCharacter>(), minion.GetHomeTent().GetInhabitant());
+		// the marked work: fields, kitchen, fields
+		Assert.Equal(new[] { "CloseButton", "RadioButton", "CloseButton" }, menus.Select(lines => lines[0].Split(' ')[2]));
+		Assert.Equal(ItemType.Corn, minion.GetComponent<BaseCharacter>().GetObjectInHandType());
+		Assert.IsType<StoreTask>(minion.GetComponent<BaseCharacter>().GetTaskQueue().GetCurrentTask());
+	}
+
+	// a cooked dish left on a table at a chair decays after four minutes: it turns into an empty dish the player can take,
+	// and taken it holds the chair no longer
+	[Fact]
+	public void PlateLeftOnATableDecaysAndLetsItsChairGo()
+	{
+		Plate plate = null;
+		Chair chair = null;
+		List<object> seen = new List<object>();
+		int moved = 0;
+		Func<string> moves = () => "move 100 " + (100 + moved++ % 2);
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", ToRestaurant, Start.Look(() =>
+			{
+				chair = GameObject.FindObjectsOfType<Chair>().First(c => c.transform.position == new Vector3(49, 0, 44));
+				plate = Control.GetItemManager().CreateItem(ItemType.BakedCorn, new Vector3(49, 0.93f, 45)).GetComponent<Plate>();
+				plate.OnWasCooked();
+				plate.SetChair(chair);
+			}), "frames 2", Start.On("texture", "Forward"), Start.Look(() => seen.Add(plate.IsDecayed())),
+			Enumerable.Repeat(new[] { moves, () => "frames 100" }, 26).SelectMany(l => l), Start.Look(() => { seen.Add(plate.IsDecayed()); seen.Add(plate.tag); seen.Add(plate.GetChair() == chair); }),
+			Start.On("texture", "Play"), Start.On("object", "BakedCorn(Clone)"), "frames 200");
+
+		Assert.Equal(new object[] { false, true, "EmptyDish", true }, seen);
+		Assert.Equal(ItemType.BakedCorn, Control.GetPlayer().GetObjectInHandType());
+		Assert.Null(plate.GetChair());
+	}
+
+	private static Upgrade NotBuilt()
+	{
+		Upgrade upgrade = new GameObject("Upgrade").AddComponent<Upgrade>();
+		upgrade.HideObjectsOnUpgrade = upgrade.ShowObjectsOnUpgrade = new GameObject[0];
+		upgrade.DontShowObjectsOnOtherUpgrade = new UpgradeException[0];
+		upgrade.DisableScriptsOnUpgrade = upgrade.EnableScriptsOnUpgrade = new MonoBehaviour[0];
+		return upgrade;
+	}
+}
