@@ -610,6 +610,9 @@ public static partial class Scenes
 		case "SeedBag":
 			item.AddComponent<SeedBag>();
 			break;
+		case "Seed":
+			item.AddComponent<NormalPlantSeed>().PlantType = (PlantType)(type - ItemType.Corn);
+			break;
 		case "Fertilizer":
 			item.AddComponent<Fertilizer>();
 			item.AddComponent<Collectable>().Amount = 10;

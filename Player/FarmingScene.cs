@@ -1,0 +1,24 @@
+// The farming part of the farm ("Game" scene): the seed bags lying on the farm, a sprinkler to put down, the obstacles
+// (weed, stone, stump and the healing plant), the apple tree, the fence poles and the gate, the chicken statue; and
+// the prefabs their code instantiates.
+using System;
+using UnityEngine;
+
+public static partial class Scenes
+{
+	static partial void RegisterFarmingPrefabs()
+	{
+	}
+
+	static partial void MakeFarming()
+	{
+		// a bag of each seed lies beside the farm (SeedBag keeps them off the soil patches)
+		for(int i = 0; i < Plants.Length; i++)
+		{
+			ItemType seed = ItemType.Corn + (int)Plants[i];
+			GameObject bag = (GameObject)UnityEngine.Object.Instantiate(Prefab("Items/" + seed), new Vector3(26 + i, 0, 57), Quaternion.identity);
+			bag.name = Plants[i] + " Seeds";
+			bag.GetComponent<Collectable>().Amount = 5;
+		}
+	}
+}
