@@ -10,15 +10,24 @@ public static partial class Scenes
 	{
 	}
 
+	private static GameObject LyingItem(string name, ItemType type, Vector3 position)
+	{
+		GameObject item = (GameObject)UnityEngine.Object.Instantiate(Prefab("Items/" + type), position, Quaternion.identity);
+		item.name = name;
+		return item;
+	}
+
 	static partial void MakeFarming()
 	{
 		// a bag of each seed lies beside the farm (SeedBag keeps them off the soil patches)
 		for(int i = 0; i < Plants.Length; i++)
 		{
 			ItemType seed = ItemType.Corn + (int)Plants[i];
-			GameObject bag = (GameObject)UnityEngine.Object.Instantiate(Prefab("Items/" + seed), new Vector3(26 + i, 0, 57), Quaternion.identity);
-			bag.name = Plants[i] + " Seeds";
+			GameObject bag = LyingItem(Plants[i] + " Seeds", seed, new Vector3(26 + i, 0, 57));
 			bag.GetComponent<Collectable>().Amount = 5;
 		}
+
+		// a sprinkler to put down beside the patches
+		LyingItem("Sprinkler", ItemType.Sprinkler, new Vector3(22, 0, 47));
 	}
 }

@@ -61,10 +61,11 @@ public class PlayerBehavior : BaseCharacter
 		return ObjectInHand != null && HasTool(ObjectInHand.ItemType);
 	}
 
-	// the tool the player will be holding goes back to the tool belt
+	// the tool the player will be holding goes back to the tool belt, unless it is the can or the fertilizer that Soil uses on its plant
 	public void DiscardTool()
 	{
-		if(HasTool(EstimatedObjectInHand))
+		GameObject prefab = Control.GetItemManager().GetEntry(EstimatedObjectInHand) != null ? Control.GetItemManager().GetEntry(EstimatedObjectInHand).Prefab : null;
+		if(HasTool(EstimatedObjectInHand) && (prefab == null || (prefab.GetComponent<WateringCan>() == null && prefab.GetComponent<Fertilizer>() == null)))
 			AddTask(new DestroyObjectInHandTask(this));
 	}
 
@@ -142,7 +143,7 @@ public class PlayerBehavior : BaseCharacter
 			return;
 
 		if(HasTool(EstimatedObjectInHand))
-			DiscardTool();
+			AddTask(new DestroyObjectInHandTask(this));
 		else
 			AddTask(new DropObjectTask(position, this, true));
 		GameState.MouseDownUsed();

@@ -38,4 +38,35 @@ public class FarmingTests
 		Assert.NotNull(SoilAt(31, 54).GetPlant().GetComponent<GrasPlant>());
 		Assert.Equal(4, GameObject.Find("Gras Seeds").GetComponent<Collectable>().Amount);
 	}
+
+	// dig a patch and sow corn on it
+	private static object[] CornPatch(int x, int z)
+	{
+		return new object[] { "key Alpha1", "frames 20", GameTests.ClickCell(x, z), GameTests.ClickCell(x, z), "frames 120",
+			Start.On("object", "Corn Seeds"), "frames 120", GameTests.ClickCell(x, z), "frames 120" };
+	}
+
+	[Fact]
+	public void TheCanWatersOnlyWhenFilledAtThePumpAndASprinklerKeepsThePatchWet()
+	{
+		List<int> tank = new List<int>();
+		List<float> humidity = new List<float>();
+		Func<string> look = () =>
+		{
+			WateringCan can = Control.GetPlayer().ObjectInHand != null ? Control.GetPlayer().ObjectInHand.GetComponent<WateringCan>() : null;
+			tank.Add(can != null ? can.CurrentTank : -1);
+			humidity.Add(SoilAt(30, 54).GetHumidity());
+			return "frames 1";
+		};
+		string[] empty = null;
+		new Start().Here(GameTests.ToFarm(story: false), CornPatch(30, 54), "key Alpha2", "frames 20", GameTests.ClickCell(30, 54), "frames 60", "screen",
+			Start.Look(() => empty = GUI.HostDrawnLines().ToArray()), look,
+			Start.On("object", "Wasserpumpe"), "frames 300", look, GameTests.ClickCell(30, 54), "frames 120", look,
+			Start.On("object", "Sprinkler"), "frames 150", GameTests.ClickCell(31, 55, "rclick"), "frames 300", look);
+
+		// the empty can does nothing, the pump fills it, a watering takes one fill and wets the patch; the sprinkler wets it further
+		Assert.Equal(new[] { 0, 10, 9, -1 }, tank);
+		Assert.True(humidity[0] < 1f && humidity[1] < humidity[0] && humidity[2] > 0.99f && humidity[3] > humidity[2], string.Join(" ", humidity));
+		Assert.NotNull(Start.Find(empty, "texture", "WaterImage"));
+	}
 }
