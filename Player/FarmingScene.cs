@@ -29,5 +29,10 @@ public static partial class Scenes
 
 		// a sprinkler to put down beside the patches
 		LyingItem("Sprinkler", ItemType.Sprinkler, new Vector3(22, 0, 47));
+		// a bag of fertilizer, and the tools that are not on the tool bar: picked up, they join the player's tools
+		LyingItem("Fertilizer", ItemType.Fertilizer, new Vector3(23, 0, 49));
+		LyingItem("Scythe", ItemType.Scythe, new Vector3(22, 0, 49));
+		LyingItem("Hammer", ItemType.Hammer, new Vector3(22, 0, 51));
+		LyingItem("Axe", ItemType.Axe, new Vector3(23, 0, 51));
 	}
 }

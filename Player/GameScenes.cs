@@ -612,6 +612,16 @@ public static partial class Scenes
 			break;
 		case "Seed":
 			item.AddComponent<NormalPlantSeed>().PlantType = (PlantType)(type - ItemType.Corn);
+			// cut grass flies into the player's storage (HarvestGrasTask)
+			if(type == ItemType.Gras)
+			{
+				CollectableObject cut = item.AddComponent<CollectableObject>();
+				cut.ItemType = cut.ResourceType = type;
+				cut.Amount = 1;
+				cut.IsCollectable = false;
+				cut.FlyToMainStorage = true;
+				Make("Icon", typeof(MeshFilter), typeof(MeshRenderer)).transform.parent = item.transform;
+			}
 			break;
 		case "Fertilizer":
 			item.AddComponent<Fertilizer>();

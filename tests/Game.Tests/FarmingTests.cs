@@ -69,4 +69,32 @@ public class FarmingTests
 		Assert.True(humidity[0] < 1f && humidity[1] < humidity[0] && humidity[2] > 0.99f && humidity[3] > humidity[2], string.Join(" ", humidity));
 		Assert.NotNull(Start.Find(empty, "texture", "WaterImage"));
 	}
+
+	// fast forward while the plants grow (the mouse moves now and then)
+	private static readonly string[] Grow = Enumerable.Repeat(new[] { "move 100 100", "frames 300", "move 100 101", "frames 300" }, 3).SelectMany(l => l).ToArray();
+
+	[Fact]
+	public void GrownPlantsAreHarvestedByHandGrassWithTheScytheAndTheShovelScrapsThem()
+	{
+		List<object> seen = new List<object>();
+		Func<string> hand = () => { seen.Add(Control.GetPlayer().GetObjectInHandType()); return "frames 1"; };
+		string[] noScythe = null, talk = null;
+		new Start().Here(GameTests.ToFarm(story: false), CornPatch(30, 54), "key Alpha1", "frames 20", GameTests.ClickCell(31, 54), GameTests.ClickCell(31, 54), "frames 120",
+			Start.On("object", "Gras Seeds"), "frames 120", GameTests.ClickCell(31, 54), "frames 120", GameTests.ClickCell(28, 55, "rclick"), "frames 60",
+			Start.On("texture", "Forward"), Grow, Start.On("texture", "Play"),
+			GameTests.ClickCell(30, 54), "frames 120", hand, GameTests.ClickCell(28, 53, "rclick"), "frames 60",
+			GameTests.ClickCell(31, 54), "frames 60", "screen", Start.Look(() => noScythe = GUI.HostDrawnLines().ToArray()),
+			Start.On("object", "Scythe"), "frames 150", hand, GameTests.ClickCell(31, 54), "frames 120",
+			Start.Look(() => seen.Add(Control.GetPlayer().GetInventory().GetAmount(ItemType.Gras))), GameTests.ClickCell(28, 53, "rclick"), "frames 30",
+			GameTests.ClickCell(30, 54), "frames 60", Start.Look(() => talk = GUI.HostDrawnLines().ToArray()), "frames 60",
+			Start.Look(() => seen.Add(GameObject.Find("SmileFx(Clone)") != null)), "key Alpha1", "frames 20", GameTests.ClickCell(30, 54), "frames 150");
+
+		// a ripe corn comes into the empty hand; grass wants the scythe
+		Assert.Equal(new object[] { ItemType.Corn, ItemType.Scythe, 1, true }, seen);
+		Assert.NotNull(Start.Find(noScythe, "texture", "CrossImage"));
+		Assert.NotNull(Start.Find(noScythe, "texture", "Scythe"));
+		Assert.NotNull(Start.Find(talk, "texture", "SmileyImage"));
+		Assert.Null(SoilAt(30, 54).GetPlant());
+		Assert.NotNull(SoilAt(31, 54).GetPlant());
+	}
 }
