@@ -97,4 +97,35 @@ public class FarmingTests
 		Assert.Null(SoilAt(30, 54).GetPlant());
 		Assert.NotNull(SoilAt(31, 54).GetPlant());
 	}
+
+	[Fact]
+	public void FertilizedPlantsGrowThroughTheirStatesShowTheirSoilOnHoverAndWitherWhenDry()
+	{
+		List<string> states = new List<string>();
+		List<float> fertility = new List<float>();
+		Func<string> state = () =>
+		{
+			Transform plant = SoilAt(30, 54).GetPlant().transform;
+			states.Add(plant.GetChildCount() > 0 ? plant.GetChild(plant.GetChildCount() - 1).name : "");
+			return "frames 1";
+		};
+		Func<string> hover = () =>
+		{
+			Vector3 screen = Control.GetMainCamera().WorldToScreenPoint(new Vector3(30, 0.5f, 54));
+			return "move " + Mathf.RoundToInt(screen.x) + " " + Mathf.RoundToInt(Screen.height - screen.y);
+		};
+		IEnumerable<object> growing = Enumerable.Repeat(new object[] { "move 100 100", "frames 50", "move 100 101", "frames 50", state }, 12).SelectMany(l => l);
+		string[] screen = new Start().Here(GameTests.ToFarm(story: false), CornPatch(30, 54), Start.Look(() => fertility.Add(SoilAt(30, 54).GetFertility())),
+			Start.On("object", "Fertilizer"), "frames 150", GameTests.ClickCell(30, 54), "frames 120", Start.Look(() => fertility.Add(SoilAt(30, 54).GetFertility())),
+			state, Start.On("texture", "Forward"), growing, Start.On("texture", "Play"), hover, "frames 2", "screen",
+			// the patch dries out (as in a long while without water): the plant withers
+			Start.Look(() => SoilAt(30, 54).SetHumidity(0.15f)), "frames 2");
+
+		Assert.True(fertility[0] < 1f && fertility[1] > 0.99f, string.Join(" ", fertility));
+		Assert.Equal(9, GameObject.Find("Fertilizer").GetComponent<Collectable>().Amount);
+		Assert.Equal(new[] { "Corn Seedling(Clone)", "Corn Growing(Clone)", "Corn Harvested(Clone)", "Corn Ripening(Clone)", "Corn Ripe(Clone)" }, states.Distinct());
+		foreach(string overlay in new[] { "Humidity", "HumidityOverlay", "Fertility", "FertilityOverlay" })
+			Assert.NotNull(Start.Find(screen, "texture", overlay));
+		Assert.True(SoilAt(30, 54).GetPlant().IsWithered);
+	}
 }
