@@ -92,6 +92,15 @@ public static partial class Scenes
 		AnimationClip[] clips = new AnimationClip[names.Length];
 		for(int i = 0; i < names.Length; i++)
 			clips[i] = new AnimationClip { name = names[i] };
+		// the work that strikes again and again: a strike halfway through each turn, then the turn's end (TaskAnimationEvents)
+		foreach(AnimationClip clip in clips)
+		{
+			if(clip.name != "hammer" && clip.name != "scythe")
+				continue;
+			clip.wrapMode = WrapMode.Loop;
+			clip.AddEvent(new AnimationEvent { time = 0.5f, functionName = "OnEvent", stringParameter = "hit" });
+			clip.AddEvent(new AnimationEvent { time = 1f, functionName = "OnEvent", stringParameter = "animationEnd" });
+		}
 		return clips;
 	}
 
@@ -125,7 +134,7 @@ public static partial class Scenes
 	private static GameObject MakeCharacterVisuals(string gender)
 	{
 		GameObject visuals = Make(gender, typeof(Attachments));
-		GameObject model = Make(gender + " Model", typeof(Animation));
+		GameObject model = Make(gender + " Model", typeof(Animation), typeof(TaskAnimationEvents));
 		model.transform.parent = visuals.transform;
 		GameObject mesh = Make("UV Character", typeof(SkinnedMeshRenderer));
 		mesh.transform.parent = model.transform;

@@ -17,6 +17,13 @@ public static partial class Scenes
 		return item;
 	}
 
+	private static GameObject Obstacle(string name, Type type, Vector3 position, int hitpoints)
+	{
+		GameObject obstacle = Solid(name, position, new Vector3(1, 1, 1), typeof(LootDropper), type, typeof(BlockingObject), typeof(MouseOverHighlight));
+		((EnvironmentObstacle)obstacle.GetComponent(type)).Hitpoints = hitpoints;
+		return obstacle;
+	}
+
 	static partial void MakeFarming()
 	{
 		// a bag of each seed lies beside the farm (SeedBag keeps them off the soil patches)
@@ -34,5 +41,10 @@ public static partial class Scenes
 		LyingItem("Scythe", ItemType.Scythe, new Vector3(22, 0, 49));
 		LyingItem("Hammer", ItemType.Hammer, new Vector3(22, 0, 51));
 		LyingItem("Axe", ItemType.Axe, new Vector3(23, 0, 51));
+
+		// obstacles in view: a stone (hammer), a stump (axe) and the healing plant (scythe) the Herb looks up
+		Obstacle("Stone", typeof(Stone), new Vector3(20, 0, 53), 3).tag = "ObstacleStone";
+		Obstacle("Stump", typeof(Stump), new Vector3(24, 0, 59), 3).tag = "ObstacleWood";
+		Obstacle("HerbPlanted", typeof(Heilpflanze), new Vector3(22, 0, 56), 1);
 	}
 }

@@ -44,6 +44,21 @@ namespace UnityEngine
 		}
 
 		public WrapMode wrapMode = WrapMode.Default;
+
+		internal readonly List<AnimationEvent> m_Events = new List<AnimationEvent>();
+
+		public void AddEvent(AnimationEvent evt)
+		{
+			m_Events.Add(evt);
+		}
+	}
+
+	// A call made when a playing clip passes its time: functionName(stringParameter) on the animated object.
+	public sealed class AnimationEvent
+	{
+		public float time;
+		public string functionName;
+		public string stringParameter;
 	}
 
 	public sealed class AnimationState
@@ -116,12 +131,23 @@ namespace UnityEngine
 				}
 			}
 
+			float before = m_Time;
 			m_Time += dt * m_Speed;
 			WrapMode mode = m_WrapMode == WrapMode.Default ? m_Animation.wrapMode : m_WrapMode;
+			// the events passed since the last sync (each turn of a looping clip)
+			List<AnimationEvent> passed = new List<AnimationEvent>();
+			foreach (AnimationEvent evt in m_Clip.m_Events)
+			{
+				bool loops = mode == WrapMode.Loop || mode == WrapMode.PingPong;
+				if (loops ? Mathf.Floor((m_Time - evt.time) / length) > Mathf.Floor((before - evt.time) / length) : before < evt.time && evt.time <= m_Time)
+					passed.Add(evt);
+			}
 			if ((mode == WrapMode.Once || mode == WrapMode.Default) && (m_Time >= length || m_Time < 0f))
 			{
 				Stop();
 			}
+			foreach (AnimationEvent evt in passed)
+				m_Animation.gameObject.SendMessage(evt.functionName, evt.stringParameter, SendMessageOptions.DontRequireReceiver);
 		}
 
 		internal void Stop()
@@ -312,7 +338,20 @@ namespace UnityEngine
 			}
 			target.enabled = true;
 			target.weight = 1f;
+			s_Playing.Add(this);
 			return true;
+		}
+
+		// animations that played a clip: their states run on every frame, so that the clips' events come in time
+		static readonly HashSet<Animation> s_Playing = new HashSet<Animation>();
+
+		internal static void HostAdvance()
+		{
+			foreach (Animation animation in new List<Animation>(s_Playing))
+			{
+				if (animation == null) s_Playing.Remove(animation);
+				else animation.Sample();
+			}
 		}
 
 		public void CrossFade(string animation, float fadeLength)
@@ -343,6 +382,7 @@ namespace UnityEngine
 				target.weight = 0f;
 			}
 			target.FadeTo(1f, fadeLength, false);
+			s_Playing.Add(this);
 		}
 
 		// Fades one state towards targetWeight without touching the others.

@@ -96,6 +96,7 @@ namespace UnityEngine
 				Safe(Physics.HostMouseEvents, "Physics.HostMouseEvents");
 				Engine.RunPendingStarts();
 				Engine.CallAll("Update");
+				Safe(Animation.HostAdvance, "Animation.HostAdvance");
 				Engine.RunInvokes();
 				Coroutines.Tick(Coroutines.Phase.Update);
 				Engine.CallAll("LateUpdate");

@@ -128,4 +128,29 @@ public class FarmingTests
 			Assert.NotNull(Start.Find(screen, "texture", overlay));
 		Assert.True(SoilAt(30, 54).GetPlant().IsWithered);
 	}
+
+	[Fact]
+	public void ObstaclesGoWithTheirToolsAndDropTheirGoods()
+	{
+		string[] wrongTool = null, herb = null;
+		Inventory inventory = null;
+		List<int> amounts = new List<int>();
+		Func<string> count = () => { amounts.Add(inventory.GetAmount(ItemType.Wood)); amounts.Add(inventory.GetAmount(ItemType.Stone)); return "frames 1"; };
+		new Start().Here(GameTests.ToFarm(story: false), Start.Look(() => inventory = Control.GetPlayer().GetInventory()),
+			Start.On("object", "Axe"), "frames 150", Start.On("object", "Stone"), "frames 5", "screen", Start.Look(() => wrongTool = GUI.HostDrawnLines().ToArray()),
+			Start.On("object", "Stump"), "frames 240", count, Start.On("object", "Hammer"), "frames 150", Start.On("object", "Stone"), "frames 240", count,
+			Start.On("object", "Scythe"), "frames 150", Start.On("object", "Weed"), "frames 150", Start.On("object", "HerbPlanted"), "frames 120",
+			"screen", Start.Look(() => herb = GUI.HostDrawnLines().ToArray()), "frames 60");
+
+		// the axe is not the stone's tool: the cross with the hammer
+		Assert.NotNull(Start.Find(wrongTool, "texture", "CrossImage"));
+		Assert.NotNull(Start.Find(wrongTool, "texture", "Hammer"));
+		// three strikes each: wood from the stump, stones from the stone
+		Assert.Equal(new[] { 3, 0, 3, 3 }, amounts);
+		foreach(Type obstacle in new[] { typeof(Stump), typeof(Stone), typeof(Heilpflanze), typeof(Weed) })
+			Assert.Equal(1, GameObject.FindObjectsOfType(obstacle).Count(destroyed => ((EnvironmentObstacle)destroyed).Hitpoints <= 0));
+		// without the golden scythe the healing plant is lost
+		Assert.Contains(herb, line => line.Contains(Language.Get("TEXT_PLAYER_DESTROYED_FINAL_PLANT")));
+		Assert.True(Control.GetPlayer().GetTaskQueue().IsEmpty());
+	}
 }
