@@ -531,6 +531,11 @@ public static partial class Scenes
 	{
 		GameObject fence = Make("Fence", typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider), typeof(Fence), typeof(SerializableAgent), typeof(MouseOverHighlight));
 		fence.tag = "Fence";
+		// the pole that is chopped or picked up (FencePole); the fence stands rotated, its z is up
+		GameObject pole = Make("Fence Pole", typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider), typeof(FencePole));
+		pole.transform.parent = fence.transform;
+		pole.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 1.6f);
+		pole.GetComponent<BoxCollider>().center = new Vector3(0, 0, 0.8f);
 		return fence;
 	}
 
@@ -609,6 +614,13 @@ public static partial class Scenes
 			break;
 		case "SeedBag":
 			item.AddComponent<SeedBag>();
+			break;
+		case "Apple":
+			// it wobbles when it falls from its tree (AppleTree)
+			Make("Apple Mesh", typeof(MeshFilter), typeof(MeshRenderer)).transform.parent = item.transform;
+			break;
+		case "FencePole":
+			item.AddComponent<FencePoleHandHeld>();
 			break;
 		case "Seed":
 			item.AddComponent<NormalPlantSeed>().PlantType = (PlantType)(type - ItemType.Corn);

@@ -153,4 +153,33 @@ public class FarmingTests
 		Assert.Contains(herb, line => line.Contains(Language.Get("TEXT_PLAYER_DESTROYED_FINAL_PLANT")));
 		Assert.True(Control.GetPlayer().GetTaskQueue().IsEmpty());
 	}
+
+	private static bool AppleOnTheGround()
+	{
+		return GameObject.FindObjectsOfType<HandHeldObject>().Any(item => item.ItemType == ItemType.Apple && item.enabled && item.transform.position.y == 0f);
+	}
+
+	[Fact]
+	public void TheAppleTreeGrowsApplesThatFallAndArePickedUp()
+	{
+		bool grown = false;
+		int moves = 0;
+		// fast forward until an apple lies under the tree (at most a day)
+		Func<string> wait = () => AppleOnTheGround() ? "frames 1" : "move 100 " + (100 + moves++ % 2);
+		Func<string> look = () =>
+		{
+			grown |= GameObject.FindObjectsOfType<HandHeldObject>().Any(item => item.ItemType == ItemType.Apple && !item.enabled);
+			return AppleOnTheGround() ? "frames 1" : "frames 300";
+		};
+		new Start().Here(GameTests.ToFarm(story: false), Start.On("texture", "Forward"), Enumerable.Repeat(new[] { wait, look }, 30).SelectMany(l => l),
+			Start.On("texture", "Play"), () =>
+			{
+				HandHeldObject apple = GameObject.FindObjectsOfType<HandHeldObject>().First(item => item.ItemType == ItemType.Apple && item.enabled && item.transform.position.y == 0f);
+				Vector3 screen = Control.GetMainCamera().WorldToScreenPoint(apple.collider.bounds.center);
+				return "click " + Mathf.RoundToInt(screen.x) + " " + Mathf.RoundToInt(Screen.height - screen.y);
+			}, "frames 200");
+
+		Assert.True(grown);
+		Assert.Equal(ItemType.Apple, Control.GetPlayer().GetObjectInHandType());
+	}
 }
