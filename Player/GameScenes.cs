@@ -534,8 +534,8 @@ public static partial class Scenes
 		// the pole that is chopped or picked up (FencePole); the fence stands rotated, its z is up
 		GameObject pole = Make("Fence Pole", typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider), typeof(FencePole));
 		pole.transform.parent = fence.transform;
-		pole.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 1.6f);
-		pole.GetComponent<BoxCollider>().center = new Vector3(0, 0, 0.8f);
+		pole.GetComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 1f);
+		pole.GetComponent<BoxCollider>().center = new Vector3(0, 0, 0.5f);
 		return fence;
 	}
 

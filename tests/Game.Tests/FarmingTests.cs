@@ -182,4 +182,32 @@ public class FarmingTests
 		Assert.True(grown);
 		Assert.Equal(ItemType.Apple, Control.GetPlayer().GetObjectInHandType());
 	}
+
+	[Fact]
+	public void PolesAreChoppedOrCarriedToBuildAFenceTheGateLetsThePlayerThroughAndTheStatueFreesAChicken()
+	{
+		List<object> seen = new List<object>();
+		List<bool> open = new List<bool>();
+		Func<string> gate = () =>
+		{
+			open.Add(GameObject.Find("Fence Gate").GetComponentsInChildren<Transform>().Any(part => part.name == "Gate" && Quaternion.Angle(part.localRotation, Quaternion.identity) > 1f));
+			return "frames 10";
+		};
+		new Start().Here(GameTests.ToFarm(story: false), Start.On("object", "Axe"), "frames 150", Start.On("object", "Fence Pole"), "frames 150",
+			Start.Look(() => seen.Add(Control.GetPlayer().GetInventory().GetAmount(ItemType.WoodenStick))), GameTests.ClickCell(37, 45, "rclick"), "frames 30",
+			Start.On("object", "Fence Pole"), "frames 150", Start.Look(() => seen.Add(Control.GetPlayer().GetObjectInHandType())),
+			GameTests.ClickCell(38, 44, "rclick"), "frames 150", GameTests.ClickCell(42, 47), Enumerable.Repeat(gate, 20),
+			Start.Look(() => seen.Add(Control.GetPlayer().transform.position)), Start.On("object", "Hammer"), "frames 200", Start.On("object", "Chicken Statue"), "frames 200");
+
+		Assert.Equal(new object[] { 1, ItemType.PickFenceGate, new Vector3(42, 0, 47) }, seen);
+		Assert.Null(GameState.Fences[40, 51]);
+		Assert.Null(GameState.Fences[40, 50]);
+		Assert.NotNull(GameState.Fences[38, 44]);
+		Assert.True(AStar.Instance.IsPositionBlocked(new Vector3(38, 0, 44)));
+		// the gate opens as the player comes and closes behind
+		Assert.Contains(true, open);
+		Assert.False(open.Last());
+		Chicken chicken = GameObject.FindObjectsOfType<Chicken>().Single();
+		Assert.Equal(0, GameObject.Find("Chicken Statue").transform.GetChildCount());
+	}
 }
