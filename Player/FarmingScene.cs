@@ -41,11 +41,13 @@ public static partial class Scenes
 		tree.SetActive(true);
 	}
 
-	// a gate carried and put down like an item: one swinging gate (with the post it connects to) for each direction
+	// a gate: one swinging gate (with the post it connects to) for each direction
 	private static void MakeGate(Vector3 position)
 	{
-		GameObject gate = Make("Fence Gate", typeof(HandHeldObject), typeof(SerializableAgent));
+		GameObject gate = Make("Fence Gate", typeof(HandHeldObject));
 		gate.transform.position = position;
+		// this one stays where it is built (no item type to carry and save it as)
+		gate.GetComponent<HandHeldObject>().enabled = false;
 		gate.SetActive(false);
 		gate.AddComponent<FenceGate>();
 		foreach(string direction in new[] { "EW", "NESW", "NS", "SENW" })
