@@ -25,18 +25,17 @@ public class FarmingTests
 	}
 
 	[Fact]
-	public void SeedsFromTheirBagsAreSownOnPatches()
+	public void SeedsOfEachKindFromTheirBagsAreSownOnPatches()
 	{
-		List<object> seen = new List<object>();
-		string[] screen = new Start().Here(GameTests.ToFarm(story: false), "key Alpha1", "frames 20", GameTests.ClickCell(30, 54), GameTests.ClickCell(30, 54), "frames 120",
-			GameTests.ClickCell(31, 54), GameTests.ClickCell(31, 54), "frames 120",
-			Start.On("object", "Corn Seeds"), "frames 120", GameTests.ClickCell(30, 54), "frames 120",
-			Start.On("object", "Gras Seeds"), "frames 120", GameTests.ClickCell(31, 54), "frames 120");
+		PlantType[] kinds = (PlantType[])Enum.GetValues(typeof(PlantType));
+		// each kind on a patch of its own: dig it, take the seed bag, click the patch
+		new Start().Here(GameTests.ToFarm(story: false), kinds.Select((kind, i) => new object[] { "key Alpha1", "frames 20", GameTests.ClickCell(27 + i, 54),
+			GameTests.ClickCell(27 + i, 54), "frames 120", Start.On("object", kind + " Seeds"), "frames 120", GameTests.ClickCell(27 + i, 54), "frames 120" }));
 
-		Assert.Equal(PlantType.Corn, SoilAt(30, 54).GetPlant().GetComponent<NormalPlantData>().Type);
-		Assert.NotNull(SoilAt(30, 54).GetPlant().GetComponent<NormalPlant>());
-		Assert.NotNull(SoilAt(31, 54).GetPlant().GetComponent<GrasPlant>());
-		Assert.Equal(4, GameObject.Find("Gras Seeds").GetComponent<Collectable>().Amount);
+		for(int i = 0; i < kinds.Length; i++)
+			Assert.Equal(kinds[i], SoilAt(27 + i, 54).GetPlant().GetComponent<NormalPlantData>().Type);
+		Assert.NotNull(SoilAt(35, 54).GetPlant().GetComponent<GrasPlant>());
+		Assert.Equal(4, Control.GetPlayer().ObjectInHand.GetComponent<Collectable>().Amount);
 	}
 
 	// dig a patch and sow corn on it
