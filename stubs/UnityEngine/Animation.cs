@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (not Unity's code): legacy Animation, AnimationState and AnimationClip.
-// They pose nothing; states keep their time, speed, weight and layer, and time runs on with game time.
+// They pose nothing; states keep their time, speed, weight and layer, and time runs on with game time; a playing
+// clip sends its events (AnimationEvent) to the animated object when its time passes them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
