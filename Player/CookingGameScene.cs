@@ -63,7 +63,7 @@ public static partial class Scenes
 		List<CookingGameLevel> levels = new List<CookingGameLevel>();
 		foreach(string[] entry in DataLines("Data/Dishes"))
 		{
-			if(entry[0] == "Progress")
+			if(entry[0] == "Progress" || entry[0] == "Dishes" || entry[0] == "Drinks")
 				continue;
 			CookingGameLevel level = new CookingGameLevel { Dish = (ItemType)Enum.Parse(typeof(ItemType), entry[1]), NumberOfFruitsPerType = 2 };
 			List<CookingGame.FruitType> fruits = new List<CookingGame.FruitType>();

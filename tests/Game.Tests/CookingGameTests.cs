@@ -31,11 +31,11 @@ public class CookingGameTests
 		// the spaghetti are offered to who has corn (Dish.IsAvailableToPlayer): the merchant's corn, put in the inventory here
 		new Start().Here(GameTests.ToFarm(story: false), Start.Look(() => Control.GetPlayer().GetInventory().PutItem(ItemType.Corn, 1, false)),
 			Start.On("object", "Oven"), "frames 200", cookingTime, Start.On("button", "Learn"), "frames 145",
-			Cut("Wheat"), "frames 45", Cut("Tomato"), "frames 20", screen, Start.Look(() => splatters = UnityEngine.Object.FindObjectsOfType<CookingGameSplatter>().Length),
+			Cut("Wheat"), "frames 45", Cut("Egg"), "frames 45", Cut("Tomato"), "frames 20", screen, Start.Look(() => splatters = UnityEngine.Object.FindObjectsOfType<CookingGameSplatter>().Length),
 			Start.On("button", "Back to the farm"), "frames 60", cookingTime, screen, Start.On("button", "Practice"), "frames 60", "key Escape", Start.On("button", "Restart"), "frames 30", screen,
 			Start.On("button", "Skip"), "frames 60", cookingTime, Start.On("button", "Practice"), "frames 30", "key Escape", Start.On("button", "Stop cooking"), "frames 60", cookingTime, screen);
 
-		// both halves of each fruit fell into the pot in 3.4 seconds: three stars
+		// both halves of each fruit (wheat, egg, tomato) fell into the pot in time: three stars
 		Assert.NotNull(Start.Find(screens[0], "label", "Perfect! Three stars."));
 		Assert.True(splatters > 0);
 		// learned in three-star time; a later Skip earns the one-star time (60 s), which does not take the better one away
