@@ -65,7 +65,7 @@ public class KitchenTests
 		List<object> seen = new List<object>();
 		Func<Juicer> juicer = () => GameObject.Find("Apple Juicer").GetComponent<Juicer>();
 		Func<string> state = () => { seen.Add(juicer().IsJuicing()); seen.Add(juicer().HasFinishedGlass()); seen.Add(Control.GetPlayer().GetObjectInHandType()); return "frames 1"; };
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Give(ItemType.Apple, ItemType.EmptyGlass),
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Built("UPGRADE_APPLE_JUICER"), Give(ItemType.Apple, ItemType.EmptyGlass),
 			Start.On("object", "Apple Juicer"), "frames 240", state, Give(ItemType.Electricity), Start.On("object", "Apple Juicer"), "frames 30", state,
 			"frames 300", state, Start.On("object", "Apple Juicer"), "frames 30", state);
 
@@ -74,21 +74,14 @@ public class KitchenTests
 		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.EmptyGlass));
 	}
 
-	// what the craftsman (another part) builds: the kitchen and the seats, as his craft event does it; an upgrade
-	// id=name stands on the object of that name
+	// what the craftsman (another part) builds: the upgrades of the database (Data/Upgrades), as his craft event does it
 	private static Func<string> Built(params string[] upgrades)
 	{
 		return Start.Look(() =>
 		{
-			foreach(string entry in upgrades)
+			foreach(string id in upgrades)
 			{
-				string id = entry.Split('=')[0];
-				Upgrade upgrade = (entry.Contains('=') ? GameObject.Find(entry.Split('=')[1]) : new GameObject(id)).AddComponent<Upgrade>();
-				upgrade.HideObjectsOnUpgrade = upgrade.ShowObjectsOnUpgrade = new GameObject[0];
-				upgrade.DontShowObjectsOnOtherUpgrade = new UpgradeException[0];
-				upgrade.DisableScriptsOnUpgrade = upgrade.EnableScriptsOnUpgrade = new MonoBehaviour[0];
-				Control.GetUpgradeDatabase().Data.Add(new UpgradeData { UniqueId = id, RequiresUpgrade = string.Empty, Upgrade = upgrade });
-				upgrade.OnUpgrade();
+				Control.GetUpgradeDatabase().GetEntry(id).Upgrade.OnUpgrade();
 				Control.GetStoryteller().OnUpgradeBuilt(id);
 			}
 		});
@@ -140,9 +133,7 @@ public class KitchenTests
 		Func<string> menu = () => { menus.Add(GUI.HostDrawnLines().Where(l => l.StartsWith("button 730")).ToArray()); return "frames 1"; };
 		int moved = 0;
 		Func<string> moves = () => "move 100 " + (100 + moved++ % 2);
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Built("UPGRADE_TENT1=Tent 1"),
-			Start.Look(() => { foreach(string id in new[] { "UPGRADE_TENT2", "UPGRADE_TENT3", "UPGRADE_TENT4", "UPGRADE_APPLE_JUICER", "UPGRADE_GRAPE_JUICER", "UPGRADE_MILK_MACHINE" })
-				Control.GetUpgradeDatabase().Data.Add(new UpgradeData { UniqueId = id, RequiresUpgrade = string.Empty, Upgrade = NotBuilt() }); }),
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Built("UPGRADE_TENT1"),
 			Start.Look(() => minion = Control.GetStoryteller().SpawnMinion("WoodNorthEast").GetComponent<Minion>()), ToRestaurant,
 			Enumerable.Repeat(new[] { moves, () => "frames 100" }, 8).SelectMany(l => l), Start.On("object", "Minion"), "frames 20",
 			Start.On("object", "Minion"), "frames 2", menu, OnRow("Work in the kitchen", null), "frames 2", menu, OnRow("Work on the fields", null), "frames 2", menu,
@@ -180,14 +171,5 @@ public class KitchenTests
 		Assert.Equal(new object[] { false, true, "EmptyDish", true }, seen);
 		Assert.Equal(ItemType.BakedCorn, Control.GetPlayer().GetObjectInHandType());
 		Assert.Null(plate.GetChair());
-	}
-
-	private static Upgrade NotBuilt()
-	{
-		Upgrade upgrade = new GameObject("Upgrade").AddComponent<Upgrade>();
-		upgrade.HideObjectsOnUpgrade = upgrade.ShowObjectsOnUpgrade = new GameObject[0];
-		upgrade.DontShowObjectsOnOtherUpgrade = new UpgradeException[0];
-		upgrade.DisableScriptsOnUpgrade = upgrade.EnableScriptsOnUpgrade = new MonoBehaviour[0];
-		return upgrade;
 	}
 }
