@@ -124,7 +124,7 @@ public class KitchenTests
 	}
 
 	// a minion (as the endless game sends one after 15 dishes) is hired into the first tent (the other upgrades are not
-	// built); in his menu he is set to cook, then to farm, and harvests the ripe corn and carries it to the storage
+	// built); in his menu he is set to cook, then to farm, and harvests the ripe corn into the crate and carries it to the storage
 	[Fact]
 	public void MinionIsHiredAndWorksTheFields()
 	{
@@ -138,13 +138,15 @@ public class KitchenTests
 			Enumerable.Repeat(new[] { moves, () => "frames 100" }, 8).SelectMany(l => l), Start.On("object", "Minion"), "frames 20",
 			Start.On("object", "Minion"), "frames 2", menu, OnRow("Work in the kitchen", null), "frames 2", menu, OnRow("Work on the fields", null), "frames 2", menu,
 			Start.On("button", "CloseButton"), "frames 2", Start.Look(() => Control.GetTerrain().CreateSoil(new Vector3(50, 0, 36), PlantType.Corn, 1f, 1f)),
-			Enumerable.Repeat(new[] { moves, () => "frames 100" }, 4).SelectMany(l => l));
+			Enumerable.Repeat(new[] { moves, () => "frames 100" }, 9).SelectMany(l => l).SkipLast(1));
 
 		Assert.Equal(GameObject.Find("Tent 1").GetComponent<Tent>(), minion.GetHomeTent());
 		Assert.Equal(minion.GetComponent<BaseCharacter>(), minion.GetHomeTent().GetInhabitant());
 		// the marked work: fields, kitchen, fields
 		Assert.Equal(new[] { "CloseButton", "RadioButton", "CloseButton" }, menus.Select(lines => lines[0].Split(' ')[2]));
-		Assert.Equal(ItemType.Corn, minion.GetComponent<BaseCharacter>().GetObjectInHandType());
+		// the corn is harvested into the farm's crate, which he took first (with what else was ripe on the farm)
+		Assert.Equal(ItemType.Crate, minion.GetComponent<BaseCharacter>().GetObjectInHandType());
+		Assert.Contains(ItemType.Corn, minion.GetComponent<BaseCharacter>().ObjectInHand.GetComponent<Crate>().GetItems());
 		Assert.IsType<StoreTask>(minion.GetComponent<BaseCharacter>().GetTaskQueue().GetCurrentTask());
 	}
 
