@@ -101,7 +101,10 @@ public class KitchenTests
 		Func<string> state = () => { seen.Add(customer.State); return "frames 1"; };
 		string[] screen = null;
 		Func<string> dialog = () => { screen = GUI.HostDrawnLines().ToArray(); return "frames 1"; };
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Built("UPGRADE_KITCHEN", "UPGRADE_SEATS"), "frames 30", Start.On("texture", "Forward"),
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Built("UPGRADE_KITCHEN", "UPGRADE_SEATS"), "frames 30",
+			// the craftsman speaks of each (Space skips a text)
+			Enumerable.Range(0, 8).SelectMany(i => new Func<string>[] { () => GameState.Mode == GameMode.Dialog ? "key Space" : "frames 1", () => "frames 30" }),
+			Start.On("texture", "Forward"),
 			Enumerable.Range(0, 40).Select<int, Func<string>>(i => () => { customer = customer ?? GameObject.FindGameObjectsWithTag("NPC").Select(n => n.GetComponent<BaseNpc>()).FirstOrDefault(n => n != null && n.State == BaseNpc.CustomerState.Enqueued); return customer == null ? "move 100 " + (100 + i % 2) : "#"; }).SelectMany(move => new[] { move, wait }),
 			"move 100 100", ToRestaurant, state, Start.On("object", "Customer"), "frames 150", dialog, Start.On("button", "Accept"), "frames 150", state,
 			Start.Look(() => seen.Add(GameState.DishesAccepted)),
