@@ -65,7 +65,7 @@ public class KitchenTests
 		List<object> seen = new List<object>();
 		Func<Juicer> juicer = () => GameObject.Find("Apple Juicer").GetComponent<Juicer>();
 		Func<string> state = () => { seen.Add(juicer().IsJuicing()); seen.Add(juicer().HasFinishedGlass()); seen.Add(Control.GetPlayer().GetObjectInHandType()); return "frames 1"; };
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Give(ItemType.Apple, ItemType.EmptyGlass),
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Built("UPGRADE_APPLE_JUICER"), Give(ItemType.Apple, ItemType.EmptyGlass),
 			Start.On("object", "Apple Juicer"), "frames 240", state, Give(ItemType.Electricity), Start.On("object", "Apple Juicer"), "frames 30", state,
 			"frames 300", state, Start.On("object", "Apple Juicer"), "frames 30", state);
 
@@ -74,21 +74,14 @@ public class KitchenTests
 		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.EmptyGlass));
 	}
 
-	// what the craftsman (another part) builds: the kitchen and the seats, as his craft event does it; an upgrade
-	// id=name stands on the object of that name
+	// what the craftsman (another part) builds: the upgrades of the database (Data/Upgrades), as his craft event does it
 	private static Func<string> Built(params string[] upgrades)
 	{
 		return Start.Look(() =>
 		{
-			foreach(string entry in upgrades)
+			foreach(string id in upgrades)
 			{
-				string id = entry.Split('=')[0];
-				Upgrade upgrade = (entry.Contains('=') ? GameObject.Find(entry.Split('=')[1]) : new GameObject(id)).AddComponent<Upgrade>();
-				upgrade.HideObjectsOnUpgrade = upgrade.ShowObjectsOnUpgrade = new GameObject[0];
-				upgrade.DontShowObjectsOnOtherUpgrade = new UpgradeException[0];
-				upgrade.DisableScriptsOnUpgrade = upgrade.EnableScriptsOnUpgrade = new MonoBehaviour[0];
-				Control.GetUpgradeDatabase().Data.Add(new UpgradeData { UniqueId = id, RequiresUpgrade = string.Empty, Upgrade = upgrade });
-				upgrade.OnUpgrade();
+				Control.GetUpgradeDatabase().GetEntry(id).Upgrade.OnUpgrade();
 				Control.GetStoryteller().OnUpgradeBuilt(id);
 			}
 		});
@@ -108,7 +101,10 @@ public class KitchenTests
 		Func<string> state = () => { seen.Add(customer.State); return "frames 1"; };
 		string[] screen = null;
 		Func<string> dialog = () => { screen = GUI.HostDrawnLines().ToArray(); return "frames 1"; };
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Built("UPGRADE_KITCHEN", "UPGRADE_SEATS"), "frames 30", Start.On("texture", "Forward"),
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Built("UPGRADE_KITCHEN", "UPGRADE_SEATS"), "frames 30",
+			// the craftsman speaks of each (Space skips a text)
+			Enumerable.Range(0, 8).SelectMany(i => new Func<string>[] { () => GameState.Mode == GameMode.Dialog ? "key Space" : "frames 1", () => "frames 30" }),
+			Start.On("texture", "Forward"),
 			Enumerable.Range(0, 40).Select<int, Func<string>>(i => () => { customer = customer ?? GameObject.FindGameObjectsWithTag("NPC").Select(n => n.GetComponent<BaseNpc>()).FirstOrDefault(n => n != null && n.State == BaseNpc.CustomerState.Enqueued); return customer == null ? "move 100 " + (100 + i % 2) : "#"; }).SelectMany(move => new[] { move, wait }),
 			"move 100 100", ToRestaurant, state, Start.On("object", "Customer"), "frames 150", dialog, Start.On("button", "Accept"), "frames 150", state,
 			Start.Look(() => seen.Add(GameState.DishesAccepted)),
@@ -131,7 +127,7 @@ public class KitchenTests
 	}
 
 	// a minion (as the endless game sends one after 15 dishes) is hired into the first tent (the other upgrades are not
-	// built); in his menu he is set to cook, then to farm, and harvests the ripe corn and carries it to the storage
+	// built); in his menu he is set to cook, then to farm, and harvests the ripe corn into the crate and carries it to the storage
 	[Fact]
 	public void MinionIsHiredAndWorksTheFields()
 	{
@@ -140,20 +136,20 @@ public class KitchenTests
 		Func<string> menu = () => { menus.Add(GUI.HostDrawnLines().Where(l => l.StartsWith("button 730")).ToArray()); return "frames 1"; };
 		int moved = 0;
 		Func<string> moves = () => "move 100 " + (100 + moved++ % 2);
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Built("UPGRADE_TENT1=Tent 1"),
-			Start.Look(() => { foreach(string id in new[] { "UPGRADE_TENT2", "UPGRADE_TENT3", "UPGRADE_TENT4", "UPGRADE_APPLE_JUICER", "UPGRADE_GRAPE_JUICER", "UPGRADE_MILK_MACHINE" })
-				Control.GetUpgradeDatabase().Data.Add(new UpgradeData { UniqueId = id, RequiresUpgrade = string.Empty, Upgrade = NotBuilt() }); }),
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Built("UPGRADE_TENT1"),
 			Start.Look(() => minion = Control.GetStoryteller().SpawnMinion("WoodNorthEast").GetComponent<Minion>()), ToRestaurant,
 			Enumerable.Repeat(new[] { moves, () => "frames 100" }, 8).SelectMany(l => l), Start.On("object", "Minion"), "frames 20",
 			Start.On("object", "Minion"), "frames 2", menu, OnRow("Work in the kitchen", null), "frames 2", menu, OnRow("Work on the fields", null), "frames 2", menu,
 			Start.On("button", "CloseButton"), "frames 2", Start.Look(() => Control.GetTerrain().CreateSoil(new Vector3(50, 0, 36), PlantType.Corn, 1f, 1f)),
-			Enumerable.Repeat(new[] { moves, () => "frames 100" }, 4).SelectMany(l => l));
+			Enumerable.Repeat(new[] { moves, () => "frames 100" }, 9).SelectMany(l => l).SkipLast(1));
 
 		Assert.Equal(GameObject.Find("Tent 1").GetComponent<Tent>(), minion.GetHomeTent());
 		Assert.Equal(minion.GetComponent<BaseCharacter>(), minion.GetHomeTent().GetInhabitant());
 		// the marked work: fields, kitchen, fields
 		Assert.Equal(new[] { "CloseButton", "RadioButton", "CloseButton" }, menus.Select(lines => lines[0].Split(' ')[2]));
-		Assert.Equal(ItemType.Corn, minion.GetComponent<BaseCharacter>().GetObjectInHandType());
+		// the corn is harvested into the farm's crate, which he took first (with what else was ripe on the farm)
+		Assert.Equal(ItemType.Crate, minion.GetComponent<BaseCharacter>().GetObjectInHandType());
+		Assert.Contains(ItemType.Corn, minion.GetComponent<BaseCharacter>().ObjectInHand.GetComponent<Crate>().GetItems());
 		Assert.IsType<StoreTask>(minion.GetComponent<BaseCharacter>().GetTaskQueue().GetCurrentTask());
 	}
 
@@ -180,14 +176,5 @@ public class KitchenTests
 		Assert.Equal(new object[] { false, true, "EmptyDish", true }, seen);
 		Assert.Equal(ItemType.BakedCorn, Control.GetPlayer().GetObjectInHandType());
 		Assert.Null(plate.GetChair());
-	}
-
-	private static Upgrade NotBuilt()
-	{
-		Upgrade upgrade = new GameObject("Upgrade").AddComponent<Upgrade>();
-		upgrade.HideObjectsOnUpgrade = upgrade.ShowObjectsOnUpgrade = new GameObject[0];
-		upgrade.DontShowObjectsOnOtherUpgrade = new UpgradeException[0];
-		upgrade.DisableScriptsOnUpgrade = upgrade.EnableScriptsOnUpgrade = new MonoBehaviour[0];
-		return upgrade;
 	}
 }
