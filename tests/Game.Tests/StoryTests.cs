@@ -116,6 +116,7 @@ public class StoryTests
 	}
 
 	// with the tutorial chosen, the prologue points at the neighbour and stops the game until the player clicks there; the mentor's talk then points at the pump
+	// (each talk waits its seconds before the game goes on)
 	[Fact]
 	public void TutorialPointsAtWhatToClickAndGoesOnWhenClicked()
 	{
@@ -129,8 +130,8 @@ public class StoryTests
 			return "frames 1";
 		};
 		new Start().Here(ToStory(tutorial: true), GameTests.AfterOpening, "frames 30", look,
-			ClickObject(() => UnityEngine.Object.FindObjectOfType<TutorialEventClickOnObject>().gameObject), "frames 60", look,
-			ClickObject(() => Field<BaseCharacter>(Preface(), "Mentor").gameObject), "frames 200", look,
+			ClickObject(() => UnityEngine.Object.FindObjectOfType<TutorialEventClickOnObject>().gameObject), "frames 150", look,
+			ClickObject(() => Field<BaseCharacter>(Preface(), "Mentor").gameObject), "frames 300", look,
 			ClickObject(() => GameObject.Find("Wasserpumpe")), "frames 200", look,
 			ClickObject(() => UnityEngine.Object.FindObjectOfType<TutorialEventClickOnObject>().gameObject), "frames 150", look);
 
