@@ -673,9 +673,9 @@ public static partial class Scenes
 			}
 			break;
 		}
-		// goods come in stacks
+		// goods come in stacks (a seed has its stack already: BaseSeed requires it)
 		if(Item.IsCollectable(type))
-			item.AddComponent<Collectable>().Amount = 1;
+			(item.GetComponent<Collectable>() ?? item.AddComponent<Collectable>()).Amount = 1;
 		MakeZombieItem(kind, item);
 		return item;
 	}

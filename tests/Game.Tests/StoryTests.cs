@@ -78,7 +78,7 @@ public class StoryTests
 	}
 
 	// the prologue's quests one after the other on the quest sheet: the mentor hands over the can and the plants dry up;
-	// watered, the harvest's quest follows; two of every fruit in the box, the neighbour gives the scythe for the grass
+	// watered, the harvest's quest follows; two of every fruit in the box, the neighbour gives the scythe for the grass; each talk waits its seconds
 	[Fact]
 	public void PrologueQuestsShowAndAreDoneWhenTheirConditionHolds()
 	{
@@ -86,14 +86,14 @@ public class StoryTests
 		Func<string> look = () => { screens.Add(GUI.HostDrawnLines().ToArray()); return "frames 1"; };
 		Func<string> store = () => Control.GetPlayer().ObjectInHand == null ? "frames 1" : ClickObject(() => GameObject.FindGameObjectWithTag("PlayerStorage"))();
 		List<object> lines = new List<object> { ToStory(tutorial: false), GameTests.AfterOpening, look,
-			ClickObject(() => Field<BaseCharacter>(Preface(), "Neighbour").gameObject), "frames 60",
-			ClickObject(() => Field<BaseCharacter>(Preface(), "Mentor").gameObject), "frames 200", look };
+			ClickObject(() => Field<BaseCharacter>(Preface(), "Neighbour").gameObject), "frames 150",
+			ClickObject(() => Field<BaseCharacter>(Preface(), "Mentor").gameObject), "frames 300", look };
 		for(int i = 0; i < 26; i++)
 			lines.AddRange(new object[] { (Func<string>)WaterNextPlant, "frames 100" });
 		lines.AddRange(new object[] { "frames 120", look, "key Alpha2", "frames 30" });
 		for(int i = 0; i < 10; i++)
 			lines.AddRange(new object[] { (Func<string>)HarvestNextFruit, "frames 150", store, "frames 150" });
-		lines.AddRange(new object[] { look, ClickObject(() => Field<BaseCharacter>(Preface(), "Neighbour").gameObject), "frames 100", look,
+		lines.AddRange(new object[] { look, ClickObject(() => Field<BaseCharacter>(Preface(), "Neighbour").gameObject), "frames 250", look,
 			ClickObject(() => GameObject.FindGameObjectWithTag("PlayerStorage")), "frames 100", Start.On("texture", "Scythe"), "frames 100", look });
 		new Start().Here(lines);
 
