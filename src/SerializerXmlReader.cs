@@ -25,6 +25,11 @@ public class SerializerXmlReader : SerializerBaseReader
 	}
 	
 	public override string GetAttribute(string name) {
+		// on the marker of a further serializable of an agent (Name, Version): its own attributes are on its element that follows
+		if(Reader.NodeType == XmlNodeType.Element && Reader.Name == "Serializable" && Reader.GetAttribute(name) == null) {
+			Reader.Read();
+			Reader.MoveToContent();
+		}
 		return Reader.GetAttribute(name);
 	}
 	
