@@ -28,13 +28,13 @@ public class FarmingTests
 	public void SeedsOfEachKindFromTheirBagsAreSownOnPatches()
 	{
 		PlantType[] kinds = (PlantType[])Enum.GetValues(typeof(PlantType));
-		// each kind on a patch of its own: dig it, take the seed bag, click the patch
-		new Start().Here(GameTests.ToFarm(story: false), kinds.Select((kind, i) => new object[] { "key Alpha1", "frames 20", GameTests.ClickCell(27 + i, 54),
-			GameTests.ClickCell(27 + i, 54), "frames 120", Start.On("object", kind + " Seeds"), "frames 120", GameTests.ClickCell(27 + i, 54), "frames 120" }));
+		// each kind on a patch of its own (a row clear of the storages, the cupboard and the crate): dig it, take the seed bag, click the patch
+		new Start().Here(GameTests.ToFarm(story: false), kinds.Select((kind, i) => new object[] { "key Alpha1", "frames 20", GameTests.ClickCell(27 + i, 51),
+			GameTests.ClickCell(27 + i, 51), "frames 120", Start.On("object", kind + " Seeds"), "frames 120", GameTests.ClickCell(27 + i, 51), "frames 120" }));
 
 		for(int i = 0; i < kinds.Length; i++)
-			Assert.Equal(kinds[i], SoilAt(27 + i, 54).GetPlant().GetComponent<NormalPlantData>().Type);
-		Assert.NotNull(SoilAt(35, 54).GetPlant().GetComponent<GrasPlant>());
+			Assert.Equal(kinds[i], SoilAt(27 + i, 51).GetPlant().GetComponent<NormalPlantData>().Type);
+		Assert.NotNull(SoilAt(35, 51).GetPlant().GetComponent<GrasPlant>());
 		Assert.Equal(4, Control.GetPlayer().ObjectInHand.GetComponent<Collectable>().Amount);
 	}
 
