@@ -1,5 +1,6 @@
 // The zombies' part of the farm ("Game"): what is thrown at them (fruit, the potion), what draws them (fruit), and the
-// turrets that shoot them, put down as hand-held items, with their projectiles. The spawners stand in MakeFarm.
+// turrets that shoot them, put down as hand-held items, with their projectiles. The spawners stand in MakeFarm; the
+// apples that draw them grow on the farm's apple tree (MakeFarming).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -24,22 +25,6 @@ public static partial class Scenes
 		});
 		Host.RegisterResource("Prefabs/LoadedPumpkin", () => Make("Loaded Pumpkin", typeof(MeshFilter), typeof(MeshRenderer)));
 		RegisterWoodsPrefabs();
-	}
-
-	static partial void MakeZombies()
-	{
-		// an apple tree whose fallen apples draw the zombies (the Farming part builds the farm's own: one of the two stays at the merge)
-		GameObject tree = Solid("Apple Tree", new Vector3(40, 0, 58), new Vector3(1, 4, 1), typeof(BlockingObject));
-		GameObject[] spots = new GameObject[3];
-		for(int i = 0; i < spots.Length; i++)
-		{
-			spots[i] = Make("Apple Spot " + (i + 1), typeof(MeshFilter), typeof(MeshRenderer));
-			spots[i].transform.parent = tree.transform;
-			spots[i].transform.localPosition = new Vector3(i - 1, 3, -1);
-		}
-		tree.SetActive(false);
-		tree.AddComponent<AppleTree>().AppleSpots = spots;
-		tree.SetActive(true);
 	}
 
 	// fruit draws zombies (ZombieAttraction on its own layer, kept while carried) and is thrown; the potion is thrown;

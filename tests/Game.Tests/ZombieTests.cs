@@ -8,8 +8,8 @@ using Xunit;
 public class ZombieTests
 {
 	// fast forward into the evening, when the endless chapter sends its zombies; the mouse moves now and then, or the
-	// game would pause itself; look runs between the steps of 20 frames (2 s of game time)
-	internal static IEnumerable<object> ToEvening(Func<string> look, int steps, bool peaceful = false)
+	// game would pause itself; look runs between the steps of 20 frames (2 s of game time), or of fewer frames
+	internal static IEnumerable<object> ToEvening(Func<string> look, int steps, bool peaceful = false, int frames = 20)
 	{
 		yield return GameTests.ToFarm(story: false, peaceful: peaceful);
 		yield return "frames 30";
@@ -18,7 +18,7 @@ public class ZombieTests
 		{
 			if(i % 3 == 0)
 				yield return "move 100 " + (100 + i % 2);
-			yield return "frames 20";
+			yield return "frames " + frames;
 			yield return look;
 		}
 	}
@@ -132,15 +132,17 @@ public class ZombieTests
 				string state = player.GetTaskQueue().GetCurrentTask()?.GetType().Name + (player.ObjectInHand != null ? " holding" : " thrown") + (target.GetIsStunned() ? " stunned " + target.Health : "");
 				if(seen.Last() != state)
 					seen.Add(state);
-				if(target.GetIsStunned())
+				if(target.GetIsStunned() && !(player.GetTaskQueue().GetCurrentTask() is ThrowAtZombieTask))
 					return "quit";
 			}
 			return "frames 1";
 		};
-		new Start().Here(ToEvening(look, 700));
+		new Start().Here(ToEvening(look, 3500, frames: 3));
 
 		// the player threw the apple at the zombie: it hit for 3 of its 6 health and stunned it
-		Assert.Equal(new[] { "health 6", "ThrowAtZombieTask holding", "TaskQueueTask thrown stunned 3" }, seen);
+		Assert.Equal(new[] { "health 6", "ThrowAtZombieTask holding" }, seen.Take(2));
+		Assert.Equal("TaskQueueTask thrown stunned 3", seen.Last());
+		Assert.All(seen.Skip(2).SkipLast(1), state => Assert.StartsWith("ThrowAtZombieTask thrown", state));
 	}
 
 	[Fact]
