@@ -27,14 +27,17 @@ public class WoodsTests
 			return "frames 1";
 		};
 		Func<string> stones = () => { seen.Add(((WoodsChapter)Control.GetStoryteller().CurrentChapter).GetStoneCounter()); return "frames 1"; };
-		// the endless game's golden shovel digs up the golden hammer in the woods, which breaks the stones
+		// the endless game's golden shovel digs up the golden hammer in the woods, which breaks the stones (an item is named
+		// after its type, which has several names: the one the game gives it)
 		string[] screen = new Start().Here(GameTests.ToFarm(story: false), "frames 30", Drag(440, -490), Drag(440, -490), "frames 30",
 			Start.On("object", "Woods Entrance"), "frames 600", woods, "key Alpha1", "frames 30", GameTests.ClickCell(52, 19), GameTests.ClickCell(52, 19), "frames 300",
-			Start.On("object", "GoldHammer(Clone)"), "frames 200", Start.On("object", "Stone"), "frames 600", stones,
-			// a click on a zombie of the woods: the player loses the fight and half of the stones
-			Start.On("object", "Zombie"), "frames 300", stones, Start.On("object", "Farm Entrance"), "frames 600", "screen");
+			Start.On("object", ItemType.GoldenHammer + "(Clone)"), "frames 200", Start.On("object", "Stone"), "frames 600", stones,
+			// a click on a zombie of the woods (the view dragged up to where it strolls about its spawn point, and back to the
+			// way out): the player loses the fight and half of the stones
+			Enumerable.Repeat(Drag(0, 450), 4), Drag(500, 300), "frames 10", Start.On("object", "Zombie"), "frames 300", stones,
+			Drag(-500, -300), "frames 10", Drag(0, -450), "frames 10", Drag(0, -450), "frames 10", Start.On("object", "Farm Entrance"), "frames 600", "screen");
 
-		Assert.Equal(new object[] { "Woods (50.0, 0.0, 9.0) ShovelGolden zombies 2", 3, 2 }, seen);
+		Assert.Equal(new object[] { "Woods (50.0, 0.0, 9.0) " + ItemType.GoldenShovel + " zombies 2", 3, 2 }, seen);
 		Assert.Contains("scene Game", screen);
 		Assert.Equal(new Vector3(3, 0, 45), Control.GetPlayer().transform.position);
 		Assert.Equal(2, Control.GetPlayer().GetInventory().GetAmount(ItemType.Stone));
