@@ -104,7 +104,7 @@ public class StorageTests
 		Func<string> look = () => { seen.Add(Control.GetPlayer().GetObjectInHandType()); seen.Add(Control.GetPlayer().GetInventory().GetAmount(ItemType.Egg)); seen.Add(Shown("Egg Storage")); return "frames 1"; };
 		List<object> lines = new List<object> { GameTests.ToFarm(story: false), "frames 30", "key Alpha1", "frames 20" };
 		foreach(int z in new[] { 48, 47, 45, 44, 43, 42, 41, 40 })
-			foreach(int x in new[] { 31, 32 })
+			foreach(int x in new[] { 31, 32, 33 })
 			{
 				Func<string> dig = () => loot == null ? GameTests.ClickCell(x, z)() : "frames 1";
 				// the loot is seen while it flies and where it lands
