@@ -36,7 +36,7 @@ public class ZombieTests
 		Vector3 spawned = Vector3.zero;
 		int level = 0;
 		List<string> tasks = new List<string>();
-		int applesPickedUp = 0;
+		int fruitsPickedUp = 0;
 		Func<string> look = () =>
 		{
 			if(zombie == null && FirstZombie() != null)
@@ -49,8 +49,8 @@ public class ZombieTests
 			if(zombie != null)
 			{
 				tasks.Add(zombie.GetTaskQueue().GetCurrentTask()?.GetType().Name);
-				if(zombie.ObjectInHand != null && zombie.ObjectInHand.ItemType == ItemType.Apple)
-					applesPickedUp++;
+				if(zombie.ObjectInHand != null && zombie.ObjectInHand.tag == "Fruit")
+					fruitsPickedUp++;
 			}
 			// it went back into the woods
 			return progress > 0 && zombie == null ? "quit" : "frames 1";
@@ -61,8 +61,8 @@ public class ZombieTests
 		Assert.InRange(progress, 0.64f, 0.84f);
 		Assert.Contains(GameObject.FindGameObjectsWithTag("ZombieSpawner"), spawner => Vector3.Distance(spawner.transform.position, spawned) < 2);
 		Assert.Equal(1, level);
-		// it went for the apples of the farm's tree, ate one and went back into the woods
-		Assert.True(applesPickedUp > 0, string.Join(",", tasks));
+		// it went for the fruit lying on the farm (the tree's apples, the bags of produce), ate one and went back into the woods
+		Assert.True(fruitsPickedUp > 0, string.Join(",", tasks));
 		Assert.Contains("ZombieEatFruitTask", tasks);
 		Assert.True(zombie == null);
 	}
