@@ -24,17 +24,22 @@ public class FarmingTests
 		Assert.False(AStar.Instance.IsPositionBlocked(new Vector3(32, 0, 50)));
 	}
 
+	// the patch of the i-th kind: two rows of patches three cells apart, so that what digging may turn up (it lands 1.5
+	// away) never lies on another patch
+	private static int PatchX(int i) => 27 + 3 * (i % 5);
+	private static int PatchZ(int i) => 51 - 3 * (i / 5);
+
 	[Fact]
 	public void SeedsOfEachKindFromTheirBagsAreSownOnPatches()
 	{
 		PlantType[] kinds = (PlantType[])Enum.GetValues(typeof(PlantType));
-		// each kind on a patch of its own (a row clear of the storages, the cupboard and the crate): dig it, take the seed bag, click the patch
-		new Start().Here(GameTests.ToFarm(story: false), kinds.Select((kind, i) => new object[] { "key Alpha1", "frames 20", GameTests.ClickCell(27 + i, 51),
-			GameTests.ClickCell(27 + i, 51), "frames 120", Start.On("object", kind + " Seeds"), "frames 120", GameTests.ClickCell(27 + i, 51), "frames 120" }));
+		// each kind on a patch of its own (clear of the storages, the cupboard and the crate): dig it, take the seed bag, click the patch
+		new Start().Here(GameTests.ToFarm(story: false), kinds.Select((kind, i) => new object[] { "key Alpha1", "frames 20", GameTests.ClickCell(PatchX(i), PatchZ(i)),
+			GameTests.ClickCell(PatchX(i), PatchZ(i)), "frames 120", Start.On("object", kind + " Seeds"), "frames 120", GameTests.ClickCell(PatchX(i), PatchZ(i)), "frames 120" }));
 
 		for(int i = 0; i < kinds.Length; i++)
-			Assert.Equal(kinds[i], SoilAt(27 + i, 51).GetPlant().GetComponent<NormalPlantData>().Type);
-		Assert.NotNull(SoilAt(35, 51).GetPlant().GetComponent<GrasPlant>());
+			Assert.Equal(kinds[i], SoilAt(PatchX(i), PatchZ(i)).GetPlant().GetComponent<NormalPlantData>().Type);
+		Assert.NotNull(SoilAt(PatchX((int)PlantType.Gras), PatchZ((int)PlantType.Gras)).GetPlant().GetComponent<GrasPlant>());
 		Assert.Equal(4, Control.GetPlayer().ObjectInHand.GetComponent<Collectable>().Amount);
 	}
 
