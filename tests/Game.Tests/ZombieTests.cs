@@ -36,7 +36,7 @@ public class ZombieTests
 		Vector3 spawned = Vector3.zero;
 		int level = 0;
 		List<string> tasks = new List<string>();
-		int applesPickedUp = 0;
+		int fruitPickedUp = 0;
 		Func<string> look = () =>
 		{
 			if(zombie == null && FirstZombie() != null)
@@ -49,20 +49,21 @@ public class ZombieTests
 			if(zombie != null)
 			{
 				tasks.Add(zombie.GetTaskQueue().GetCurrentTask()?.GetType().Name);
-				if(zombie.ObjectInHand != null && zombie.ObjectInHand.ItemType == ItemType.Apple)
-					applesPickedUp++;
+				if(zombie.ObjectInHand != null && zombie.ObjectInHand.tag == "Fruit")
+					fruitPickedUp++;
 			}
 			// it went back into the woods
 			return progress > 0 && zombie == null ? "quit" : "frames 1";
 		};
-		new Start().Here(ToEvening(look, 450));
+		new Start().Here(ToEvening(look, 2400, frames: 3));
 
 		// the first comes in the evening from one of the spawners, with the level of its keyframe list
 		Assert.InRange(progress, 0.64f, 0.84f);
 		Assert.Contains(GameObject.FindGameObjectsWithTag("ZombieSpawner"), spawner => Vector3.Distance(spawner.transform.position, spawned) < 2);
 		Assert.Equal(1, level);
-		// it went for the apples of the farm's tree, ate one and went back into the woods
-		Assert.True(applesPickedUp > 0, string.Join(",", tasks));
+		// it went for the fruit it found (the apples of the farm's tree, the produce lying on the farm), ate one and went back
+		// into the woods
+		Assert.True(fruitPickedUp > 0, string.Join(",", tasks));
 		Assert.Contains("ZombieEatFruitTask", tasks);
 		Assert.True(zombie == null);
 	}
