@@ -115,7 +115,8 @@ public class StorageTests
 						dug = new Vector3(x, 0, z);
 					if(loot != null)
 						landed = loot.transform.position;
-					return "frames 10";
+					// past the cell that gave the loot the run goes on quickly (a long wait without input would pause the game)
+					return loot != null && dug != new Vector3(x, 0, z) ? "frames 1" : "frames 10";
 				};
 				lines.AddRange(new object[] { dig, dig, Enumerable.Repeat(watch, 15) });
 			}
