@@ -43,6 +43,10 @@ public static partial class Scenes
 		entrance.tag = "WoodsEntrance";
 		entrance.GetComponent<SceneEntrance>().SceneName = "Game";
 		entrance.GetComponent<SceneEntrance>().EntranceNr = 1;
+		// the player's storage, where the goods that fly to it go (CollectableObject), beside the way back
+		GameObject storage = Solid("Player Storage", new Vector3(47, 0, 8), new Vector3(1, 1, 1), typeof(Storage), typeof(InventoryMenu), typeof(MouseOverHighlight));
+		storage.tag = "PlayerStorage";
+		storage.GetComponent<InventoryMenu>().enabled = false;
 		Make("Firefly", typeof(Light));
 
 		// where the woods' zombies stand
