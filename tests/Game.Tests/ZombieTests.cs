@@ -76,7 +76,8 @@ public class ZombieTests
 		Func<string> look = () =>
 		{
 			PlayerBehavior player = Control.GetPlayer();
-			if(!clicked && Scenes.VisibleObjects().Any(o => o.EndsWith(" Zombie")))
+			if(!clicked && FirstZombie() != null && Scenes.VisibleObjects().Any(o => o.EndsWith(" Zombie"))
+				&& Camera.main.WorldToScreenPoint(FirstZombie().collider.bounds.center).y > 250)
 			{
 				clicked = true;
 				return Start.On("object", "Zombie")();
@@ -89,7 +90,8 @@ public class ZombieTests
 			}
 			return seen.Contains("stunned") ? "quit" : "frames 1";
 		};
-		new Start().Here(ToEvening(look, 300));
+		// sampled every few frames, as the fight lasts two seconds of game time
+		new Start().Here(ToEvening(look, 2000, frames: 3));
 
 		// the player walked to the zombie, fought it and lost: a fight with the player ends with the zombie as its winner
 		Assert.Equal(new[] { "GotoZombieTask", "fight", "stunned" }, seen);
