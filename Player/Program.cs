@@ -49,7 +49,9 @@ public static class Driver
 					Host.Frame();
 					break;
 				case "key":
-					Input.HostKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true));
+					string[] chord = rest.Split('+');
+					for(int i = 0; i < chord.Length; i++)
+						Input.HostKey((KeyCode)Enum.Parse(typeof(KeyCode), chord[i], true), i < chord.Length - 1);
 					Host.Frame();
 					break;
 				case "type":

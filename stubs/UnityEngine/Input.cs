@@ -217,7 +217,8 @@ namespace UnityEngine
 			queue.Enqueue(new Queued { Kind = QueuedKind.Button, Button = button, Down = down });
 		}
 
-		public static void HostKey(KeyCode key)
+		// withNext: the key goes down in the same frame as the next one (a chord such as LeftShift+F5)
+		public static void HostKey(KeyCode key, bool withNext = false)
 		{
 			int b = MouseIndex(key);
 			if (b >= 0)
@@ -226,7 +227,7 @@ namespace UnityEngine
 				HostButton(b, false);
 				return;
 			}
-			queue.Enqueue(new Queued { Kind = QueuedKind.Key, Key = key });
+			queue.Enqueue(new Queued { Kind = QueuedKind.Key, Key = key, Down = withNext });
 		}
 
 		public static void HostType(string text)
@@ -290,6 +291,7 @@ namespace UnityEngine
 						keysHeld.Add(q.Key);
 						keysDown.Add(q.Key);
 						releaseNextFrame.Add(q.Key);
+						transitioned = !q.Down;
 						break;
 					case QueuedKind.Text:
 						typed = q.Text;
