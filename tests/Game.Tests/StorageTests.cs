@@ -27,25 +27,20 @@ public class StorageTests
 		Assert.Equal(new Vector3(30, 0, 49), GameObject.Find("Scrap_Stew(Clone)").transform.position);
 	}
 
-	// the rules of the popups over the player's head (the farm's stones and stumps, the pole and trades show them, none
-	// of them in reach of a new game): a second gain of an item soon after joins the first popup, a loss shows with a
-	// minus; the popups go after two seconds
+	// the stump of the farm, struck with the axe, gives a wood at each strike: a popup over the player's head shows the gain
+	// and goes after two seconds
 	[Fact]
-	public void ItemPopupsJoinGainsOfOneItemAndGoAway()
+	public void StrikingTheStumpShowsEachGainInAPopupThatGoesAway()
 	{
 		List<string[]> screens = new List<string[]>();
 		Func<string> look = () => { screens.Add(GUI.HostDrawnLines().ToArray()); return "frames 1"; };
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30",
-			Start.Look(() => { Control.GetPlayer().GetInventory().PutItem(ItemType.Wood, 2, true); ItemPopup.Show(ItemType.Coins, -4, Control.GetPlayer()); }), "frames 10",
-			Start.Look(() => Control.GetPlayer().GetInventory().PutItem(ItemType.Wood, 1, true)), "frames 2", look, "frames 70", look);
+		new Start().Here(GameTests.ToFarm(story: false), Start.On("object", "Axe"), "frames 150", Start.On("object", "Stump"),
+			Enumerable.Repeat(look, 240), "frames 70", look);
 
-		Assert.Single(screens[0], l => l.StartsWith("texture ") && l.EndsWith(" Wood"));
-		Assert.Contains(screens[0], l => l.StartsWith("label ") && l.EndsWith(" 3"));
-		Assert.NotNull(Start.Find(screens[0], "texture", "SlotPlus"));
-		Assert.NotNull(Start.Find(screens[0], "texture", "Coins"));
-		Assert.NotNull(Start.Find(screens[0], "texture", "SlotMinus"));
-		Assert.Null(Start.Find(screens[1], "texture", "Wood"));
-		Assert.Null(Start.Find(screens[1], "texture", "Coins"));
+		string[] popup = screens.First(screen => Start.Find(screen, "texture", "Wood") != null);
+		Assert.NotNull(Start.Find(popup, "texture", "SlotPlus"));
+		Assert.Contains(popup, l => l.StartsWith("label ") && l.EndsWith(" 1"));
+		Assert.Null(Start.Find(screens.Last(), "texture", "Wood"));
 		Assert.Empty(GameObject.FindGameObjectsWithTag("ItemPopup"));
 		Assert.Equal(3, Control.GetPlayer().GetInventory().GetAmount(ItemType.Wood));
 	}

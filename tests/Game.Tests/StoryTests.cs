@@ -94,7 +94,7 @@ public class StoryTests
 		for(int i = 0; i < 10; i++)
 			lines.AddRange(new object[] { (Func<string>)HarvestNextFruit, "frames 150", store, "frames 150" });
 		lines.AddRange(new object[] { look, ClickObject(() => Field<BaseCharacter>(Preface(), "Neighbour").gameObject), "frames 250", look,
-			ClickObject(() => GameObject.FindGameObjectWithTag("PlayerStorage")), "frames 100", Start.On("texture", "Scythe"), "frames 100", look });
+			ClickObject(() => GameObject.Find("Tool Cupboard")), "frames 150", look });
 		new Start().Here(lines);
 
 		// the tutorial is off: no hint on the neighbour nor on the pump
@@ -105,12 +105,13 @@ public class StoryTests
 		Assert.Null(Start.Find(screens[2], "label", "Water all plants"));
 		Assert.NotNull(Start.Find(screens[2], "label", "Have two of every fruit (0/10)"));
 		Assert.NotNull(Start.Find(screens[3], "label", "Have two of every fruit (10/10)"));
-		// the neighbour took the fruit and gave the scythe: it waits in the box
+		// the neighbour took the fruit and gave the scythe: it waits in the box, and the tool cupboard hands it out
 		Assert.Null(Start.Find(screens[4], "label", "Have two of every fruit (10/10)"));
 		Assert.NotNull(Start.Find(screens[4], "label", "Get the scythe"));
 		Assert.NotNull(Start.Find(screens[4], "label", "Cut grass (0/6)"));
 		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.Corn));
 		Assert.True(Control.GetPlayer().HasTool(ItemType.Scythe));
+		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.Scythe));
 		Assert.Equal(ItemType.Scythe, Control.GetPlayer().GetObjectInHandType());
 		Assert.Equal("CHAPTER_010_PREFACE", Control.GetStoryteller().CurrentChapter.GetName());
 	}
