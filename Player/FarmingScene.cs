@@ -27,7 +27,7 @@ public static partial class Scenes
 	// the tree grows an apple at each of its spots (AppleTree looks them up in Awake: the tree is switched on after)
 	private static void MakeAppleTree(Vector3 position)
 	{
-		GameObject tree = Solid("Apple Tree", position, new Vector3(1, 3, 1), typeof(BlockingObject), typeof(MouseOverHighlight));
+		GameObject tree = Solid("AppleTree", position, new Vector3(1, 3, 1), typeof(BlockingObject), typeof(MouseOverHighlight));
 		tree.SetActive(false);
 		AppleTree apples = tree.AddComponent<AppleTree>();
 		Vector3[] spots = { new Vector3(1, 2.5f, 0), new Vector3(-1, 2.5f, 0), new Vector3(0, 2.5f, 1) };

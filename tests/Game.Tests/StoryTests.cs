@@ -141,6 +141,32 @@ public class StoryTests
 		Assert.True(Preface().IsDialogFinished(Preface().NeighbourIntro));
 	}
 
+	// the developer mode (Ctrl+Shift+F5, as the game's debug object switches it) skips a chapter with O: the prologue hands over
+	// to the intro's setup, which opens the intro; the intro's skip gives its tools and opens the aftermath, whose three talks
+	// end by themselves in the chapter of the baked corn, with the craftsman and the merchant at their places
+	[Fact]
+	public void SkippingAChapterMovesTheStoryOnToTheNext()
+	{
+		List<string> chapters = new List<string>();
+		Func<string> look = () =>
+		{
+			string name = Control.GetStoryteller().CurrentChapter.GetName();
+			if(chapters.Count == 0 || chapters.Last() != name)
+				chapters.Add(name);
+			return "frames 1";
+		};
+		new Start().Here(ToStory(tutorial: false), GameTests.AfterOpening, "key LeftShift+LeftControl+F5", "frames 2", look,
+			"key O", Enumerable.Repeat(look, 60), "key O", Enumerable.Repeat(new object[] { look, "frames 5" }, 100));
+
+		Assert.Equal(new[] { "CHAPTER_010_PREFACE", "CHAPTER_020_INTRO", "CHAPTER_030_AFTERMATH", "CHAPTER_040_BAKED_CORN" }, chapters);
+		foreach(ItemType tool in new[] { ItemType.Hammer, ItemType.Axe, ItemType.Hoe })
+			Assert.True(Control.GetPlayer().HasTool(tool), tool.ToString());
+		Assert.Equal(new Vector3(56, 0, 47), UnityEngine.Object.FindObjectOfType<Craftsman>().transform.position);
+		Assert.Equal(new Vector3(56, 0, 31), UnityEngine.Object.FindObjectOfType<Merchant>().transform.position);
+		Assert.True(Settings.GetBool("HasPlayedTutorialOnce", false));
+		Assert.Equal(GameMode.Normal, GameState.Mode);
+	}
+
 	// the endless game: the merchant, the craftsman and the first things on the farm; zombies come in the evening as the
 	// dish progress says (one a night before any dish is accepted), and a new day begins
 	[Fact]
