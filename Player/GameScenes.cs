@@ -259,7 +259,7 @@ public static partial class Scenes
 				if(field.FieldType == typeof(DialogObject))
 					field.SetValue(component, Dialog(field.Name));
 				else if(field.FieldType == typeof(DialogObject[]))
-					field.SetValue(component, new[] { Dialog(field.Name + "0"), Dialog(field.Name + "1") });
+					field.SetValue(component, new[] { Dialog(field.Name + "0"), Dialog(field.Name + "1"), Dialog(field.Name + "2") });
 				else if(field.FieldType == typeof(AudioClip))
 					field.SetValue(component, Resources.Load("Audio/" + field.Name, typeof(AudioClip)));
 			}
@@ -374,7 +374,7 @@ public static partial class Scenes
 		// the weeds on the farm that the prologue clears (fixed savegame ids), a stump and a stone beside the farm
 		for(int i = 0; i < FarmWeedIds.Length; i++)
 		{
-			GameObject weed = Solid("Weed", new Vector3(24 + i % 3, 0, 53 + i / 3), new Vector3(1, 0.5f, 1), typeof(Weed), typeof(BlockingObject), typeof(MouseOverHighlight));
+			GameObject weed = Solid("Weed", new Vector3(24 + i % 3, 0, 52 + i / 3), new Vector3(1, 0.5f, 1), typeof(Weed), typeof(BlockingObject), typeof(MouseOverHighlight));
 			weed.GetComponent<Weed>().Hitpoints = 1;
 			weed.GetComponent<BlockingObject>().Type = AStar.BlockingType.BlockViaNormalCharacters;
 			weed.GetComponent<Weed>().SetId(FarmWeedIds[i]);

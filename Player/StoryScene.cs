@@ -10,6 +10,27 @@ public static partial class Scenes
 	{
 		MakeStoryTrigger("BikerHuddle", new Vector3(66, 0, 20), new Vector3(8, 3, 8));
 		MakeStoryTrigger("MentorEnter", new Vector3(44, 0, 39), new Vector3(2, 3, 2));
+		MakeStormObstacles();
+	}
+
+	// what the storm left on the farm for the intro (chapter 020), by the savegame ids its mentor clears them by: more weeds
+	// beside the prologue's, stones and stumps west of the fields
+	private static readonly int[] StormWeedIds = { -96, -89, -95 };
+	private static readonly int[] StormStoneIds = { -60, -82, -83, -57, -72, -59, -152, -58 };
+	private static readonly int[] StormStumpIds = { -31, -104, -29, -30, -68, -75, -74, -66, -61 };
+
+	private static void MakeStormObstacles()
+	{
+		for(int i = 0; i < StormWeedIds.Length; i++)
+		{
+			GameObject weed = MakeObstacle<Weed>("Weed", "Untagged", new Vector3(27 + i, 0, 60), 1);
+			weed.GetComponent<BlockingObject>().Type = AStar.BlockingType.BlockViaNormalCharacters;
+			weed.GetComponent<Weed>().SetId(StormWeedIds[i]);
+		}
+		for(int i = 0; i < StormStoneIds.Length; i++)
+			MakeObstacle<Stone>("Storm Stone", "ObstacleStone", new Vector3(12 + i, 0, 36), 3).GetComponent<Stone>().SetId(StormStoneIds[i]);
+		for(int i = 0; i < StormStumpIds.Length; i++)
+			MakeObstacle<Stump>("Storm Stump", "ObstacleWood", new Vector3(12 + i, 0, 33), 3).GetComponent<Stump>().SetId(StormStumpIds[i]);
 	}
 
 	private static void MakeStoryTrigger(string id, Vector3 position, Vector3 size)

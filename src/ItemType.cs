@@ -66,8 +66,8 @@ public enum ItemType
 	Herb = 201, HerbGreen = Herb, HealingPlantRed = Herb, Potion2 = Herb,
 	Potion3 = 202, ConfusionsPotion,
 
-	// resources (stacks)
-	Wood = 300, FertileWood, WoodPlank, WoodenStick, Stone, StoneTop, Weed, Coal, CoalOnCart, Electricity, Coins,
+	// resources (stacks); the planks the intro asks for are the wood that the axe gives
+	Wood = 300, WoodPlank = Wood, FertileWood, WoodenStick = 303, Stone, StoneTop, Weed, Coal, CoalOnCart, Electricity, Coins,
 	Scrap_Stew, Scrap_Wrench, Arrow, ExplosiveArrow,
 
 	// produce = seeds, 2100 + (int)PlantType

@@ -167,6 +167,23 @@ public class StoryTests
 		Assert.Equal(GameMode.Normal, GameState.Mode);
 	}
 
+	// the intro (chapter 020) from what the prologue's skip left: its opening talk goes on with Space, then the mentor clears the
+	// weeds the storm left (by their savegame ids) and, clicked, asks for a hammer
+	[Fact]
+	public void IntrosMentorClearsTheStormsWeedsThenAsksForAHammer()
+	{
+		List<string> texts = new List<string>();
+		Func<string> talk = () => { texts.AddRange(GUI.HostDrawnLines().Where(line => line.StartsWith("label "))); return "frames 1"; };
+		new Start().Here(ToStory(tutorial: false), GameTests.AfterOpening, "key LeftShift+LeftControl+F5", "frames 2", "key O", "frames 30",
+			Enumerable.Repeat(new object[] { "frames 100", "key Space", "frames 30" }, 7), Enumerable.Repeat(new object[] { "move 100 100", "frames 100", "move 100 101", "frames 100" }, 5),
+			ClickObject(() => GameObject.Find("Mentor")), Enumerable.Repeat(talk, 60));
+
+		Assert.Equal("CHAPTER_020_INTRO", Control.GetStoryteller().CurrentChapter.GetName());
+		foreach(int id in new[] { -54, -81, -53, -98, -96, -89, -95, -52, -80, -77, -56 })
+			Assert.Equal(0, StandardControl.GetSerializeManager().GetRegisteredObject(id).GetComponent<EnvironmentObstacle>().Hitpoints);
+		Assert.Contains(texts, line => line.EndsWith(" We need a hammer. The traveler may have one."));
+	}
+
 	// the endless game: the merchant, the craftsman and the first things on the farm; zombies come in the evening as the
 	// dish progress says (one a night before any dish is accepted), and a new day begins
 	[Fact]
