@@ -118,20 +118,46 @@ public class AnimalTests
 		Assert.True(GameObject.Find("Feeding Trough Preface").GetComponent<FeedingTrough>().IsPositionAvailable());
 	}
 
-	// a chicken as the chicken coop's deed brings her strolls about her place on the farm and lays an egg now and then
+	// the endless game's farm scrolled to the right, where the merchant stands, and further up, where the craftsman stands
+	private static readonly string[] ToMerchant = { "move 1919 540", "frames 30", "move 960 540", "frames 10" };
+	private static readonly string[] ToCraftsman = { "move 1919 540", "frames 20", "move 1500 0", "frames 15", "move 960 540", "frames 10" };
+
+	// waits (at most the given frames) until the screen shows that element
+	private static IEnumerable<Func<string>> Until(string kind, string text, int frames)
+	{
+		return Enumerable.Repeat<Func<string>>(() => Start.Find(GUI.HostDrawnLines().Concat(Scenes.VisibleObjects()).ToArray(), kind, text) != null ? "#" : "frames 10", frames / 10);
+	}
+
+	private static Func<string> Dump(string name)
+	{
+		return () => { System.IO.File.WriteAllLines("/tmp/anim-" + name + ".txt", GUI.HostDrawnLines().Concat(Scenes.VisibleObjects())); return "frames 1"; };
+	}
+
+	// a chicken comes with the chicken coop's deed: the craftsman builds the coop for the stump's wood, the merchant then sells
+	// the deed (paid with the stew and the stone slab the endless game leaves on the farm), and the chicken strolls about her
+	// place on the farm and lays an egg now and then
 	[Fact]
 	public void ChickensWanderAboutTheFarmAndLayEggs()
 	{
 		Chicken chicken = null;
 		HashSet<Vector3> at = new HashSet<Vector3>();
-		Func<string> farm = () => { chicken = Control.GetCharacterManager().CreateChicken(new Vector3(45, 0, 36)).GetComponent<Chicken>(); return "frames 1"; };
-		Func<string> look = () => { at.Add(chicken.transform.position); return "frames 50"; };
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", farm, Minutes(20, look));
+		Func<string> look = () => { chicken = chicken ?? UnityEngine.Object.FindObjectOfType<Chicken>(); at.Add(chicken.transform.position); return "frames 50"; };
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30",
+			Start.On("object", "Scrap_Stew(Clone)"), "frames 60", Start.On("object", "Player Storage"), "frames 80",
+			Start.On("object", "StoneTop(Clone)"), "frames 60", Start.On("object", "Player Storage"), "frames 80",
+			Start.On("object", "Axe"), "frames 150", Start.On("object", "Stump"), "frames 240",
+			ToCraftsman, Start.On("object", "Craftsman"), Until("texture", "UPGRADE_CHICKEN_COOP", 900), Start.On("texture", "UPGRADE_CHICKEN_COOP"), "frames 200",
+			Start.On("object", "Merchant"), "frames 400", Start.On("texture", "Scrap_Stew"), "frames 2", Start.On("texture", "StoneTop"), "frames 2",
+			Start.On("texture", "DEED_CHICKEN_COOP"), "frames 2", Start.On("button", "Make offer"), "frames 5", Start.On("button", "Leave"), "frames 30",
+			Minutes(20, look));
 
 		Assert.True(at.Count >= 5, string.Join(" ", at));
 		Assert.All(at, position => Assert.True(Mathf.Abs(position.x - 45) <= 5 && Mathf.Abs(position.z - 36) <= 5, position.ToString()));
 		HandHeldObject egg = ((HandHeldObject[])UnityEngine.Object.FindObjectsOfType(typeof(HandHeldObject))).Single(item => item.ItemType == ItemType.Egg);
 		Assert.True(Vector3.Distance(egg.transform.position, new Vector3(45, 0, 36)) < 8);
+		// the deed was used up
+		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.DEED_CHICKEN_COOP));
+		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.Scrap_Stew));
 	}
 
 	// the treadmill the craftsman built beside the professor: its corn lures a zombie coming for the player onto it, where
