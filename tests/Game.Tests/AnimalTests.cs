@@ -41,81 +41,50 @@ public class AnimalTests
 		return new object[] { Start.On("texture", "Forward"), Enumerable.Repeat(new object[] { "move 100 100", look, "move 100 101", look }, looks / 2) };
 	}
 
-	// a cow as the cow trough's deed brings her (BaseFFYLChapter.OnTradeFinished) grazes the gras beside her, and when she is
-	// hungry eats the gras the player stored in the trough; her overlay shows her milk
-	[Fact]
-	public void TheCowGrazesAndEatsTheStoredGrasAtTheTrough()
+	// the camera dragged with the middle button
+	private static object[] Drag(int x, int y)
 	{
-		Cow cow = null;
-		List<Tuple<string, float, int>> seen = new List<Tuple<string, float, int>>();
-		List<bool> overlay = new List<bool>();
-		Func<string> farm = () =>
-		{
-			cow = Control.GetCharacterManager().CreateCow(new Vector3(33, 0, 33)).GetComponent<Cow>();
-			// gras grown beside her as the prologue sows it, and one gras in the player's store
-			Control.GetTerrain().CreateSoil(new Vector3(35, 0, 36), PlantType.Gras, 1f, 1f);
-			Control.GetPlayer().GetInventory().PutItem(ItemType.Gras, 1);
-			return "frames 1";
-		};
-		Func<string> look = () =>
-		{
-			BaseTask task = cow.GetTaskQueue().GetCurrentTask();
-			seen.Add(Tuple.Create(task == null ? "" : task.GetType().Name, cow.GetMilkLevel(), Control.GetPlayer().GetInventory().GetAmount(ItemType.Gras)));
-			overlay.Add(Start.Find(GUI.HostDrawnLines().ToArray(), "texture", "MilkBackground") != null && Start.Find(GUI.HostDrawnLines().ToArray(), "texture", "MilkOverlay") != null);
-			return "frames 50";
-		};
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", farm, Minutes(30, look));
-
-		int grazing = seen.FindIndex(look => look.Item1 == "EatGrasTask"), fed = seen.FindIndex(look => look.Item1 == "EatAtThroughTask");
-		Assert.True(grazing >= 0 && fed > grazing, string.Join(", ", seen));
-		// the gras gave a quarter of her milk (a little of it is gone again), the trough's gras half of it, and the store is empty
-		Assert.InRange(seen[seen.FindIndex(grazing, look => look.Item1 != "EatGrasTask")].Item2, 0.24f, 0.25f);
-		Assert.Equal(1, seen[fed - 1].Item3);
-		int done = seen.FindIndex(fed, look => look.Item1 != "EatAtThroughTask");
-		Assert.InRange(seen[done].Item2 - seen[fed - 1].Item2, 0.45f, 0.5f);
-		Assert.Equal(0, seen[done].Item3);
-		Assert.Contains(overlay, drawn => drawn);
+		Func<string> down = () => { Input.HostButton(2, true); return "move 960 540"; };
+		Func<string> up = () => { Input.HostButton(2, false); return "frames 1"; };
+		return new object[] { down, "move " + (960 + x / 2) + " " + (540 + y / 2), "move " + (960 + x) + " " + (540 + y), up, "frames 1" };
 	}
 
-	// the player takes the trough's gras away while the hungry cow is on her way: she finds it empty, shows a cross, gets no milk,
-	// and stays away from the empty trough
-	[Fact]
-	public void AHungryCowFindingTheTroughEmptyShowsACrossAndStaysAway()
+	// fast forward until the game shows what is waited for (at most the given frames); the mouse moves now and then, or the game
+	// would pause itself
+	private static object[] Wait(Func<bool> done, int frames)
 	{
-		Cow cow = null;
-		float milkWhenTaken = -1;
-		bool cross = false;
-		int tripsAfterwards = 0;
-		Func<string> farm = () =>
-		{
-			cow = Control.GetCharacterManager().CreateCow(new Vector3(33, 0, 33)).GetComponent<Cow>();
-			Control.GetPlayer().GetInventory().PutItem(ItemType.Gras, 1);
-			return "frames 1";
-		};
-		Func<string> look = () =>
-		{
-			bool eating = cow.GetTaskQueue().GetCurrentTask() is EatAtThroughTask;
-			if(milkWhenTaken < 0 && eating)
-			{
-				// what taking it out of the trough's storage does
-				Control.GetPlayer().GetInventory().TakeItem(ItemType.Gras, 1);
-				milkWhenTaken = cow.GetMilkLevel();
-			}
-			else if(milkWhenTaken >= 0)
-			{
-				cross |= Start.Find(GUI.HostDrawnLines().ToArray(), "texture", "CrossImage") != null;
-				if(cross && eating)
-					tripsAfterwards++;
-			}
-			return "frames 10";
-		};
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", farm, Minutes(180, look));
+		int moves = 0;
+		return new object[] { Start.On("texture", "Forward"), Enumerable.Repeat<Func<string>>(() => done() ? "#" : moves++ % 2 == 0 ? "move 100 " + (100 + moves % 4) : "frames 20", frames / 10),
+			Start.On("texture", "Play") };
+	}
 
-		Assert.True(milkWhenTaken >= 0);
-		Assert.True(cross);
-		Assert.Equal(0, tripsAfterwards);
-		Assert.True(cow.GetMilkLevel() <= milkWhenTaken);
-		Assert.True(GameObject.Find("Feeding Trough Preface").GetComponent<FeedingTrough>().IsPositionAvailable());
+	private static bool GrasGrown()
+	{
+		BasePlant gras = Control.GetTerrain().GetSoil(new Vector3(35, 0, 36)).GetPlant();
+		return gras != null && gras.GetComponent<NormalPlant>().IsFullyGrown();
+	}
+
+	// the cow as the player of an endless game gets her: gras is sown where she will live; the wrench, the stew and the stone slab
+	// the game leaves on the farm are stored; the coop is built for the stump's wood, the trough for the stone's stones; the gras,
+	// grown, is cut (it flies into the store the trough feeds from); the cow's deed is bought for the stored goods, and the view
+	// goes back to the farm
+	private static object[] CowFromTheDeed()
+	{
+		object[] toWrench = { Drag(-800, 0), Drag(-800, 0), Drag(-800, 0), Drag(0, -400) };
+		object[] back = { Drag(0, 400), Drag(800, 0), Drag(800, 0), Drag(800, 0) };
+		return new object[] { GameTests.ToFarm(story: false), "frames 30",
+			"key Alpha1", "frames 20", GameTests.ClickCell(35, 36), GameTests.ClickCell(35, 36), "frames 120", Start.On("object", "Gras Seeds"), "frames 120", GameTests.ClickCell(35, 36), "frames 120",
+			toWrench, Start.On("object", "Scrap_Wrench(Clone)"), "frames 300", back, Start.On("object", "Player Storage"), "frames 300",
+			Start.On("object", "Scrap_Stew(Clone)"), "frames 60", Start.On("object", "Player Storage"), "frames 80",
+			Start.On("object", "StoneTop(Clone)"), "frames 60", Start.On("object", "Player Storage"), "frames 80",
+			Start.On("object", "Axe"), "frames 150", Start.On("object", "Stump"), "frames 240",
+			Start.On("object", "Hammer"), "frames 150", Start.On("object", "Stone"), "frames 240",
+			Wait(GrasGrown, 1500), Start.On("object", "Scythe"), "frames 150", GameTests.ClickCell(35, 36), "frames 120",
+			ToCraftsman, Start.On("object", "Craftsman"), Until("texture", "UPGRADE_CHICKEN_COOP", 900), Start.On("texture", "UPGRADE_CHICKEN_COOP"), "frames 200",
+			Start.On("object", "Craftsman"), Until("texture", "UPGRADE_COW_TROUGH", 900), Start.On("texture", "UPGRADE_COW_TROUGH"), "frames 200",
+			Start.On("object", "Merchant"), "frames 400", Start.On("texture", "Scrap_Stew"), "frames 2", Start.On("texture", "StoneTop"), "frames 2", Start.On("texture", "Scrap_Wrench"), "frames 2",
+			Start.On("texture", "DEED_COW_TROUGH"), "frames 2", Start.On("button", "Make offer"), "frames 5", Start.On("button", "Leave"), "frames 30",
+			"move 0 540", "frames 20", "move 100 1079", "frames 15", "move 960 540", "frames 10" };
 	}
 
 	// the endless game's farm scrolled to the right, where the merchant stands, and further up, where the craftsman stands
@@ -128,9 +97,62 @@ public class AnimalTests
 		return Enumerable.Repeat<Func<string>>(() => Start.Find(GUI.HostDrawnLines().Concat(Scenes.VisibleObjects()).ToArray(), kind, text) != null ? "#" : "frames 10", frames / 10);
 	}
 
-	private static Func<string> Dump(string name)
+	// the cow the deed brought grazes the gras that grew again beside her, and when she is hungry eats the gras the player
+	// stored at the trough; her overlay shows her milk
+	[Fact]
+	public void TheCowGrazesAndEatsTheStoredGrasAtTheTrough()
 	{
-		return () => { System.IO.File.WriteAllLines("/tmp/anim-" + name + ".txt", GUI.HostDrawnLines().Concat(Scenes.VisibleObjects())); return "frames 1"; };
+		List<Tuple<string, float, int>> seen = new List<Tuple<string, float, int>>();
+		List<bool> overlay = new List<bool>();
+		Func<string> look = () =>
+		{
+			BaseTask task = TheCow().GetTaskQueue().GetCurrentTask();
+			seen.Add(Tuple.Create(task == null ? "" : task.GetType().Name, TheCow().GetMilkLevel(), Control.GetPlayer().GetInventory().GetAmount(ItemType.Gras)));
+			overlay.Add(Start.Find(GUI.HostDrawnLines().ToArray(), "texture", "MilkBackground") != null && Start.Find(GUI.HostDrawnLines().ToArray(), "texture", "MilkOverlay") != null);
+			return "frames 20";
+		};
+		new Start().Here(CowFromTheDeed(), Minutes(160, look));
+
+		int grazing = seen.FindIndex(look => look.Item1 == "EatGrasTask"), fed = seen.FindIndex(look => look.Item1 == "EatAtThroughTask");
+		Assert.True(grazing >= 0 && fed > grazing, string.Join(", ", seen));
+		// the gras gave a quarter of her milk (a little of it is gone again), the trough's gras half of it, and the store is empty
+		Assert.InRange(seen[seen.FindIndex(grazing, look => look.Item1 != "EatGrasTask")].Item2, 0.24f, 0.25f);
+		Assert.Equal(1, seen[fed - 1].Item3);
+		int done = seen.FindIndex(fed, look => look.Item1 != "EatAtThroughTask");
+		Assert.InRange(seen[done].Item2 - seen[fed - 1].Item2, 0.45f, 0.5f);
+		Assert.Equal(0, seen[done].Item3);
+		Assert.Contains(overlay, drawn => drawn);
+	}
+
+	// the player, waiting beside the trough, takes its gras out of its storage while the hungry cow is on her way: she finds it
+	// empty, shows a cross, gets no milk, and stays away from the empty trough
+	[Fact]
+	public void AHungryCowFindingTheTroughEmptyShowsACrossAndStaysAway()
+	{
+		float milkWhenTaken = -1, milkWhenRefused = -1;
+		int tripsAfterwards = 0;
+		Func<string> look = () =>
+		{
+			bool eating = TheCow().GetTaskQueue().GetCurrentTask() is EatAtThroughTask;
+			if(milkWhenTaken < 0 && eating)
+			{
+				milkWhenTaken = TheCow().GetMilkLevel();
+				// the trough's own "Storage" (the other storages' names end alike)
+				return Start.Click(Scenes.VisibleObjects().Where(line => line.Split(' ', 3)[2] == "Storage").ToArray(), "object", "Storage");
+			}
+			if(milkWhenTaken >= 0 && milkWhenRefused < 0 && Start.Find(GUI.HostDrawnLines().ToArray(), "texture", "CrossImage") != null)
+				milkWhenRefused = TheCow().GetMilkLevel();
+			else if(milkWhenRefused >= 0 && eating)
+				tripsAfterwards++;
+			return "frames 10";
+		};
+		new Start().Here(CowFromTheDeed(), GameTests.ClickCell(31, 41), "frames 60", Minutes(300, look));
+
+		Assert.True(milkWhenRefused >= 0 && milkWhenRefused <= milkWhenTaken, milkWhenTaken + " " + milkWhenRefused);
+		Assert.Equal(0, tripsAfterwards);
+		Assert.Equal(ItemType.Gras, Control.GetPlayer().GetObjectInHandType());
+		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.Gras));
+		Assert.True(GameObject.Find("Feeding Trough Preface").GetComponent<FeedingTrough>().IsPositionAvailable());
 	}
 
 	// a chicken comes with the chicken coop's deed: the craftsman builds the coop for the stump's wood, the merchant then sells
