@@ -188,25 +188,25 @@ public class AnimalTests
 	public void TheTreadmillsCornLuresAZombieWhoseRunningMakesElectricity()
 	{
 		Treadmill treadmill = null;
-		Zombie zombie = null;
 		Func<string> story = () =>
 		{
-			// what the chapters and the craftsman do: the professor comes, the treadmill is built, a zombie comes out of the woods
+			// the professor comes to an endless farm after 87 dishes and three helpers in tents (EndlessChapter.OnDishCooked), the
+			// second and third tent and his laboratory bench cost coins, which an endless game never gives: out of a player's reach,
+			// the storyteller spawns him and the treadmill is built as the craftsman builds it
 			Control.GetStoryteller().SpawnProfessor("WoodNorthEast");
 			treadmill = GameObject.FindGameObjectWithTag("Laufband").GetComponent<Treadmill>();
 			treadmill.GetComponent<Upgrade>().OnUpgrade();
-			zombie = Control.GetStoryteller().SpawnZombie("WoodEast2", 1, 1).GetComponent<Zombie>();
 			return "frames 1";
 		};
 		int electricityBefore = -1;
 		Func<string> look = () => { if(electricityBefore < 0) electricityBefore = Control.GetPlayer().GetInventory().GetAmount(ItemType.Electricity); return "frames 50"; };
-		// the player drags the camera to the treadmill and walks there
-		Func<string> middleDown = () => { Input.HostButton(2, true); return "move 960 540"; };
-		Func<string> middleUp = () => { Input.HostButton(2, false); return "frames 1"; };
-		object[] drag = { middleDown, "move 560 540", "move 160 540", middleUp, "frames 1" };
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", story, drag, drag, drag, drag, GameTests.ClickCell(60, 18), Minutes(12, look));
+		// a zombie out of the woods: the developer mode's key (the night's zombies are out of a short test's reach); the player
+		// drags the camera to the treadmill and walks there
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", story, "key LeftShift+LeftControl+F5", "frames 2", "key Z", "frames 1",
+			Drag(-800, 0), Drag(-800, 0), Drag(-800, 0), Drag(-800, 0), GameTests.ClickCell(60, 18), Minutes(30, look));
 
 		Assert.Equal(0, electricityBefore);
+		Zombie zombie = UnityEngine.Object.FindObjectsOfType<Zombie>().Single();
 		Assert.Same(zombie, treadmill.GetTreadingZombie());
 		Assert.Equal(new Vector3(63, 0.6f, 13), zombie.transform.position);
 		Assert.Equal(1, Control.GetPlayer().GetInventory().GetAmount(ItemType.Electricity));
