@@ -87,8 +87,7 @@ public class AnimalTests
 			"move 0 540", "frames 20", "move 100 1079", "frames 15", "move 960 540", "frames 10" };
 	}
 
-	// the endless game's farm scrolled to the right, where the merchant stands, and further up, where the craftsman stands
-	private static readonly string[] ToMerchant = { "move 1919 540", "frames 30", "move 960 540", "frames 10" };
+	// the endless game's farm scrolled to the right and up, where the craftsman stands (and the merchant below him)
 	private static readonly string[] ToCraftsman = { "move 1919 540", "frames 20", "move 1500 0", "frames 15", "move 960 540", "frames 10" };
 
 	// waits (at most the given frames) until the screen shows that element
