@@ -41,30 +41,76 @@ public class AnimalTests
 		return new object[] { Start.On("texture", "Forward"), Enumerable.Repeat(new object[] { "move 100 100", look, "move 100 101", look }, looks / 2) };
 	}
 
-	// a cow as the cow trough's deed brings her (BaseFFYLChapter.OnTradeFinished) grazes the gras beside her, and when she is
-	// hungry eats the gras the player stored in the trough; her overlay shows her milk
+	// the camera dragged with the middle button
+	private static object[] Drag(int x, int y)
+	{
+		Func<string> down = () => { Input.HostButton(2, true); return "move 960 540"; };
+		Func<string> up = () => { Input.HostButton(2, false); return "frames 1"; };
+		return new object[] { down, "move " + (960 + x / 2) + " " + (540 + y / 2), "move " + (960 + x) + " " + (540 + y), up, "frames 1" };
+	}
+
+	// fast forward until the game shows what is waited for (at most the given frames); the mouse moves now and then, or the game
+	// would pause itself
+	private static object[] Wait(Func<bool> done, int frames)
+	{
+		int moves = 0;
+		return new object[] { Start.On("texture", "Forward"), Enumerable.Repeat<Func<string>>(() => done() ? "#" : moves++ % 2 == 0 ? "move 100 " + (100 + moves % 4) : "frames 20", frames / 10),
+			Start.On("texture", "Play") };
+	}
+
+	private static bool GrasGrown()
+	{
+		BasePlant gras = Control.GetTerrain().GetSoil(new Vector3(35, 0, 36)).GetPlant();
+		return gras != null && gras.GetComponent<NormalPlant>().IsFullyGrown();
+	}
+
+	// the cow as the player of an endless game gets her: gras is sown where she will live; the wrench, the stew and the stone slab
+	// the game leaves on the farm are stored; the coop is built for the stump's wood, the trough for the stone's stones; the gras,
+	// grown, is cut (it flies into the store the trough feeds from); the cow's deed is bought for the stored goods, and the view
+	// goes back to the farm
+	private static object[] CowFromTheDeed()
+	{
+		object[] toWrench = { Drag(-800, 0), Drag(-800, 0), Drag(-800, 0), Drag(0, -400) };
+		object[] back = { Drag(0, 400), Drag(800, 0), Drag(800, 0), Drag(800, 0) };
+		return new object[] { GameTests.ToFarm(story: false), "frames 30",
+			"key Alpha1", "frames 20", GameTests.ClickCell(35, 36), GameTests.ClickCell(35, 36), "frames 120", Start.On("object", "Gras Seeds"), "frames 120", GameTests.ClickCell(35, 36), "frames 120",
+			toWrench, Start.On("object", "Scrap_Wrench(Clone)"), "frames 300", back, Start.On("object", "Player Storage"), "frames 300",
+			Start.On("object", "Scrap_Stew(Clone)"), "frames 60", Start.On("object", "Player Storage"), "frames 80",
+			Start.On("object", "StoneTop(Clone)"), "frames 60", Start.On("object", "Player Storage"), "frames 80",
+			Start.On("object", "Axe"), "frames 150", Start.On("object", "Stump"), "frames 240",
+			Start.On("object", "Hammer"), "frames 150", Start.On("object", "Stone"), "frames 240",
+			Wait(GrasGrown, 1500), Start.On("object", "Scythe"), "frames 150", GameTests.ClickCell(35, 36), "frames 120",
+			ToCraftsman, Start.On("object", "Craftsman"), Until("texture", "UPGRADE_CHICKEN_COOP", 900), Start.On("texture", "UPGRADE_CHICKEN_COOP"), "frames 200",
+			Start.On("object", "Craftsman"), Until("texture", "UPGRADE_COW_TROUGH", 900), Start.On("texture", "UPGRADE_COW_TROUGH"), "frames 200",
+			Start.On("object", "Merchant"), "frames 400", Start.On("texture", "Scrap_Stew"), "frames 2", Start.On("texture", "StoneTop"), "frames 2", Start.On("texture", "Scrap_Wrench"), "frames 2",
+			Start.On("texture", "DEED_COW_TROUGH"), "frames 2", Start.On("button", "Make offer"), "frames 5", Start.On("button", "Leave"), "frames 30",
+			"move 0 540", "frames 20", "move 100 1079", "frames 15", "move 960 540", "frames 10" };
+	}
+
+	// the endless game's farm scrolled to the right and up, where the craftsman stands (and the merchant below him)
+	private static readonly string[] ToCraftsman = { "move 1919 540", "frames 20", "move 1500 0", "frames 15", "move 960 540", "frames 10" };
+
+	// waits (at most the given frames) until the screen shows that element
+	private static IEnumerable<Func<string>> Until(string kind, string text, int frames)
+	{
+		return Enumerable.Repeat<Func<string>>(() => Start.Find(GUI.HostDrawnLines().Concat(Scenes.VisibleObjects()).ToArray(), kind, text) != null ? "#" : "frames 10", frames / 10);
+	}
+
+	// the cow the deed brought grazes the gras that grew again beside her, and when she is hungry eats the gras the player
+	// stored at the trough; her overlay shows her milk
 	[Fact]
 	public void TheCowGrazesAndEatsTheStoredGrasAtTheTrough()
 	{
-		Cow cow = null;
 		List<Tuple<string, float, int>> seen = new List<Tuple<string, float, int>>();
 		List<bool> overlay = new List<bool>();
-		Func<string> farm = () =>
-		{
-			cow = Control.GetCharacterManager().CreateCow(new Vector3(33, 0, 33)).GetComponent<Cow>();
-			// gras grown beside her as the prologue sows it, and one gras in the player's store
-			Control.GetTerrain().CreateSoil(new Vector3(35, 0, 36), PlantType.Gras, 1f, 1f);
-			Control.GetPlayer().GetInventory().PutItem(ItemType.Gras, 1);
-			return "frames 1";
-		};
 		Func<string> look = () =>
 		{
-			BaseTask task = cow.GetTaskQueue().GetCurrentTask();
-			seen.Add(Tuple.Create(task == null ? "" : task.GetType().Name, cow.GetMilkLevel(), Control.GetPlayer().GetInventory().GetAmount(ItemType.Gras)));
+			BaseTask task = TheCow().GetTaskQueue().GetCurrentTask();
+			seen.Add(Tuple.Create(task == null ? "" : task.GetType().Name, TheCow().GetMilkLevel(), Control.GetPlayer().GetInventory().GetAmount(ItemType.Gras)));
 			overlay.Add(Start.Find(GUI.HostDrawnLines().ToArray(), "texture", "MilkBackground") != null && Start.Find(GUI.HostDrawnLines().ToArray(), "texture", "MilkOverlay") != null);
-			return "frames 50";
+			return "frames 20";
 		};
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", farm, Minutes(30, look));
+		new Start().Here(CowFromTheDeed(), Minutes(160, look));
 
 		int grazing = seen.FindIndex(look => look.Item1 == "EatGrasTask"), fed = seen.FindIndex(look => look.Item1 == "EatAtThroughTask");
 		Assert.True(grazing >= 0 && fed > grazing, string.Join(", ", seen));
@@ -77,61 +123,62 @@ public class AnimalTests
 		Assert.Contains(overlay, drawn => drawn);
 	}
 
-	// the player takes the trough's gras away while the hungry cow is on her way: she finds it empty, shows a cross, gets no milk,
-	// and stays away from the empty trough
+	// the player, waiting beside the trough, takes its gras out of its storage while the hungry cow is on her way: she finds it
+	// empty, shows a cross, gets no milk, and stays away from the empty trough
 	[Fact]
 	public void AHungryCowFindingTheTroughEmptyShowsACrossAndStaysAway()
 	{
-		Cow cow = null;
-		float milkWhenTaken = -1;
-		bool cross = false;
+		float milkWhenTaken = -1, milkWhenRefused = -1;
 		int tripsAfterwards = 0;
-		Func<string> farm = () =>
-		{
-			cow = Control.GetCharacterManager().CreateCow(new Vector3(33, 0, 33)).GetComponent<Cow>();
-			Control.GetPlayer().GetInventory().PutItem(ItemType.Gras, 1);
-			return "frames 1";
-		};
 		Func<string> look = () =>
 		{
-			bool eating = cow.GetTaskQueue().GetCurrentTask() is EatAtThroughTask;
+			bool eating = TheCow().GetTaskQueue().GetCurrentTask() is EatAtThroughTask;
 			if(milkWhenTaken < 0 && eating)
 			{
-				// what taking it out of the trough's storage does
-				Control.GetPlayer().GetInventory().TakeItem(ItemType.Gras, 1);
-				milkWhenTaken = cow.GetMilkLevel();
+				milkWhenTaken = TheCow().GetMilkLevel();
+				// the trough's own "Storage" (the other storages' names end alike)
+				return Start.Click(Scenes.VisibleObjects().Where(line => line.Split(' ', 3)[2] == "Storage").ToArray(), "object", "Storage");
 			}
-			else if(milkWhenTaken >= 0)
-			{
-				cross |= Start.Find(GUI.HostDrawnLines().ToArray(), "texture", "CrossImage") != null;
-				if(cross && eating)
-					tripsAfterwards++;
-			}
+			if(milkWhenTaken >= 0 && milkWhenRefused < 0 && Start.Find(GUI.HostDrawnLines().ToArray(), "texture", "CrossImage") != null)
+				milkWhenRefused = TheCow().GetMilkLevel();
+			else if(milkWhenRefused >= 0 && eating)
+				tripsAfterwards++;
 			return "frames 10";
 		};
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", farm, Minutes(180, look));
+		new Start().Here(CowFromTheDeed(), GameTests.ClickCell(31, 41), "frames 60", Minutes(300, look));
 
-		Assert.True(milkWhenTaken >= 0);
-		Assert.True(cross);
+		Assert.True(milkWhenRefused >= 0 && milkWhenRefused <= milkWhenTaken, milkWhenTaken + " " + milkWhenRefused);
 		Assert.Equal(0, tripsAfterwards);
-		Assert.True(cow.GetMilkLevel() <= milkWhenTaken);
+		Assert.Equal(ItemType.Gras, Control.GetPlayer().GetObjectInHandType());
+		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.Gras));
 		Assert.True(GameObject.Find("Feeding Trough Preface").GetComponent<FeedingTrough>().IsPositionAvailable());
 	}
 
-	// a chicken as the chicken coop's deed brings her strolls about her place on the farm and lays an egg now and then
+	// a chicken comes with the chicken coop's deed: the craftsman builds the coop for the stump's wood, the merchant then sells
+	// the deed (paid with the stew and the stone slab the endless game leaves on the farm), and the chicken strolls about her
+	// place on the farm and lays an egg now and then
 	[Fact]
 	public void ChickensWanderAboutTheFarmAndLayEggs()
 	{
 		Chicken chicken = null;
 		HashSet<Vector3> at = new HashSet<Vector3>();
-		Func<string> farm = () => { chicken = Control.GetCharacterManager().CreateChicken(new Vector3(45, 0, 36)).GetComponent<Chicken>(); return "frames 1"; };
-		Func<string> look = () => { at.Add(chicken.transform.position); return "frames 50"; };
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", farm, Minutes(20, look));
+		Func<string> look = () => { chicken = chicken ?? UnityEngine.Object.FindObjectOfType<Chicken>(); at.Add(chicken.transform.position); return "frames 50"; };
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30",
+			Start.On("object", "Scrap_Stew(Clone)"), "frames 60", Start.On("object", "Player Storage"), "frames 80",
+			Start.On("object", "StoneTop(Clone)"), "frames 60", Start.On("object", "Player Storage"), "frames 80",
+			Start.On("object", "Axe"), "frames 150", Start.On("object", "Stump"), "frames 240",
+			ToCraftsman, Start.On("object", "Craftsman"), Until("texture", "UPGRADE_CHICKEN_COOP", 900), Start.On("texture", "UPGRADE_CHICKEN_COOP"), "frames 200",
+			Start.On("object", "Merchant"), "frames 400", Start.On("texture", "Scrap_Stew"), "frames 2", Start.On("texture", "StoneTop"), "frames 2",
+			Start.On("texture", "DEED_CHICKEN_COOP"), "frames 2", Start.On("button", "Make offer"), "frames 5", Start.On("button", "Leave"), "frames 30",
+			Minutes(20, look));
 
 		Assert.True(at.Count >= 5, string.Join(" ", at));
 		Assert.All(at, position => Assert.True(Mathf.Abs(position.x - 45) <= 5 && Mathf.Abs(position.z - 36) <= 5, position.ToString()));
 		HandHeldObject egg = ((HandHeldObject[])UnityEngine.Object.FindObjectsOfType(typeof(HandHeldObject))).Single(item => item.ItemType == ItemType.Egg);
 		Assert.True(Vector3.Distance(egg.transform.position, new Vector3(45, 0, 36)) < 8);
+		// the deed was used up
+		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.DEED_CHICKEN_COOP));
+		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.Scrap_Stew));
 	}
 
 	// the treadmill the craftsman built beside the professor: its corn lures a zombie coming for the player onto it, where
@@ -140,25 +187,25 @@ public class AnimalTests
 	public void TheTreadmillsCornLuresAZombieWhoseRunningMakesElectricity()
 	{
 		Treadmill treadmill = null;
-		Zombie zombie = null;
 		Func<string> story = () =>
 		{
-			// what the chapters and the craftsman do: the professor comes, the treadmill is built, a zombie comes out of the woods
+			// the professor comes to an endless farm after 87 dishes and three helpers in tents (EndlessChapter.OnDishCooked), the
+			// second and third tent and his laboratory bench cost coins, which an endless game never gives: out of a player's reach,
+			// the storyteller spawns him and the treadmill is built as the craftsman builds it
 			Control.GetStoryteller().SpawnProfessor("WoodNorthEast");
 			treadmill = GameObject.FindGameObjectWithTag("Laufband").GetComponent<Treadmill>();
 			treadmill.GetComponent<Upgrade>().OnUpgrade();
-			zombie = Control.GetStoryteller().SpawnZombie("WoodEast2", 1, 1).GetComponent<Zombie>();
 			return "frames 1";
 		};
 		int electricityBefore = -1;
 		Func<string> look = () => { if(electricityBefore < 0) electricityBefore = Control.GetPlayer().GetInventory().GetAmount(ItemType.Electricity); return "frames 50"; };
-		// the player drags the camera to the treadmill and walks there
-		Func<string> middleDown = () => { Input.HostButton(2, true); return "move 960 540"; };
-		Func<string> middleUp = () => { Input.HostButton(2, false); return "frames 1"; };
-		object[] drag = { middleDown, "move 560 540", "move 160 540", middleUp, "frames 1" };
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", story, drag, drag, drag, drag, GameTests.ClickCell(60, 18), Minutes(12, look));
+		// a zombie out of the woods: the developer mode's key (the night's zombies are out of a short test's reach); the player
+		// drags the camera to the treadmill and walks there
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", story, "key LeftShift+LeftControl+F5", "frames 2", "key Z", "frames 1",
+			Drag(-800, 0), Drag(-800, 0), Drag(-800, 0), Drag(-800, 0), GameTests.ClickCell(60, 18), Minutes(30, look));
 
 		Assert.Equal(0, electricityBefore);
+		Zombie zombie = UnityEngine.Object.FindObjectsOfType<Zombie>().Single();
 		Assert.Same(zombie, treadmill.GetTreadingZombie());
 		Assert.Equal(new Vector3(63, 0.6f, 13), zombie.transform.position);
 		Assert.Equal(1, Control.GetPlayer().GetInventory().GetAmount(ItemType.Electricity));
