@@ -7,19 +7,24 @@ using Xunit;
 // The kitchen and the restaurant on the farm: oven, juicer, plates, customers and minions.
 public class KitchenTests
 {
-	// what the farm, the merchant and the cooking game (other parts) hand over: corn (it unlocks the baked corn) and peppermint
+	// peppermint: the cooking menu's Cook button needs it in the player's goods, and nothing in the game gives it (no
+	// merchant, chapter or plant has it): the one thing the oven's test hands over
 	private static Func<string> Give(params ItemType[] items)
 	{
 		return Start.Look(() => { foreach(ItemType item in items) Control.GetPlayer().GetInventory().PutItem(item, 1, false); });
 	}
 
-	private static Func<string> InHand(ItemType item, int amount)
+	// lines that wait (ten frames at a time, the mouse moved now and then so that the game does not pause itself) until the game is so far
+	private static IEnumerable<Func<string>> Until(Func<bool> done, int tries = 60)
 	{
-		return Start.Look(() => { Control.GetPlayer().CreateObjectInHand(item); Control.GetPlayer().ObjectInHand.GetComponent<Collectable>().Amount = amount; });
+		return Enumerable.Range(0, tries).Select<int, Func<string>>(i => () => done() ? "#" : i % 20 == 0 ? "move 100 " + (100 + i / 20 % 2) : "frames 10");
 	}
 
-	// the cooking game's Skip: one star's cooking time, back to the autosave
-	private static readonly Func<string> SkipCookingGame = Start.Look(() => { Settings.SetFloat("CookingGameTime", 30f); LevelLoader.LoadSavegame("Autosave"); });
+	// two patches dug with the shovel and sown from the farm's bag of corn seeds, grown in fast forward until ripe
+	private static readonly object[] RipeCorn = { "key Alpha1", "frames 20", GameTests.ClickCell(30, 54), GameTests.ClickCell(30, 54), "frames 120",
+		GameTests.ClickCell(31, 54), GameTests.ClickCell(31, 54), "frames 120", Start.On("object", "Corn Seeds"), "frames 120",
+		GameTests.ClickCell(30, 54), "frames 120", GameTests.ClickCell(31, 54), "frames 120", GameTests.ClickCell(28, 55, "rclick"), "frames 60", Start.On("texture", "Forward"),
+		Until(() => new[] { 30, 31 }.All(x => Control.GetTerrain().GetSoil(new Vector3(x, 0, 54)).GetPlant().GetComponent<NormalPlant>().IsFullyGrown()), 300), Start.On("texture", "Play") };
 
 	// a click on the button (any when null) of a menu's row: the cooking menu's dish, the minion's work
 	private static Func<string> OnRow(string dish, string button)
@@ -34,8 +39,9 @@ public class KitchenTests
 		};
 	}
 
-	// Learn (the cooking game skipped), then Cook: the empty hand is turned down, an ingredient goes in and comes back out
-	// with Abort, both go in, the egg timer runs and the baked corn is picked up
+	// corn grown on the farm: one goes into the player's storage (the baked corn is offered to who has corn), Learn and the
+	// cooking game's Skip, then Cook: the empty hand is turned down, the other corn goes in and comes back out with Abort,
+	// goes in again, the stored one is taken out and goes in, the egg timer runs (the Skip's one-star time) and the baked corn is picked up
 	[Fact]
 	public void OvenCooksWhatThePlayerLearnedAndBrings()
 	{
@@ -43,13 +49,13 @@ public class KitchenTests
 		Func<Oven> oven = () => GameObject.Find("Oven").GetComponent<Oven>();
 		Func<string> state = () => { seen.Add(oven().GetState()); seen.Add(Control.GetPlayer().GetObjectInHandType()); return "frames 1"; };
 		string[] menu = null;
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Give(ItemType.Corn, ItemType.Peppermint),
-			Start.On("object", "Oven"), "frames 240", Start.Look(() => menu = GUI.HostDrawnLines().ToArray()), OnRow("Baked corn", "Learn"), "frames 30", SkipCookingGame, "frames 60",
-			Start.On("object", "Oven"), "frames 60", OnRow("Baked corn", "Cook"), "frames 10",
-			Start.On("object", "Oven"), "frames 30", state, InHand(ItemType.Corn, 1), Start.On("object", "Oven"), "frames 30", state,
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", RipeCorn, GameTests.ClickCell(30, 54), "frames 120", Start.On("object", "Player Storage"), "frames 120",
+			Start.On("object", "Oven"), "frames 240", Start.Look(() => menu = GUI.HostDrawnLines().ToArray()), OnRow("Baked corn", "Learn"), "frames 60", Start.On("button", "Skip"), "frames 60",
+			Give(ItemType.Peppermint), OnRow("Baked corn", "Cook"), "frames 10",
+			Start.On("object", "Oven"), "frames 30", state, GameTests.ClickCell(31, 54), "frames 150", Start.On("object", "Oven"), "frames 240", state,
 			() => Start.On("object", "Oven")().Replace("click", "rclick"), "frames 30", state,
-			Start.On("object", "Oven"), "frames 30", InHand(ItemType.Corn, 1), Start.On("object", "Oven"), "frames 30", state,
-			Start.Look(() => seen.Add(oven().GetComponent<EggTimer>().enabled)), "frames 900", state, Start.On("object", "Oven"), "frames 30", state);
+			Start.On("object", "Oven"), "frames 30", Start.On("object", "Player Storage"), "frames 2", Start.On("texture", "Corn"), "frames 240", Start.On("object", "Oven"), "frames 240", state,
+			Start.Look(() => seen.Add(oven().GetComponent<EggTimer>().enabled)), Until(() => oven().GetState() != Oven.CookingState.Cooking, 300), state, Start.On("object", "Oven"), "frames 30", state);
 
 		Assert.NotNull(Start.Find(menu, "label", "Baked corn"));
 		Assert.Null(Start.Find(menu, "label", "Mixed vegetables"));
