@@ -71,7 +71,7 @@ public class KitchenTests
 		List<object> seen = new List<object>();
 		Func<Juicer> juicer = () => GameObject.Find("Apple Juicer").GetComponent<Juicer>();
 		Func<string> state = () => { seen.Add(juicer().IsJuicing()); seen.Add(juicer().HasFinishedGlass()); seen.Add(Control.GetPlayer().GetObjectInHandType()); return "frames 1"; };
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Built("UPGRADE_APPLE_JUICER"), Give(ItemType.Apple, ItemType.EmptyGlass),
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", BuiltDirect("UPGRADE_APPLE_JUICER"), Give(ItemType.Apple, ItemType.EmptyGlass),
 			Start.On("object", "Apple Juicer"), "frames 240", state, Give(ItemType.Electricity), Start.On("object", "Apple Juicer"), "frames 30", state,
 			"frames 300", state, Start.On("object", "Apple Juicer"), "frames 30", state);
 
@@ -80,8 +80,7 @@ public class KitchenTests
 		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.EmptyGlass));
 	}
 
-	// what the craftsman (another part) builds: the upgrades of the database (Data/Upgrades), as his craft event does it
-	private static Func<string> Built(params string[] upgrades)
+	private static Func<string> BuiltDirect(params string[] upgrades)
 	{
 		return Start.Look(() =>
 		{
@@ -93,28 +92,43 @@ public class KitchenTests
 		});
 	}
 
+	// a thing lying on the farm picked up and taken to the player's storage, into the player's goods
+	private static object[] Stored(string thing)
+	{
+		return new object[] { Start.On("object", thing), "frames 60", Start.On("object", "Player Storage"), "frames 120" };
+	}
+
+	// the endless game's farm, where the player gathers (the stew and the stone top it leaves lying, by default), then scrolled to
+	// the right and up, where the craftsman builds each upgrade named (Data/Upgrades: the kitchen costs the stew, the seats the stone
+	// top, the first tent the wrench), paid with the player's goods; each time his dialog runs to its end. The restaurant is in view then.
+	private static object[] Built(object[] gather, params string[] upgrades)
+	{
+		Func<bool> walking = () => GameState.Mode == GameMode.Normal;
+		return new object[] { GameTests.ToFarm(story: false), "frames 30", gather ?? new[] { Stored("Scrap_Stew(Clone)"), Stored("StoneTop(Clone)") },
+			"move 1919 540", "frames 20", "move 1500 0", "frames 15", "move 960 540", "frames 10",
+			upgrades.Select(id => new object[] { Until(walking), Start.On("object", "Craftsman"), Until(() => GUI.HostDrawnLines().Any(l => l.EndsWith(" " + id))), Start.On("texture", id), "frames 30" }),
+			Until(walking) };
+	}
+
 	// the camera dragged with the middle button so that the restaurant is in view
 	private static readonly object[] ToRestaurant = { "move 1600 200", Start.Look(() => Input.HostButton(2, true)), "move 1600 200", "move 1300 350", "move 1000 500", "move 900 540", Start.Look(() => Input.HostButton(2, false)), "frames 1" };
 
-	// the restaurant open, a customer comes, queues, orders in the trade dialog (accepted), sits, is served the dish
-	// he ordered (a dish accepted), leaves; the player takes the used plate from the table, washes it and sits down
+	// the restaurant open (the craftsman built kitchen and seats), a customer comes, queues, orders in the trade dialog (accepted),
+	// sits, is served the dish he ordered (a dish accepted), leaves; the player takes the used plate from the table, washes it and sits down
 	[Fact]
 	public void CustomerQueuesOrdersIsServedAndLeavesThePlateIsWashed()
 	{
 		List<object> seen = new List<object>();
 		BaseNpc customer = null;
-		Func<string> wait = () => customer == null ? "frames 60" : "#";
 		Func<string> state = () => { seen.Add(customer.State); return "frames 1"; };
 		string[] screen = null;
 		Func<string> dialog = () => { screen = GUI.HostDrawnLines().ToArray(); return "frames 1"; };
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Built("UPGRADE_KITCHEN", "UPGRADE_SEATS"), "frames 30",
-			// the craftsman speaks of each (Space skips a text)
-			Enumerable.Range(0, 8).SelectMany(i => new Func<string>[] { () => GameState.Mode == GameMode.Dialog ? "key Space" : "frames 1", () => "frames 30" }),
-			Start.On("texture", "Forward"),
-			Enumerable.Range(0, 40).Select<int, Func<string>>(i => () => { customer = customer ?? GameObject.FindGameObjectsWithTag("NPC").Select(n => n.GetComponent<BaseNpc>()).FirstOrDefault(n => n != null && n.State == BaseNpc.CustomerState.Enqueued); return customer == null ? "move 100 " + (100 + i % 2) : "#"; }).SelectMany(move => new[] { move, wait }),
-			"move 100 100", ToRestaurant, state, Start.On("object", "Customer"), "frames 150", dialog, Start.On("button", "Accept"), "frames 150", state,
+		new Start().Here(Built(null, "UPGRADE_KITCHEN", "UPGRADE_SEATS"), Start.On("texture", "Forward"),
+			Until(() => (customer = GameObject.FindGameObjectsWithTag("NPC").Select(n => n.GetComponent<BaseNpc>()).FirstOrDefault(n => n != null && n.State == BaseNpc.CustomerState.Enqueued)) != null, 400),
+			state, Start.On("object", "Customer"), "frames 150", dialog, Start.On("button", "Accept"), "frames 150", state,
 			Start.Look(() => seen.Add(GameState.DishesAccepted)),
-			// the dish he wants, cooked as in the oven's test, stands beside the tables: the player picks it up and serves it
+			// the dish he wants stands beside the tables, as the oven makes it: cooking it here would take the oven's whole test
+			// (corn grown, the cooking game, a minute on the fire) before the first customer
 			Start.Look(() => Control.GetItemManager().CreateItem(customer.WantsFoodType, 53, 44).GetComponent<Plate>().OnWasCooked()), "frames 1", () => Start.On("object", customer.WantsFoodType + "(Clone)")(), "frames 120",
 			Start.On("object", "Customer"), "frames 120", state,
 			"move 100 100", "frames 300", "move 100 101", "frames 300", state, "frames 60",
@@ -142,7 +156,7 @@ public class KitchenTests
 		Func<string> menu = () => { menus.Add(GUI.HostDrawnLines().Where(l => l.StartsWith("button 730")).ToArray()); return "frames 1"; };
 		int moved = 0;
 		Func<string> moves = () => "move 100 " + (100 + moved++ % 2);
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Built("UPGRADE_TENT1"),
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", BuiltDirect("UPGRADE_TENT1"),
 			Start.Look(() => minion = Control.GetStoryteller().SpawnMinion("WoodNorthEast").GetComponent<Minion>()), ToRestaurant,
 			Enumerable.Repeat(new[] { moves, () => "frames 100" }, 8).SelectMany(l => l), Start.On("object", "Minion"), "frames 20",
 			Start.On("object", "Minion"), "frames 2", menu, OnRow("Work in the kitchen", null), "frames 2", menu, OnRow("Work on the fields", null), "frames 2", menu,
