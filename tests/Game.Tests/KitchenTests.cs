@@ -88,16 +88,17 @@ public class KitchenTests
 		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.EmptyGlass));
 	}
 
-	private static Func<string> BuiltDirect(params string[] upgrades)
+	// the camera scrolled (the mouse at the screen's edges) until that place of the farm is well in view
+	private static IEnumerable<Func<string>> Scrolled(Vector3 place)
 	{
-		return Start.Look(() =>
+		Func<string> edge = () =>
 		{
-			foreach(string id in upgrades)
-			{
-				Control.GetUpgradeDatabase().GetEntry(id).Upgrade.OnUpgrade();
-				Control.GetStoryteller().OnUpgradeBuilt(id);
-			}
-		});
+			Vector3 at = Control.GetMainCamera().WorldToScreenPoint(place);
+			float x = at.x, y = Screen.height - at.y;
+			int mx = x < 300 ? 0 : x > Screen.width - 300 ? Screen.width - 1 : 100, my = y < 250 ? 0 : y > Screen.height - 300 ? Screen.height - 1 : 540;
+			return mx == 100 && my == 540 ? "move 960 540" : "move " + mx + " " + my;
+		};
+		return Enumerable.Repeat(new[] { edge, () => "frames 3" }, 40).SelectMany(l => l).Append(() => "move 960 540").Append(() => "frames 10");
 	}
 
 	// a thing lying on the farm picked up and taken to the player's storage, into the player's goods
@@ -113,7 +114,7 @@ public class KitchenTests
 	{
 		Func<bool> walking = () => GameState.Mode == GameMode.Normal;
 		return new object[] { GameTests.ToFarm(story: false), "frames 30", gather ?? new[] { Stored("Scrap_Stew(Clone)"), Stored("StoneTop(Clone)") },
-			"move 1919 540", "frames 20", "move 1500 0", "frames 15", "move 960 540", "frames 10",
+			"move 1919 540", "frames 20", "move 1500 0", "frames 15", "move 960 540", "frames 10", Scrolled(new Vector3(56, 0, 47)),
 			upgrades.Select(id => new object[] { Until(walking), Start.On("object", "Craftsman"), Until(() => GUI.HostDrawnLines().Any(l => l.EndsWith(" " + id))), Start.On("texture", id), "frames 30" }),
 			Until(walking) };
 	}
@@ -154,31 +155,40 @@ public class KitchenTests
 		Assert.Contains(GameObject.FindObjectsOfType<Chair>(), chair => chair.transform.position == Control.GetPlayer().transform.position);
 	}
 
-	// a minion (as the endless game sends one after 15 dishes) is hired into the first tent (the other upgrades are not
-	// built); in his menu he is set to cook, then to farm, and harvests the ripe corn into the crate and carries it to the storage
+	// the first tent built by the craftsman (it costs the wrench the endless game leaves far down the farm, taken to the storage);
+	// a minion comes (the endless game sends one after 15 dishes: here the developer mode's key M) and is hired into the tent;
+	// in his menu he is set to cook, then to farm, and harvests the corn the player grew into the farm's crate and carries it to
+	// the storage; the night he spends at his tent, in the morning he wants a dish and eats the one the player brings him
 	[Fact]
-	public void MinionIsHiredAndWorksTheFields()
+	public void MinionIsHiredWorksTheFieldsAndIsFed()
 	{
 		Minion minion = null;
 		List<string[]> menus = new List<string[]>();
+		List<object> seen = new List<object>();
 		Func<string> menu = () => { menus.Add(GUI.HostDrawnLines().Where(l => l.StartsWith("button 730")).ToArray()); return "frames 1"; };
-		int moved = 0;
-		Func<string> moves = () => "move 100 " + (100 + moved++ % 2);
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", BuiltDirect("UPGRADE_TENT1"),
-			Start.Look(() => minion = Control.GetStoryteller().SpawnMinion("WoodNorthEast").GetComponent<Minion>()), ToRestaurant,
-			Enumerable.Repeat(new[] { moves, () => "frames 100" }, 8).SelectMany(l => l), Start.On("object", "Minion"), "frames 20",
+		Func<BaseCharacter> character = () => minion.GetComponent<BaseCharacter>();
+		ItemType wanted = ItemType.None;
+		object[] wrench = { RipeCorn, Scrolled(new Vector3(47, 0, 15)), Start.On("object", "Scrap_Wrench(Clone)"), Until(() => Control.GetPlayer().GetObjectInHandType() == ItemType.Scrap_Wrench, 150),
+			Scrolled(new Vector3(28, 0, 52)), Start.On("object", "Player Storage"), Until(() => Control.GetPlayer().GetInventory().GetAmount(ItemType.Scrap_Wrench) == 1, 150) };
+		new Start().Here(Built(wrench, "UPGRADE_TENT1"), "key LeftShift+LeftControl+F5", "frames 2", "key M", "frames 2",
+			Start.Look(() => minion = GameObject.FindObjectOfType<Minion>()), Until(() => minion.transform.position == new Vector3(56, 0, 41)), Start.On("object", "Minion"), "frames 20",
 			Start.On("object", "Minion"), "frames 2", menu, OnRow("Work in the kitchen", null), "frames 2", menu, OnRow("Work on the fields", null), "frames 2", menu,
-			Start.On("button", "CloseButton"), "frames 2", Start.Look(() => Control.GetTerrain().CreateSoil(new Vector3(50, 0, 36), PlantType.Corn, 1f, 1f)),
-			Enumerable.Repeat(new[] { moves, () => "frames 100" }, 9).SelectMany(l => l).SkipLast(1));
+			Start.On("button", "CloseButton"), Until(() => character().GetTaskQueue().GetCurrentTask() is StoreTask, 100),
+			Start.Look(() => { seen.Add(character().GetObjectInHandType()); seen.Add(character().ObjectInHand.GetComponent<Crate>().GetItems().Contains(ItemType.Corn)); }),
+			// the night and the morning in fast forward
+			Start.On("texture", "Forward"), Until(() => minion.WantsFoodType != ItemType.None, 600), Start.On("texture", "Play"), Scrolled(new Vector3(54, 0, 33)),
+			// the dish he wants, as the oven makes it (the oven's test: corn grown, the cooking game, a minute on the fire), stands beside his tent
+			Start.Look(() => Control.GetItemManager().CreateItem(wanted = minion.WantsFoodType, 52, 33).GetComponent<Plate>().OnWasCooked()), "frames 1",
+			() => Start.On("object", minion.WantsFoodType + "(Clone)")(), "frames 150", Start.On("object", "Minion"), "frames 150",
+			Start.Look(() => { seen.Add(minion.WantsFoodType); seen.Add(character().GetObjectInHandType()); seen.Add(Control.GetPlayer().GetObjectInHandType()); }));
 
 		Assert.Equal(GameObject.Find("Tent 1").GetComponent<Tent>(), minion.GetHomeTent());
 		Assert.Equal(minion.GetComponent<BaseCharacter>(), minion.GetHomeTent().GetInhabitant());
 		// the marked work: fields, kitchen, fields
 		Assert.Equal(new[] { "CloseButton", "RadioButton", "CloseButton" }, menus.Select(lines => lines[0].Split(' ')[2]));
-		// the corn is harvested into the farm's crate, which he took first (with what else was ripe on the farm)
-		Assert.Equal(ItemType.Crate, minion.GetComponent<BaseCharacter>().GetObjectInHandType());
-		Assert.Contains(ItemType.Corn, minion.GetComponent<BaseCharacter>().ObjectInHand.GetComponent<Crate>().GetItems());
-		Assert.IsType<StoreTask>(minion.GetComponent<BaseCharacter>().GetTaskQueue().GetCurrentTask());
+		// the corn harvested into the crate on the way to the storage; the dish he wanted served: no more wish, it is in his hand
+		Assert.NotEqual(ItemType.None, wanted);
+		Assert.Equal(new object[] { ItemType.Crate, true, ItemType.None, wanted, ItemType.None }, seen);
 	}
 
 	// a cooked dish left on a table at a chair decays after four minutes: it turns into an empty dish the player can take,
