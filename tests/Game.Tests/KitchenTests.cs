@@ -7,8 +7,8 @@ using Xunit;
 // The kitchen and the restaurant on the farm: oven, juicer, plates, customers and minions.
 public class KitchenTests
 {
-	// peppermint: the cooking menu's Cook button needs it in the player's goods, and nothing in the game gives it (no
-	// merchant, chapter or plant has it): the one thing the oven's test hands over
+	// what nothing in the game gives the player (no merchant, chapter, plant or task has it) or only out of a short test's reach,
+	// put into the player's goods: peppermint (the cooking menu's Cook button needs it), the empty glass and electricity (the juicer)
 	private static Func<string> Give(params ItemType[] items)
 	{
 		return Start.Look(() => { foreach(ItemType item in items) Control.GetPlayer().GetInventory().PutItem(item, 1, false); });
@@ -25,6 +25,37 @@ public class KitchenTests
 		GameTests.ClickCell(31, 54), GameTests.ClickCell(31, 54), "frames 120", Start.On("object", "Corn Seeds"), "frames 120",
 		GameTests.ClickCell(30, 54), "frames 120", GameTests.ClickCell(31, 54), "frames 120", GameTests.ClickCell(28, 55, "rclick"), "frames 60", Start.On("texture", "Forward"),
 		Until(() => new[] { 30, 31 }.All(x => Control.GetTerrain().GetSoil(new Vector3(x, 0, 54)).GetPlant().GetComponent<NormalPlant>().IsFullyGrown()), 300), Start.On("texture", "Play") };
+
+	// the camera scrolled (the mouse at the screen's edges) until that place of the farm is well in view
+	private static IEnumerable<Func<string>> Scrolled(Vector3 place)
+	{
+		Func<string> edge = () =>
+		{
+			Vector3 at = Control.GetMainCamera().WorldToScreenPoint(place);
+			float x = at.x, y = Screen.height - at.y;
+			int mx = x < 300 ? 0 : x > Screen.width - 300 ? Screen.width - 1 : 100, my = y < 250 ? 0 : y > Screen.height - 300 ? Screen.height - 1 : 540;
+			return mx == 100 && my == 540 ? "move 960 540" : "move " + mx + " " + my;
+		};
+		return Enumerable.Repeat(new[] { edge, () => "frames 3" }, 40).SelectMany(l => l).Append(() => "move 960 540").Append(() => "frames 10");
+	}
+
+	// a thing lying on the farm picked up and taken to the player's storage, into the player's goods
+	private static object[] Stored(string thing)
+	{
+		return new object[] { Start.On("object", thing), "frames 60", Start.On("object", "Player Storage"), "frames 120" };
+	}
+
+	// the endless game's farm, where the player gathers (the stew and the stone top it leaves lying, by default), then scrolled to
+	// the right and up, where the craftsman builds each upgrade named (Data/Upgrades: the kitchen costs the stew, the seats the stone
+	// top, the first tent the wrench), paid with the player's goods; each time his dialog runs to its end. The restaurant is in view then.
+	private static object[] Built(object[] gather, params string[] upgrades)
+	{
+		Func<bool> walking = () => GameState.Mode == GameMode.Normal;
+		return new object[] { GameTests.ToFarm(story: false), "frames 30", gather ?? new[] { Stored("Scrap_Stew(Clone)"), Stored("StoneTop(Clone)") },
+			"move 1919 540", "frames 20", "move 1500 0", "frames 15", "move 960 540", "frames 10", Scrolled(new Vector3(56, 0, 47)),
+			upgrades.Select(id => new object[] { Until(walking), Start.On("object", "Craftsman"), Until(() => GUI.HostDrawnLines().Any(l => l.EndsWith(" " + id))), Start.On("texture", id), "frames 30" }),
+			Until(walking) };
+	}
 
 	// a click on the button (any when null) of a menu's row: the cooking menu's dish, the minion's work
 	private static Func<string> OnRow(string dish, string button)
@@ -86,37 +117,6 @@ public class KitchenTests
 		Assert.Equal(new object[] { false, false, ItemType.Apple, true, false, ItemType.None, false, true, ItemType.None, false, false, ItemType.AppleJuice }, seen);
 		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.Apple));
 		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.EmptyGlass));
-	}
-
-	// the camera scrolled (the mouse at the screen's edges) until that place of the farm is well in view
-	private static IEnumerable<Func<string>> Scrolled(Vector3 place)
-	{
-		Func<string> edge = () =>
-		{
-			Vector3 at = Control.GetMainCamera().WorldToScreenPoint(place);
-			float x = at.x, y = Screen.height - at.y;
-			int mx = x < 300 ? 0 : x > Screen.width - 300 ? Screen.width - 1 : 100, my = y < 250 ? 0 : y > Screen.height - 300 ? Screen.height - 1 : 540;
-			return mx == 100 && my == 540 ? "move 960 540" : "move " + mx + " " + my;
-		};
-		return Enumerable.Repeat(new[] { edge, () => "frames 3" }, 40).SelectMany(l => l).Append(() => "move 960 540").Append(() => "frames 10");
-	}
-
-	// a thing lying on the farm picked up and taken to the player's storage, into the player's goods
-	private static object[] Stored(string thing)
-	{
-		return new object[] { Start.On("object", thing), "frames 60", Start.On("object", "Player Storage"), "frames 120" };
-	}
-
-	// the endless game's farm, where the player gathers (the stew and the stone top it leaves lying, by default), then scrolled to
-	// the right and up, where the craftsman builds each upgrade named (Data/Upgrades: the kitchen costs the stew, the seats the stone
-	// top, the first tent the wrench), paid with the player's goods; each time his dialog runs to its end. The restaurant is in view then.
-	private static object[] Built(object[] gather, params string[] upgrades)
-	{
-		Func<bool> walking = () => GameState.Mode == GameMode.Normal;
-		return new object[] { GameTests.ToFarm(story: false), "frames 30", gather ?? new[] { Stored("Scrap_Stew(Clone)"), Stored("StoneTop(Clone)") },
-			"move 1919 540", "frames 20", "move 1500 0", "frames 15", "move 960 540", "frames 10", Scrolled(new Vector3(56, 0, 47)),
-			upgrades.Select(id => new object[] { Until(walking), Start.On("object", "Craftsman"), Until(() => GUI.HostDrawnLines().Any(l => l.EndsWith(" " + id))), Start.On("texture", id), "frames 30" }),
-			Until(walking) };
 	}
 
 	// the restaurant open (the craftsman built kitchen and seats), a customer comes, queues, orders in the trade dialog (accepted),
