@@ -95,8 +95,8 @@ public class KitchenTests
 			Oven.CookingState.Done, ItemType.None, Oven.CookingState.NotCooking, ItemType.BakedCorn }, seen);
 	}
 
-	// the craftsman builds the juicer too (it costs the three wood of the farm's stump, struck with the farm's axe), an apple falls
-	// from the farm's tree (in fast forward) and is picked up; without electricity the juicer turns the player down; with it, the
+	// the craftsman builds the juicer too (it costs the three wood of the farm's stump, struck with the farm's axe), the merchant
+	// sells an apple for the three stones lying on the farm; without electricity the juicer turns the player down; with it, the
 	// apple and a glass make apple juice, picked up
 	[Fact]
 	public void JuicerMakesAGlassOfJuice()
@@ -104,17 +104,16 @@ public class KitchenTests
 		List<object> seen = new List<object>();
 		Func<Juicer> juicer = () => GameObject.Find("Apple Juicer").GetComponent<Juicer>();
 		Func<string> state = () => { seen.Add(juicer().IsJuicing()); seen.Add(juicer().HasFinishedGlass()); seen.Add(Control.GetPlayer().GetObjectInHandType()); return "frames 1"; };
-		Func<HandHeldObject> apple = () => GameObject.FindObjectsOfType<HandHeldObject>().FirstOrDefault(item => item.ItemType == ItemType.Apple && item.enabled && item.transform.position.y == 0f);
-		object[] gather = { Stored("Scrap_Stew(Clone)"), Stored("StoneTop(Clone)"), Start.On("object", "Axe"), "frames 150", Start.On("object", "Stump"), "frames 240",
-			Start.On("texture", "Forward"), Until(() => apple() != null, 800), Start.On("texture", "Play"),
-			() => { Vector3 at = Control.GetMainCamera().WorldToScreenPoint(apple().collider.bounds.center); return "click " + Mathf.RoundToInt(at.x) + " " + Mathf.RoundToInt(Screen.height - at.y); }, "frames 200" };
+		object[] gather = { Stored("Scrap_Stew(Clone)"), Stored("StoneTop(Clone)"), Start.On("object", "Stone(Clone)"), "frames 90", Start.On("object", "Axe"), "frames 150", Start.On("object", "Stump"), "frames 240" };
 		new Start().Here(Built(gather, "UPGRADE_KITCHEN", "UPGRADE_SEATS", "UPGRADE_APPLE_JUICER"),
+			Start.On("object", "Merchant"), "frames 400", Start.On("texture", "Stone"), "frames 2", Start.On("texture", "Stone"), "frames 2", Start.On("texture", "Stone"), "frames 2",
+			Start.On("texture", "Apple"), "frames 2", Start.On("button", "Make offer"), "frames 5", Start.On("button", "Leave"), "frames 30",
 			// the glass: nothing in the game gives an empty glass (the customers' used ones are not washed into it); electricity: the
 			// treadmill's zombie makes it, but the treadmill waits for the professor (87 dishes) and the laboratory (coins)
 			Give(ItemType.EmptyGlass), Start.On("object", "Apple Juicer"), "frames 240", state, Give(ItemType.Electricity), Start.On("object", "Apple Juicer"), "frames 30", state,
 			"frames 300", state, Start.On("object", "Apple Juicer"), "frames 30", state);
 
-		Assert.Equal(new object[] { false, false, ItemType.Apple, true, false, ItemType.None, false, true, ItemType.None, false, false, ItemType.AppleJuice }, seen);
+		Assert.Equal(new object[] { false, false, ItemType.None, true, false, ItemType.None, false, true, ItemType.None, false, false, ItemType.AppleJuice }, seen);
 		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.Apple));
 		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.EmptyGlass));
 	}
