@@ -7,19 +7,55 @@ using Xunit;
 // The kitchen and the restaurant on the farm: oven, juicer, plates, customers and minions.
 public class KitchenTests
 {
-	// what the farm, the merchant and the cooking game (other parts) hand over: corn (it unlocks the baked corn) and peppermint
+	// what nothing in the game gives the player (no merchant, chapter, plant or task has it) or only out of a short test's reach,
+	// put into the player's goods: peppermint (the cooking menu's Cook button needs it), the empty glass and electricity (the juicer)
 	private static Func<string> Give(params ItemType[] items)
 	{
 		return Start.Look(() => { foreach(ItemType item in items) Control.GetPlayer().GetInventory().PutItem(item, 1, false); });
 	}
 
-	private static Func<string> InHand(ItemType item, int amount)
+	// lines that wait (ten frames at a time, the mouse moved now and then so that the game does not pause itself) until the game is so far
+	private static IEnumerable<Func<string>> Until(Func<bool> done, int tries = 60)
 	{
-		return Start.Look(() => { Control.GetPlayer().CreateObjectInHand(item); Control.GetPlayer().ObjectInHand.GetComponent<Collectable>().Amount = amount; });
+		return Enumerable.Range(0, tries).Select<int, Func<string>>(i => () => done() ? "#" : i % 20 == 0 ? "move 100 " + (100 + i / 20 % 2) : "frames 10");
 	}
 
-	// the cooking game's Skip: one star's cooking time, back to the autosave
-	private static readonly Func<string> SkipCookingGame = Start.Look(() => { Settings.SetFloat("CookingGameTime", 30f); LevelLoader.LoadSavegame("Autosave"); });
+	// two patches dug with the shovel and sown from the farm's bag of corn seeds, grown in fast forward until ripe
+	private static readonly object[] RipeCorn = { "key Alpha1", "frames 20", GameTests.ClickCell(30, 54), GameTests.ClickCell(30, 54), "frames 120",
+		GameTests.ClickCell(31, 54), GameTests.ClickCell(31, 54), "frames 120", Start.On("object", "Corn Seeds"), "frames 120",
+		GameTests.ClickCell(30, 54), "frames 120", GameTests.ClickCell(31, 54), "frames 120", GameTests.ClickCell(28, 55, "rclick"), "frames 60", Start.On("texture", "Forward"),
+		Until(() => new[] { 30, 31 }.All(x => Control.GetTerrain().GetSoil(new Vector3(x, 0, 54)).GetPlant().GetComponent<NormalPlant>().IsFullyGrown()), 300), Start.On("texture", "Play") };
+
+	// the camera scrolled (the mouse at the screen's edges) until that place of the farm is well in view
+	private static IEnumerable<Func<string>> Scrolled(Vector3 place)
+	{
+		Func<string> edge = () =>
+		{
+			Vector3 at = Control.GetMainCamera().WorldToScreenPoint(place);
+			float x = at.x, y = Screen.height - at.y;
+			int mx = x < 300 ? 0 : x > Screen.width - 300 ? Screen.width - 1 : 100, my = y < 250 ? 0 : y > Screen.height - 300 ? Screen.height - 1 : 540;
+			return mx == 100 && my == 540 ? "move 960 540" : "move " + mx + " " + my;
+		};
+		return Enumerable.Repeat(new[] { edge, () => "frames 3" }, 40).SelectMany(l => l).Append(() => "move 960 540").Append(() => "frames 10");
+	}
+
+	// a thing lying on the farm picked up and taken to the player's storage, into the player's goods
+	private static object[] Stored(string thing)
+	{
+		return new object[] { Start.On("object", thing), "frames 60", Start.On("object", "Player Storage"), "frames 120" };
+	}
+
+	// the endless game's farm, where the player gathers (the stew and the stone top it leaves lying, by default), then scrolled to
+	// the right and up, where the craftsman builds each upgrade named (Data/Upgrades: the kitchen costs the stew, the seats the stone
+	// top, the first tent the wrench), paid with the player's goods; each time his dialog runs to its end. The restaurant is in view then.
+	private static object[] Built(object[] gather, params string[] upgrades)
+	{
+		Func<bool> walking = () => GameState.Mode == GameMode.Normal;
+		return new object[] { GameTests.ToFarm(story: false), "frames 30", gather ?? new[] { Stored("Scrap_Stew(Clone)"), Stored("StoneTop(Clone)") },
+			"move 1919 540", "frames 20", "move 1500 0", "frames 15", "move 960 540", "frames 10", Scrolled(new Vector3(56, 0, 47)),
+			upgrades.Select(id => new object[] { Until(walking), Start.On("object", "Craftsman"), Until(() => GUI.HostDrawnLines().Any(l => l.EndsWith(" " + id))), Start.On("texture", id), "frames 30" }),
+			Until(walking) };
+	}
 
 	// a click on the button (any when null) of a menu's row: the cooking menu's dish, the minion's work
 	private static Func<string> OnRow(string dish, string button)
@@ -34,8 +70,9 @@ public class KitchenTests
 		};
 	}
 
-	// Learn (the cooking game skipped), then Cook: the empty hand is turned down, an ingredient goes in and comes back out
-	// with Abort, both go in, the egg timer runs and the baked corn is picked up
+	// corn grown on the farm: one goes into the player's storage (the baked corn is offered to who has corn), Learn and the
+	// cooking game's Skip, then Cook: the empty hand is turned down, the other corn goes in and comes back out with Abort,
+	// goes in again, the stored one is taken out and goes in, the egg timer runs (the Skip's one-star time) and the baked corn is picked up
 	[Fact]
 	public void OvenCooksWhatThePlayerLearnedAndBrings()
 	{
@@ -43,13 +80,13 @@ public class KitchenTests
 		Func<Oven> oven = () => GameObject.Find("Oven").GetComponent<Oven>();
 		Func<string> state = () => { seen.Add(oven().GetState()); seen.Add(Control.GetPlayer().GetObjectInHandType()); return "frames 1"; };
 		string[] menu = null;
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Give(ItemType.Corn, ItemType.Peppermint),
-			Start.On("object", "Oven"), "frames 240", Start.Look(() => menu = GUI.HostDrawnLines().ToArray()), OnRow("Baked corn", "Learn"), "frames 30", SkipCookingGame, "frames 60",
-			Start.On("object", "Oven"), "frames 60", OnRow("Baked corn", "Cook"), "frames 10",
-			Start.On("object", "Oven"), "frames 30", state, InHand(ItemType.Corn, 1), Start.On("object", "Oven"), "frames 30", state,
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", RipeCorn, GameTests.ClickCell(30, 54), "frames 120", Start.On("object", "Player Storage"), "frames 120",
+			Start.On("object", "Oven"), "frames 240", Start.Look(() => menu = GUI.HostDrawnLines().ToArray()), OnRow("Baked corn", "Learn"), "frames 60", Start.On("button", "Skip"), "frames 60",
+			Give(ItemType.Peppermint), OnRow("Baked corn", "Cook"), "frames 10",
+			Start.On("object", "Oven"), "frames 30", state, GameTests.ClickCell(31, 54), "frames 150", Start.On("object", "Oven"), "frames 240", state,
 			() => Start.On("object", "Oven")().Replace("click", "rclick"), "frames 30", state,
-			Start.On("object", "Oven"), "frames 30", InHand(ItemType.Corn, 1), Start.On("object", "Oven"), "frames 30", state,
-			Start.Look(() => seen.Add(oven().GetComponent<EggTimer>().enabled)), "frames 900", state, Start.On("object", "Oven"), "frames 30", state);
+			Start.On("object", "Oven"), "frames 30", Start.On("object", "Player Storage"), "frames 2", Start.On("texture", "Corn"), "frames 240", Start.On("object", "Oven"), "frames 240", state,
+			Start.Look(() => seen.Add(oven().GetComponent<EggTimer>().enabled)), Until(() => oven().GetState() != Oven.CookingState.Cooking, 300), state, Start.On("object", "Oven"), "frames 30", state);
 
 		Assert.NotNull(Start.Find(menu, "label", "Baked corn"));
 		Assert.Null(Start.Find(menu, "label", "Mixed vegetables"));
@@ -58,15 +95,22 @@ public class KitchenTests
 			Oven.CookingState.Done, ItemType.None, Oven.CookingState.NotCooking, ItemType.BakedCorn }, seen);
 	}
 
-	// without electricity the juicer turns the player down; with it, an apple and a glass make apple juice, picked up
+	// the craftsman builds the juicer too (it costs the three wood of the farm's stump, struck with the farm's axe), the merchant
+	// sells an apple for the three stones lying on the farm; without electricity the juicer turns the player down; with it, the
+	// apple and a glass make apple juice, picked up
 	[Fact]
 	public void JuicerMakesAGlassOfJuice()
 	{
 		List<object> seen = new List<object>();
 		Func<Juicer> juicer = () => GameObject.Find("Apple Juicer").GetComponent<Juicer>();
 		Func<string> state = () => { seen.Add(juicer().IsJuicing()); seen.Add(juicer().HasFinishedGlass()); seen.Add(Control.GetPlayer().GetObjectInHandType()); return "frames 1"; };
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Built("UPGRADE_APPLE_JUICER"), Give(ItemType.Apple, ItemType.EmptyGlass),
-			Start.On("object", "Apple Juicer"), "frames 240", state, Give(ItemType.Electricity), Start.On("object", "Apple Juicer"), "frames 30", state,
+		object[] gather = { Stored("Scrap_Stew(Clone)"), Stored("StoneTop(Clone)"), Start.On("object", "Stone(Clone)"), "frames 90", Start.On("object", "Axe"), "frames 150", Start.On("object", "Stump"), "frames 240" };
+		new Start().Here(Built(gather, "UPGRADE_KITCHEN", "UPGRADE_SEATS", "UPGRADE_APPLE_JUICER"),
+			Start.On("object", "Merchant"), "frames 400", Start.On("texture", "Stone"), "frames 2", Start.On("texture", "Stone"), "frames 2", Start.On("texture", "Stone"), "frames 2",
+			Start.On("texture", "Apple"), "frames 2", Start.On("button", "Make offer"), "frames 5", Start.On("button", "Leave"), "frames 30",
+			// the glass: nothing in the game gives an empty glass (the customers' used ones are not washed into it); electricity: the
+			// treadmill's zombie makes it, but the treadmill waits for the professor (87 dishes) and the laboratory (coins)
+			Give(ItemType.EmptyGlass), Start.On("object", "Apple Juicer"), "frames 240", state, Give(ItemType.Electricity), Start.On("object", "Apple Juicer"), "frames 30", state,
 			"frames 300", state, Start.On("object", "Apple Juicer"), "frames 30", state);
 
 		Assert.Equal(new object[] { false, false, ItemType.None, true, false, ItemType.None, false, true, ItemType.None, false, false, ItemType.AppleJuice }, seen);
@@ -74,41 +118,22 @@ public class KitchenTests
 		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.EmptyGlass));
 	}
 
-	// what the craftsman (another part) builds: the upgrades of the database (Data/Upgrades), as his craft event does it
-	private static Func<string> Built(params string[] upgrades)
-	{
-		return Start.Look(() =>
-		{
-			foreach(string id in upgrades)
-			{
-				Control.GetUpgradeDatabase().GetEntry(id).Upgrade.OnUpgrade();
-				Control.GetStoryteller().OnUpgradeBuilt(id);
-			}
-		});
-	}
-
-	// the camera dragged with the middle button so that the restaurant is in view
-	private static readonly object[] ToRestaurant = { "move 1600 200", Start.Look(() => Input.HostButton(2, true)), "move 1600 200", "move 1300 350", "move 1000 500", "move 900 540", Start.Look(() => Input.HostButton(2, false)), "frames 1" };
-
-	// the restaurant open, a customer comes, queues, orders in the trade dialog (accepted), sits, is served the dish
-	// he ordered (a dish accepted), leaves; the player takes the used plate from the table, washes it and sits down
+	// the restaurant open (the craftsman built kitchen and seats), a customer comes, queues, orders in the trade dialog (accepted),
+	// sits, is served the dish he ordered (a dish accepted), leaves; the player takes the used plate from the table, washes it and sits down
 	[Fact]
 	public void CustomerQueuesOrdersIsServedAndLeavesThePlateIsWashed()
 	{
 		List<object> seen = new List<object>();
 		BaseNpc customer = null;
-		Func<string> wait = () => customer == null ? "frames 60" : "#";
 		Func<string> state = () => { seen.Add(customer.State); return "frames 1"; };
 		string[] screen = null;
 		Func<string> dialog = () => { screen = GUI.HostDrawnLines().ToArray(); return "frames 1"; };
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Built("UPGRADE_KITCHEN", "UPGRADE_SEATS"), "frames 30",
-			// the craftsman speaks of each (Space skips a text)
-			Enumerable.Range(0, 8).SelectMany(i => new Func<string>[] { () => GameState.Mode == GameMode.Dialog ? "key Space" : "frames 1", () => "frames 30" }),
-			Start.On("texture", "Forward"),
-			Enumerable.Range(0, 40).Select<int, Func<string>>(i => () => { customer = customer ?? GameObject.FindGameObjectsWithTag("NPC").Select(n => n.GetComponent<BaseNpc>()).FirstOrDefault(n => n != null && n.State == BaseNpc.CustomerState.Enqueued); return customer == null ? "move 100 " + (100 + i % 2) : "#"; }).SelectMany(move => new[] { move, wait }),
-			"move 100 100", ToRestaurant, state, Start.On("object", "Customer"), "frames 150", dialog, Start.On("button", "Accept"), "frames 150", state,
+		new Start().Here(Built(null, "UPGRADE_KITCHEN", "UPGRADE_SEATS"), Start.On("texture", "Forward"),
+			Until(() => (customer = GameObject.FindGameObjectsWithTag("NPC").Select(n => n.GetComponent<BaseNpc>()).FirstOrDefault(n => n != null && n.State == BaseNpc.CustomerState.Enqueued)) != null, 400),
+			state, Start.On("object", "Customer"), "frames 150", dialog, Start.On("button", "Accept"), "frames 150", state,
 			Start.Look(() => seen.Add(GameState.DishesAccepted)),
-			// the dish he wants, cooked as in the oven's test, stands beside the tables: the player picks it up and serves it
+			// the dish he wants stands beside the tables, as the oven makes it: cooking it here would take the oven's whole test
+			// (corn grown, the cooking game, a minute on the fire) before the first customer
 			Start.Look(() => Control.GetItemManager().CreateItem(customer.WantsFoodType, 53, 44).GetComponent<Plate>().OnWasCooked()), "frames 1", () => Start.On("object", customer.WantsFoodType + "(Clone)")(), "frames 120",
 			Start.On("object", "Customer"), "frames 120", state,
 			"move 100 100", "frames 300", "move 100 101", "frames 300", state, "frames 60",
@@ -126,55 +151,63 @@ public class KitchenTests
 		Assert.Contains(GameObject.FindObjectsOfType<Chair>(), chair => chair.transform.position == Control.GetPlayer().transform.position);
 	}
 
-	// a minion (as the endless game sends one after 15 dishes) is hired into the first tent (the other upgrades are not
-	// built); in his menu he is set to cook, then to farm, and harvests the ripe corn into the crate and carries it to the storage
+	// the first tent built by the craftsman (it costs the wrench the endless game leaves far down the farm, taken to the storage);
+	// a minion comes (the endless game sends one after 15 dishes: here the developer mode's key M) and is hired into the tent;
+	// in his menu he is set to cook, then to farm, and harvests the corn the player grew into the farm's crate and carries it to
+	// the storage; the night he spends at his tent, in the morning he wants a dish and eats the one the player brings him
 	[Fact]
-	public void MinionIsHiredAndWorksTheFields()
+	public void MinionIsHiredWorksTheFieldsAndIsFed()
 	{
 		Minion minion = null;
 		List<string[]> menus = new List<string[]>();
+		List<object> seen = new List<object>();
 		Func<string> menu = () => { menus.Add(GUI.HostDrawnLines().Where(l => l.StartsWith("button 730")).ToArray()); return "frames 1"; };
-		int moved = 0;
-		Func<string> moves = () => "move 100 " + (100 + moved++ % 2);
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Built("UPGRADE_TENT1"),
-			Start.Look(() => minion = Control.GetStoryteller().SpawnMinion("WoodNorthEast").GetComponent<Minion>()), ToRestaurant,
-			Enumerable.Repeat(new[] { moves, () => "frames 100" }, 8).SelectMany(l => l), Start.On("object", "Minion"), "frames 20",
+		Func<BaseCharacter> character = () => minion.GetComponent<BaseCharacter>();
+		ItemType wanted = ItemType.None;
+		object[] wrench = { RipeCorn, Scrolled(new Vector3(47, 0, 15)), Start.On("object", "Scrap_Wrench(Clone)"), Until(() => Control.GetPlayer().GetObjectInHandType() == ItemType.Scrap_Wrench, 150),
+			Scrolled(new Vector3(28, 0, 52)), Start.On("object", "Player Storage"), Until(() => Control.GetPlayer().GetInventory().GetAmount(ItemType.Scrap_Wrench) == 1, 150) };
+		new Start().Here(Built(wrench, "UPGRADE_TENT1"), "key LeftShift+LeftControl+F5", "frames 2", "key M", "frames 2",
+			Start.Look(() => minion = GameObject.FindObjectOfType<Minion>()), Until(() => minion.transform.position == new Vector3(56, 0, 41)), Start.On("object", "Minion"), "frames 20",
 			Start.On("object", "Minion"), "frames 2", menu, OnRow("Work in the kitchen", null), "frames 2", menu, OnRow("Work on the fields", null), "frames 2", menu,
-			Start.On("button", "CloseButton"), "frames 2", Start.Look(() => Control.GetTerrain().CreateSoil(new Vector3(50, 0, 36), PlantType.Corn, 1f, 1f)),
-			Enumerable.Repeat(new[] { moves, () => "frames 100" }, 9).SelectMany(l => l).SkipLast(1));
+			Start.On("button", "CloseButton"), Until(() => character().GetTaskQueue().GetCurrentTask() is StoreTask, 100),
+			Start.Look(() => { seen.Add(character().GetObjectInHandType()); seen.Add(character().ObjectInHand.GetComponent<Crate>().GetItems().Contains(ItemType.Corn)); }),
+			// the night and the morning in fast forward
+			Start.On("texture", "Forward"), Until(() => minion.WantsFoodType != ItemType.None, 600), Start.On("texture", "Play"), Scrolled(new Vector3(54, 0, 33)),
+			// the dish he wants, as the oven makes it (the oven's test: corn grown, the cooking game, a minute on the fire), stands beside his tent
+			Start.Look(() => Control.GetItemManager().CreateItem(wanted = minion.WantsFoodType, 52, 33).GetComponent<Plate>().OnWasCooked()), "frames 1",
+			() => Start.On("object", minion.WantsFoodType + "(Clone)")(), "frames 150", Start.On("object", "Minion"), "frames 150",
+			Start.Look(() => { seen.Add(minion.WantsFoodType); seen.Add(character().GetObjectInHandType()); seen.Add(Control.GetPlayer().GetObjectInHandType()); }));
 
 		Assert.Equal(GameObject.Find("Tent 1").GetComponent<Tent>(), minion.GetHomeTent());
 		Assert.Equal(minion.GetComponent<BaseCharacter>(), minion.GetHomeTent().GetInhabitant());
 		// the marked work: fields, kitchen, fields
 		Assert.Equal(new[] { "CloseButton", "RadioButton", "CloseButton" }, menus.Select(lines => lines[0].Split(' ')[2]));
-		// the corn is harvested into the farm's crate, which he took first (with what else was ripe on the farm)
-		Assert.Equal(ItemType.Crate, minion.GetComponent<BaseCharacter>().GetObjectInHandType());
-		Assert.Contains(ItemType.Corn, minion.GetComponent<BaseCharacter>().ObjectInHand.GetComponent<Crate>().GetItems());
-		Assert.IsType<StoreTask>(minion.GetComponent<BaseCharacter>().GetTaskQueue().GetCurrentTask());
+		// the corn harvested into the crate on the way to the storage; the dish he wanted served: no more wish, it is in his hand
+		Assert.NotEqual(ItemType.None, wanted);
+		Assert.Equal(new object[] { ItemType.Crate, true, ItemType.None, wanted, ItemType.None }, seen);
 	}
 
-	// a cooked dish left on a table at a chair decays after four minutes: it turns into an empty dish the player can take,
-	// and taken it holds the chair no longer
+	// a customer comes and orders a dish and a drink (the drinks come when three dishes were accepted: here the developer
+	// mode's key T three times), he is served the dish, which stands at his chair while he waits for his drink: after four
+	// minutes it decays into an empty dish he does not eat; the player can take it, and taken it holds the chair no longer
 	[Fact]
 	public void PlateLeftOnATableDecaysAndLetsItsChairGo()
 	{
+		BaseNpc customer = null;
 		Plate plate = null;
-		Chair chair = null;
 		List<object> seen = new List<object>();
-		int moved = 0;
-		Func<string> moves = () => "move 100 " + (100 + moved++ % 2);
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", ToRestaurant, Start.Look(() =>
-			{
-				chair = GameObject.FindObjectsOfType<Chair>().First(c => c.transform.position == new Vector3(49, 0, 44));
-				plate = Control.GetItemManager().CreateItem(ItemType.BakedCorn, new Vector3(49, 0.93f, 45)).GetComponent<Plate>();
-				plate.OnWasCooked();
-				plate.SetChair(chair);
-			}), "frames 2", Start.On("texture", "Forward"), Start.Look(() => seen.Add(plate.IsDecayed())),
-			Enumerable.Repeat(new[] { moves, () => "frames 100" }, 26).SelectMany(l => l), Start.Look(() => { seen.Add(plate.IsDecayed()); seen.Add(plate.tag); seen.Add(plate.GetChair() == chair); }),
-			Start.On("texture", "Play"), Start.On("object", "BakedCorn(Clone)"), "frames 200");
+		new Start().Here(Built(null, "UPGRADE_KITCHEN", "UPGRADE_SEATS"), "key LeftShift+LeftControl+F5", "frames 2", "key T", "frames 2", "key T", "frames 2", "key T", "frames 2",
+			Start.On("texture", "Forward"), Until(() => (customer = GameObject.FindGameObjectsWithTag("NPC").Select(n => n.GetComponent<BaseNpc>()).FirstOrDefault(n => n != null && n.State == BaseNpc.CustomerState.Enqueued)) != null, 400),
+			Start.On("object", "Customer"), "frames 150", Start.On("button", "Accept"), "frames 150",
+			// his dish stands beside the tables, as the oven makes it (see the customer's test)
+			Start.Look(() => (plate = Control.GetItemManager().CreateItem(customer.WantsFoodType, 53, 44).GetComponent<Plate>()).OnWasCooked()), "frames 1",
+			() => Start.On("object", customer.WantsFoodType + "(Clone)")(), "frames 120", Start.On("object", "Customer"), "frames 120",
+			Start.Look(() => { seen.Add(customer.WantsDrinkType != ItemType.None); seen.Add(customer.State); seen.Add(plate.IsDecayed()); }),
+			Until(() => plate.IsDecayed(), 300), Start.Look(() => { seen.Add(plate.tag); seen.Add(plate.GetChair() != null); seen.Add(customer.State); }),
+			Start.On("texture", "Play"), () => Start.On("object", plate.name)(), "frames 200");
 
-		Assert.Equal(new object[] { false, true, "EmptyDish", true }, seen);
-		Assert.Equal(ItemType.BakedCorn, Control.GetPlayer().GetObjectInHandType());
+		Assert.Equal(new object[] { true, BaseNpc.CustomerState.Sitting, false, "EmptyDish", true, BaseNpc.CustomerState.Sitting }, seen);
+		Assert.Equal(plate.GetComponent<HandHeldObject>(), Control.GetPlayer().ObjectInHand);
 		Assert.Null(plate.GetChair());
 	}
 }
