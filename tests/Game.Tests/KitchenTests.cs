@@ -93,6 +93,10 @@ public class KitchenTests
 		Assert.Equal(new object[] { Oven.CookingState.NeedIngredient1, ItemType.None, Oven.CookingState.NeedIngredient2, ItemType.None,
 			Oven.CookingState.NeedIngredient1, ItemType.Corn, Oven.CookingState.Cooking, ItemType.None, true,
 			Oven.CookingState.Done, ItemType.None, Oven.CookingState.NotCooking, ItemType.BakedCorn }, seen);
+		// the first baked corn brings the merchant new goods (BaseFFYLChapter.OnUpgradeBuilt): carrot seeds and the golden hoe
+		Inventory merchant = GameObject.Find("Merchant").GetComponent<Inventory>();
+		Assert.Equal(10, merchant.GetAmount(ItemType.SEED_CARROT));
+		Assert.Equal(1, merchant.GetAmount(ItemType.TOOL_HOE_GOLDEN));
 	}
 
 	// the craftsman builds the juicer too (it costs the three wood of the farm's stump, struck with the farm's axe), the merchant
