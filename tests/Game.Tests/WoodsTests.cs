@@ -43,4 +43,25 @@ public class WoodsTests
 		Assert.Equal(2, Control.GetPlayer().GetInventory().GetAmount(ItemType.Stone));
 		Assert.True(Control.GetPlayer().HasTool(ItemType.GoldenShovel));
 	}
+
+	// the farm's axe and scythe, picked up, go along to the woods: a stump gives wood, a weed grass; the way back puts them into
+	// the player's goods on the farm, each shown in a popup over the player
+	[Fact]
+	public void TheToolsBroughtAlongGatherWoodAndWeedsThatTheWayBackBringsHome()
+	{
+		List<int> counted = new List<int>();
+		Func<string> count = () => { WoodsChapter woods = (WoodsChapter)Control.GetStoryteller().CurrentChapter; counted.Add(woods.GetWoodCounter()); counted.Add(woods.GetWeedCounter()); return "frames 1"; };
+		List<string> popups = new List<string>();
+		Func<string> look = () => { if(Application.loadedLevelName == "Game") popups.AddRange(GUI.HostDrawnLines().Where(line => line.StartsWith("texture "))); return "frames 1"; };
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Start.On("object", "Axe"), "frames 150", Start.On("object", "Scythe"), "frames 150",
+			Drag(440, -490), Drag(440, -490), "frames 30", Start.On("object", "Woods Entrance"), "frames 600",
+			Start.On("object", "Stump"), "frames 400", Start.On("object", "Weed"), "frames 300", count, Start.On("object", "Farm Entrance"), Enumerable.Repeat(look, 500));
+
+		Assert.Equal(new[] { 3, 1 }, counted);
+		Assert.Equal("Game", Application.loadedLevelName);
+		Assert.Equal(3, Control.GetPlayer().GetInventory().GetAmount(ItemType.Wood));
+		Assert.Equal(1, Control.GetPlayer().GetInventory().GetAmount(ItemType.Grass));
+		Assert.Contains(popups, line => line.EndsWith(" Wood"));
+		Assert.Contains(popups, line => line.EndsWith(" Gras"));
+	}
 }
