@@ -1,5 +1,5 @@
 // Trading, crafting and dialogs on the farm ("Game"): the dialogs as data (the chapters' DialogObject fields and
-// Resources "Dialoges/Professor*"), the upgrades the craftsman builds and the professor's laboratory.
+// Resources "Dialoges/Professor*") and the upgrades the craftsman builds (on the objects the other parts make).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -17,19 +17,6 @@ public static partial class Scenes
 
 	static partial void MakeTrading()
 	{
-		// the professor's laboratory bench beside where he works (Professor.WorkAtBenchPosition)
-		Solid("Labortisch", new Vector3(65, 0, 17), new Vector3(1, 1, 1)).tag = "Labortisch";
-		// until the animals' and the kitchen's parts build them: the treadmill and the tents as far as the upgrades need them
-		if(GameObject.Find("Laufband") == null)
-		{
-			GameObject treadmill = Solid("Laufband", new Vector3(63, 0, 13), new Vector3(1, 1, 1), typeof(Treadmill));
-			treadmill.tag = "Laufband";
-			treadmill.GetComponent<BoxCollider>().isTrigger = true;
-		}
-		for(int i = 1; i <= 3; i++)
-			if(GameObject.Find("Tent " + i) == null)
-				Solid("Tent " + i, new Vector3(60, 0, 20 + 4 * i), new Vector3(2, 2, 2), typeof(Tent));
-
 		// id | required upgrade | cost | menu position | object with the Upgrade | objects it shows
 		UpgradeDatabase database = Control.GetUpgradeDatabase();
 		foreach(string[] entry in DataLines("Data/Upgrades"))

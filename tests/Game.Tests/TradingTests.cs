@@ -133,19 +133,83 @@ public class TradingTests
 		Assert.True(chapter.IsDialogFinished(chapter.CraftsmanKitchenBuilt));
 	}
 
-	// The professor comes to the endless farm when 87 dishes were cooked and three helpers live in tents (EndlessChapter.OnDishCooked):
-	// out of a short test's reach, so the test has the storyteller spawn him where the chapter does.
+	// lines that wait (ten frames at a time; the mouse moves now and then, or the game would pause itself) until the game is so far
+	internal static IEnumerable<Func<string>> Until(Func<bool> done, int tries = 60)
+	{
+		return Enumerable.Range(0, tries).Select<int, Func<string>>(i => () => done() ? "#" : i % 20 == 0 ? "move 100 " + (100 + i / 20 % 2) : "frames 10");
+	}
+
+	// the camera scrolled (the mouse at the screen's edges) until that place of the farm is well in view; where the farm's bounds stop
+	// the camera, the mouse goes into the nearer corner
+	internal static IEnumerable<Func<string>> Scrolled(float x, float z)
+	{
+		Vector3 last = Vector3.zero;
+		Func<string> edge = () =>
+		{
+			Vector3 at = Control.GetMainCamera().WorldToScreenPoint(new Vector3(x, 0, z));
+			float sx = at.x, sy = Screen.height - at.y;
+			int mx = sx < 300 ? 0 : sx > Screen.width - 300 ? Screen.width - 1 : 960, my = sy < 250 ? 0 : sy > Screen.height - 300 ? Screen.height - 1 : 540;
+			if(Control.GetMainCamera().transform.position == last && mx == 960 && my != 540)
+				mx = sx < 960 ? 0 : Screen.width - 1;
+			last = Control.GetMainCamera().transform.position;
+			return "move " + mx + " " + my;
+		};
+		return Enumerable.Repeat(new[] { edge, () => "frames 3" }, 40).SelectMany(l => l).Append(() => "move 960 540").Append(() => "frames 10");
+	}
+
+	// a click on that figure where the screen shows it (the others of its name aside)
+	internal static Func<string> OnFigure(Func<Component> who)
+	{
+		return () =>
+		{
+			Vector3 at = Control.GetMainCamera().WorldToScreenPoint(who().GetComponent<Collider>().bounds.center);
+			return "click " + Mathf.RoundToInt(at.x) + " " + Mathf.RoundToInt(Screen.height - at.y);
+		};
+	}
+
+	// the upgrades built by the craftsman one after the other, each as soon as the player walks again (his dialogs run to their end)
+	internal static IEnumerable<object> Crafted(params string[] upgrades)
+	{
+		Func<bool> walking = () => GameState.Mode == GameMode.Normal;
+		return upgrades.Select(id => (object)new object[] { Until(walking), Start.On("object", "Craftsman"), Until(() => GUI.HostDrawnLines().Any(l => l.EndsWith(" " + id))),
+			Start.On("texture", id), "frames 30" }).Append(Until(walking));
+	}
+
+	// The professor comes to an endless farm as the game sends him (EndlessChapter.OnDishCooked): the player takes the wood of so many
+	// storm stumps (the axe) and the stones of so many storm stones (the hammer) and stores the wrench the game leaves far down the farm;
+	// the craftsman builds the first three tents for it. The dishes are counted by the developer mode's key T (cooking 87 dishes would take
+	// hours): after 15, 30 and 70 a minion comes to the restaurant's door and is hired into the next tent by a click, after 87 the professor
+	// comes to the door.
+	internal static object[] ProfessorCame(int stumps, int stones)
+	{
+		Vector3 door = new Vector3(56, 0, 41);
+		Func<Minion> newcomer = () => UnityEngine.Object.FindObjectsOfType<Minion>().FirstOrDefault(m => m.GetHomeTent() == null);
+		Func<int, object[]> dishes = count => new object[] { Enumerable.Repeat(new[] { "key T", "frames 2" }, count),
+			Start.On("texture", "Forward"), Until(() => newcomer() != null && newcomer().transform.position == door), Start.On("texture", "Play") };
+		object[] hired = { OnFigure(newcomer), "frames 10" };
+		return new object[] { GameTests.ToFarm(story: false), "frames 30",
+			Start.On("object", "Axe"), "frames 150", Scrolled(16, 34), Enumerable.Repeat(new object[] { Start.On("object", "Storm Stump"), "frames 240" }, stumps),
+			Scrolled(22, 51), Start.On("object", "Hammer"), "frames 150", Scrolled(16, 34), Enumerable.Repeat(new object[] { Start.On("object", "Storm Stone"), "frames 240" }, stones),
+			Scrolled(47, 15), Start.On("object", "Scrap_Wrench(Clone)"), Until(() => Control.GetPlayer().GetObjectInHandType() == ItemType.Scrap_Wrench, 150),
+			Scrolled(28, 52), Start.On("object", "Player Storage"), Until(() => Control.GetPlayer().GetInventory().GetAmount(ItemType.Scrap_Wrench) == 1, 150),
+			Scrolled(56, 45), Crafted("UPGRADE_TENT1", "UPGRADE_TENT2", "UPGRADE_TENT3"),
+			"key LeftShift+LeftControl+F5", "frames 2", dishes(15), hired, dishes(15), hired, dishes(40), hired,
+			Enumerable.Repeat(new[] { "key T", "frames 2" }, 17), Start.On("texture", "Forward"),
+			Until(() => GameObject.Find("Professor") != null && GameObject.Find("Professor").transform.position == door), Start.On("texture", "Play") };
+	}
+
+	// the professor's intro waits for a click; then, the three tents taken by the minions, he asks for a tent
 	[Fact]
 	public void ProfessorsIntroWaitsForTheClickThenHeAsksForATent()
 	{
 		List<string> seen = new List<string>();
 		Func<string> look = () => { seen.Add(DialogState()); return "frames 1"; };
-		string[] screen = new Start().Here(GameTests.ToFarm(story: false), "frames 30",
-			Start.Look(() => Control.GetStoryteller().SpawnProfessor("WoodNorthEast")), "frames 600",
-			ToCraftsman, Start.On("object", "Professor"), "frames 300", look,
+		string[] screen = new Start().Here(ProfessorCame(3, 0), Start.On("object", "Professor"), "frames 300", look,
 			"click 960 300", "frames 30", look, Start.On("object", "Professor"), "frames 60", "screen");
 
-		// his intro stood past its 4 seconds until the click; without a tent he asks for one
+		// the minions live in the three tents; his intro stood past its 4 seconds until the click; without a tent he asks for one
+		Assert.Equal(new[] { "Tent 1", "Tent 2", "Tent 3" }, UnityEngine.Object.FindObjectsOfType<Minion>().Select(m => m.GetHomeTent().name).OrderBy(n => n));
+		Assert.Equal(87, GameState.DishesAccepted);
 		Assert.Equal(new[] { "Text 2", "-" }, seen);
 		Assert.Contains(screen, line => line.StartsWith("label ") && line.EndsWith(" I'd love to stay, but there is no free tent."));
 	}
