@@ -187,20 +187,14 @@ public class AnimalTests
 	public void TheTreadmillsCornLuresAZombieWhoseRunningMakesElectricity()
 	{
 		Treadmill treadmill = null;
-		Func<Professor> professor = () => UnityEngine.Object.FindObjectOfType<Professor>();
 		int electricityBefore = -1;
 		Func<string> look = () => { if(electricityBefore < 0) electricityBefore = Control.GetPlayer().GetInventory().GetAmount(ItemType.Electricity); return "frames 50"; };
-		// the professor come (see TradingTests), the fourth tent and his bench built, he moves in after his intro; ten minutes after the
-		// bench (the developer mode's speed 20x) he goes to the woods and then needs a zombie: the treadmill may be built. A zombie out of the woods: the developer mode's
-		// key (the night's zombies are out of a short test's reach); the player walks to the treadmill
-		new Start().Here(TradingTests.ProfessorCame(6, 2), TradingTests.Crafted("UPGRADE_TENT4", "UPGRADE_LABORATORY_BENCH"),
-			Start.On("object", "Professor"), "frames 200", "click 960 300", "frames 60", Start.On("object", "Professor"), "frames 60",
-			"key F8", Enumerable.Range(0, 600).Select<int, Func<string>>(i => () => professor().DoesNeedZombie() ? "#" : i % 2 == 0 ? "move 100 " + (100 + i % 4) : "frames 10"),
-			"key F5", TradingTests.Scrolled(56, 45), TradingTests.Crafted("UPGRADE_TREADMILL"),
-			Start.Look(() => treadmill = GameObject.FindGameObjectWithTag("Laufband").GetComponent<Treadmill>()),
+		// the professor come and the treadmill built when he needs a zombie (see TradingTests); a zombie out of the woods: the developer
+		// mode's key (the night's zombies are out of a short test's reach); the player walks to the treadmill
+		new Start().Here(TradingTests.TreadmillBuilt(), Start.Look(() => treadmill = GameObject.FindGameObjectWithTag("Laufband").GetComponent<Treadmill>()),
 			"key Z", "frames 1", TradingTests.Scrolled(60, 18), GameTests.ClickCell(60, 18), Minutes(30, look));
 
-		Assert.Equal(GameObject.Find("Tent 4").GetComponent<Tent>(), professor().GetHomeTent());
+		Assert.Equal(GameObject.Find("Tent 4").GetComponent<Tent>(), TradingTests.TheProfessor().GetHomeTent());
 		Assert.True(treadmill.GetComponent<Upgrade>().GetWasUpgraded());
 		Assert.Equal(0, electricityBefore);
 		Zombie zombie = UnityEngine.Object.FindObjectsOfType<Zombie>().Single();

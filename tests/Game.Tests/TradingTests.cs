@@ -157,13 +157,27 @@ public class TradingTests
 		return Enumerable.Repeat(new[] { edge, () => "frames 3" }, 40).SelectMany(l => l).Append(() => "move 960 540").Append(() => "frames 10");
 	}
 
-	// a click on that figure where the screen shows it (the others of its name aside)
-	internal static Func<string> OnFigure(Func<Component> who)
+	// a click on that figure where the screen shows it (its upper body, or lower), as soon as nothing nearer covers it there
+	internal static IEnumerable<Func<string>> OnFigure(Func<Component> who)
 	{
-		return () =>
+		bool clicked = false;
+		for(int i = 0; i < 100; i++)
+			yield return () =>
 		{
-			Vector3 at = Control.GetMainCamera().WorldToScreenPoint(who().GetComponent<Collider>().bounds.center);
-			return "click " + Mathf.RoundToInt(at.x) + " " + Mathf.RoundToInt(Screen.height - at.y);
+			if(clicked)
+				return "#";
+			Bounds bounds = who().GetComponent<Collider>().bounds;
+			foreach(float up in new[] { 0.7f, 0f, -0.5f })
+			{
+				Vector3 at = Control.GetMainCamera().WorldToScreenPoint(bounds.center + Vector3.up * bounds.extents.y * up);
+				RaycastHit hit;
+				if(Physics.Raycast(Control.GetMainCamera().ScreenPointToRay(at), out hit, 1000, Physics.DefaultRaycastLayers) && hit.collider.gameObject == who().gameObject)
+				{
+					clicked = true;
+					return "click " + Mathf.RoundToInt(at.x) + " " + Mathf.RoundToInt(Screen.height - at.y);
+				}
+			}
+			return "frames 3";
 		};
 	}
 
@@ -196,6 +210,26 @@ public class TradingTests
 			"key LeftShift+LeftControl+F5", "frames 2", dishes(15), hired, dishes(15), hired, dishes(40), hired,
 			Enumerable.Repeat(new[] { "key T", "frames 2" }, 17), Start.On("texture", "Forward"),
 			Until(() => GameObject.Find("Professor") != null && GameObject.Find("Professor").transform.position == door), Start.On("texture", "Play") };
+	}
+
+	// lines that wait in the developer mode's speed 20x (the mouse moves at each, or the game would pause itself) until the game is so far
+	internal static object[] Fast(Func<bool> done, int tries)
+	{
+		return new object[] { "key F8", Enumerable.Range(0, tries).Select<int, Func<string>>(i => () => done() ? "#" : i % 2 == 0 ? "move 100 " + (100 + i % 4) : "frames 10"), "key F5" };
+	}
+
+	internal static Professor TheProfessor()
+	{
+		return UnityEngine.Object.FindObjectOfType<Professor>();
+	}
+
+	// the professor come; the fourth tent and his bench built, he moves in after his intro; ten minutes after the bench he goes to the
+	// woods and then needs a zombie: the craftsman builds the treadmill (wood and stones for them all)
+	internal static object[] TreadmillBuilt()
+	{
+		return new object[] { ProfessorCame(6, 2), Crafted("UPGRADE_TENT4", "UPGRADE_LABORATORY_BENCH"),
+			Start.On("object", "Professor"), "frames 200", "click 960 300", "frames 60", Start.On("object", "Professor"), "frames 60",
+			Fast(() => TheProfessor().DoesNeedZombie(), 600), Scrolled(56, 45), Crafted("UPGRADE_TREADMILL") };
 	}
 
 	// the professor's intro waits for a click; then, the three tents taken by the minions, he asks for a tent
