@@ -251,9 +251,8 @@ public class TradingTests
 	// the professor's potions, as far as the game goes: back from the woods at his bench (thanked for it first), he explains his potion
 	// and gives it (put away for the shovel); with a zombie (the developer mode's key) lured onto the treadmill, after eight minutes of
 	// research (speed 20x) he gives the golden scythe, kept as a tool, which cuts the farm's healing plant into the player's hand. (Handed to
-	// him, the plant should make his third potion, the zombie's cure, the "Autosave" and the credits; on the way the night's zombies that
-	// roam the endless farm start fights with the player and the professor at his bench, and a fight drops what the hand holds: he never
-	// gets the plant.)
+	// him, the plant should make his third potion, the zombie's cure, the "Autosave" and the credits; the plant leaves the player's hand on
+	// the way and he never gets it.)
 	[Fact]
 	public void ProfessorGivesHisPotionThenTheScytheThatCutsTheHealingPlant()
 	{
