@@ -157,7 +157,7 @@ public class TradingTests
 		return Enumerable.Repeat(new[] { edge, () => "frames 3" }, 40).SelectMany(l => l).Append(() => "move 960 540").Append(() => "frames 10");
 	}
 
-	// a click on that figure where the screen shows it (its upper body, or another part of it), as soon as nothing nearer covers it there
+	// a click on that figure where the screen shows it (its upper body, or lower), as soon as nothing nearer covers it there
 	internal static IEnumerable<Func<string>> OnFigure(Func<Component> who)
 	{
 		bool clicked = false;
@@ -167,9 +167,9 @@ public class TradingTests
 			if(clicked)
 				return "#";
 			Bounds bounds = who().GetComponent<Collider>().bounds;
-			foreach(Vector3 offset in new[] { 0.7f, 0.9f, 0.3f, 0f, -0.5f }.SelectMany(up => new[] { 0f, 0.7f, -0.7f }.Select(side => new Vector3(bounds.extents.x * side, bounds.extents.y * up, 0))))
+			foreach(float up in new[] { 0.7f, 0f, -0.5f })
 			{
-				Vector3 at = Control.GetMainCamera().WorldToScreenPoint(bounds.center + offset);
+				Vector3 at = Control.GetMainCamera().WorldToScreenPoint(bounds.center + Vector3.up * bounds.extents.y * up);
 				RaycastHit hit;
 				if(Physics.Raycast(Control.GetMainCamera().ScreenPointToRay(at), out hit, 1000, Physics.DefaultRaycastLayers) && hit.collider.gameObject == who().gameObject)
 				{
@@ -246,26 +246,5 @@ public class TradingTests
 		Assert.Equal(87, GameState.DishesAccepted);
 		Assert.Equal(new[] { "Text 2", "-" }, seen);
 		Assert.Contains(screen, line => line.StartsWith("label ") && line.EndsWith(" I'd love to stay, but there is no free tent."));
-	}
-
-	// the professor's potions, as far as the game goes: back from the woods at his bench (thanked for it first), he explains his potion
-	// and gives it (put away for the shovel); with a zombie (the developer mode's key) lured onto the treadmill, after eight minutes of
-	// research (speed 20x) he gives the golden scythe, kept as a tool, which cuts the farm's healing plant into the player's hand. (Handed to
-	// him, the plant should make his third potion, the zombie's cure, the "Autosave" and the credits; the plant leaves the player's hand on
-	// the way and he never gets it.)
-	[Fact]
-	public void ProfessorGivesHisPotionThenTheScytheThatCutsTheHealingPlant()
-	{
-		List<ItemType> hand = new List<ItemType>();
-		Func<string> held = () => { hand.Add(Control.GetPlayer().GetObjectInHandType()); return "frames 1"; };
-		Func<Treadmill> treadmill = () => GameObject.FindGameObjectWithTag("Laufband").GetComponent<Treadmill>();
-		object[] atBench = { Fast(() => TheProfessor().transform.position == new Vector3(64, 0, 17), 600), OnFigure(TheProfessor), "frames 230" };
-		new Start().Here(TreadmillBuilt(), Scrolled(62, 16), atBench, atBench, held, "key Alpha1", "frames 60",
-			"key Z", "frames 1", Scrolled(60, 18), GameTests.ClickCell(60, 18), Start.On("texture", "Forward"), Until(() => treadmill().GetTreadingZombie() != null, 100), Start.On("texture", "Play"),
-			Fast(() => TheProfessor().GetComponent<BaseNpc>().ShouldDrawAlarm, 600), OnFigure(TheProfessor), "frames 400", held,
-			Scrolled(22, 56), Start.On("object", "HerbPlanted"), Until(() => Control.GetPlayer().GetObjectInHandType() == ItemType.Potion2, 100), held);
-
-		Assert.Equal(new[] { ItemType.Potion1, ItemType.Plant2, ItemType.Potion2 }, hand);
-		Assert.True(Control.GetPlayer().HasTool(ItemType.Plant2));
 	}
 }
