@@ -208,7 +208,8 @@ public class KitchenTests
 			() => Start.On("object", customer.WantsFoodType + "(Clone)")(), "frames 120", Start.On("object", "Customer"), "frames 120",
 			Start.Look(() => { seen.Add(customer.WantsDrinkType != ItemType.None); seen.Add(customer.State); seen.Add(plate.IsDecayed()); }),
 			Until(() => plate.IsDecayed(), 300), Start.Look(() => { seen.Add(plate.tag); seen.Add(plate.GetChair() != null); seen.Add(customer.State); }),
-			Start.On("texture", "Play"), () => Start.On("object", plate.name)(), Until(() => Control.GetPlayer().ObjectInHand != null, 60));
+			Start.On("texture", "Play"), Enumerable.Repeat(new object[] { (Func<string>)(() => Control.GetPlayer().ObjectInHand != null ? "#" : StoryTests.ClickObject(() => plate.gameObject)()),
+				Until(() => Control.GetPlayer().ObjectInHand != null, 30) }, 3));
 
 		Assert.Equal(new object[] { true, BaseNpc.CustomerState.Sitting, false, "EmptyDish", true, BaseNpc.CustomerState.Sitting }, seen);
 		Assert.Equal(plate.GetComponent<HandHeldObject>(), Control.GetPlayer().ObjectInHand);
