@@ -187,15 +187,22 @@ public class AnimalTests
 	public void TheTreadmillsCornLuresAZombieWhoseRunningMakesElectricity()
 	{
 		Treadmill treadmill = null;
+		Func<string> story = () =>
+		{
+			// the professor comes to an endless farm after 87 dishes and three helpers in tents (EndlessChapter.OnDishCooked; played
+			// in TradingTests): here the storyteller spawns him and the treadmill is built as the craftsman builds it
+			Control.GetStoryteller().SpawnProfessor("WoodNorthEast");
+			treadmill = GameObject.FindGameObjectWithTag("Laufband").GetComponent<Treadmill>();
+			treadmill.GetComponent<Upgrade>().OnUpgrade();
+			return "frames 1";
+		};
 		int electricityBefore = -1;
 		Func<string> look = () => { if(electricityBefore < 0) electricityBefore = Control.GetPlayer().GetInventory().GetAmount(ItemType.Electricity); return "frames 50"; };
-		// the professor come and the treadmill built when he needs a zombie (see TradingTests); a zombie out of the woods: the developer
-		// mode's key (the night's zombies are out of a short test's reach); the player walks to the treadmill
-		new Start().Here(TradingTests.TreadmillBuilt(), Start.Look(() => treadmill = GameObject.FindGameObjectWithTag("Laufband").GetComponent<Treadmill>()),
-			"key Z", "frames 1", TradingTests.Scrolled(60, 18), GameTests.ClickCell(60, 18), Minutes(30, look));
+		// a zombie out of the woods: the developer mode's key (the night's zombies are out of a short test's reach); the player
+		// drags the camera to the treadmill and walks there
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", story, "key LeftShift+LeftControl+F5", "frames 2", "key Z", "frames 1",
+			Drag(-800, 0), Drag(-800, 0), Drag(-800, 0), Drag(-800, 0), GameTests.ClickCell(60, 18), Minutes(30, look));
 
-		Assert.Equal(GameObject.Find("Tent 4").GetComponent<Tent>(), TradingTests.TheProfessor().GetHomeTent());
-		Assert.True(treadmill.GetComponent<Upgrade>().GetWasUpgraded());
 		Assert.Equal(0, electricityBefore);
 		Zombie zombie = UnityEngine.Object.FindObjectsOfType<Zombie>().Single();
 		Assert.Same(zombie, treadmill.GetTreadingZombie());

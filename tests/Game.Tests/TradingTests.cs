@@ -212,26 +212,6 @@ public class TradingTests
 			Until(() => GameObject.Find("Professor") != null && GameObject.Find("Professor").transform.position == door), Start.On("texture", "Play") };
 	}
 
-	// lines that wait in the developer mode's speed 20x (the mouse moves at each, or the game would pause itself) until the game is so far
-	internal static object[] Fast(Func<bool> done, int tries)
-	{
-		return new object[] { "key F8", Enumerable.Range(0, tries).Select<int, Func<string>>(i => () => done() ? "#" : i % 2 == 0 ? "move 100 " + (100 + i % 4) : "frames 10"), "key F5" };
-	}
-
-	internal static Professor TheProfessor()
-	{
-		return UnityEngine.Object.FindObjectOfType<Professor>();
-	}
-
-	// the professor come; the fourth tent and his bench built, he moves in after his intro; ten minutes after the bench he goes to the
-	// woods and then needs a zombie: the craftsman builds the treadmill (wood and stones for them all)
-	internal static object[] TreadmillBuilt()
-	{
-		return new object[] { ProfessorCame(6, 2), Crafted("UPGRADE_TENT4", "UPGRADE_LABORATORY_BENCH"),
-			Start.On("object", "Professor"), "frames 200", "click 960 300", "frames 60", Start.On("object", "Professor"), "frames 60",
-			Fast(() => TheProfessor().DoesNeedZombie(), 600), Scrolled(56, 45), Crafted("UPGRADE_TREADMILL") };
-	}
-
 	// the professor's intro waits for a click; then, the three tents taken by the minions, he asks for a tent
 	[Fact]
 	public void ProfessorsIntroWaitsForTheClickThenHeAsksForATent()
