@@ -38,6 +38,12 @@ public class GameTests
 		return lines;
 	}
 
+	// lines that wait (ten frames at a time; the mouse moves now and then, or the game would pause itself) until the game is so far
+	internal static IEnumerable<Func<string>> Until(Func<bool> done, int tries = 60)
+	{
+		return Enumerable.Range(0, tries).Select<int, Func<string>>(i => () => done() ? "#" : i % 20 == 0 ? "move 100 " + (100 + i / 20 % 2) : "frames 10");
+	}
+
 	// the prologue's opening: the camera flies in, the mentor speaks three times
 	internal static readonly string[] AfterOpening = { "frames 150", "key Space", "frames 10", "key Space", "frames 10", "key Space", "frames 10" };
 

@@ -14,17 +14,11 @@ public class KitchenTests
 		return Start.Look(() => { foreach(ItemType item in items) Control.GetPlayer().GetInventory().PutItem(item, 1, false); });
 	}
 
-	// lines that wait (ten frames at a time, the mouse moved now and then so that the game does not pause itself) until the game is so far
-	private static IEnumerable<Func<string>> Until(Func<bool> done, int tries = 60)
-	{
-		return Enumerable.Range(0, tries).Select<int, Func<string>>(i => () => done() ? "#" : i % 20 == 0 ? "move 100 " + (100 + i / 20 % 2) : "frames 10");
-	}
-
 	// two patches dug with the shovel and sown from the farm's bag of corn seeds, grown in fast forward until ripe
 	private static readonly object[] RipeCorn = { "key Alpha1", "frames 20", GameTests.ClickCell(30, 54), GameTests.ClickCell(30, 54), "frames 120",
 		GameTests.ClickCell(31, 54), GameTests.ClickCell(31, 54), "frames 120", Start.On("object", "Corn Seeds"), "frames 120",
 		GameTests.ClickCell(30, 54), "frames 120", GameTests.ClickCell(31, 54), "frames 120", GameTests.ClickCell(28, 55, "rclick"), "frames 60", Start.On("texture", "Forward"),
-		Until(() => new[] { 30, 31 }.All(x => Control.GetTerrain().GetSoil(new Vector3(x, 0, 54)).GetPlant().GetComponent<NormalPlant>().IsFullyGrown()), 300), Start.On("texture", "Play") };
+		GameTests.Until(() => new[] { 30, 31 }.All(x => Control.GetTerrain().GetSoil(new Vector3(x, 0, 54)).GetPlant().GetComponent<NormalPlant>().IsFullyGrown()), 300), Start.On("texture", "Play") };
 
 	// the camera scrolled (the mouse at the screen's edges) until that place of the farm is well in view
 	private static IEnumerable<Func<string>> Scrolled(Vector3 place)
@@ -53,8 +47,8 @@ public class KitchenTests
 		Func<bool> walking = () => GameState.Mode == GameMode.Normal;
 		return new object[] { GameTests.ToFarm(story: false), "frames 30", gather ?? new[] { Stored("Scrap_Stew(Clone)"), Stored("StoneTop(Clone)") },
 			"move 1919 540", "frames 20", "move 1500 0", "frames 15", "move 960 540", "frames 10", Scrolled(new Vector3(56, 0, 47)),
-			upgrades.Select(id => new object[] { Until(walking), Start.On("object", "Craftsman"), Until(() => GUI.HostDrawnLines().Any(l => l.EndsWith(" " + id))), Start.On("texture", id), "frames 30" }),
-			Until(walking) };
+			upgrades.Select(id => new object[] { GameTests.Until(walking), Start.On("object", "Craftsman"), GameTests.Until(() => GUI.HostDrawnLines().Any(l => l.EndsWith(" " + id))), Start.On("texture", id), "frames 30" }),
+			GameTests.Until(walking) };
 	}
 
 	// a click on the button (any when null) of a menu's row: the cooking menu's dish, the minion's work
@@ -86,7 +80,7 @@ public class KitchenTests
 			Start.On("object", "Oven"), "frames 30", state, GameTests.ClickCell(31, 54), "frames 150", Start.On("object", "Oven"), "frames 240", state,
 			() => Start.On("object", "Oven")().Replace("click", "rclick"), "frames 30", state,
 			Start.On("object", "Oven"), "frames 30", Start.On("object", "Player Storage"), "frames 2", Start.On("texture", "Corn"), "frames 240", Start.On("object", "Oven"), "frames 240", state,
-			Start.Look(() => seen.Add(oven().GetComponent<EggTimer>().enabled)), Until(() => oven().GetState() != Oven.CookingState.Cooking, 300), state, Start.On("object", "Oven"), "frames 30", state);
+			Start.Look(() => seen.Add(oven().GetComponent<EggTimer>().enabled)), GameTests.Until(() => oven().GetState() != Oven.CookingState.Cooking, 300), state, Start.On("object", "Oven"), "frames 30", state);
 
 		Assert.NotNull(Start.Find(menu, "label", "Baked corn"));
 		Assert.Null(Start.Find(menu, "label", "Mixed vegetables"));
@@ -133,7 +127,7 @@ public class KitchenTests
 		string[] screen = null;
 		Func<string> dialog = () => { screen = GUI.HostDrawnLines().ToArray(); return "frames 1"; };
 		new Start().Here(Built(null, "UPGRADE_KITCHEN", "UPGRADE_SEATS"), Start.On("texture", "Forward"),
-			Until(() => (customer = GameObject.FindGameObjectsWithTag("NPC").Select(n => n.GetComponent<BaseNpc>()).FirstOrDefault(n => n != null && n.State == BaseNpc.CustomerState.Enqueued)) != null, 400),
+			GameTests.Until(() => (customer = GameObject.FindGameObjectsWithTag("NPC").Select(n => n.GetComponent<BaseNpc>()).FirstOrDefault(n => n != null && n.State == BaseNpc.CustomerState.Enqueued)) != null, 400),
 			state, Start.On("object", "Customer"), "frames 150", dialog, Start.On("button", "Accept"), "frames 150", state,
 			Start.Look(() => seen.Add(GameState.DishesAccepted)),
 			// the dish he wants stands beside the tables, as the oven makes it: cooking it here would take the oven's whole test
@@ -168,15 +162,15 @@ public class KitchenTests
 		Func<string> menu = () => { menus.Add(GUI.HostDrawnLines().Where(l => l.StartsWith("button 730")).ToArray()); return "frames 1"; };
 		Func<BaseCharacter> character = () => minion.GetComponent<BaseCharacter>();
 		ItemType wanted = ItemType.None;
-		object[] wrench = { RipeCorn, Scrolled(new Vector3(47, 0, 15)), Start.On("object", "Scrap_Wrench(Clone)"), Until(() => Control.GetPlayer().GetObjectInHandType() == ItemType.Scrap_Wrench, 150),
-			Scrolled(new Vector3(28, 0, 52)), Start.On("object", "Player Storage"), Until(() => Control.GetPlayer().GetInventory().GetAmount(ItemType.Scrap_Wrench) == 1, 150) };
+		object[] wrench = { RipeCorn, Scrolled(new Vector3(47, 0, 15)), Start.On("object", "Scrap_Wrench(Clone)"), GameTests.Until(() => Control.GetPlayer().GetObjectInHandType() == ItemType.Scrap_Wrench, 150),
+			Scrolled(new Vector3(28, 0, 52)), Start.On("object", "Player Storage"), GameTests.Until(() => Control.GetPlayer().GetInventory().GetAmount(ItemType.Scrap_Wrench) == 1, 150) };
 		new Start().Here(Built(wrench, "UPGRADE_TENT1"), "key LeftShift+LeftControl+F5", "frames 2", "key M", "frames 2",
-			Start.Look(() => minion = GameObject.FindObjectOfType<Minion>()), Until(() => minion.transform.position == new Vector3(56, 0, 41)), Start.On("object", "Minion"), "frames 20",
+			Start.Look(() => minion = GameObject.FindObjectOfType<Minion>()), GameTests.Until(() => minion.transform.position == new Vector3(56, 0, 41)), Start.On("object", "Minion"), "frames 20",
 			Start.On("object", "Minion"), "frames 2", menu, OnRow("Work in the kitchen", null), "frames 2", menu, OnRow("Work on the fields", null), "frames 2", menu,
-			Start.On("button", "CloseButton"), Until(() => character().GetTaskQueue().GetCurrentTask() is StoreTask, 100),
+			Start.On("button", "CloseButton"), GameTests.Until(() => character().GetTaskQueue().GetCurrentTask() is StoreTask, 100),
 			Start.Look(() => { seen.Add(character().GetObjectInHandType()); seen.Add(character().ObjectInHand.GetComponent<Crate>().GetItems().Contains(ItemType.Corn)); }),
 			// the night and the morning in fast forward
-			Start.On("texture", "Forward"), Until(() => minion.WantsFoodType != ItemType.None, 600), Start.On("texture", "Play"), Scrolled(new Vector3(54, 0, 33)),
+			Start.On("texture", "Forward"), GameTests.Until(() => minion.WantsFoodType != ItemType.None, 600), Start.On("texture", "Play"), Scrolled(new Vector3(54, 0, 33)),
 			// the dish he wants, as the oven makes it (the oven's test: corn grown, the cooking game, a minute on the fire), stands beside his tent
 			Start.Look(() => Control.GetItemManager().CreateItem(wanted = minion.WantsFoodType, 52, 33).GetComponent<Plate>().OnWasCooked()), "frames 1",
 			() => Start.On("object", minion.WantsFoodType + "(Clone)")(), "frames 150", Start.On("object", "Minion"), "frames 150",

@@ -133,12 +133,6 @@ public class TradingTests
 		Assert.True(chapter.IsDialogFinished(chapter.CraftsmanKitchenBuilt));
 	}
 
-	// lines that wait (ten frames at a time; the mouse moves now and then, or the game would pause itself) until the game is so far
-	internal static IEnumerable<Func<string>> Until(Func<bool> done, int tries = 60)
-	{
-		return Enumerable.Range(0, tries).Select<int, Func<string>>(i => () => done() ? "#" : i % 20 == 0 ? "move 100 " + (100 + i / 20 % 2) : "frames 10");
-	}
-
 	// the camera scrolled (the mouse at the screen's edges) until that place of the farm is well in view; where the farm's bounds stop
 	// the camera, the mouse goes into the nearer corner
 	internal static IEnumerable<Func<string>> Scrolled(float x, float z)
@@ -185,8 +179,8 @@ public class TradingTests
 	internal static IEnumerable<object> Crafted(params string[] upgrades)
 	{
 		Func<bool> walking = () => GameState.Mode == GameMode.Normal;
-		return upgrades.Select(id => (object)new object[] { Until(walking), Start.On("object", "Craftsman"), Until(() => GUI.HostDrawnLines().Any(l => l.EndsWith(" " + id))),
-			Start.On("texture", id), "frames 30" }).Append(Until(walking));
+		return upgrades.Select(id => (object)new object[] { GameTests.Until(walking), Start.On("object", "Craftsman"), GameTests.Until(() => GUI.HostDrawnLines().Any(l => l.EndsWith(" " + id))),
+			Start.On("texture", id), "frames 30" }).Append(GameTests.Until(walking));
 	}
 
 	// The professor comes to an endless farm as the game sends him (EndlessChapter.OnDishCooked): the player takes the wood of so many
@@ -199,17 +193,17 @@ public class TradingTests
 		Vector3 door = new Vector3(56, 0, 41);
 		Func<Minion> newcomer = () => UnityEngine.Object.FindObjectsOfType<Minion>().FirstOrDefault(m => m.GetHomeTent() == null);
 		Func<int, object[]> dishes = count => new object[] { Enumerable.Repeat(new[] { "key T", "frames 2" }, count),
-			Start.On("texture", "Forward"), Until(() => newcomer() != null && newcomer().transform.position == door), Start.On("texture", "Play") };
+			Start.On("texture", "Forward"), GameTests.Until(() => newcomer() != null && newcomer().transform.position == door), Start.On("texture", "Play") };
 		object[] hired = { OnFigure(newcomer), "frames 10" };
 		return new object[] { GameTests.ToFarm(story: false), "frames 30",
 			Start.On("object", "Axe"), "frames 150", Scrolled(16, 34), Enumerable.Repeat(new object[] { Start.On("object", "Storm Stump"), "frames 240" }, stumps),
 			Scrolled(22, 51), Start.On("object", "Hammer"), "frames 150", Scrolled(16, 34), Enumerable.Repeat(new object[] { Start.On("object", "Storm Stone"), "frames 240" }, stones),
-			Scrolled(47, 15), Start.On("object", "Scrap_Wrench(Clone)"), Until(() => Control.GetPlayer().GetObjectInHandType() == ItemType.Scrap_Wrench, 150),
-			Scrolled(28, 52), Start.On("object", "Player Storage"), Until(() => Control.GetPlayer().GetInventory().GetAmount(ItemType.Scrap_Wrench) == 1, 150),
+			Scrolled(47, 15), Start.On("object", "Scrap_Wrench(Clone)"), GameTests.Until(() => Control.GetPlayer().GetObjectInHandType() == ItemType.Scrap_Wrench, 150),
+			Scrolled(28, 52), Start.On("object", "Player Storage"), GameTests.Until(() => Control.GetPlayer().GetInventory().GetAmount(ItemType.Scrap_Wrench) == 1, 150),
 			Scrolled(56, 45), Crafted("UPGRADE_TENT1", "UPGRADE_TENT2", "UPGRADE_TENT3"),
 			"key LeftShift+LeftControl+F5", "frames 2", dishes(15), hired, dishes(15), hired, dishes(40), hired,
 			Enumerable.Repeat(new[] { "key T", "frames 2" }, 17), Start.On("texture", "Forward"),
-			Until(() => GameObject.Find("Professor") != null && GameObject.Find("Professor").transform.position == door), Start.On("texture", "Play") };
+			GameTests.Until(() => GameObject.Find("Professor") != null && GameObject.Find("Professor").transform.position == door), Start.On("texture", "Play") };
 	}
 
 	// the professor's intro waits for a click; then, the three tents taken by the minions, he asks for a tent
