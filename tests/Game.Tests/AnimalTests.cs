@@ -181,28 +181,41 @@ public class AnimalTests
 		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.Scrap_Stew));
 	}
 
+	// lines that wait in the developer mode's speed 20x (the mouse moves at each, or the game would pause itself) until the game is so far
+	private static object[] Fast(Func<bool> done, int tries)
+	{
+		return new object[] { "key F8", Enumerable.Range(0, tries).Select<int, Func<string>>(i => () => done() ? "#" : i % 2 == 0 ? "move 100 " + (100 + i % 4) : "frames 10"), "key F5" };
+	}
+
+	private static Professor TheProfessor()
+	{
+		return UnityEngine.Object.FindObjectOfType<Professor>();
+	}
+
+	// the professor come (TradingTests); the fourth tent and his bench built, he moves in after his intro; ten minutes after the bench
+	// he goes to the woods and then needs a zombie: the craftsman builds the treadmill (wood and stones for them all)
+	private static object[] TreadmillBuilt()
+	{
+		return new object[] { TradingTests.ProfessorCame(6, 2), TradingTests.Crafted("UPGRADE_TENT4", "UPGRADE_LABORATORY_BENCH"),
+			Start.On("object", "Professor"), "frames 200", "click 960 300", "frames 60", Start.On("object", "Professor"), "frames 60",
+			Fast(() => TheProfessor().DoesNeedZombie(), 600), TradingTests.Scrolled(56, 45), TradingTests.Crafted("UPGRADE_TREADMILL") };
+	}
+
 	// the treadmill the craftsman built beside the professor: its corn lures a zombie coming for the player onto it, where
 	// the zombie runs and makes the electricity the juicers need
 	[Fact]
 	public void TheTreadmillsCornLuresAZombieWhoseRunningMakesElectricity()
 	{
-		Treadmill treadmill = null;
-		Func<string> story = () =>
-		{
-			// the professor comes to an endless farm after 87 dishes and three helpers in tents (EndlessChapter.OnDishCooked; played
-			// in TradingTests): here the storyteller spawns him and the treadmill is built as the craftsman builds it
-			Control.GetStoryteller().SpawnProfessor("WoodNorthEast");
-			treadmill = GameObject.FindGameObjectWithTag("Laufband").GetComponent<Treadmill>();
-			treadmill.GetComponent<Upgrade>().OnUpgrade();
-			return "frames 1";
-		};
 		int electricityBefore = -1;
 		Func<string> look = () => { if(electricityBefore < 0) electricityBefore = Control.GetPlayer().GetInventory().GetAmount(ItemType.Electricity); return "frames 50"; };
-		// a zombie out of the woods: the developer mode's key (the night's zombies are out of a short test's reach); the player
-		// drags the camera to the treadmill and walks there
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", story, "key LeftShift+LeftControl+F5", "frames 2", "key Z", "frames 1",
-			Drag(-800, 0), Drag(-800, 0), Drag(-800, 0), Drag(-800, 0), GameTests.ClickCell(60, 18), Minutes(30, look));
+		// the professor come and the treadmill built when he needs a zombie; a zombie out of the woods: the developer mode's key (the
+		// night's zombies are out of a short test's reach); the player walks to the treadmill
+		new Start().Here(TreadmillBuilt(), "key Z", "frames 1", TradingTests.Scrolled(60, 18), GameTests.ClickCell(60, 18), Minutes(30, look));
 
+		Treadmill treadmill = GameObject.FindGameObjectWithTag("Laufband").GetComponent<Treadmill>();
+
+		Assert.Equal(GameObject.Find("Tent 4").GetComponent<Tent>(), TheProfessor().GetHomeTent());
+		Assert.True(treadmill.GetComponent<Upgrade>().GetWasUpgraded());
 		Assert.Equal(0, electricityBefore);
 		Zombie zombie = UnityEngine.Object.FindObjectsOfType<Zombie>().Single();
 		Assert.Same(zombie, treadmill.GetTreadingZombie());

@@ -105,6 +105,9 @@ public class Start
 	{
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
 		UnityEngine.Random.seed = 3;
+		// a start is a new program: the game's clock (GameState.Time, which a new game never resets) starts at 0 as in a new process
+		foreach(string clock in new[] { "GameTime", "LastEngineTime" })
+			typeof(GameState).GetField(clock, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0f);
 		StringWriter output = new StringWriter();
 		StringWriter errors = new StringWriter();
 		TextWriter stderr = Console.Error;
