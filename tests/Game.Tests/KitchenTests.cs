@@ -185,31 +185,28 @@ public class KitchenTests
 		Assert.Equal(new object[] { ItemType.Crate, true, ItemType.None, wanted, ItemType.None }, seen);
 	}
 
-	// the camera dragged with the middle button so that the restaurant is in view
-	private static readonly object[] ToRestaurant = { "move 1600 200", Start.Look(() => Input.HostButton(2, true)), "move 1600 200", "move 1300 350", "move 1000 500", "move 900 540", Start.Look(() => Input.HostButton(2, false)), "frames 1" };
-
-	// a cooked dish left on a table at a chair decays after four minutes: it turns into an empty dish the player can take,
-	// and taken it holds the chair no longer
+	// a customer comes and orders a dish and a drink (the drinks come when three dishes were accepted: here the developer
+	// mode's key T three times), he is served the dish, which stands at his chair while he waits for his drink: after four
+	// minutes it decays into an empty dish he does not eat; the player can take it, and taken it holds the chair no longer
 	[Fact]
 	public void PlateLeftOnATableDecaysAndLetsItsChairGo()
 	{
+		BaseNpc customer = null;
 		Plate plate = null;
-		Chair chair = null;
 		List<object> seen = new List<object>();
-		int moved = 0;
-		Func<string> moves = () => "move 100 " + (100 + moved++ % 2);
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", ToRestaurant, Start.Look(() =>
-			{
-				chair = GameObject.FindObjectsOfType<Chair>().First(c => c.transform.position == new Vector3(49, 0, 44));
-				plate = Control.GetItemManager().CreateItem(ItemType.BakedCorn, new Vector3(49, 0.93f, 45)).GetComponent<Plate>();
-				plate.OnWasCooked();
-				plate.SetChair(chair);
-			}), "frames 2", Start.On("texture", "Forward"), Start.Look(() => seen.Add(plate.IsDecayed())),
-			Enumerable.Repeat(new[] { moves, () => "frames 100" }, 26).SelectMany(l => l), Start.Look(() => { seen.Add(plate.IsDecayed()); seen.Add(plate.tag); seen.Add(plate.GetChair() == chair); }),
-			Start.On("texture", "Play"), Start.On("object", "BakedCorn(Clone)"), "frames 200");
+		new Start().Here(Built(null, "UPGRADE_KITCHEN", "UPGRADE_SEATS"), "key LeftShift+LeftControl+F5", "frames 2", "key T", "frames 2", "key T", "frames 2", "key T", "frames 2",
+			Start.On("texture", "Forward"), GameTests.Until(() => (customer = GameObject.FindGameObjectsWithTag("NPC").Select(n => n.GetComponent<BaseNpc>()).FirstOrDefault(n => n != null && n.State == BaseNpc.CustomerState.Enqueued)) != null, 400),
+			Start.On("object", "Customer"), "frames 150", Start.On("button", "Accept"), "frames 150",
+			// his dish stands beside the tables, as the oven makes it (see the customer's test)
+			Start.Look(() => (plate = Control.GetItemManager().CreateItem(customer.WantsFoodType, 53, 44).GetComponent<Plate>()).OnWasCooked()), "frames 1",
+			() => Start.On("object", customer.WantsFoodType + "(Clone)")(), "frames 120", Start.On("object", "Customer"), "frames 120",
+			Start.Look(() => { seen.Add(customer.WantsDrinkType != ItemType.None); seen.Add(customer.State); seen.Add(plate.IsDecayed()); }),
+			GameTests.Until(() => plate.IsDecayed(), 300), Start.Look(() => { seen.Add(plate.tag); seen.Add(plate.GetChair() != null); seen.Add(customer.State); }),
+			Start.On("texture", "Play"), Enumerable.Repeat(new object[] { (Func<string>)(() => Control.GetPlayer().ObjectInHand != null ? "#" : StoryTests.ClickObject(() => plate.gameObject)()),
+				GameTests.Until(() => Control.GetPlayer().ObjectInHand != null, 30) }, 3));
 
-		Assert.Equal(new object[] { false, true, "EmptyDish", true }, seen);
-		Assert.Equal(ItemType.BakedCorn, Control.GetPlayer().GetObjectInHandType());
+		Assert.Equal(new object[] { true, BaseNpc.CustomerState.Sitting, false, "EmptyDish", true, BaseNpc.CustomerState.Sitting }, seen);
+		Assert.Equal(plate.GetComponent<HandHeldObject>(), Control.GetPlayer().ObjectInHand);
 		Assert.Null(plate.GetChair());
 	}
 }
