@@ -5,11 +5,13 @@ using UnityEngine;
 
 public static partial class Scenes
 {
-	// the volumes StoryTrigger reports to the current chapter: the bikers' huddle and the place the mentor runs to when the zombies come (chapter 020)
+	// the volumes StoryTrigger reports to the current chapter: the bikers' huddle and the place the mentor runs to when the zombies come (chapter 020).
+	// The mentor stands at (44,39) then; on his way to the traveler (53,31) he passes south-west of it, on the diagonal x + z = 82,
+	// so the volume lies at the north-east edge of where he stands, which his body on that way does not reach
 	static partial void MakeStoryPlaces()
 	{
 		MakeStoryTrigger("BikerHuddle", new Vector3(66, 0, 20), new Vector3(8, 3, 8));
-		MakeStoryTrigger("MentorEnter", new Vector3(44, 0, 39), new Vector3(2, 3, 2));
+		MakeStoryTrigger("MentorEnter", new Vector3(44.4f, 0, 39.7f), new Vector3(0.4f, 3, 0.4f));
 		MakeStormObstacles();
 	}
 

@@ -27,7 +27,9 @@ public class AStar
 	}
 
 	private const int Size = GameState.GridSize;
-	private const float DiagonalCost = 1.41421356f;
+	// the steps' costs in thousandths, so that ways of one length cost exactly the same
+	private const int StraightCost = 1000;
+	private const int DiagonalCost = 1414;
 
 	private static AStar instance;
 
@@ -201,21 +203,23 @@ public class AStar
 			goalY = Mathf.Clamp(goalY, 0, Size - 1);
 		}
 
-		float[,] cost = new float[Size, Size];
+		int[,] cost = new int[Size, Size];
 		int[,] cameFrom = new int[Size, Size];
 		bool[,] closed = new bool[Size, Size];
 		for(int x = 0; x < Size; x++) {
 			for(int y = 0; y < Size; y++) {
-				cost[x, y] = float.MaxValue;
+				cost[x, y] = int.MaxValue;
 				cameFrom[x, y] = -1;
 			}
 		}
 
-		PriorityQueue<int, float> open = new PriorityQueue<int, float>();
-		cost[startX, startY] = 0f;
-		open.Enqueue(startX * Size + startY, Heuristic(startX, startY, goalX, goalY));
+		// of the cells that lie equally well, the one nearest to the goal goes first: of the ways of one length the path takes
+		// the one that heads straight at the goal (its diagonal steps first)
+		PriorityQueue<int, (int, int)> open = new PriorityQueue<int, (int, int)>();
+		cost[startX, startY] = 0;
+		open.Enqueue(startX * Size + startY, (Heuristic(startX, startY, goalX, goalY), Heuristic(startX, startY, goalX, goalY)));
 		int nearest = startX * Size + startY;
-		float nearestDistance = Heuristic(startX, startY, goalX, goalY);
+		int nearestDistance = Heuristic(startX, startY, goalX, goalY);
 
 		while(open.Count > 0) {
 			int current = open.Dequeue();
@@ -225,7 +229,7 @@ public class AStar
 				continue;
 			closed[cx, cy] = true;
 
-			float distance = Heuristic(cx, cy, goalX, goalY);
+			int distance = Heuristic(cx, cy, goalX, goalY);
 			if(distance < nearestDistance || (distance == nearestDistance && cost[cx, cy] < cost[nearest / Size, nearest % Size])) {
 				nearest = current;
 				nearestDistance = distance;
@@ -243,12 +247,12 @@ public class AStar
 						continue;
 					if(dx != 0 && dy != 0 && (!CanPass(BlockingList[cx + dx, cy], weight) || !CanPass(BlockingList[cx, cy + dy], weight)))
 						continue;
-					float stepCost = (dx != 0 && dy != 0 ? DiagonalCost : 1f) + GetExtraCost(BlockingList[nx, ny], weight);
-					float newCost = cost[cx, cy] + stepCost;
+					int stepCost = (dx != 0 && dy != 0 ? DiagonalCost : StraightCost) + Mathf.RoundToInt(StraightCost * GetExtraCost(BlockingList[nx, ny], weight));
+					int newCost = cost[cx, cy] + stepCost;
 					if(newCost < cost[nx, ny]) {
 						cost[nx, ny] = newCost;
 						cameFrom[nx, ny] = current;
-						open.Enqueue(nx * Size + ny, newCost + Heuristic(nx, ny, goalX, goalY));
+						open.Enqueue(nx * Size + ny, (newCost + Heuristic(nx, ny, goalX, goalY), Heuristic(nx, ny, goalX, goalY)));
 					}
 				}
 			}
@@ -265,11 +269,11 @@ public class AStar
 	}
 
 	// the octile distance: the cheapest way on an empty grid
-	private float Heuristic(int x, int y, int goalX, int goalY)
+	private int Heuristic(int x, int y, int goalX, int goalY)
 	{
 		int dx = Mathf.Abs(goalX - x);
 		int dy = Mathf.Abs(goalY - y);
-		return Mathf.Max(dx, dy) + (DiagonalCost - 1f) * Mathf.Min(dx, dy);
+		return StraightCost * Mathf.Max(dx, dy) + (DiagonalCost - StraightCost) * Mathf.Min(dx, dy);
 	}
 
 	private bool CanPass(BlockingType type, BaseCharacterWeight weight)
