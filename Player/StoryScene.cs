@@ -33,6 +33,10 @@ public static partial class Scenes
 			MakeObstacle<Stone>("Storm Stone", "ObstacleStone", new Vector3(12 + i, 0, 36), 3).GetComponent<Stone>().SetId(StormStoneIds[i]);
 		for(int i = 0; i < StormStumpIds.Length; i++)
 			MakeObstacle<Stump>("Storm Stump", "ObstacleWood", new Vector3(12 + i, 0, 33), 3).GetComponent<Stump>().SetId(StormStumpIds[i]);
+		// and the stumps the player chops for the traveler's 20 wood: the prologue's end leaves every wood obstacle with one
+		// hitpoint (one wood); the mentor clears nine himself
+		for(int x = 12; x < 23; x++)
+			MakeObstacle<Stump>("Storm Stump", "ObstacleWood", new Vector3(x, 0, 29), 3);
 	}
 
 	private static void MakeStoryTrigger(string id, Vector3 position, Vector3 size)
