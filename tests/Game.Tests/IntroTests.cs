@@ -114,4 +114,28 @@ public class IntroTests
 		Assert.True(Intro().IsFeatureAllowed(BaseChapter.AllowableFeatures.StreetAccess));
 		Assert.False((bool)typeof(StoryChapter020Intro).GetField("IntroFinaleRoutineStarted", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Intro()));
 	}
+
+	// with the tutorial on, the traveler's talk ends in the tutorial's tool event: the game stands still under "Select the axe"
+	// until the axe's key puts it in hand
+	[Fact]
+	public void WithTheTutorialTheTravelersTalkWaitsForTheAxeToBeSelected()
+	{
+		List<object> seen = new List<object>();
+		Func<string> look = () =>
+		{
+			seen.Add(Start.Find(GUI.HostDrawnLines().ToArray(), "label", "Select the axe") != null);
+			seen.Add(Time.timeScale);
+			seen.Add(Control.GetPlayer().GetObjectInHandType());
+			return "frames 1";
+		};
+		new Start().Here(StoryTests.ToStory(tutorial: true), GameTests.AfterOpening, "frames 30",
+			StoryTests.ClickObject(() => UnityEngine.Object.FindObjectOfType<TutorialEventClickOnObject>().gameObject), "frames 150", "key LeftShift+LeftControl+F5", "frames 2", "key O", "frames 30",
+			Enumerable.Repeat(new object[] { "frames 100", "key Space", "frames 30" }, 7), Enumerable.Repeat(new object[] { "move 100 100", "frames 100", "move 100 101", "frames 100" }, 5),
+			Click("Mentor"), GameTests.Until(() => Intro().IsDialogFinished(Intro().MentorNeedHammer), 300),
+			GameTests.Until(() => Vector3.Distance(GameObject.Find("Mentor").transform.position, new Vector3(53, 0, 31)) < 0.1f, 300),
+			Click("Traveler"), Enumerable.Repeat(new object[] { "frames 60", "key Space" }, 12), "frames 30", look, "frames 60", look, "key Alpha4", "frames 30", look);
+
+		Assert.Equal(new object[] { true, 0f, ItemType.None, true, 0f, ItemType.None, false, 1f, ItemType.Axe }, seen);
+		Assert.NotNull(Control.GetQuestControl().GetActiveQuests().OfType<HaveItemsQuest>().SingleOrDefault());
+	}
 }
