@@ -5,11 +5,13 @@ using UnityEngine;
 
 public static partial class Scenes
 {
-	// the volumes StoryTrigger reports to the current chapter: the bikers' huddle and the place the mentor runs to when the zombies come (chapter 020)
+	// the volumes StoryTrigger reports to the current chapter: the bikers' huddle and the place the mentor runs to when the zombies come (chapter 020).
+	// The mentor stands at (44,39) then; on his way to the traveler (53,31) he passes south-west of it, on the diagonal x + z = 82,
+	// so the volume lies at the north-east edge of where he stands, which his body on that way does not reach
 	static partial void MakeStoryPlaces()
 	{
 		MakeStoryTrigger("BikerHuddle", new Vector3(66, 0, 20), new Vector3(8, 3, 8));
-		MakeStoryTrigger("MentorEnter", new Vector3(44, 0, 39), new Vector3(2, 3, 2));
+		MakeStoryTrigger("MentorEnter", new Vector3(44.4f, 0, 39.7f), new Vector3(0.4f, 3, 0.4f));
 		MakeStormObstacles();
 	}
 
@@ -31,6 +33,10 @@ public static partial class Scenes
 			MakeObstacle<Stone>("Storm Stone", "ObstacleStone", new Vector3(12 + i, 0, 36), 3).GetComponent<Stone>().SetId(StormStoneIds[i]);
 		for(int i = 0; i < StormStumpIds.Length; i++)
 			MakeObstacle<Stump>("Storm Stump", "ObstacleWood", new Vector3(12 + i, 0, 33), 3).GetComponent<Stump>().SetId(StormStumpIds[i]);
+		// and the stumps the player chops for the traveler's 20 wood: the prologue's end leaves every wood obstacle with one
+		// hitpoint (one wood); the mentor clears nine himself
+		for(int x = 12; x < 23; x++)
+			MakeObstacle<Stump>("Storm Stump", "ObstacleWood", new Vector3(x, 0, 29), 3);
 	}
 
 	private static void MakeStoryTrigger(string id, Vector3 position, Vector3 size)
