@@ -62,7 +62,8 @@ namespace UnityEngine
 		{
 			s_UnscaledDeltaTime = unscaledStep;
 			s_UnscaledTime += unscaledStep;
-			s_DeltaTime = unscaledStep * s_TimeScale;
+			// as in Unity, a frame advances the game time by maximumDeltaTime at most (the fixed steps catch up by as much)
+			s_DeltaTime = Math.Min(unscaledStep * s_TimeScale, maximumDeltaTime);
 			s_Time += s_DeltaTime;
 		}
 

@@ -105,6 +105,8 @@ public class Start
 	{
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
 		UnityEngine.Random.seed = 3;
+		// a start in its own process begins with the developer mode off (its key chord switches it on and off)
+		GameState.DeveloperMode = false;
 		StringWriter output = new StringWriter();
 		StringWriter errors = new StringWriter();
 		TextWriter stderr = Console.Error;

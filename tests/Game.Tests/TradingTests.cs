@@ -151,7 +151,21 @@ public class TradingTests
 		return Enumerable.Repeat(new[] { edge, () => "frames 3" }, 40).SelectMany(l => l).Append(() => "move 960 540").Append(() => "frames 10");
 	}
 
-	// a click on that figure where the screen shows it (its upper body, or lower), as soon as nothing nearer covers it there
+	// a click where the screen shows that figure (its upper body, or lower) and nothing nearer covers it, or null
+	private static string ClickOn(Component who)
+	{
+		Bounds bounds = who.GetComponent<Collider>().bounds;
+		foreach(float up in new[] { 0.7f, 0f, -0.5f })
+		{
+			Vector3 at = Control.GetMainCamera().WorldToScreenPoint(bounds.center + Vector3.up * bounds.extents.y * up);
+			RaycastHit hit;
+			if(Physics.Raycast(Control.GetMainCamera().ScreenPointToRay(at), out hit, 1000, Physics.DefaultRaycastLayers) && hit.collider.gameObject == who.gameObject)
+				return "click " + Mathf.RoundToInt(at.x) + " " + Mathf.RoundToInt(Screen.height - at.y);
+		}
+		return null;
+	}
+
+	// a click on that figure as soon as the screen shows it so
 	internal static IEnumerable<Func<string>> OnFigure(Func<Component> who)
 	{
 		bool clicked = false;
@@ -160,18 +174,9 @@ public class TradingTests
 		{
 			if(clicked)
 				return "#";
-			Bounds bounds = who().GetComponent<Collider>().bounds;
-			foreach(float up in new[] { 0.7f, 0f, -0.5f })
-			{
-				Vector3 at = Control.GetMainCamera().WorldToScreenPoint(bounds.center + Vector3.up * bounds.extents.y * up);
-				RaycastHit hit;
-				if(Physics.Raycast(Control.GetMainCamera().ScreenPointToRay(at), out hit, 1000, Physics.DefaultRaycastLayers) && hit.collider.gameObject == who().gameObject)
-				{
-					clicked = true;
-					return "click " + Mathf.RoundToInt(at.x) + " " + Mathf.RoundToInt(Screen.height - at.y);
-				}
-			}
-			return "frames 3";
+			string click = ClickOn(who());
+			clicked = click != null;
+			return click ?? "frames 3";
 		};
 	}
 
@@ -220,5 +225,67 @@ public class TradingTests
 		Assert.Equal(87, GameState.DishesAccepted);
 		Assert.Equal(new[] { "Text 2", "-" }, seen);
 		Assert.Contains(screen, line => line.StartsWith("label ") && line.EndsWith(" I'd love to stay, but there is no free tent."));
+	}
+
+	// lines that wait in the developer mode's speed 20x (10x at the game's frame rate, as Unity's maximumDeltaTime allows) until the game
+	// is so far, doing what the player does meanwhile (or moving the mouse, else the game would pause itself)
+	private static object[] Fast(Func<bool> done, int tries, Func<string> meanwhile)
+	{
+		return new object[] { "key F8", Enumerable.Range(0, tries).Select<int, Func<string>>(i => () => done() ? "#" : meanwhile() ?? (i % 2 == 0 ? "move 100 " + (100 + i % 4) : "frames 10")), "key F5" };
+	}
+
+	private static Professor TheProfessor()
+	{
+		return UnityEngine.Object.FindObjectOfType<Professor>();
+	}
+
+	// The professor's chapter to its end. He comes (see ProfessorCame), moves into the fourth tent and thanks for the bench; ten minutes
+	// later he goes to the woods, and back at his bench in the morning he needs a zombie: the treadmill is built and his potion given.
+	// At night the peaceful game sends zombies for the empty treadmill; the player waits beside it, and one is lured onto it; any other
+	// that comes for the player is hit with the potion (a zombie turns back into a human). Eight minutes of research later he gives
+	// the golden scythe (kept as a tool), which cuts the farm's healing plant; handed to him, the plant makes his cure: thrown at the
+	// treadmill's zombie it cures it, the player gets the third potion, the game is saved and the credits roll (Space carries his talk on).
+	[Fact]
+	public void ProfessorsResearchEndsWithTheCureTheAutosaveAndTheCredits()
+	{
+		List<ItemType> hand = new List<ItemType>();
+		Func<string> held = () => { hand.Add(Control.GetPlayer().GetObjectInHandType()); return "frames 1"; };
+		Func<Treadmill> treadmill = () => GameObject.FindGameObjectWithTag("Laufband").GetComponent<Treadmill>();
+		Func<bool> working = () => Control.GetDaycycle().GetProgress() < 0.6f || Control.GetDaycycle().GetProgress() > 0.86f;
+		Func<bool> atBench = () => TheProfessor().transform.position == new Vector3(64, 0, 17) && GameState.Mode == GameMode.Normal && Control.GetPlayer().GetTaskQueue().IsEmpty();
+		Func<ItemType, object> holds = item => new object[] { GameTests.Until(() => Control.GetPlayer().GetObjectInHandType() == item && GameState.Mode == GameMode.Normal, 100), held };
+		// a zombie that comes for the player once the treadmill is taken is hit with the potion in hand (it turns back into a human)
+		Func<string> potion = () =>
+		{
+			PlayerBehavior player = Control.GetPlayer();
+			Zombie zombie = treadmill().GetTreadingZombie() == null ? null : UnityEngine.Object.FindObjectsOfType<Zombie>().FirstOrDefault(z => z != treadmill().GetTreadingZombie() && z.IsFightable
+				&& Vector3.Distance(z.transform.position, player.transform.position) < 9 && Control.GetMainCamera().WorldToScreenPoint(z.transform.position).y > 250);
+			if(zombie == null || player.GetObjectInHandType() != ItemType.Potion1 || GameState.Mode != GameMode.Normal || !player.GetTaskQueue().IsEmpty())
+				return null;
+			return ClickOn(zombie);
+		};
+		// the professor's talk carried on by Space until the credits roll
+		Func<string> space = () =>
+		{
+			if(Application.loadedLevelName == "Credits")
+				return "#";
+			if(Control.GetPlayer().GetObjectInHandType() == ItemType.Potion3 && hand.Last() != ItemType.Potion3)
+				hand.Add(ItemType.Potion3);
+			return "key Space";
+		};
+		Start start = new Start();
+		start.Here(ProfessorCame(6, 2), Crafted("UPGRADE_TENT4", "UPGRADE_LABORATORY_BENCH"),
+			Start.On("object", "Professor"), "frames 200", "click 960 300", "frames 60", Start.On("object", "Professor"), "frames 60", OnFigure(TheProfessor), "frames 30",
+			Fast(() => TheProfessor().DoesNeedZombie() && working() && atBench(), 1500, () => null), Scrolled(62, 16), OnFigure(TheProfessor), GameTests.Until(atBench),
+			Scrolled(56, 45), Crafted("UPGRADE_TREADMILL"), Scrolled(62, 16), OnFigure(TheProfessor), holds(ItemType.Potion1),
+			GameTests.ClickCell(60, 17), Fast(() => treadmill().GetTreadingZombie() != null, 1500, potion),
+			Fast(() => TheProfessor().GetComponent<BaseNpc>().ShouldDrawAlarm && working() && atBench(), 1500, potion), OnFigure(TheProfessor), holds(ItemType.Plant2),
+			Scrolled(22, 56), Start.On("object", "HerbPlanted"), holds(ItemType.Potion2), Scrolled(62, 16), OnFigure(TheProfessor),
+			"key F8", Enumerable.Repeat(new[] { space, () => Application.loadedLevelName == "Credits" ? "#" : "frames 10" }, 200));
+
+		// in hand: his potion, the golden scythe, the healing plant, his third potion; the game saved with his story finished, the credits
+		Assert.Equal(new[] { ItemType.Potion1, ItemType.Plant2, ItemType.Potion2, ItemType.Potion3 }, hand);
+		Assert.Contains("<IsStoryFinished>True</IsStoryFinished>", System.IO.File.ReadAllText(start.File("Autosave")));
+		Assert.Equal("Credits", Application.loadedLevelName);
 	}
 }

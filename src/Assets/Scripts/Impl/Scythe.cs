@@ -17,6 +17,10 @@ public class Scythe : MonoBehaviour {
 			
 		}	
 		
+		// the golden scythe the professor hands over (Plant2) is kept as the tool he and the healing plant look for
+		if(GetComponent<HandHeldObject>().ItemType == ItemType.GoldenScythe && owner == Control.GetPlayer())
+			Control.GetPlayer().AddTool(ItemType.GoldenScythe);
+
 		if(GetComponent<HandHeldObject>().ItemType == ItemType.SeedBag
 		   && owner == Control.GetPlayer())
 		{
