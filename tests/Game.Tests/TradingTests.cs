@@ -273,8 +273,7 @@ public class TradingTests
 				hand.Add(ItemType.Potion3);
 			return "key Space";
 		};
-		Start start = new Start();
-		start.Here(ProfessorCame(6, 2), Crafted("UPGRADE_TENT4", "UPGRADE_LABORATORY_BENCH"),
+		new Start().Here(ProfessorCame(6, 2), Crafted("UPGRADE_TENT4", "UPGRADE_LABORATORY_BENCH"),
 			Start.On("object", "Professor"), "frames 200", "click 960 300", "frames 60", Start.On("object", "Professor"), "frames 60", OnFigure(TheProfessor), "frames 30",
 			Fast(() => TheProfessor().DoesNeedZombie() && working() && atBench(), 1500, () => null), Scrolled(62, 16), OnFigure(TheProfessor), GameTests.Until(atBench),
 			Scrolled(56, 45), Crafted("UPGRADE_TREADMILL"), Scrolled(62, 16), OnFigure(TheProfessor), holds(ItemType.Potion1),
@@ -283,9 +282,10 @@ public class TradingTests
 			Scrolled(22, 56), Start.On("object", "HerbPlanted"), holds(ItemType.Potion2), Scrolled(62, 16), OnFigure(TheProfessor),
 			"key F8", Enumerable.Repeat(new[] { space, () => Application.loadedLevelName == "Credits" ? "#" : "frames 10" }, 200));
 
-		// in hand: his potion, the golden scythe, the healing plant, his third potion; the game saved with his story finished, the credits
+		// in hand: his potion, the golden scythe, the healing plant, his third potion; the game saved with his story finished (where the
+		// game keeps its saves: the folder of the first start in this process), the credits
 		Assert.Equal(new[] { ItemType.Potion1, ItemType.Plant2, ItemType.Potion2, ItemType.Potion3 }, hand);
-		Assert.Contains("<IsStoryFinished>True</IsStoryFinished>", System.IO.File.ReadAllText(start.File("Autosave")));
+		Assert.Contains("<IsStoryFinished>True</IsStoryFinished>", System.IO.File.ReadAllText(SavegameManager.GetSaveGamesDirectory() + "/Autosave.xml"));
 		Assert.Equal("Credits", Application.loadedLevelName);
 	}
 }
