@@ -276,7 +276,7 @@ public class TradingTests
 		new Start().Here(ProfessorCame(6, 2), Crafted("UPGRADE_TENT4", "UPGRADE_LABORATORY_BENCH"),
 			Start.On("object", "Professor"), "frames 200", "click 960 300", "frames 60", Start.On("object", "Professor"), "frames 60", OnFigure(TheProfessor), "frames 30",
 			Fast(() => TheProfessor().DoesNeedZombie() && working() && atBench(), 1500, () => null), Scrolled(62, 16), OnFigure(TheProfessor), GameTests.Until(atBench),
-			Scrolled(56, 45), Crafted("UPGRADE_TREADMILL"), Scrolled(62, 16), OnFigure(TheProfessor), holds(ItemType.Potion1),
+			Scrolled(56, 45), Crafted("UPGRADE_TREADMILL"), Fast(() => working() && atBench(), 1500, () => null), Scrolled(62, 16), OnFigure(TheProfessor), holds(ItemType.Potion1),
 			GameTests.ClickCell(60, 17), Fast(() => treadmill().GetTreadingZombie() != null, 1500, potion),
 			Fast(() => TheProfessor().GetComponent<BaseNpc>().ShouldDrawAlarm && working() && atBench(), 1500, potion), OnFigure(TheProfessor), holds(ItemType.Plant2),
 			Scrolled(22, 56), Start.On("object", "HerbPlanted"), holds(ItemType.Potion2), Scrolled(62, 16), OnFigure(TheProfessor),
