@@ -217,8 +217,9 @@ public class AnimalTests
 		Assert.Equal(GameObject.Find("Tent 4").GetComponent<Tent>(), TheProfessor().GetHomeTent());
 		Assert.True(treadmill.GetComponent<Upgrade>().GetWasUpgraded());
 		Assert.Equal(0, electricityBefore);
-		Zombie zombie = UnityEngine.Object.FindObjectsOfType<Zombie>().Single();
-		Assert.Same(zombie, treadmill.GetTreadingZombie());
+		// the lured one: key Z's, or the night's when the building ran into the night
+		Zombie zombie = treadmill.GetTreadingZombie();
+		Assert.NotNull(zombie);
 		Assert.Equal(new Vector3(63, 0.6f, 13), zombie.transform.position);
 		Assert.Equal(1, Control.GetPlayer().GetInventory().GetAmount(ItemType.Electricity));
 		Assert.False(GameObject.Find("Mais_Fruit_UV").GetComponent<Collider>().enabled);

@@ -108,6 +108,8 @@ public class Start
 		// a start is a new program: the game's clock (GameState.Time, which a new game never resets) starts at 0 as in a new process
 		foreach(string clock in new[] { "GameTime", "LastEngineTime" })
 			typeof(GameState).GetField(clock, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0f);
+		// a start in its own process begins with the developer mode off (its key chord switches it on and off)
+		GameState.DeveloperMode = false;
 		StringWriter output = new StringWriter();
 		StringWriter errors = new StringWriter();
 		TextWriter stderr = Console.Error;
