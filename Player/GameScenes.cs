@@ -34,7 +34,8 @@ public static partial class Scenes
 		foreach(string effect in new[] { "FightParticles", "StunnedStarsParticles", "SmileFx", "PoofFx", "DecayFx", "StoneFx", "PumpkinSplashFx", "TaskDoneFx", "WindTrail" })
 		{
 			string name = effect;
-			Host.RegisterResource("Prefabs/" + name, () => Make(name, typeof(ParticleSystem), typeof(ParticleDestroyer)));
+			// the fight's cloud is hidden by its renderer when a fight is stopped (Fight.ForceStop)
+			Host.RegisterResource("Prefabs/" + name, () => name == "FightParticles" ? Make(name, typeof(ParticleSystem), typeof(MeshRenderer), typeof(ParticleDestroyer)) : Make(name, typeof(ParticleSystem), typeof(ParticleDestroyer)));
 		}
 		foreach(PlantType plant in Plants)
 		{

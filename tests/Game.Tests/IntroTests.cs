@@ -18,6 +18,16 @@ public class IntroTests
 		return ((Component)typeof(StoryChapter020Intro).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Intro())).gameObject;
 	}
 
+	private static bool Step(StoryChapter020Intro intro, string flag)
+	{
+		return (bool)typeof(StoryChapter020Intro).GetField(flag, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(intro);
+	}
+
+	private static int Wood()
+	{
+		return Control.GetPlayer().GetInventory().GetAmount(ItemType.WoodPlank);
+	}
+
 	private static Func<string> Click(string person)
 	{
 		return StoryTests.ClickObject(() => person == "Mentor" ? GameObject.Find("Mentor") : Person(person));
@@ -54,9 +64,10 @@ public class IntroTests
 	// finale's place without starting it); the traveler's talk gives the axe and the wood quest, the stumps are chopped; the wood
 	// buys the hammer, the mentor clears the stones and hands over the hoe, the seed, the can and the fertilizer, each with its
 	// quest; the grown corn goes to the corn buyer for coins, the coins buy the traveler's seeds, the bikers steal the corn and
-	// the mentor asks for the fence
+	// the mentor asks for the fence; the fence closes the path west, the bikers attack it, the zombies come and the finale leads
+	// to chapter 030
 	[Fact]
-	public void IntroQuestsFromTheHammerToTheStolenCornAreShownAndDoneOneAfterTheOther()
+	public void IntroQuestsFromTheHammerToTheFenceAreDoneOneAfterTheOtherAndTheIntroEndsInTheAftermath()
 	{
 		List<string> sheet = new List<string>();
 		List<string> done = new List<string>();
@@ -68,6 +79,8 @@ public class IntroTests
 		};
 		Func<Func<bool>, IEnumerable<Func<string>>> until = condition => GameTests.Until(condition, 300);
 		int coinsForCorn = 0;
+		StoryChapter020Intro intro = null;
+		bool streetOpen = false, finaleEarly = true;
 		new Start().Here(StoryTests.ToStory(tutorial: false), GameTests.AfterOpening, "key LeftShift+LeftControl+F5", "frames 2", "key O", "frames 30",
 			Enumerable.Repeat(new object[] { "frames 100", "key Space", "frames 30" }, 7), Enumerable.Repeat(new object[] { "move 100 100", "frames 100", "move 100 101", "frames 100" }, 5),
 			Click("Mentor"), until(() => Intro().IsDialogFinished(Intro().MentorNeedHammer)), until(() => Vector3.Distance(GameObject.Find("Mentor").transform.position, new Vector3(53, 0, 31)) < 0.1f),
@@ -100,19 +113,31 @@ public class IntroTests
 			// the traveler trades now: three coins for his corn seed; the trade done, the bikers steal the corn
 			Click("Traveler"), "frames 300", Start.On("texture", "Corn"), "frames 2", Enumerable.Repeat(new object[] { Start.On("texture", "Coins"), "frames 2" }, 3),
 			Start.On("button", "Make offer"), "frames 5", Start.On("button", "Leave"), "frames 400",
-			Click("Mentor"), until(() => Intro().IsDialogFinished(Intro().MentorWasRobbed)), "frames 30", look);
+			Click("Mentor"), until(() => Intro().IsDialogFinished(Intro().MentorWasRobbed)), "frames 30", look,
+			Start.Look(() => { intro = Intro(); streetOpen = intro.IsFeatureAllowed(BaseChapter.AllowableFeatures.StreetAccess); finaleEarly = Step(intro, "IntroFinaleRoutineStarted"); }),
+			// the fence: the two stumps left give two planks, each taken from the wood storage and put down in the gap of the fence
+			Enumerable.Range(1, 2).Select(n => new object[] { StoryTests.ClickObject(() => UnityEngine.Object.FindObjectsOfType<Stump>().Where(stump => stump.Hitpoints > 0)
+				.OrderBy(stump => Vector3.Distance(stump.transform.position, Control.GetPlayer().transform.position)).First().gameObject), until(() => Wood() >= n) }),
+			new[] { 50, 51 }.Select(z => new object[] { StoryTests.ClickObject(() => GameObject.Find("Wood Storage")), until(() => Control.GetPlayer().GetObjectInHandType() == ItemType.WoodPlank),
+				GameTests.ClickCell(23, z, "rclick"), until(() => GameState.Fences[23, z] != null) }), look,
+			// the bikers run at the fence and are driven off with corn; the zombies come, the mentor runs to meet them and the finale
+			// knocks the player out: chapter 030 (Space carries the talks on)
+			Enumerable.Range(0, 600).Select<int, Func<string>>(i => () => Control.GetStoryteller().CurrentChapter.GetName() == "CHAPTER_030_AFTERMATH" ? "#"
+				: new[] { "key Space", "move 100 " + (100 + i % 2), "frames 30" }[i % 3]));
 
 		Assert.Equal(new[] { "Collect wood for the traveler (0/20)", "Collect wood for the traveler (20/20)", "Dig patches for planting (0/4)",
 			"Dig patches for planting (4/4)", "Grow corn (0/4)", "Grow corn (4/4)", "Water all plants", "Water all plants", "Fertilize all plants",
-			"Fertilize all plants", "Harvest corn (0/4)", "Harvest corn (4/4)", "Close the path to the west with a fence" }, sheet);
-		Assert.Equal(new[] { "HaveItemsQuest", "HaveSoilsQuest", "HavePlantsQuest", "PlantsIrrigatedQuest", "PlantsFertilizedQuest", "HaveItemsQuest" }, done);
+			"Fertilize all plants", "Harvest corn (0/4)", "Harvest corn (4/4)", "Close the path to the west with a fence", "Close the path to the west with a fence" }, sheet);
+		Assert.Equal(new[] { "HaveItemsQuest", "HaveSoilsQuest", "HavePlantsQuest", "PlantsIrrigatedQuest", "PlantsFertilizedQuest", "HaveItemsQuest", "ClosePathQuest" }, done);
 		Assert.True(Control.GetPlayer().HasTool(ItemType.Hammer));
 		Assert.True(Control.GetPlayer().HasTool(ItemType.Hoe));
 		Assert.Equal(10, coinsForCorn);
 		Assert.Equal(7, Control.GetPlayer().GetInventory().GetAmount(ItemType.Coins));
-		Assert.Equal("CHAPTER_020_INTRO", Intro().GetName());
-		Assert.True(Intro().IsFeatureAllowed(BaseChapter.AllowableFeatures.StreetAccess));
-		Assert.False((bool)typeof(StoryChapter020Intro).GetField("IntroFinaleRoutineStarted", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Intro()));
+		Assert.True(streetOpen);
+		Assert.False(finaleEarly);
+		Assert.Equal("CHAPTER_030_AFTERMATH", Control.GetStoryteller().CurrentChapter.GetName());
+		foreach(string step in new[] { "BikerAttackRoutineStarted", "ZombieAttackRoutineStarted", "IntroFinaleRoutineStarted", "IsPlayerKnockedOut" })
+			Assert.True(Step(intro, step), step);
 	}
 
 	// with the tutorial on, the traveler's talk ends in the tutorial's tool event: the game stands still under "Select the axe"
