@@ -208,9 +208,10 @@ public class AnimalTests
 	{
 		int electricityBefore = -1;
 		Func<string> look = () => { if(electricityBefore < 0) electricityBefore = Control.GetPlayer().GetInventory().GetAmount(ItemType.Electricity); return "frames 50"; };
-		// the professor come and the treadmill built when he needs a zombie; a zombie out of the woods: the developer mode's key (the
-		// night's zombies are out of a short test's reach); the player walks to the treadmill
-		new Start().Here(TreadmillBuilt(), "key Z", "frames 1", TradingTests.Scrolled(60, 18), GameTests.ClickCell(60, 18), Minutes(30, look));
+		// the professor come and the treadmill built when he needs a zombie; a zombie out of the woods: the developer mode's key (or the
+		// night's, when the building ran into the evening); the player walks to the treadmill and waits until one treads
+		new Start().Here(TreadmillBuilt(), "key Z", "frames 1", TradingTests.Scrolled(60, 18), GameTests.ClickCell(60, 18), look, Start.On("texture", "Forward"),
+			GameTests.Until(() => GameObject.FindGameObjectWithTag("Laufband").GetComponent<Treadmill>().GetTreadingZombie() != null, 400), "frames 100");
 
 		Treadmill treadmill = GameObject.FindGameObjectWithTag("Laufband").GetComponent<Treadmill>();
 
