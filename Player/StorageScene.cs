@@ -5,9 +5,10 @@ using UnityEngine;
 
 public static partial class Scenes
 {
-	// the produce the prologue asks two of each of (StoryChapter010Preface) and the eggs, each in a storage of its own
-	private static readonly ItemType[] StoredProduce = { ItemType.Corn, ItemType.Potato, ItemType.Tomato, ItemType.Salad, ItemType.Wheat, ItemType.Egg };
-	private static readonly string[] StoredProduceNames = { "Corn", "Potato", "Tomato", "Salad", "Wheat", "Egg" };
+	// the produce the prologue asks two of each of (StoryChapter010Preface), the eggs and the wood (a click takes a plank in hand:
+	// chapter 020's fence), each in a storage of its own
+	private static readonly ItemType[] StoredProduce = { ItemType.Corn, ItemType.Potato, ItemType.Tomato, ItemType.Salad, ItemType.Wheat, ItemType.Egg, ItemType.WoodPlank };
+	private static readonly string[] StoredProduceNames = { "Corn", "Potato", "Tomato", "Salad", "Wheat", "Egg", "Wood" };
 
 	static partial void MakeStorages()
 	{

@@ -13,26 +13,8 @@ public static partial class Scenes
 		MakeStoryTrigger("BikerHuddle", new Vector3(66, 0, 20), new Vector3(8, 3, 8));
 		MakeStoryTrigger("MentorEnter", new Vector3(44.4f, 0, 39.7f), new Vector3(0.4f, 3, 0.4f));
 		MakeStormObstacles();
-		MakeWoodStorage();
 		if(Settings.GetString(StoryTeller.LOAD_CHAPTER, string.Empty) != "CHAPTER_ENDLESS")
 			MakeWestEdge();
-	}
-
-	// the wood of the player's inventory, beside the produce storages: a click takes a plank in hand (chapter 020's fence)
-	private static void MakeWoodStorage()
-	{
-		GameObject storage = Solid("Wood Storage", new Vector3(35, 0, 56), new Vector3(1, 0.5f, 1), typeof(ItemStorage));
-		storage.tag = "Storage";
-		ItemStorage component = storage.GetComponent<ItemStorage>();
-		component.ItemType = ItemType.WoodPlank;
-		component.AdditionalAllowedTypes = new ItemType[0];
-		for(int piece = 1; piece <= 4; piece++)
-		{
-			GameObject shown = Make("Wood " + piece, typeof(MeshFilter), typeof(MeshRenderer));
-			shown.transform.parent = storage.transform;
-			shown.transform.localPosition = new Vector3(-0.3f + 0.2f * piece, 0.5f, 0);
-			shown.renderer.enabled = false;
-		}
 	}
 
 	// the story's farm is closed to the west but for the path there (z 46..56), whose width chapter 015 fences off at x = 23

@@ -217,9 +217,9 @@ public class AStar
 		// the one that heads straight at the goal (its diagonal steps first)
 		PriorityQueue<int, (int, int)> open = new PriorityQueue<int, (int, int)>();
 		cost[startX, startY] = 0;
-		open.Enqueue(startX * Size + startY, (Heuristic(startX, startY, goalX, goalY), Heuristic(startX, startY, goalX, goalY)));
-		int nearest = startX * Size + startY;
 		int nearestDistance = Heuristic(startX, startY, goalX, goalY);
+		open.Enqueue(startX * Size + startY, (nearestDistance, nearestDistance));
+		int nearest = startX * Size + startY;
 
 		while(open.Count > 0) {
 			int current = open.Dequeue();
@@ -252,7 +252,8 @@ public class AStar
 					if(newCost < cost[nx, ny]) {
 						cost[nx, ny] = newCost;
 						cameFrom[nx, ny] = current;
-						open.Enqueue(nx * Size + ny, (newCost + Heuristic(nx, ny, goalX, goalY), Heuristic(nx, ny, goalX, goalY)));
+						int toGoal = Heuristic(nx, ny, goalX, goalY);
+						open.Enqueue(nx * Size + ny, (newCost + toGoal, toGoal));
 					}
 				}
 			}
