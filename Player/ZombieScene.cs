@@ -49,7 +49,7 @@ public static partial class Scenes
 			MakeTurret(item, typeof(CornCannon), ItemType.Corn, 3, 1.5f, "Prefabs/CornProjectile", false);
 			break;
 		case "Slingshot":
-			MakeTurret(item, typeof(Slingshot), ItemType.StoneTop, 1, 2f, "Prefabs/StoneProjectile", false);
+			MakeTurret(item, typeof(Slingshot), ItemType.Stone, 1, 2f, "Prefabs/StoneProjectile", false);
 			break;
 		case "PumpkinCatapult":
 			MakeTurret(item, typeof(PumpkinCatapult), ItemType.Pumpkin, 1, 4f, "Prefabs/PumpkinProjectile", true);

@@ -148,6 +148,42 @@ public class ZombieTests
 		Assert.All(seen.Skip(2).SkipLast(1), state => Assert.StartsWith("ThrowAtZombieTask thrown", state));
 	}
 
+	// the craftsman makes a slingshot for wood and a stone; put down beside the apple tree, it turns to the zombie that comes for the
+	// apples, shoots a stone of the player's goods at it each time it reloads, and asks for stones when they are gone
+	[Fact]
+	public void ASlingshotFromTheCraftsmanShootsTheStonesOfThePlayerAtAZombieInRange()
+	{
+		Slingshot slingshot = null;
+		Zombie zombie = null;
+		List<string> seen = new List<string>();
+		Func<string> look = () =>
+		{
+			slingshot = slingshot ?? UnityEngine.Object.FindObjectOfType<Slingshot>();
+			int stones = Control.GetPlayer().GetInventory().GetAmount(ItemType.Stone);
+			zombie = zombie ?? FirstZombie();
+			string state = "stones " + stones + (zombie != null ? " health " + zombie.Health : "");
+			if(seen.Count == 0 || seen.Last() != state)
+				seen.Add(state);
+			string asked = GUI.HostDrawnLines().FirstOrDefault(line => line.StartsWith("texture ") && line.EndsWith(" Stone"));
+			if(stones == 0 && asked != null)
+				seen.Add(asked);
+			return stones == 0 && asked != null ? "quit" : "frames 1";
+		};
+		new Start().Here(GameTests.ToFarm(story: false, peaceful: false), "frames 30",
+			Start.On("object", "Axe"), "frames 150", TradingTests.Scrolled(16, 34), Start.On("object", "Storm Stump"), "frames 240",
+			TradingTests.Scrolled(22, 51), Start.On("object", "Hammer"), "frames 150", TradingTests.Scrolled(16, 34), Start.On("object", "Storm Stone"), "frames 240",
+			TradingTests.Scrolled(56, 45), TradingTests.Crafted("Slingshot"), Start.Look(() => seen.Add("in hand " + Control.GetPlayer().GetObjectInHandType())),
+			TradingTests.Scrolled(38, 40), GameTests.ClickCell(36, 42, "rclick"), "frames 100", ToEvening(look, 3000, frames: 3).Skip(2));
+
+		// the stones left after the price went one by one into the slingshot's shots, each a hit on the zombie
+		Assert.Equal("in hand Slingshot", seen[0]);
+		Assert.Equal(new Vector3(36, 0, 42), slingshot.transform.position);
+		Assert.Equal(new[] { "stones 2", "stones 2 health 6", "stones 1 health 6", "stones 1 health 3", "stones 0 health 3", "stones 0 health 0", "stones 0" }, seen.Skip(1).SkipLast(1));
+		// the zombie gone, the next one in range finds it empty: it asks for a stone
+		Assert.EndsWith(" Stone", seen.Last());
+		Assert.Equal(1, Control.GetPlayer().GetInventory().GetAmount(ItemType.WoodPlank));
+	}
+
 	[Fact]
 	public void PeacefulModeKeepsTheZombiesAway()
 	{
