@@ -69,7 +69,8 @@ public static partial class Scenes
 		trigger.GetComponent<StoryTrigger>().TriggerId = id;
 	}
 
-	// the tutorial's marked patches of ground (Tutorial.ClickOnArea / RightClickOnArea): a flat box a click reaches
+	// the tutorial's marked patches of ground (Tutorial.ClickOnArea / RightClickOnArea): a flat box a click reaches; as the
+	// tutorial's other hints (ClickOnObjectEvent's default) it stops the game while in view until it is clicked
 	static partial void RegisterStoryPrefabs()
 	{
 		Host.RegisterResource("HighlightArea", () => MakeHighlightArea("HighlightArea", typeof(TutorialEventDoubleclickArea)));
@@ -80,7 +81,7 @@ public static partial class Scenes
 	{
 		GameObject area = Make(name, typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider), typeof(MouseOverHighlight));
 		area.GetComponent<BoxCollider>().size = new Vector3(1, 0.05f, 1);
-		area.AddComponent(tutorialEvent);
+		((TutorialEventBase)area.AddComponent(tutorialEvent)).FreezeTime = true;
 		return area;
 	}
 }
