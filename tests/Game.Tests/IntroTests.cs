@@ -4,8 +4,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Chapter 020 "Intro" played on from the mentor's "We need a hammer", as a player would: the traveler, the mentor and the
-// corn buyer are clicked where the camera shows them, the quests are done on the farm.
+// Chapter 020 "Intro" played on from the mentor's "We need a hammer" with the tutorial, as a player would: the traveler, the mentor,
+// the corn buyer and what the tutorial's hints point at are clicked where the camera shows them, the quests are done on the farm.
 public class IntroTests
 {
 	private static StoryChapter020Intro Intro()
@@ -126,7 +126,7 @@ public class IntroTests
 		StoryChapter020Intro intro = null;
 		BaseCharacter marked = null, biker = null;
 		GameObject corn = null;
-		bool streetOpen = false, finaleEarly = true;
+		bool streetOpen = false, finaleEarly = true, hit = false;
 		new Start().Here(StoryTests.ToStory(tutorial: true), GameTests.AfterOpening, "frames 30", Hint<TutorialEventClickOnObject>(), "frames 150", "key LeftShift+LeftControl+F5", "frames 2", "key O", "frames 30",
 			Enumerable.Repeat(new object[] { "frames 100", "key Space", "frames 30" }, 7), Enumerable.Repeat(new object[] { "move 100 100", "frames 100", "move 100 101", "frames 100" }, 5),
 			Click("Mentor"), until(() => Intro().IsDialogFinished(Intro().MentorNeedHammer)), until(() => Vector3.Distance(GameObject.Find("Mentor").transform.position, new Vector3(53, 0, 31)) < 0.1f),
@@ -175,7 +175,7 @@ public class IntroTests
 			Start.Look(() => { marked = UnityEngine.Object.FindObjectOfType<TutorialEventClickOnObject>().GetComponent<BaseCharacter>(); biker = UnityEngine.Object.FindObjectsOfType<BaseNpc>()
 				.Where(npc => npc.CanBeFoughtBy(Control.GetPlayer())).OrderBy(npc => Vector3.Distance(npc.transform.position, Control.GetPlayer().transform.position)).First();
 				healthBefore = (int)biker.Health; corn = Control.GetPlayer().ObjectInHand.gameObject; }),
-			Hint<TutorialEventClickOnObject>(), () => biker == marked ? "frames 1" : ClickVisible(() => biker.gameObject)(), until(() => corn == null), look,
+			Hint<TutorialEventClickOnObject>(), () => biker == marked ? "frames 1" : ClickVisible(() => biker.gameObject)(), until(() => corn == null), Start.Look(() => hit = corn == null), look,
 			// the zombies come, the mentor runs to meet them and the finale knocks the player out: chapter 030, whose talks (Space
 			// carries them on) lead to chapter 040, and its people walk to their places
 			Enumerable.Range(0, 900).Select<int, Func<string>>(i => () => Control.GetStoryteller().CurrentChapter.GetName() == "CHAPTER_040_BAKED_CORN" ? "#"
@@ -198,7 +198,8 @@ public class IntroTests
 		Assert.Equal(7, Control.GetPlayer().GetInventory().GetAmount(ItemType.Coins));
 		Assert.True(streetOpen);
 		Assert.False(finaleEarly);
-		// the player's corn hit the biker (3 of its health) and drove it off
+		// the player's corn flew to the biker and hit it (3 of its health), which drove it off
+		Assert.True(hit);
 		Assert.Equal(healthBefore - 3, (int)biker.Health);
 		Assert.False(biker.IsFightable);
 		foreach(string step in new[] { "BikerAttackRoutineStarted", "ZombieAttackRoutineStarted", "IntroFinaleRoutineStarted", "IsPlayerKnockedOut" })
