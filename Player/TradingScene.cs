@@ -22,12 +22,19 @@ public static partial class Scenes
 		UpgradeDatabase database = Control.GetUpgradeDatabase();
 		foreach(string[] entry in DataLines("Data/Upgrades"))
 		{
+			UpgradeData data = new UpgradeData { UniqueId = entry[0], RequiresUpgrade = entry[1] == "-" ? string.Empty : entry[1],
+				BuyableItem = ItemType.Nothing, Cost = new List<ItemAmountPair>() };
+			foreach(string cost in entry[2].Split(','))
+				data.Cost.Add(new ItemAmountPair { ItemType = (ItemType)Enum.Parse(typeof(ItemType), cost.Split(':')[0]), Count = int.Parse(cost.Split(':')[1]) });
+			string[] position = entry[3].Split(',');
+			data.MenuPosition = new Vector2(float.Parse(position[0]), float.Parse(position[1]));
+			database.Data.Add(data);
 			if(entry[4] == "-")
 			{
-				database.Data.Add(new UpgradeData { UniqueId = entry[0], RequiresUpgrade = entry[1] == "-" ? string.Empty : entry[1],
-					BuyableItem = (ItemType)Enum.Parse(typeof(ItemType), entry[5]), Cost = Costs(entry[2]), MenuPosition = MenuPosition(entry[3]) });
+				data.BuyableItem = (ItemType)Enum.Parse(typeof(ItemType), entry[5]);
 				continue;
 			}
+
 			GameObject carrier = GameObject.Find(entry[4]) ?? Make(entry[4], typeof(MeshFilter), typeof(MeshRenderer));
 			Upgrade upgrade = carrier.GetComponent<Upgrade>() ?? carrier.AddComponent<Upgrade>();
 			List<GameObject> shows = new List<GameObject> { carrier };
@@ -40,25 +47,9 @@ public static partial class Scenes
 			upgrade.DontShowObjectsOnOtherUpgrade = upgrade.DontShowObjectsOnOtherUpgrade ?? new UpgradeException[0];
 			upgrade.DisableScriptsOnUpgrade = upgrade.DisableScriptsOnUpgrade ?? new MonoBehaviour[0];
 			upgrade.EnableScriptsOnUpgrade = upgrade.EnableScriptsOnUpgrade ?? new MonoBehaviour[0];
-
-			UpgradeData data = new UpgradeData { UniqueId = entry[0], RequiresUpgrade = entry[1] == "-" ? string.Empty : entry[1], Upgrade = upgrade,
-				BuyableItem = ItemType.Nothing, Cost = Costs(entry[2]), MenuPosition = MenuPosition(entry[3]), UpgradeTexture = Blank(entry[0], 40, 40) };
-			database.Data.Add(data);
+			data.Upgrade = upgrade;
+			data.UpgradeTexture = Blank(entry[0], 40, 40);
 		}
-	}
-
-	// "item:count, ..."
-	private static List<ItemAmountPair> Costs(string costs)
-	{
-		List<ItemAmountPair> list = new List<ItemAmountPair>();
-		foreach(string cost in costs.Split(','))
-			list.Add(new ItemAmountPair { ItemType = (ItemType)Enum.Parse(typeof(ItemType), cost.Split(':')[0]), Count = int.Parse(cost.Split(':')[1]) });
-		return list;
-	}
-
-	private static Vector2 MenuPosition(string position)
-	{
-		return new Vector2(float.Parse(position.Split(',')[0]), float.Parse(position.Split(',')[1]));
 	}
 
 	// a dialog of Data/Dialogs: the owner and the player move in, the owner says the text, both move out

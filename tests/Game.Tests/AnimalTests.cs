@@ -181,24 +181,12 @@ public class AnimalTests
 		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.Scrap_Stew));
 	}
 
-	// lines that wait in the developer mode's speed 20x (the mouse moves at each, or the game would pause itself) until the game is so far
-	private static object[] Fast(Func<bool> done, int tries)
-	{
-		return new object[] { "key F8", Enumerable.Range(0, tries).Select<int, Func<string>>(i => () => done() ? "#" : i % 2 == 0 ? "move 100 " + (100 + i % 4) : "frames 10"), "key F5" };
-	}
-
-	private static Professor TheProfessor()
-	{
-		return UnityEngine.Object.FindObjectOfType<Professor>();
-	}
-
-	// the professor come (TradingTests); the fourth tent and his bench built, he moves in after his intro; ten minutes after the bench
-	// he goes to the woods and then needs a zombie: the craftsman builds the treadmill (wood and stones for them all)
+	// the professor moved in (TradingTests); ten minutes after the bench he goes to the woods and then needs a zombie: the craftsman
+	// builds the treadmill
 	private static object[] TreadmillBuilt()
 	{
-		return new object[] { TradingTests.ProfessorCame(6, 2), TradingTests.Crafted("UPGRADE_TENT4", "UPGRADE_LABORATORY_BENCH"),
-			Start.On("object", "Professor"), "frames 200", "click 960 300", "frames 60", Start.On("object", "Professor"), "frames 60",
-			Fast(() => TheProfessor().DoesNeedZombie(), 600), TradingTests.Scrolled(56, 45), TradingTests.Crafted("UPGRADE_TREADMILL") };
+		return new object[] { TradingTests.ProfessorMovedIn(), TradingTests.Fast(() => TradingTests.TheProfessor().DoesNeedZombie(), 600, () => null),
+			TradingTests.Scrolled(56, 45), TradingTests.Crafted("UPGRADE_TREADMILL") };
 	}
 
 	// the treadmill the craftsman built beside the professor: its corn lures a zombie coming for the player onto it, where
@@ -215,7 +203,7 @@ public class AnimalTests
 
 		Treadmill treadmill = GameObject.FindGameObjectWithTag("Laufband").GetComponent<Treadmill>();
 
-		Assert.Equal(GameObject.Find("Tent 4").GetComponent<Tent>(), TheProfessor().GetHomeTent());
+		Assert.Equal(GameObject.Find("Tent 4").GetComponent<Tent>(), TradingTests.TheProfessor().GetHomeTent());
 		Assert.True(treadmill.GetComponent<Upgrade>().GetWasUpgraded());
 		Assert.Equal(0, electricityBefore);
 		// the lured one: key Z's, or the night's when the building ran into the night

@@ -80,16 +80,9 @@ public class IntroTests
 		return () =>
 		{
 			GameObject go = target();
-			Camera camera = Control.GetCurrentCamera();
 			Bounds box = go.GetComponent<Collider>().bounds;
-			foreach(Vector3 side in new[] { Vector3.zero, Vector3.up, Vector3.forward, Vector3.left, Vector3.right, Vector3.back })
-			{
-				Vector3 screen = camera.WorldToScreenPoint(box.center + Vector3.Scale(side, box.extents) * 0.8f);
-				RaycastHit hit;
-				if(Physics.Raycast(camera.ScreenPointToRay(screen), out hit, camera.farClipPlane, camera.cullingMask & ~(1 << 2)) && hit.collider.gameObject == go)
-					return command + " " + Mathf.RoundToInt(screen.x) + " " + Mathf.RoundToInt(Screen.height - screen.y);
-			}
-			return "frames 1";
+			return TradingTests.ClickAt(go, new[] { Vector3.zero, Vector3.up, Vector3.forward, Vector3.left, Vector3.right, Vector3.back }
+				.Select(side => box.center + Vector3.Scale(side, box.extents) * 0.8f), command) ?? "frames 1";
 		};
 	}
 

@@ -151,18 +151,24 @@ public class TradingTests
 		return Enumerable.Repeat(new[] { edge, () => "frames 3" }, 40).SelectMany(l => l).Append(() => "move 960 540").Append(() => "frames 10");
 	}
 
+	// a click (or right click) where the camera shows that object at the first of these points that nothing nearer covers, or null
+	internal static string ClickAt(GameObject go, IEnumerable<Vector3> points, string command = "click")
+	{
+		foreach(Vector3 point in points)
+		{
+			Vector3 at = Control.GetCurrentCamera().WorldToScreenPoint(point);
+			RaycastHit hit;
+			if(Physics.Raycast(Control.GetCurrentCamera().ScreenPointToRay(at), out hit, 1000, Physics.DefaultRaycastLayers) && hit.collider.gameObject == go)
+				return command + " " + Mathf.RoundToInt(at.x) + " " + Mathf.RoundToInt(Screen.height - at.y);
+		}
+		return null;
+	}
+
 	// a click where the screen shows that figure (its upper body, or lower) and nothing nearer covers it, or null
 	private static string ClickOn(Component who)
 	{
 		Bounds bounds = who.GetComponent<Collider>().bounds;
-		foreach(float up in new[] { 0.7f, 0f, -0.5f })
-		{
-			Vector3 at = Control.GetMainCamera().WorldToScreenPoint(bounds.center + Vector3.up * bounds.extents.y * up);
-			RaycastHit hit;
-			if(Physics.Raycast(Control.GetMainCamera().ScreenPointToRay(at), out hit, 1000, Physics.DefaultRaycastLayers) && hit.collider.gameObject == who.gameObject)
-				return "click " + Mathf.RoundToInt(at.x) + " " + Mathf.RoundToInt(Screen.height - at.y);
-		}
-		return null;
+		return ClickAt(who.gameObject, new[] { 0.7f, 0f, -0.5f }.Select(up => bounds.center + Vector3.up * bounds.extents.y * up));
 	}
 
 	// a click on that figure as soon as the screen shows it so
@@ -229,14 +235,21 @@ public class TradingTests
 
 	// lines that wait in the developer mode's speed 20x (10x at the game's frame rate, as Unity's maximumDeltaTime allows) until the game
 	// is so far, doing what the player does meanwhile (or moving the mouse, else the game would pause itself)
-	private static object[] Fast(Func<bool> done, int tries, Func<string> meanwhile)
+	internal static object[] Fast(Func<bool> done, int tries, Func<string> meanwhile)
 	{
 		return new object[] { "key F8", Enumerable.Range(0, tries).Select<int, Func<string>>(i => () => done() ? "#" : meanwhile() ?? (i % 2 == 0 ? "move 100 " + (100 + i % 4) : "frames 10")), "key F5" };
 	}
 
-	private static Professor TheProfessor()
+	internal static Professor TheProfessor()
 	{
 		return UnityEngine.Object.FindObjectOfType<Professor>();
+	}
+
+	// the professor come, the fourth tent and his bench built (wood and stones for them all); his intro clicked on, he moves in
+	internal static object[] ProfessorMovedIn()
+	{
+		return new object[] { ProfessorCame(6, 2), Crafted("UPGRADE_TENT4", "UPGRADE_LABORATORY_BENCH"),
+			Start.On("object", "Professor"), "frames 200", "click 960 300", "frames 60", Start.On("object", "Professor"), "frames 60" };
 	}
 
 	// The professor's chapter to its end. He comes (see ProfessorCame), moves into the fourth tent and thanks for the bench; ten minutes
@@ -273,8 +286,7 @@ public class TradingTests
 				hand.Add(ItemType.Potion3);
 			return "key Space";
 		};
-		new Start().Here(ProfessorCame(6, 2), Crafted("UPGRADE_TENT4", "UPGRADE_LABORATORY_BENCH"),
-			Start.On("object", "Professor"), "frames 200", "click 960 300", "frames 60", Start.On("object", "Professor"), "frames 60", OnFigure(TheProfessor), "frames 30",
+		new Start().Here(ProfessorMovedIn(), OnFigure(TheProfessor), "frames 30",
 			Fast(() => TheProfessor().DoesNeedZombie() && working() && atBench(), 1500, () => null), Scrolled(62, 16), OnFigure(TheProfessor), GameTests.Until(atBench),
 			Scrolled(56, 45), Crafted("UPGRADE_TREADMILL"), Fast(() => working() && atBench(), 1500, () => null), Scrolled(62, 16), OnFigure(TheProfessor), holds(ItemType.Potion1),
 			GameTests.ClickCell(60, 17), Fast(() => treadmill().GetTreadingZombie() != null, 1500, potion),
