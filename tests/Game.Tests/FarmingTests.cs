@@ -122,8 +122,8 @@ public class FarmingTests
 		string[] screen = new Start().Here(GameTests.ToFarm(story: false), CornPatch(30, 54), Start.Look(() => fertility.Add(SoilAt(30, 54).GetFertility())),
 			Start.On("object", "Fertilizer"), "frames 150", GameTests.ClickCell(30, 54), "frames 120", Start.Look(() => fertility.Add(SoilAt(30, 54).GetFertility())),
 			state, Start.On("texture", "Forward"), growing, Start.On("texture", "Play"), hover, "frames 2", "screen",
-			// the patch dries out (as in a long while without water): the plant withers
-			Start.Look(() => SoilAt(30, 54).SetHumidity(0.15f)), "frames 2");
+			// left without water (at the developer mode's speed) the patch dries out: the plant withers
+			"key LeftShift+LeftControl+F5", "frames 2", TradingTests.Fast(() => SoilAt(30, 54).GetPlant().IsWithered, 600, () => null));
 
 		Assert.True(fertility[0] < 1f && fertility[1] > 0.99f, string.Join(" ", fertility));
 		Assert.Equal(9, GameObject.Find("Fertilizer").GetComponent<Collectable>().Amount);
