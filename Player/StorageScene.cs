@@ -40,6 +40,8 @@ public static partial class Scenes
 		Control.GetItemManager().CreateItem(ItemType.Crate, new Vector3(31, 0, 53));
 		Control.GetItemManager().CreateItem(ItemType.Stone, new Vector3(29, 0, 46)).GetComponent<CollectableObject>().Amount = 3;
 		Control.GetItemManager().CreateItem(ItemType.Cart, new Vector3(34, 0, 46));
+		// the peppermint lying in the kitchen, which the cooking menu's Cook button asks for (it flies into the player's storage)
+		Control.GetItemManager().CreateItem(ItemType.Peppermint, new Vector3(44, 0, 46)).name = "Peppermint";
 
 		// what chapter 1 switches when the traveller brings the wood for the cart
 		Upgrade upgrade = Make("Karren", typeof(Upgrade)).GetComponent<Upgrade>();

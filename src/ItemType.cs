@@ -8,7 +8,8 @@ using UnityEngine;
 // - Crate takes Corn..Corn+98; dishes run from Salad to CucumberCurry (BaseNpc), Merchant does not
 //   buy Salad..UsedGlass-1; a dish's recipe is dish + 2999 (NormalDishOne..MoneyDish1, Inventory);
 // - the washing pan takes Plate..Plate+1999: dirty plates DirtyPlate..DirtyPlate+10 wash to DirtyPlate
-//   (the clean plate), pans DirtyPan..DirtyPan+2 wash to DirtyPan+3 (WashPlateTask);
+//   (the clean plate), pans and the used glass DirtyPan..DirtyPan+2 wash to DirtyPan+3, the empty glass
+//   (WashPlateTask);
 // - shelves Shelf_Start..Shelf_End (TakeFromStorageTask); 3001..3010 and 3500..3502 are kept free for
 //   the upgrade shields of the trade screen.
 // Tools have two levels: level 1 (bronze, primitive, plain name) and level 2 (steel, silver, golden).
@@ -87,7 +88,6 @@ public enum ItemType
 	Cake = 2110, Soup, Wrap, Burger, Sandwich, Pasta, Pie, AppleDish, Sushi, SweetPotatoDish,
 	IceDish, FiredChickenWrap, PorkyDish, OlMojoDish, ConsolationDish, TheCouncilDish, RegicideSoup, OceanTipple, BlackCoffee,
 	BakedCorn, CornBread, CucumberCurry,
-	UsedGlass = 2132,
 
 	// produce the crate takes besides the seeds
 	Apple = 2190, Apples = Apple,
@@ -100,12 +100,11 @@ public enum ItemType
 	// the prologue's five fruits (HaveTwoOfEveryFruitQuest: two each of what the neighbour takes)
 	FruitAppleGreen = Corn, FruitAppleRed = Potato, FruitBanana = Tomato, FruitPlumRed = Lettuce, FruitSwampCoconut = Wheat,
 
-	// drinks and glasses
+	// drinks
 	AppleJuice = 2300, AppelSaft = AppleJuice,
 	GrapeJuice = 2301, TraubenSaft = GrapeJuice,
 	Milk = 2302, CowMilk = Milk, MilchKuh = Milk,
 	Water = 2303, Ice, Cola, Cheers,
-	EmptyGlass = 2320, Glas = EmptyGlass,
 
 	// seeds of plants the farm has no PlantType for
 	SEED_BEAN = 2400, SEED_CHILI, SEED_CUCUMBER, SEED_EGGPLANT, SEED_GARLIC, SEED_ONION, SEED_PEPPER, SEED_PUMPKIN_GIANT,
@@ -114,10 +113,10 @@ public enum ItemType
 	// recipes: dish + 2999
 	NormalDishOne = Cake + 2999, MoneyDish1 = CucumberCurry + 2999,
 
-	// plates and pans (washing pan: Plate..Plate+1999)
+	// plates, pans and glasses (washing pan: Plate..Plate+1999)
 	Plate = 6000, EmptyPlate = Plate, DirtyPlate = Plate,
 	UsedDish = 6001,
-	DirtyPan = 6020,
+	DirtyPan = 6020, UsedGlass, EmptyGlass = DirtyPan + 3, Glas = EmptyGlass,
 
 	// kitchen, shelves and farm buildings
 	Shelf_Start = 8000, Shelf_End = 8099, VillageBellOnCart = 8100, Oven, HeatingPlate, TableJugPlate, TableJugCup, TableJugDrink,

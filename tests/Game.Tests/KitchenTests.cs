@@ -7,8 +7,7 @@ using Xunit;
 // The kitchen and the restaurant on the farm: oven, juicer, plates, customers and minions.
 public class KitchenTests
 {
-	// what nothing in the game gives the player (no merchant, chapter, plant or task has it) or only out of a short test's reach,
-	// put into the player's goods: peppermint (the cooking menu's Cook button needs it), the empty glass and electricity (the juicer)
+	// what the game gives only out of a short test's reach, put into the player's goods: electricity (the juicer)
 	private static Func<string> Give(params ItemType[] items)
 	{
 		return Start.Look(() => { foreach(ItemType item in items) Control.GetPlayer().GetInventory().PutItem(item, 1, false); });
@@ -19,6 +18,15 @@ public class KitchenTests
 		GameTests.ClickCell(31, 54), GameTests.ClickCell(31, 54), "frames 120", Start.On("object", "Corn Seeds"), "frames 120",
 		GameTests.ClickCell(30, 54), "frames 120", GameTests.ClickCell(31, 54), "frames 120", GameTests.ClickCell(28, 55, "rclick"), "frames 60", Start.On("texture", "Forward"),
 		GameTests.Until(() => new[] { 30, 31 }.All(x => Control.GetTerrain().GetSoil(new Vector3(x, 0, 54)).GetPlant().GetComponent<NormalPlant>().IsFullyGrown()), 300), Start.On("texture", "Play") };
+
+	// the baked corn learned at the oven (its menu's Learn and the cooking game's Skip), the menu closed
+	private static readonly object[] Learned = { Start.On("object", "Oven"), "frames 240", OnRow("Baked corn", "Learn"), "frames 60", Start.On("button", "Skip"), "frames 60",
+		Start.On("button", "CloseButton"), "frames 10" };
+
+	// the baked corn cooked (the oven's Cook) with two corn taken from the player's goods (the inventory's key I), and taken out
+	private static readonly object[] Cooked = { Start.On("object", "Oven"), "frames 240", OnRow("Baked corn", "Cook"), "frames 10",
+		Enumerable.Repeat(new object[] { "key I", "frames 2", Start.On("texture", "Corn"), GameTests.Until(() => Control.GetPlayer().GetObjectInHandType() == ItemType.Corn, 100), Start.On("object", "Oven"), "frames 150" }, 2),
+		GameTests.Until(() => GameObject.Find("Oven").GetComponent<Oven>().GetState() == Oven.CookingState.Done, 300), Start.On("object", "Oven"), "frames 30" };
 
 	// the camera scrolled (the mouse at the screen's edges) until that place of the farm is well in view
 	private static IEnumerable<Func<string>> Scrolled(Vector3 place)
@@ -64,9 +72,10 @@ public class KitchenTests
 		};
 	}
 
-	// corn grown on the farm: one goes into the player's storage (the baked corn is offered to who has corn), Learn and the
-	// cooking game's Skip, then Cook: the empty hand is turned down, the other corn goes in and comes back out with Abort,
-	// goes in again, the stored one is taken out and goes in, the egg timer runs (the Skip's one-star time) and the baked corn is picked up
+	// the peppermint lying in the kitchen collected (the Cook button asks for it), corn grown on the farm: one goes into the player's
+	// storage (the baked corn is offered to who has corn), Learn and the cooking game's Skip, then Cook: the empty hand is turned
+	// down, the other corn goes in and comes back out with Abort, goes in again, the stored one is taken out and goes in, the egg
+	// timer runs (the Skip's one-star time) and the baked corn is picked up
 	[Fact]
 	public void OvenCooksWhatThePlayerLearnedAndBrings()
 	{
@@ -74,9 +83,9 @@ public class KitchenTests
 		Func<Oven> oven = () => GameObject.Find("Oven").GetComponent<Oven>();
 		Func<string> state = () => { seen.Add(oven().GetState()); seen.Add(Control.GetPlayer().GetObjectInHandType()); return "frames 1"; };
 		string[] menu = null;
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", RipeCorn, GameTests.ClickCell(30, 54), "frames 120", Start.On("object", "Player Storage"), "frames 120",
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Start.On("object", "Peppermint"), "frames 150", RipeCorn, GameTests.ClickCell(30, 54), "frames 120", Start.On("object", "Player Storage"), "frames 120",
 			Start.On("object", "Oven"), "frames 240", Start.Look(() => menu = GUI.HostDrawnLines().ToArray()), OnRow("Baked corn", "Learn"), "frames 60", Start.On("button", "Skip"), "frames 60",
-			Give(ItemType.Peppermint), OnRow("Baked corn", "Cook"), "frames 10",
+			OnRow("Baked corn", "Cook"), "frames 10",
 			Start.On("object", "Oven"), "frames 30", state, GameTests.ClickCell(31, 54), "frames 150", Start.On("object", "Oven"), "frames 240", state,
 			() => Start.On("object", "Oven")().Replace("click", "rclick"), "frames 30", state,
 			Start.On("object", "Oven"), "frames 30", Start.On("object", "Player Storage"), "frames 2", Start.On("texture", "Corn"), "frames 240", Start.On("object", "Oven"), "frames 240", state,
@@ -87,6 +96,7 @@ public class KitchenTests
 		Assert.Equal(new object[] { Oven.CookingState.NeedIngredient1, ItemType.None, Oven.CookingState.NeedIngredient2, ItemType.None,
 			Oven.CookingState.NeedIngredient1, ItemType.Corn, Oven.CookingState.Cooking, ItemType.None, true,
 			Oven.CookingState.Done, ItemType.None, Oven.CookingState.NotCooking, ItemType.BakedCorn }, seen);
+		Assert.Equal(1, Control.GetPlayer().GetInventory().GetAmount(ItemType.Peppermint));
 		// the first baked corn brings the merchant new goods (BaseFFYLChapter.OnUpgradeBuilt): carrot seeds and the golden hoe
 		Inventory merchant = GameObject.Find("Merchant").GetComponent<Inventory>();
 		Assert.Equal(10, merchant.GetAmount(ItemType.SEED_CARROT));
@@ -94,30 +104,54 @@ public class KitchenTests
 	}
 
 	// the craftsman builds the juicer too (it costs the three wood of the farm's stump, struck with the farm's axe), the merchant
-	// sells an apple for the three stones lying on the farm; without electricity the juicer turns the player down; with it, the
-	// apple and a glass make apple juice, picked up
+	// sells an apple for the three stones lying on the farm; a customer pays with a used glass, which the player washes into an
+	// empty one; without electricity the juicer turns the player down; with it, the apple and the glass make apple juice, picked up
 	[Fact]
 	public void JuicerMakesAGlassOfJuice()
 	{
 		List<object> seen = new List<object>();
 		Func<Juicer> juicer = () => GameObject.Find("Apple Juicer").GetComponent<Juicer>();
 		Func<string> state = () => { seen.Add(juicer().IsJuicing()); seen.Add(juicer().HasFinishedGlass()); seen.Add(Control.GetPlayer().GetObjectInHandType()); return "frames 1"; };
+		string[] goods = null;
 		object[] gather = { Stored("Scrap_Stew(Clone)"), Stored("StoneTop(Clone)"), Start.On("object", "Stone(Clone)"), "frames 90", Start.On("object", "Axe"), "frames 150", Start.On("object", "Stump"), "frames 240" };
 		new Start().Here(Built(gather, "UPGRADE_KITCHEN", "UPGRADE_SEATS", "UPGRADE_APPLE_JUICER"),
 			Start.On("object", "Merchant"), "frames 400", Start.On("texture", "Stone"), "frames 2", Start.On("texture", "Stone"), "frames 2", Start.On("texture", "Stone"), "frames 2",
 			Start.On("texture", "Apple"), "frames 2", Start.On("button", "Make offer"), "frames 5", Start.On("button", "Leave"), "frames 30",
-			// the glass: nothing in the game gives an empty glass (the customers' used ones are not washed into it); electricity: the
-			// treadmill's zombie makes it, but the treadmill waits for the professor (87 dishes) and the laboratory (coins)
-			Give(ItemType.EmptyGlass), Start.On("object", "Apple Juicer"), "frames 240", state, Give(ItemType.Electricity), Start.On("object", "Apple Juicer"), "frames 30", state,
+			"key LeftShift+LeftControl+F5", "frames 2", UsedGlassPaid(), "key I", "frames 2", Start.On("texture", "UsedGlass"), GameTests.Until(() => Control.GetPlayer().GetObjectInHandType() == ItemType.UsedGlass, 100),
+			Start.On("object", "WashingPan"), "frames 300", "key I", "frames 2", Start.Look(() => goods = GUI.HostDrawnLines().ToArray()), "key I",
+			// electricity: the treadmill's zombie makes it, but the treadmill waits for the professor (87 dishes) and the laboratory (coins)
+			Start.On("object", "Apple Juicer"), "frames 240", state, Give(ItemType.Electricity), Start.On("object", "Apple Juicer"), "frames 30", state,
 			"frames 300", state, Start.On("object", "Apple Juicer"), "frames 30", state);
 
+		Assert.NotNull(Start.Find(goods, "texture", "EmptyGlass"));
+		Assert.Null(Start.Find(goods, "texture", "UsedGlass"));
 		Assert.Equal(new object[] { false, false, ItemType.None, true, false, ItemType.None, false, true, ItemType.None, false, false, ItemType.AppleJuice }, seen);
 		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.Apple));
 		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.EmptyGlass));
 	}
 
-	// the restaurant open (the craftsman built kitchen and seats), a customer comes, queues, orders in the trade dialog (accepted),
-	// sits, is served the dish he ordered (a dish accepted), leaves; the player takes the used plate from the table, washes it and sits down
+	// customers called (the developer mode's key J) and their orders accepted until one carries a used glass: the player asks
+	// for it with his order (it is worth nothing to him, so the offer stands)
+	private static IEnumerable<object> UsedGlassPaid()
+	{
+		BaseNpc customer = null;
+		List<BaseNpc> asked = new List<BaseNpc>();
+		bool carries = false, paid = false;
+		Func<Func<string>, Func<string>> unpaid = line => () => paid ? "#" : line();
+		Func<bool> comes = () => (customer = GameObject.FindGameObjectsWithTag("NPC").Select(n => n.GetComponent<BaseNpc>())
+			.FirstOrDefault(n => n != null && n.State == BaseNpc.CustomerState.Enqueued && !asked.Contains(n))) != null;
+		object[] one = { unpaid(() => "key J"), GameTests.Until(() => paid || comes(), 150),
+			unpaid(() => { asked.Add(customer); return StoryTests.ClickObject(() => customer.gameObject)(); }), unpaid(() => "frames 150"),
+			unpaid(() => (carries = customer.GetInventory().GetAmount(ItemType.UsedGlass) > 0) ? Start.On("texture", "UsedGlass")() : Start.On("button", "Accept")()),
+			unpaid(() => "frames 5"), unpaid(() => carries && (paid = true) ? Start.On("button", "Make offer")() : "frames 30") };
+		// the restaurant's four chairs
+		return new object[] { Enumerable.Repeat(one, 4), "frames 150" };
+	}
+
+	// the restaurant open (the craftsman built kitchen and seats; before, the player gathered the peppermint, grew and stored two corn
+	// and learned the baked corn), a customer comes, queues, orders in the trade dialog (accepted), sits; the player cooks the baked
+	// corn he ordered with the stored corn (the inventory's key I) and serves it (a dish accepted), he leaves; the player takes the
+	// used plate from the table, washes it and sits down
 	[Fact]
 	public void CustomerQueuesOrdersIsServedAndLeavesThePlateIsWashed()
 	{
@@ -126,21 +160,20 @@ public class KitchenTests
 		Func<string> state = () => { seen.Add(customer.State); return "frames 1"; };
 		string[] screen = null;
 		Func<string> dialog = () => { screen = GUI.HostDrawnLines().ToArray(); return "frames 1"; };
-		new Start().Here(Built(null, "UPGRADE_KITCHEN", "UPGRADE_SEATS"), Start.On("texture", "Forward"),
+		object[] gather = { Stored("Scrap_Stew(Clone)"), Stored("StoneTop(Clone)"), Start.On("object", "Peppermint"), "frames 150", RipeCorn,
+			GameTests.ClickCell(30, 54), "frames 120", Start.On("object", "Player Storage"), "frames 120", GameTests.ClickCell(31, 54), "frames 120", Start.On("object", "Player Storage"), "frames 120",
+			Learned };
+		new Start().Here(Built(gather, "UPGRADE_KITCHEN", "UPGRADE_SEATS"), Start.On("texture", "Forward"),
 			GameTests.Until(() => (customer = GameObject.FindGameObjectsWithTag("NPC").Select(n => n.GetComponent<BaseNpc>()).FirstOrDefault(n => n != null && n.State == BaseNpc.CustomerState.Enqueued)) != null, 400),
 			state, Start.On("object", "Customer"), "frames 150", dialog, Start.On("button", "Accept"), "frames 150", state,
-			Start.Look(() => seen.Add(GameState.DishesAccepted)),
-			// the dish he wants stands beside the tables, as the oven makes it: cooking it here would take the oven's whole test
-			// (corn grown, the cooking game, a minute on the fire) before the first customer
-			Start.Look(() => Control.GetItemManager().CreateItem(customer.WantsFoodType, 53, 44).GetComponent<Plate>().OnWasCooked()), "frames 1", () => Start.On("object", customer.WantsFoodType + "(Clone)")(), "frames 120",
-			Start.On("object", "Customer"), "frames 120", state,
-			"move 100 100", "frames 300", "move 100 101", "frames 300", state, "frames 60",
+			Start.Look(() => seen.Add(GameState.DishesAccepted)), Start.On("texture", "Play"), Cooked, Start.Look(() => seen.Add(Control.GetPlayer().GetObjectInHandType())),
+			Start.On("object", "Customer"), "frames 120", state, GameTests.Until(() => customer.State == BaseNpc.CustomerState.Leaving, 120), state, "frames 60",
 			Start.On("object", "UsedDish(Clone)"), "frames 150", Start.Look(() => seen.Add(Control.GetPlayer().GetObjectInHandType())), Start.On("object", "WashingPan"), "frames 150",
 			// the player sits down on a free chair too
 			Start.On("object", "Chair"), "frames 150", "screen");
 
 		Assert.NotNull(Start.Find(screen, "button", "Decline"));
-		Assert.Equal(new object[] { BaseNpc.CustomerState.Enqueued, BaseNpc.CustomerState.Sitting, 1, BaseNpc.CustomerState.Eating,
+		Assert.Equal(new object[] { BaseNpc.CustomerState.Enqueued, BaseNpc.CustomerState.Sitting, 1, ItemType.BakedCorn, BaseNpc.CustomerState.Eating,
 			BaseNpc.CustomerState.Leaving, ItemType.UsedDish }, seen);
 		Assert.Equal(1, Control.GetPlayer().GetInventory().GetAmount(ItemType.Plate));
 		Assert.Equal(ItemType.None, Control.GetPlayer().GetObjectInHandType());
@@ -162,7 +195,9 @@ public class KitchenTests
 		Func<string> menu = () => { menus.Add(GUI.HostDrawnLines().Where(l => l.StartsWith("button 730")).ToArray()); return "frames 1"; };
 		Func<BaseCharacter> character = () => minion.GetComponent<BaseCharacter>();
 		ItemType wanted = ItemType.None;
-		object[] wrench = { RipeCorn, Scrolled(new Vector3(47, 0, 15)), Start.On("object", "Scrap_Wrench(Clone)"), GameTests.Until(() => Control.GetPlayer().GetObjectInHandType() == ItemType.Scrap_Wrench, 150),
+		object[] wrench = { Start.On("object", "Peppermint"), "frames 150", RipeCorn, GameTests.ClickCell(30, 54), "frames 120", Start.On("object", "Player Storage"), "frames 120",
+			Learned,
+			Scrolled(new Vector3(47, 0, 15)), Start.On("object", "Scrap_Wrench(Clone)"), GameTests.Until(() => Control.GetPlayer().GetObjectInHandType() == ItemType.Scrap_Wrench, 150),
 			Scrolled(new Vector3(28, 0, 52)), Start.On("object", "Player Storage"), GameTests.Until(() => Control.GetPlayer().GetInventory().GetAmount(ItemType.Scrap_Wrench) == 1, 150) };
 		new Start().Here(Built(wrench, "UPGRADE_TENT1"), "key LeftShift+LeftControl+F5", "frames 2", "key M", "frames 2",
 			Start.Look(() => minion = GameObject.FindObjectOfType<Minion>()), GameTests.Until(() => minion.transform.position == new Vector3(56, 0, 41)), Start.On("object", "Minion"), "frames 20",
@@ -170,10 +205,9 @@ public class KitchenTests
 			Start.On("button", "CloseButton"), GameTests.Until(() => character().GetTaskQueue().GetCurrentTask() is StoreTask, 100),
 			Start.Look(() => { seen.Add(character().GetObjectInHandType()); seen.Add(character().ObjectInHand.GetComponent<Crate>().GetItems().Contains(ItemType.Corn)); }),
 			// the night and the morning in fast forward
-			Start.On("texture", "Forward"), GameTests.Until(() => minion.WantsFoodType != ItemType.None, 600), Start.On("texture", "Play"), Scrolled(new Vector3(54, 0, 33)),
-			// the dish he wants, as the oven makes it (the oven's test: corn grown, the cooking game, a minute on the fire), stands beside his tent
-			Start.Look(() => Control.GetItemManager().CreateItem(wanted = minion.WantsFoodType, 52, 33).GetComponent<Plate>().OnWasCooked()), "frames 1",
-			() => Start.On("object", minion.WantsFoodType + "(Clone)")(), "frames 150", Start.On("object", "Minion"), "frames 150",
+			Start.On("texture", "Forward"), GameTests.Until(() => minion.WantsFoodType != ItemType.None, 600), Start.On("texture", "Play"), Start.Look(() => wanted = minion.WantsFoodType),
+			// the baked corn he wants cooked with the player's corn and his
+			Scrolled(new Vector3(46, 0, 48)), Cooked, Scrolled(new Vector3(54, 0, 33)), Start.On("object", "Minion"), "frames 150",
 			Start.Look(() => { seen.Add(minion.WantsFoodType); seen.Add(character().GetObjectInHandType()); seen.Add(Control.GetPlayer().GetObjectInHandType()); }));
 
 		Assert.Equal(GameObject.Find("Tent 1").GetComponent<Tent>(), minion.GetHomeTent());
@@ -181,7 +215,7 @@ public class KitchenTests
 		// the marked work: fields, kitchen, fields
 		Assert.Equal(new[] { "CloseButton", "RadioButton", "CloseButton" }, menus.Select(lines => lines[0].Split(' ')[2]));
 		// the corn harvested into the crate on the way to the storage; the dish he wanted served: no more wish, it is in his hand
-		Assert.NotEqual(ItemType.None, wanted);
+		Assert.Equal(ItemType.BakedCorn, wanted);
 		Assert.Equal(new object[] { ItemType.Crate, true, ItemType.None, wanted, ItemType.None }, seen);
 	}
 
