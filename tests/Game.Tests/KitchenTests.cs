@@ -19,13 +19,31 @@ public class KitchenTests
 		GameTests.ClickCell(30, 54), "frames 120", GameTests.ClickCell(31, 54), "frames 120", GameTests.ClickCell(28, 55, "rclick"), "frames 60", Start.On("texture", "Forward"),
 		GameTests.Until(() => new[] { 30, 31 }.All(x => Control.GetTerrain().GetSoil(new Vector3(x, 0, 54)).GetPlant().GetComponent<NormalPlant>().IsFullyGrown()), 300), Start.On("texture", "Play") };
 
+	// a corn harvested from its patch at (x,54) and taken to the player's storage, into the player's goods
+	private static object[] HarvestedCorn(int x)
+	{
+		return new object[] { GameTests.ClickCell(x, 54), "frames 120", Start.On("object", "Player Storage"), "frames 120" };
+	}
+
+	// a thing taken out of the player's goods (the inventory's key I) into the hand
+	private static object[] TakenOut(string thing)
+	{
+		return new object[] { "key I", "frames 2", Start.On("texture", thing), GameTests.Until(() => Control.GetPlayer().GetObjectInHandType() == Enum.Parse<ItemType>(thing), 100) };
+	}
+
+	// the first customer waiting in the restaurant's queue, but for those given
+	private static BaseNpc Enqueued(params BaseNpc[] except)
+	{
+		return GameObject.FindGameObjectsWithTag("NPC").Select(n => n.GetComponent<BaseNpc>()).FirstOrDefault(n => n != null && n.State == BaseNpc.CustomerState.Enqueued && !except.Contains(n));
+	}
+
 	// the baked corn learned at the oven (its menu's Learn and the cooking game's Skip), the menu closed
 	private static readonly object[] Learned = { Start.On("object", "Oven"), "frames 240", OnRow("Baked corn", "Learn"), "frames 60", Start.On("button", "Skip"), "frames 60",
 		Start.On("button", "CloseButton"), "frames 10" };
 
 	// the baked corn cooked (the oven's Cook) with two corn taken from the player's goods (the inventory's key I), and taken out
 	private static readonly object[] Cooked = { Start.On("object", "Oven"), "frames 240", OnRow("Baked corn", "Cook"), "frames 10",
-		Enumerable.Repeat(new object[] { "key I", "frames 2", Start.On("texture", "Corn"), GameTests.Until(() => Control.GetPlayer().GetObjectInHandType() == ItemType.Corn, 100), Start.On("object", "Oven"), "frames 150" }, 2),
+		Enumerable.Repeat(new object[] { TakenOut("Corn"), Start.On("object", "Oven"), "frames 150" }, 2),
 		GameTests.Until(() => GameObject.Find("Oven").GetComponent<Oven>().GetState() == Oven.CookingState.Done, 300), Start.On("object", "Oven"), "frames 30" };
 
 	// the camera scrolled (the mouse at the screen's edges) until that place of the farm is well in view
@@ -83,7 +101,7 @@ public class KitchenTests
 		Func<Oven> oven = () => GameObject.Find("Oven").GetComponent<Oven>();
 		Func<string> state = () => { seen.Add(oven().GetState()); seen.Add(Control.GetPlayer().GetObjectInHandType()); return "frames 1"; };
 		string[] menu = null;
-		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Start.On("object", "Peppermint"), "frames 150", RipeCorn, GameTests.ClickCell(30, 54), "frames 120", Start.On("object", "Player Storage"), "frames 120",
+		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Start.On("object", "Peppermint"), "frames 150", RipeCorn, HarvestedCorn(30),
 			Start.On("object", "Oven"), "frames 240", Start.Look(() => menu = GUI.HostDrawnLines().ToArray()), OnRow("Baked corn", "Learn"), "frames 60", Start.On("button", "Skip"), "frames 60",
 			OnRow("Baked corn", "Cook"), "frames 10",
 			Start.On("object", "Oven"), "frames 30", state, GameTests.ClickCell(31, 54), "frames 150", Start.On("object", "Oven"), "frames 240", state,
@@ -117,7 +135,7 @@ public class KitchenTests
 		new Start().Here(Built(gather, "UPGRADE_KITCHEN", "UPGRADE_SEATS", "UPGRADE_APPLE_JUICER"),
 			Start.On("object", "Merchant"), "frames 400", Start.On("texture", "Stone"), "frames 2", Start.On("texture", "Stone"), "frames 2", Start.On("texture", "Stone"), "frames 2",
 			Start.On("texture", "Apple"), "frames 2", Start.On("button", "Make offer"), "frames 5", Start.On("button", "Leave"), "frames 30",
-			"key LeftShift+LeftControl+F5", "frames 2", UsedGlassPaid(), "key I", "frames 2", Start.On("texture", "UsedGlass"), GameTests.Until(() => Control.GetPlayer().GetObjectInHandType() == ItemType.UsedGlass, 100),
+			"key LeftShift+LeftControl+F5", "frames 2", UsedGlassPaid(), TakenOut("UsedGlass"),
 			Start.On("object", "WashingPan"), "frames 300", "key I", "frames 2", Start.Look(() => goods = GUI.HostDrawnLines().ToArray()), "key I",
 			// electricity: the treadmill's zombie makes it, but the treadmill waits for the professor (87 dishes) and the laboratory (coins)
 			Start.On("object", "Apple Juicer"), "frames 240", state, Give(ItemType.Electricity), Start.On("object", "Apple Juicer"), "frames 30", state,
@@ -138,12 +156,10 @@ public class KitchenTests
 		List<BaseNpc> asked = new List<BaseNpc>();
 		bool carries = false, paid = false;
 		Func<Func<string>, Func<string>> unpaid = line => () => paid ? "#" : line();
-		Func<bool> comes = () => (customer = GameObject.FindGameObjectsWithTag("NPC").Select(n => n.GetComponent<BaseNpc>())
-			.FirstOrDefault(n => n != null && n.State == BaseNpc.CustomerState.Enqueued && !asked.Contains(n))) != null;
-		object[] one = { unpaid(() => "key J"), GameTests.Until(() => paid || comes(), 150),
+		object[] one = { unpaid(() => "key J"), GameTests.Until(() => paid || (customer = Enqueued(asked.ToArray())) != null, 150),
 			unpaid(() => { asked.Add(customer); return StoryTests.ClickObject(() => customer.gameObject)(); }), unpaid(() => "frames 150"),
 			unpaid(() => (carries = customer.GetInventory().GetAmount(ItemType.UsedGlass) > 0) ? Start.On("texture", "UsedGlass")() : Start.On("button", "Accept")()),
-			unpaid(() => "frames 5"), unpaid(() => carries && (paid = true) ? Start.On("button", "Make offer")() : "frames 30") };
+			unpaid(() => "frames 5"), unpaid(() => { if(!carries) return "frames 30"; paid = true; return Start.On("button", "Make offer")(); }) };
 		// the restaurant's four chairs
 		return new object[] { Enumerable.Repeat(one, 4), "frames 150" };
 	}
@@ -160,11 +176,9 @@ public class KitchenTests
 		Func<string> state = () => { seen.Add(customer.State); return "frames 1"; };
 		string[] screen = null;
 		Func<string> dialog = () => { screen = GUI.HostDrawnLines().ToArray(); return "frames 1"; };
-		object[] gather = { Stored("Scrap_Stew(Clone)"), Stored("StoneTop(Clone)"), Start.On("object", "Peppermint"), "frames 150", RipeCorn,
-			GameTests.ClickCell(30, 54), "frames 120", Start.On("object", "Player Storage"), "frames 120", GameTests.ClickCell(31, 54), "frames 120", Start.On("object", "Player Storage"), "frames 120",
-			Learned };
+		object[] gather = { Stored("Scrap_Stew(Clone)"), Stored("StoneTop(Clone)"), Start.On("object", "Peppermint"), "frames 150", RipeCorn, HarvestedCorn(30), HarvestedCorn(31), Learned };
 		new Start().Here(Built(gather, "UPGRADE_KITCHEN", "UPGRADE_SEATS"), Start.On("texture", "Forward"),
-			GameTests.Until(() => (customer = GameObject.FindGameObjectsWithTag("NPC").Select(n => n.GetComponent<BaseNpc>()).FirstOrDefault(n => n != null && n.State == BaseNpc.CustomerState.Enqueued)) != null, 400),
+			GameTests.Until(() => (customer = Enqueued()) != null, 400),
 			state, Start.On("object", "Customer"), "frames 150", dialog, Start.On("button", "Accept"), "frames 150", state,
 			Start.Look(() => seen.Add(GameState.DishesAccepted)), Start.On("texture", "Play"), Cooked, Start.Look(() => seen.Add(Control.GetPlayer().GetObjectInHandType())),
 			Start.On("object", "Customer"), "frames 120", state, GameTests.Until(() => customer.State == BaseNpc.CustomerState.Leaving, 120), state, "frames 60",
@@ -195,8 +209,7 @@ public class KitchenTests
 		Func<string> menu = () => { menus.Add(GUI.HostDrawnLines().Where(l => l.StartsWith("button 730")).ToArray()); return "frames 1"; };
 		Func<BaseCharacter> character = () => minion.GetComponent<BaseCharacter>();
 		ItemType wanted = ItemType.None;
-		object[] wrench = { Start.On("object", "Peppermint"), "frames 150", RipeCorn, GameTests.ClickCell(30, 54), "frames 120", Start.On("object", "Player Storage"), "frames 120",
-			Learned,
+		object[] wrench = { Start.On("object", "Peppermint"), "frames 150", RipeCorn, HarvestedCorn(30), Learned,
 			Scrolled(new Vector3(47, 0, 15)), Start.On("object", "Scrap_Wrench(Clone)"), GameTests.Until(() => Control.GetPlayer().GetObjectInHandType() == ItemType.Scrap_Wrench, 150),
 			Scrolled(new Vector3(28, 0, 52)), Start.On("object", "Player Storage"), GameTests.Until(() => Control.GetPlayer().GetInventory().GetAmount(ItemType.Scrap_Wrench) == 1, 150) };
 		new Start().Here(Built(wrench, "UPGRADE_TENT1"), "key LeftShift+LeftControl+F5", "frames 2", "key M", "frames 2",
@@ -229,7 +242,7 @@ public class KitchenTests
 		Plate plate = null;
 		List<object> seen = new List<object>();
 		new Start().Here(Built(null, "UPGRADE_KITCHEN", "UPGRADE_SEATS"), "key LeftShift+LeftControl+F5", "frames 2", "key T", "frames 2", "key T", "frames 2", "key T", "frames 2",
-			Start.On("texture", "Forward"), GameTests.Until(() => (customer = GameObject.FindGameObjectsWithTag("NPC").Select(n => n.GetComponent<BaseNpc>()).FirstOrDefault(n => n != null && n.State == BaseNpc.CustomerState.Enqueued)) != null, 400),
+			Start.On("texture", "Forward"), GameTests.Until(() => (customer = Enqueued()) != null, 400),
 			Start.On("object", "Customer"), "frames 150", Start.On("button", "Accept"), "frames 150",
 			// his dish stands beside the tables, as the oven makes it (see the customer's test)
 			Start.Look(() => (plate = Control.GetItemManager().CreateItem(customer.WantsFoodType, 53, 44).GetComponent<Plate>()).OnWasCooked()), "frames 1",
