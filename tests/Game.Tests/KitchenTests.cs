@@ -244,7 +244,7 @@ public class KitchenTests
 		new Start().Here(Built(null, "UPGRADE_KITCHEN", "UPGRADE_SEATS"), "key LeftShift+LeftControl+F5", "frames 2", "key T", "frames 2", "key T", "frames 2", "key T", "frames 2",
 			Start.On("texture", "Forward"), GameTests.Until(() => (customer = Enqueued()) != null, 400),
 			Start.On("object", "Customer"), "frames 150", Start.On("button", "Accept"), "frames 150",
-			// his dish stands beside the tables, as the oven makes it (see the customer's test)
+			// his dish stands beside the tables, as the oven makes it: this test is about its decay (the customer's test cooks it)
 			Start.Look(() => (plate = Control.GetItemManager().CreateItem(customer.WantsFoodType, 53, 44).GetComponent<Plate>()).OnWasCooked()), "frames 1",
 			() => Start.On("object", customer.WantsFoodType + "(Clone)")(), "frames 120", Start.On("object", "Customer"), "frames 120",
 			Start.Look(() => { seen.Add(customer.WantsDrinkType != ItemType.None); seen.Add(customer.State); seen.Add(plate.IsDecayed()); }),
