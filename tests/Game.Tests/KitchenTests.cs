@@ -165,14 +165,16 @@ public class KitchenTests
 	}
 
 	// the restaurant open (the craftsman built kitchen and seats; before, the player gathered the peppermint, grew and stored two corn
-	// and learned the baked corn), a customer comes, queues, orders in the trade dialog (accepted), sits; the player cooks the baked
-	// corn he ordered with the stored corn (the inventory's key I) and serves it (a dish accepted), he leaves; the player takes the
-	// used plate from the table, washes it and sits down
+	// and learned the baked corn), a customer comes, queues, orders in the trade dialog (accepted), sits; a second one (the developer
+	// mode's key J) is declined: he goes, and his order (a recipe) stays out of the player's goods (the second, as an order taken counts
+	// as a dish accepted, and customers then want a drink too, which this test does not make); the player cooks the baked corn the first ordered
+	// with the stored corn (the inventory's key I) and serves it (a dish accepted), he leaves; the player takes the used plate from the
+	// table, washes it and sits down
 	[Fact]
 	public void CustomerQueuesOrdersIsServedAndLeavesThePlateIsWashed()
 	{
 		List<object> seen = new List<object>();
-		BaseNpc customer = null;
+		BaseNpc customer = null, declined = null;
 		Func<string> state = () => { seen.Add(customer.State); return "frames 1"; };
 		string[] screen = null;
 		Func<string> dialog = () => { screen = GUI.HostDrawnLines().ToArray(); return "frames 1"; };
@@ -180,14 +182,17 @@ public class KitchenTests
 		new Start().Here(Built(gather, "UPGRADE_KITCHEN", "UPGRADE_SEATS"), Start.On("texture", "Forward"),
 			GameTests.Until(() => (customer = Enqueued()) != null, 400),
 			state, Start.On("object", "Customer"), "frames 150", dialog, Start.On("button", "Accept"), "frames 150", state,
-			Start.Look(() => seen.Add(GameState.DishesAccepted)), Start.On("texture", "Play"), Cooked, Start.Look(() => seen.Add(Control.GetPlayer().GetObjectInHandType())),
-			Start.On("object", "Customer"), "frames 120", state, GameTests.Until(() => customer.State == BaseNpc.CustomerState.Leaving, 120), state, "frames 60",
+			Start.Look(() => seen.Add(GameState.DishesAccepted)), "key LeftShift+LeftControl+F5", "frames 2", "key J", GameTests.Until(() => (declined = Enqueued()) != null, 400),
+			StoryTests.ClickObject(() => declined.gameObject), "frames 150", Start.On("button", "Decline"), "frames 150",
+			Start.Look(() => seen.Add(Control.GetPlayer().GetInventory().GetItems().ContainsKey(declined.WantsFoodType + 2999))),
+			Start.On("texture", "Play"), Cooked, Start.Look(() => seen.Add(Control.GetPlayer().GetObjectInHandType())),
+			StoryTests.ClickObject(() => customer.gameObject), "frames 120", state, GameTests.Until(() => customer.State == BaseNpc.CustomerState.Leaving, 120), state, "frames 60",
 			Start.On("object", "UsedDish(Clone)"), "frames 150", Start.Look(() => seen.Add(Control.GetPlayer().GetObjectInHandType())), Start.On("object", "WashingPan"), "frames 150",
 			// the player sits down on a free chair too
 			Start.On("object", "Chair"), "frames 150", "screen");
 
 		Assert.NotNull(Start.Find(screen, "button", "Decline"));
-		Assert.Equal(new object[] { BaseNpc.CustomerState.Enqueued, BaseNpc.CustomerState.Sitting, 1, ItemType.BakedCorn, BaseNpc.CustomerState.Eating,
+		Assert.Equal(new object[] { BaseNpc.CustomerState.Enqueued, BaseNpc.CustomerState.Sitting, 1, false, ItemType.BakedCorn, BaseNpc.CustomerState.Eating,
 			BaseNpc.CustomerState.Leaving, ItemType.UsedDish }, seen);
 		Assert.Equal(1, Control.GetPlayer().GetInventory().GetAmount(ItemType.Plate));
 		Assert.Equal(ItemType.None, Control.GetPlayer().GetObjectInHandType());

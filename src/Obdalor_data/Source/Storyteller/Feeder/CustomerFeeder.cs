@@ -140,6 +140,16 @@ public class CustomerFeeder : TradeFeeder
         return GameObject.Find("Restaurant").GetComponent<RestaurantQueue>();
     }
 
+    // the order is laid out on the player's side without being taken from his goods (TradeEventBehaviour.AddOfferPlayerItem),
+    // so what a refused or declined trade gave back of it leaves them again
+    private void TakeBackOrder()
+    {
+        if (!Item.IsCollectable(OrderItem))
+        {
+            Control.GetPlayer().GetInventory().GetItems().Remove(OrderItem);
+        }
+    }
+
     public override void OnCounterOffer()
     {
         if (IsCurrentOfferAcceptable())
@@ -151,6 +161,7 @@ public class CustomerFeeder : TradeFeeder
         CounterOffers++;
         TradeEventBehaviour trade = GetTradeBehaviour();
         trade.PutTradeItemsBackToInventory(true);
+        TakeBackOrder();
 
         if (CounterOffers >= MaxCounterOffers)
         {
@@ -172,6 +183,7 @@ public class CustomerFeeder : TradeFeeder
 
     public override void OnOfferDeclined()
     {
+        TakeBackOrder();
         GetRestaurantQueue().OnDeclined(Customer);
         AddMoveOutEvents();
     }
