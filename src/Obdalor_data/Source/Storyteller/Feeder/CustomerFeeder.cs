@@ -161,7 +161,6 @@ public class CustomerFeeder : TradeFeeder
         CounterOffers++;
         TradeEventBehaviour trade = GetTradeBehaviour();
         trade.PutTradeItemsBackToInventory(true);
-        TakeBackOrder();
 
         if (CounterOffers >= MaxCounterOffers)
         {
@@ -170,7 +169,8 @@ public class CustomerFeeder : TradeFeeder
             return;
         }
 
-        // the customer's best offer
+        // the customer's best offer (the refused one's order taken back out of the player's goods first)
+        TakeBackOrder();
         AddTradeEvent(CreateOrder(), CreatePayment(GetOrderValue() * GetMaxTargetValueRatio(), false));
     }
 
