@@ -40,6 +40,14 @@ public class StoryTests
 		return (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public).GetValue(owner);
 	}
 
+	// the zombies a night the current chapter brings on the given day at the dish progress of 87 dishes (three a night)
+	private static float ZombiesOnDay(int day)
+	{
+		GameState.DishesAccepted = 87;
+		Control.GetStoryteller().CurrentChapter.GetType().GetField("DayNumber", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(Control.GetStoryteller().CurrentChapter, day);
+		return (float)typeof(BaseFFYLChapter).GetMethod("GetNumberOfZombies", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(Control.GetStoryteller().CurrentChapter, null);
+	}
+
 	// the next plant of the prologue that needs water (not the wheat under the sprinkler, not the grass)
 	private static GameObject DrySoil()
 	{
@@ -143,7 +151,8 @@ public class StoryTests
 
 	// the developer mode (Ctrl+Shift+F5, as the game's debug object switches it) skips a chapter with O: the prologue hands over
 	// to the intro's setup, which opens the intro; the intro's skip gives its tools and opens the aftermath, whose three talks
-	// end by themselves in the chapter of the baked corn, with the craftsman and the merchant at their places
+	// end by themselves in the chapter of the baked corn, with the craftsman and the merchant at their places (its zombies a night:
+	// one at most on the second day, three from the third)
 	[Fact]
 	public void SkippingAChapterMovesTheStoryOnToTheNext()
 	{
@@ -165,6 +174,7 @@ public class StoryTests
 		Assert.Equal(new Vector3(56, 0, 31), UnityEngine.Object.FindObjectOfType<Merchant>().transform.position);
 		Assert.True(Settings.GetBool("HasPlayedTutorialOnce", false));
 		Assert.Equal(GameMode.Normal, GameState.Mode);
+		Assert.Equal(new[] { 1f, 3f, 3f }, new[] { 2, 3, 4 }.Select(ZombiesOnDay));
 	}
 
 	// the intro (chapter 020) from what the prologue's skip left: its opening talk goes on with Space, then the mentor clears the
@@ -211,5 +221,7 @@ public class StoryTests
 		Assert.Contains(seen, s => s.day == 1 && s.progress > 0.64f && s.zombies == 1);
 		Assert.Equal(2, seen.Last().day);
 		Assert.True(seen.Last().progress < 0.2f);
+		// the second day brings one zombie a night at most, the third and later three
+		Assert.Equal(new[] { 1f, 3f, 3f }, new[] { 2, 3, 4 }.Select(ZombiesOnDay));
 	}
 }

@@ -115,7 +115,7 @@ public class StoryChapter040BakedCorn : BaseStoryChapter
     protected override float GetNumberOfZombies()
     {
         float num = (float)Control.GetDishManager().ProgressDatabase.GetNumberOfZombies(GameState.DishesAccepted);
-        if (this.DayNumber >= 2)
+        if (this.DayNumber == 2)
         {
             num = Mathf.Min(1f, num);
         }

@@ -176,7 +176,7 @@ public class EndlessChapter : BaseFFYLChapter
 			return base.GetNumberOfZombies();
 		float result = Control.GetDishManager().ProgressDatabase.GetNumberOfZombies(GameState.DishesAccepted);
 		
-		if (DayNumber >= 2)
+		if (DayNumber == 2)
 			result = Mathf.Min(1, result);
 		if (DayNumber >= 3)
 			result = Mathf.Min(3, result);
