@@ -303,7 +303,7 @@ public class StoryChapter010Preface : BaseStoryChapter
         UpdateDisablePlantGrowTime();
         UpdateWindStrength();
         UpdateCowState();
-        if (Input.GetKeyDown(KeyCode.H))
+        if (GameState.DeveloperMode && Input.GetKeyDown(KeyCode.H))
         {
             OnCloseChapter();
         }

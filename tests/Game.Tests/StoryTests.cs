@@ -124,12 +124,15 @@ public class StoryTests
 		Assert.Equal("CHAPTER_010_PREFACE", Control.GetStoryteller().CurrentChapter.GetName());
 	}
 
-	// with the tutorial chosen, the prologue points at the neighbour and stops the game until the player clicks there; the mentor's talk then points at the pump
-	// (each talk waits its seconds before the game goes on)
+	// with the tutorial chosen, the prologue points at the neighbour and stops the game until the player clicks there (H, a key of
+	// the developer mode, changes nothing); the mentor's talk then points at the pump (each talk waits its seconds before the game goes
+	// on); skipped to the intro (developer mode) with the watering quest open, the intro's game saves
 	[Fact]
 	public void TutorialPointsAtWhatToClickAndGoesOnWhenClicked()
 	{
 		List<object> seen = new List<object>();
+		StoryChapter010Preface preface = null;
+		bool saved = false;
 		Func<string> look = () =>
 		{
 			seen.Add(GameState.Mode);
@@ -138,15 +141,18 @@ public class StoryTests
 			seen.Add(Start.Find(GUI.HostDrawnLines().ToArray(), "label", "Click the plant to water it") != null);
 			return "frames 1";
 		};
-		new Start().Here(ToStory(tutorial: true), GameTests.AfterOpening, "frames 30", look,
+		new Start().Here(ToStory(tutorial: true), GameTests.AfterOpening, "frames 30", "key H", "frames 2", look,
 			ClickObject(() => UnityEngine.Object.FindObjectOfType<TutorialEventClickOnObject>().gameObject), "frames 150", look,
 			ClickObject(() => Field<BaseCharacter>(Preface(), "Mentor").gameObject), "frames 300", look,
 			ClickObject(() => GameObject.Find("Wasserpumpe")), "frames 200", look,
-			ClickObject(() => UnityEngine.Object.FindObjectOfType<TutorialEventClickOnObject>().gameObject), "frames 150", look);
+			ClickObject(() => UnityEngine.Object.FindObjectOfType<TutorialEventClickOnObject>().gameObject), "frames 150", look, Start.Look(() => preface = Preface()),
+			"key LeftShift+LeftControl+F5", "frames 2", "key O", "frames 5", "key Escape", "frames 2", Start.On("button", "Skip"), "frames 40", "key Escape", "frames 2",
+			Start.On("button", "Save game"), "frames 2", Start.On("button", "Save"), "frames 3", Start.Look(() => saved = Start.Find(GUI.HostDrawnLines().ToArray(), "label", "Game saved.") != null));
 
 		Assert.Equal(new object[] { GameMode.TutorialPause, true, false, false, GameMode.Normal, false, false, false, GameMode.TutorialPause, false, true, false,
 			GameMode.TutorialPause, false, false, true, GameMode.Normal, false, false, false }, seen);
-		Assert.True(Preface().IsDialogFinished(Preface().NeighbourIntro));
+		Assert.True(preface.IsDialogFinished(preface.NeighbourIntro));
+		Assert.True(saved);
 	}
 
 	// the developer mode (Ctrl+Shift+F5, as the game's debug object switches it) skips a chapter with O: the prologue hands over

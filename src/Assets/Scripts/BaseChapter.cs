@@ -472,7 +472,7 @@ public abstract class BaseChapter : MonoBehaviour
 
         foreach (KeyValuePair<BaseQuest, bool> finishedQuest in FinishedQuests)
         {
-            if (finishedQuest.Value)
+            if (finishedQuest.Value && RegisteredQuests.ContainsKey(finishedQuest.Key))
             {
                 writer.Write("Quest", RegisteredQuests[finishedQuest.Key]);
             }
