@@ -775,6 +775,7 @@ public class StoryChapter020Intro : BaseStoryChapter
 		
 		BikerAttackRoutineStarted = true;
 		GameState.Mode = GameMode.Cutscene;
+		GameState.SkipCutsceneFunction = null;
 		Control.GetCameraControls().MoveCameraTowardsPosition(new Vector3(26, 0, 49), 30);
 		Biker1.transform.position = new Vector3(3, 0, 51);
 		FindPathToFence(Biker1, new Vector3(30, 0, 53));
@@ -1512,11 +1513,11 @@ public class StoryChapter020Intro : BaseStoryChapter
 		{
 			return;
 		}
-		if (IsDialogStarted(MentorZombieAttack))
+		if (IsDialogStarted(MentorZombieAttack) || !ZombieAttackRoutineStarted || IntroFinale != null)
 		{
 			return;
 		}
-		CM.Start(IntroFinaleRoutine());
+		IntroFinale = CM.Start(IntroFinaleRoutine());
 	}
 	
 	public override void OnSceneTriggerExit(string trigger, Collider other)
@@ -1554,7 +1555,7 @@ public class StoryChapter020Intro : BaseStoryChapter
 	
 	public override int GetSerializationVersion()
 	{
-		return 1;
+		return 2;
 	}
 	
 	public override void OnSerialize (SerializerBaseWriter writer)
@@ -1572,6 +1573,7 @@ public class StoryChapter020Intro : BaseStoryChapter
 		writer.Write("StealCornRoutineStarted", StealCornRoutineStarted);
 		writer.Write("BikerAttackRoutineStarted", BikerAttackRoutineStarted);
 		writer.Write("ZombieAttackRoutineStarted", ZombieAttackRoutineStarted);
+		writer.Write("IsMentorCleaningStone", IsMentorCleaningStone);
 	}
 	
 	protected override void OnDeserialize (SerializerBaseReader reader, int version)
@@ -1591,6 +1593,10 @@ public class StoryChapter020Intro : BaseStoryChapter
 			StealCornRoutineStarted = reader.ReadBool("StealCornRoutineStarted");
 			BikerAttackRoutineStarted = reader.ReadBool("BikerAttackRoutineStarted");
 			ZombieAttackRoutineStarted = reader.ReadBool("ZombieAttackRoutineStarted");
+		}
+		if (version >= 2)
+		{
+			IsMentorCleaningStone = reader.ReadBool("IsMentorCleaningStone");
 		}
 	}
 	

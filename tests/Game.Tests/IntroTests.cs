@@ -86,6 +86,10 @@ public class IntroTests
 		};
 	}
 
+	// the in-game menu saves the game over the intro's autosave and loads it again
+	private static readonly object[] SaveAndLoad = { "key Escape", "frames 2", Start.On("button", "Save game"), "frames 2", Start.On("label", "Autosave"), "frames 2",
+		Start.On("button", "Save"), "frames 3", Start.On("button", "Load game"), "frames 2", Start.On("label", "Autosave"), "frames 2", Start.On("button", "Load"), "frames 120" };
+
 	// a click on what the tutorial's hint points at
 	private static Func<string> Hint<T>(string command = "click") where T : TutorialEventBase
 	{
@@ -95,10 +99,11 @@ public class IntroTests
 	// the intro with the tutorial chosen at the start, from the chapter skip (developer mode) on: the mentor asks for a hammer and
 	// walks to the traveler (passing the finale's place without starting it); the traveler's talk gives the axe and the wood quest
 	// (the game stands still until the axe is selected), the stumps are chopped; the wood buys the hammer, the mentor clears the
-	// stones and hands over the hoe (a patch is marked: the game waits for its double click), the seed, the can and the fertilizer,
-	// each with its quest; the grown corn goes to the corn buyer for coins, the coins buy the traveler's seeds (the trade shows its
-	// hint), the bikers steal the corn and the mentor asks for the fence; the wood storage and the gap of the fence are marked, the
-	// fence closes the path west and the bikers attack it: the player grabs corn from the plant marked and throws it at the biker
+	// stones (the game saved and loaded meanwhile) and hands over the hoe (a patch is marked: the game waits for its double click),
+	// the seed, the can and the fertilizer, each with its quest (saved and loaded with the fertilizer's quest open); the grown corn
+	// goes to the corn buyer for coins, the coins buy the traveler's seeds (the trade shows its hint), the bikers steal the corn and
+	// the mentor asks for the fence; the wood storage and the gap of the fence are marked, the fence closes the path west and the
+	// bikers attack it (Escape pauses that, with no skip): the player grabs corn from the plant marked and throws it at the biker
 	// marked, which is hit and runs off; the zombies come, the finale leads to chapter 030, whose three talks end in chapter 040
 	// with the people where 030 sent them. Each hint holds the game until the player does what it says.
 	[Fact]
@@ -119,7 +124,8 @@ public class IntroTests
 		StoryChapter020Intro intro = null;
 		BaseCharacter marked = null, biker = null;
 		GameObject corn = null;
-		bool streetOpen = false, finaleEarly = true, hit = false;
+		bool streetOpen = false, finaleEarly = true, hit = false, skip = true, stonesCleared = false;
+		Func<bool> stormStones = () => UnityEngine.Object.FindObjectsOfType<Stone>().Where(stone => stone.name == "Storm Stone").All(stone => stone.Hitpoints == 0);
 		new Start().Here(StoryTests.ToStory(tutorial: true), GameTests.AfterOpening, "frames 30", Hint<TutorialEventClickOnObject>(), "frames 150", "key LeftShift+LeftControl+F5", "frames 2", "key O", "frames 30",
 			Enumerable.Repeat(new object[] { "frames 100", "key Space", "frames 30" }, 7), Enumerable.Repeat(new object[] { "move 100 100", "frames 100", "move 100 101", "frames 100" }, 5),
 			Click("Mentor"), until(() => Intro().IsDialogFinished(Intro().MentorNeedHammer)), until(() => Vector3.Distance(GameObject.Find("Mentor").transform.position, new Vector3(53, 0, 31)) < 0.1f),
@@ -128,19 +134,18 @@ public class IntroTests
 			Enumerable.Range(12, 11).Select(x => StoryTests.ClickObject(() => UnityEngine.Object.FindObjectsOfType<Stump>().First(stump => stump.transform.position == new Vector3(x, 0, 29)).gameObject)),
 			until(() => Control.GetPlayer().GetInventory().GetAmount(ItemType.WoodPlank) >= 20), look,
 			Click("Traveler"), until(() => Intro().IsDialogFinished(Intro().TravelerHasWood)),
-			Click("Mentor"), until(() => Intro().IsDialogFinished(Intro().MentorHasHammer)),
-			until(() => UnityEngine.Object.FindObjectsOfType<Stone>().Where(stone => stone.name == "Storm Stone").All(stone => stone.Hitpoints == 0)),
+			Click("Mentor"), until(() => Intro().IsDialogFinished(Intro().MentorHasHammer)), SaveAndLoad, until(stormStones), Start.Look(() => stonesCleared = stormStones()),
 			// the hoe: a double click digs a patch (the first where the tutorial marks one)
 			Click("Mentor"), until(() => Intro().IsDialogFinished(Intro().MentorDig)), "frames 60", look,
 			Patches.Select(p => new object[] { GameTests.ClickCell(p.x, p.z), GameTests.ClickCell(p.x, p.z), until(() => SoilAt(p) != null), "frames 30" }), look,
 			// the mentor's seed sows one patch, the corn seeds of the farm the others
 			Click("Mentor"), until(() => Intro().IsDialogFinished(Intro().MentorSow)), "frames 60", look,
-			Patches.Select((p, n) => new object[] { n == 1 ? StoryTests.ClickObject(() => GameObject.Find("Corn Seeds")) : () => "frames 1", "frames 60",
+			Patches.Select((p, n) => new object[] { n == 1 ? StoryTests.ClickObject(() => UnityEngine.Object.FindObjectsOfType<HandHeldObject>().First(bag => bag.transform.position == new Vector3(26, 0, 57)).gameObject) : () => "frames 1", "frames 60",
 				GameTests.ClickCell(p.x, p.z), until(() => SoilAt(p).GetPlant() != null), "frames 30" }), look,
 			Click("Mentor"), until(() => Intro().IsDialogFinished(Intro().MentorWater)), "frames 60", look,
 			Enumerable.Repeat(new object[] { (Func<string>)WaterNext, "frames 100" }, 12), look,
 			Click("Mentor"), until(() => Intro().IsDialogFinished(Intro().MentorFertilize)), "frames 60", look,
-			Enumerable.Repeat(new object[] { (Func<string>)FertilizeNext, "frames 100" }, 8), look,
+			Enumerable.Repeat(new object[] { (Func<string>)FertilizeNext, "frames 100" }, 8), look, SaveAndLoad,
 			// the harvest talk brings the corn buyer; her wish makes the corn grow at once; the fertilizer is put down, the corn
 			// harvested by hand and put into the storage
 			Click("Mentor"), until(() => Intro().IsDialogFinished(Intro().MentorHarvest)), "frames 200",
@@ -162,6 +167,7 @@ public class IntroTests
 			new[] { 50, 51 }.Select(z => new object[] { StoryTests.ClickObject(() => GameObject.Find("Wood Storage")), until(() => Control.GetPlayer().GetObjectInHandType() == ItemType.WoodPlank),
 				look, z == 50 ? Hint<TutorialEventRightclickArea>("rclick") : GameTests.ClickCell(23, z, "rclick"), z == 51 ? GameTests.ClickCell(31, 56) : () => "frames 1",
 				until(() => GameState.Fences[23, z] != null) }), look,
+			"frames 5", "key Escape", "frames 2", Start.Look(() => skip = Start.Find(GUI.HostDrawnLines().ToArray(), "button", "Skip") != null), "key Escape",
 			// the bikers run at the fence: the plant marked gives corn, which is thrown at the biker marked
 			until(() => UnityEngine.Object.FindObjectOfType<TutorialEventClickOnObject>() != null), Hint<TutorialEventClickOnObject>(), until(() => Control.GetPlayer().GetObjectInHandType() == ItemType.Corn), look,
 			// (the biker marked is the nearest; if the mentor's corn has driven it off already, the player throws at the nearest one left)
@@ -191,6 +197,9 @@ public class IntroTests
 		Assert.Equal(7, Control.GetPlayer().GetInventory().GetAmount(ItemType.Coins));
 		Assert.True(streetOpen);
 		Assert.False(finaleEarly);
+		// saved and loaded while the mentor clears the stones, he goes on; the bikers' attack offers no skip
+		Assert.True(stonesCleared);
+		Assert.False(skip);
 		// the player's corn flew to the biker and hit it (3 of its health), which drove it off
 		Assert.True(hit);
 		Assert.Equal(healthBefore - 3, (int)biker.Health);

@@ -14,6 +14,12 @@ public class PlantsFertilizedQuest : BaseQuest
 	
 	protected override bool GetIsConditionMet()
 	{
+		// plants may not be fully set up while a saved game is being loaded
+		if (GameState.IsDeserializing)
+		{
+			return false;
+		}
+		
 		GameObject[] plants = GameObject.FindGameObjectsWithTag("Plant");
 		foreach (GameObject plantGo in plants)
 		{
