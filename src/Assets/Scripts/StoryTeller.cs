@@ -277,6 +277,10 @@ public class StoryTeller : Serializable
 
 	public GameObject SpawnZombie(GameObject spawner, int amount, int level)
 	{
+		if (spawner == null)
+		{
+			return null;
+		}
 		if (!spawner.activeSelf)
 		{
 			Debug.LogWarning("Spawning Zombie from inactive spawner '" + spawner.name + "'");

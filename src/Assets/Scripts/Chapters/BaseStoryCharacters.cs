@@ -150,7 +150,7 @@ public abstract class BaseStoryCharacters : BaseFFYLChapter
 	protected void CreateResearcher()
 	{
 		GameObject go = Control.GetCharacterManager().CreateCharacter( CharacterManager.CharacterType.Npc, BaseCharacter.GenderType.Male );
-		go.name = Language.Get( "NAME_MENTOR" );
+		go.name = Language.Get( "NAME_PROFESSOR" );
 		Researcher = go.GetComponent<BaseNpc>();
 		Researcher.transform.position = new Vector3( 32, 0, 52 );
 		Control.GetCharacterManager().RandomizeAppearance( Researcher, CharacterManager.CharacterType.Npc );

@@ -132,6 +132,10 @@ public class QuestControl : MonoBehaviour
 	
 	public void ClearQuests()
 	{
+		foreach (QuestInfo info in QuestInfos)
+		{
+			info.IsShowing = false;
+		}
 		Quests.Clear();
 	}
 	

@@ -6,7 +6,7 @@ public class TutorialEventDoubleclickArea : TutorialEventBase
 
     private void OnMouseDown()
     {
-        if (GameState.Time - LastMouseDown < 1)
+        if (!IsDestroyed && GameState.Time - LastMouseDown < 1)
         {
             Control.GetPlayer().AddTask(new DigTask(transform.position, Control.GetPlayer(), true));
             Destroy();
