@@ -45,8 +45,9 @@ public class DishProgressDatabase : ScriptableObject
 
 	public float GetNumber(int numberOfDishesCooked, ref List<ProgressFloatKeyframe> list)
 	{
+		this.previousFloatKeyframe = null;
 		foreach (var keyframe in list) {
-			if (keyframe.NumberOfDishesCooked == numberOfDishesCooked) {
+			if (keyframe.NumberOfDishesCooked == numberOfDishesCooked || previousFloatKeyframe == null && keyframe.NumberOfDishesCooked > numberOfDishesCooked) {
 				return keyframe.Number;
 			}
 			else if (keyframe.NumberOfDishesCooked > numberOfDishesCooked) {
@@ -59,13 +60,14 @@ public class DishProgressDatabase : ScriptableObject
 			}
 			this.previousFloatKeyframe = keyframe;
 		}
-		return previousFloatKeyframe.Number;
+		return previousFloatKeyframe != null ? previousFloatKeyframe.Number : 0f;
 	}
 
 	public float[] GetPercentages(int numberOfDishesCooked, ref List<DishProgressKeyframe> list)
 	{
+		this.previousKeyframe = null;
 		foreach (var keyframe in list) {
-			if (keyframe.NumberOfDishesCooked == numberOfDishesCooked) {
+			if (keyframe.NumberOfDishesCooked == numberOfDishesCooked || previousKeyframe == null && keyframe.NumberOfDishesCooked > numberOfDishesCooked) {
 				return keyframe.Percentages;
 			}
 			else if (keyframe.NumberOfDishesCooked > numberOfDishesCooked) {
@@ -80,6 +82,6 @@ public class DishProgressDatabase : ScriptableObject
 			}
 			this.previousKeyframe = keyframe;
 		}
-		return previousKeyframe.Percentages;
+		return previousKeyframe != null ? previousKeyframe.Percentages : null;
 	}
 }
