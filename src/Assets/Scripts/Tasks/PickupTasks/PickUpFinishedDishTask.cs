@@ -70,7 +70,7 @@ public class PickUpFinishedDishTask : BaseTask
     public override void UpdateEstimatedStates(ref Vector3 estimatedPosition, ref ItemType estimatedObjectInHand, ref int estimatedItemAmount)
     {
         estimatedPosition = this.TargetOven.transform.position + this.TargetOven.transform.forward;
-        if (this.TargetOven.GetState() != Oven.CookingState.NotCooking)
+        if (this.TargetOven.GetState() != Oven.CookingState.NotCooking && this.TargetOven.GetState() != Oven.CookingState.Burned)
         {
             estimatedObjectInHand = this.TargetOven.GetDish().Data.ItemType;
             estimatedItemAmount = 1;

@@ -52,6 +52,13 @@ public class WashPlateTask : BaseTask
     MarkFinished();
   }
 
+  public override void OnTaskAborted()
+  {
+    TargetWashinPan.OnWashingStopped();
+    Owner.PlayAnimation("idle");
+    Owner.StartCarryAnimation(0.2f);
+  }
+
   private ItemType GetItemBaseType()
   {
     if (Owner.ObjectInHand.ItemType >= ItemType.DirtyPlate && Owner.ObjectInHand.ItemType <= ItemType.DirtyPlate + 10)

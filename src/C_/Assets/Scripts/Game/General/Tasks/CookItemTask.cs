@@ -61,7 +61,7 @@ public class CookItemTask : BaseTask
         
         if(estimatedObjectInHand != ItemType.None && Item.IsCollectable(estimatedObjectInHand))
         {
-            estimatedObjectInHand = ItemType.None;
+            estimatedItemAmount--;
         }
     }
     
