@@ -41,10 +41,18 @@ public class KitchenTests
 	private static readonly object[] Learned = { Start.On("object", "Oven"), "frames 240", OnRow("Baked corn", "Learn"), "frames 60", Start.On("button", "Skip"), "frames 60",
 		Start.On("button", "CloseButton"), "frames 10" };
 
-	// the baked corn cooked (the oven's Cook) with two corn taken from the player's goods (the inventory's key I), and taken out
-	private static readonly object[] Cooked = { Start.On("object", "Oven"), "frames 240", OnRow("Baked corn", "Cook"), "frames 10",
-		Enumerable.Repeat(new object[] { TakenOut("Corn"), Start.On("object", "Oven"), "frames 150" }, 2),
-		GameTests.Until(() => GameObject.Find("Oven").GetComponent<Oven>().GetState() == Oven.CookingState.Done, 300), Start.On("object", "Oven"), "frames 30" };
+	// the baked corn put on (the oven's Cook) with two corn taken from the player's goods (the inventory's key I); cooked, it is taken out
+	private static readonly object[] Cooking = { Start.On("object", "Oven"), "frames 240", OnRow("Baked corn", "Cook"), "frames 10",
+		Enumerable.Repeat(new object[] { TakenOut("Corn"), Start.On("object", "Oven"), "frames 150" }, 2) };
+	private static readonly object[] TakenCooked = { GameTests.Until(() => GameObject.Find("Oven").GetComponent<Oven>().GetState() == Oven.CookingState.Done, 300), Start.On("object", "Oven"),
+		GameTests.Until(() => Control.GetPlayer().ObjectInHand != null, 30) };
+	private static readonly object[] Cooked = { Cooking, TakenCooked };
+
+	// the game saved from its menu under the name it offers and the letter D, then that savegame loaded from the menu
+	private static readonly object[] SavedAndLoaded = { "key Escape", "frames 2", Start.On("button", "Save game"), "type D", Start.On("button", "Save"), "frames 3", "key Escape",
+		"frames 2", "key Escape", "frames 2", Start.On("button", "Load game"), "frames 2",
+		(Func<string>)(() => Start.Click(GUI.HostDrawnLines().ToArray(), "label", GUI.HostDrawnLines().Last(l => l.StartsWith("label ") && l.EndsWith("D")).Split(' ', 3)[2])),
+		Start.On("button", "Load"), "frames 10" };
 
 	// the camera scrolled (the mouse at the screen's edges) until that place of the farm is well in view
 	private static IEnumerable<Func<string>> Scrolled(Vector3 place)
@@ -92,8 +100,9 @@ public class KitchenTests
 
 	// the peppermint lying in the kitchen collected (the Cook button asks for it), corn grown on the farm: one goes into the player's
 	// storage (the baked corn is offered to who has corn), Learn and the cooking game's Skip, then Cook: the empty hand is turned
-	// down, the other corn goes in and comes back out with Abort, goes in again, the stored one is taken out and goes in, the egg
-	// timer runs (the Skip's one-star time) and the baked corn is picked up
+	// down, the other corn goes in and comes back out with Abort (right-clicked as the player goes there), goes in again, the stored
+	// one is taken out and goes in, the egg timer runs (the Skip's one-star time); saved and loaded while done, the dish counts once;
+	// the baked corn is picked up
 	[Fact]
 	public void OvenCooksWhatThePlayerLearnedAndBrings()
 	{
@@ -104,16 +113,17 @@ public class KitchenTests
 		new Start().Here(GameTests.ToFarm(story: false), "frames 30", Start.On("object", "Peppermint"), "frames 150", RipeCorn, HarvestedCorn(30),
 			Start.On("object", "Oven"), "frames 240", Start.Look(() => menu = GUI.HostDrawnLines().ToArray()), OnRow("Baked corn", "Learn"), "frames 60", Start.On("button", "Skip"), "frames 60",
 			OnRow("Baked corn", "Cook"), "frames 10",
-			Start.On("object", "Oven"), "frames 30", state, GameTests.ClickCell(31, 54), "frames 150", Start.On("object", "Oven"), "frames 240", state,
-			() => Start.On("object", "Oven")().Replace("click", "rclick"), "frames 30", state,
+			Start.On("object", "Oven"), "frames 30", state, GameTests.ClickCell(31, 54), "frames 150", Start.On("object", "Oven"), "frames 2",
+			() => Start.On("object", "Oven")().Replace("click", "rclick"), "frames 240", state,
 			Start.On("object", "Oven"), "frames 30", Start.On("object", "Player Storage"), "frames 2", Start.On("texture", "Corn"), "frames 240", Start.On("object", "Oven"), "frames 240", state,
-			Start.Look(() => seen.Add(oven().GetComponent<EggTimer>().enabled)), GameTests.Until(() => oven().GetState() != Oven.CookingState.Cooking, 300), state, Start.On("object", "Oven"), "frames 30", state);
+			Start.Look(() => seen.Add(oven().GetComponent<EggTimer>().enabled)), GameTests.Until(() => oven().GetState() != Oven.CookingState.Cooking, 300), state,
+			SavedAndLoaded, Start.Look(() => seen.Add(GameState.DishesAccepted)), Start.On("object", "Oven"), "frames 30", state);
 
 		Assert.NotNull(Start.Find(menu, "label", "Baked corn"));
 		Assert.Null(Start.Find(menu, "label", "Mixed vegetables"));
-		Assert.Equal(new object[] { Oven.CookingState.NeedIngredient1, ItemType.None, Oven.CookingState.NeedIngredient2, ItemType.None,
+		Assert.Equal(new object[] { Oven.CookingState.NeedIngredient1, ItemType.None,
 			Oven.CookingState.NeedIngredient1, ItemType.Corn, Oven.CookingState.Cooking, ItemType.None, true,
-			Oven.CookingState.Done, ItemType.None, Oven.CookingState.NotCooking, ItemType.BakedCorn }, seen);
+			Oven.CookingState.Done, ItemType.None, 1, Oven.CookingState.NotCooking, ItemType.BakedCorn }, seen);
 		Assert.Equal(1, Control.GetPlayer().GetInventory().GetAmount(ItemType.Peppermint));
 		// the first baked corn brings the merchant new goods (BaseFFYLChapter.OnUpgradeBuilt): carrot seeds and the golden hoe
 		Inventory merchant = GameObject.Find("Merchant").GetComponent<Inventory>();
@@ -165,10 +175,11 @@ public class KitchenTests
 	}
 
 	// the restaurant open (the craftsman built kitchen and seats; before, the player gathered the peppermint, grew and stored two corn
-	// and learned the baked corn), a customer comes, queues, orders in the trade dialog (accepted), sits; a second one (the developer
-	// mode's key J) is declined: he goes, and his order (a recipe) stays out of the player's goods (the second, as an order taken counts
-	// as a dish accepted, and customers then want a drink too, which this test does not make); the player cooks the baked corn the first ordered
-	// with the stored corn (the inventory's key I) and serves it (a dish accepted), he leaves; the player takes the used plate from the
+	// and learned the baked corn), a customer comes, queues; the player puts the baked corn on with the stored corn (the inventory's
+	// key I: a seated customer waits a minute, the time it cooks), the customer orders in the trade dialog (accepted), sits; a second one
+	// (the developer mode's key J) is declined: he goes, and his order (a recipe) stays out of the player's goods (the second, as an order
+	// taken counts as a dish accepted, and customers then want a drink too, which this test does not make); the player takes the baked
+	// corn the first ordered out of the oven and serves it (a dish accepted), he leaves; the player takes the used plate from the
 	// table, washes it and sits down
 	[Fact]
 	public void CustomerQueuesOrdersIsServedAndLeavesThePlateIsWashed()
@@ -180,12 +191,12 @@ public class KitchenTests
 		Func<string> dialog = () => { screen = GUI.HostDrawnLines().ToArray(); return "frames 1"; };
 		object[] gather = { Stored("Scrap_Stew(Clone)"), Stored("StoneTop(Clone)"), Start.On("object", "Peppermint"), "frames 150", RipeCorn, HarvestedCorn(30), HarvestedCorn(31), Learned };
 		new Start().Here(Built(gather, "UPGRADE_KITCHEN", "UPGRADE_SEATS"), Start.On("texture", "Forward"),
-			GameTests.Until(() => (customer = Enqueued()) != null, 400),
+			GameTests.Until(() => (customer = Enqueued()) != null, 400), Start.On("texture", "Play"), Cooking, "frames 450",
 			state, Start.On("object", "Customer"), "frames 150", dialog, Start.On("button", "Accept"), "frames 150", state,
 			Start.Look(() => seen.Add(GameState.DishesAccepted)), "key LeftShift+LeftControl+F5", "frames 2", "key J", GameTests.Until(() => (declined = Enqueued()) != null, 400),
 			StoryTests.ClickObject(() => declined.gameObject), "frames 150", Start.On("button", "Decline"), "frames 150",
 			Start.Look(() => seen.Add(Control.GetPlayer().GetInventory().GetItems().ContainsKey(declined.WantsFoodType + 2999))),
-			Start.On("texture", "Play"), Cooked, Start.Look(() => seen.Add(Control.GetPlayer().GetObjectInHandType())),
+			TakenCooked, Start.Look(() => seen.Add(Control.GetPlayer().GetObjectInHandType())),
 			StoryTests.ClickObject(() => customer.gameObject), "frames 120", state, GameTests.Until(() => customer.State == BaseNpc.CustomerState.Leaving, 120), state, "frames 60",
 			Start.On("object", "UsedDish(Clone)"), "frames 150", Start.Look(() => seen.Add(Control.GetPlayer().GetObjectInHandType())), Start.On("object", "WashingPan"), "frames 150",
 			// the player sits down on a free chair too
@@ -238,8 +249,9 @@ public class KitchenTests
 	}
 
 	// a customer comes and orders a dish and a drink (the drinks come when three dishes were accepted: here the developer
-	// mode's key T three times), he is served the dish, which stands at his chair while he waits for his drink: after four
-	// minutes it decays into an empty dish he does not eat; the player can take it, and taken it holds the chair no longer
+	// mode's key T three times), he is served the dish, which stands at his chair while he waits for his drink: after a minute
+	// at the table he leaves; after four minutes it decays into an empty dish; the player can take it, and taken it holds the chair
+	// no longer
 	[Fact]
 	public void PlateLeftOnATableDecaysAndLetsItsChairGo()
 	{
@@ -257,7 +269,7 @@ public class KitchenTests
 			Start.On("texture", "Play"), Enumerable.Repeat(new object[] { (Func<string>)(() => Control.GetPlayer().ObjectInHand != null ? "#" : StoryTests.ClickObject(() => plate.gameObject)()),
 				GameTests.Until(() => Control.GetPlayer().ObjectInHand != null, 30) }, 3));
 
-		Assert.Equal(new object[] { true, BaseNpc.CustomerState.Sitting, false, "EmptyDish", true, BaseNpc.CustomerState.Sitting }, seen);
+		Assert.Equal(new object[] { true, BaseNpc.CustomerState.Sitting, false, "EmptyDish", true, BaseNpc.CustomerState.Leaving }, seen);
 		Assert.Equal(plate.GetComponent<HandHeldObject>(), Control.GetPlayer().ObjectInHand);
 		Assert.Null(plate.GetChair());
 	}

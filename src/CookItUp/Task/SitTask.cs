@@ -63,6 +63,6 @@ public class SitTask : BaseTask
             targetChair = targetChairSerialized.GetComponent<Chair>();
         }
 
-        return new SitTask(targetChair, owner, createMarker);
+        return targetChair != null ? new SitTask(targetChair, owner, createMarker) : null;
     }
 }

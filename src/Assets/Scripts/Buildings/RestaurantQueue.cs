@@ -83,9 +83,12 @@ public class RestaurantQueue : Serializable
 				{
 					SittingQueue.RemoveAt(i);
 					i--;
-					continue;
 				}
+				continue;
 			}
+			
+			// handle behavior
+			HandleQueueBehaviour(SittingQueue[i], SittingQueue[i].Npc.PatienceSitting, true);
 		}
 	}
 	
@@ -128,7 +131,7 @@ public class RestaurantQueue : Serializable
 	
 	public void AddAvailableChair(Chair chair)
 	{
-		if (chair == null)
+		if (chair == null || AvailableChairs.Contains(chair))
 		{
 			return;
 		}
@@ -417,6 +420,7 @@ public class RestaurantQueue : Serializable
 	protected override void OnPreDeserialize()
 	{
 		ClearQueues();
+		DeserializedAvailableChairsIds.Clear();
 	}
 	
 	public override string GetSerializationName()
@@ -566,6 +570,9 @@ public class RestaurantQueue : Serializable
 			{
 				entrant.Npc = serializable.GetComponent<BaseNpc>();
 			}
+			
+			// found or not, it waits for the deserializer no more: Update drops it once its customer is gone
+			entrant.DeserializedId = -1;
 		}
 	}
 	

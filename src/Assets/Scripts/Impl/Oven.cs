@@ -311,7 +311,8 @@ public class Oven : Serializable {
 				break;
 			case CookingState.Done:
 
-				// notify dish manager
+				// notify dish manager (not again when a savegame brings the done dish back)
+				if(!GameState.IsDeserializing)
 				{
 					ItemType itemType = Control.GetDishManager().ProgressDatabase.GetWaitForDish(GameState.DishesAccepted);
 					if(itemType != ItemType.Empty)

@@ -52,6 +52,6 @@ public class AbortCookTask : BaseTask
 
 	public override bool IsEqual(BaseTask other)
 	{
-		return other.GetType() == typeof(CookItemTask) && (other as CookItemTask).GetTargetOven() == GetTargetOven();
+		return other.GetType() == typeof(AbortCookTask) && (other as AbortCookTask).GetTargetOven() == GetTargetOven();
 	}
 }
