@@ -49,7 +49,7 @@ public class HarvestGrasTask : BaseTask {
 			HasCreatedGras = true;
 			
 			// Special plants
-			if(plant.GetComponent<GrasPlant>() != null) {
+			if(plant != null && plant.GetComponent<GrasPlant>() != null) {
 				NormalPlantData plantData = plant.GetComponent<NormalPlantData>();
 				if(plant.GetComponent<NormalPlant>().IsFullyGrown() && plantData.CanBeHarvested) {
 					if(Owner.GetObjectInHandType() == ItemType.Scythe || Owner.GetObjectInHandType() == ItemType.ScytheGolden) {

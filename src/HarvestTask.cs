@@ -64,7 +64,7 @@ public class HarvestTask : BaseTask {
 	
 	public override void UpdateEstimatedStates (ref Vector3 estimatedPosition, ref ItemType estimatedObjectInHand, ref int estimatedItemAmount) {
 		estimatedPosition = TargetSoil.transform.position;
-		if(estimatedObjectInHand != ItemType.Crate) {
+		if(estimatedObjectInHand != ItemType.Crate && TargetSoil.GetPlant() != null) {
 			estimatedObjectInHand = Control.GetPlantManager().GetItemTypeFromPlantType(TargetSoil.GetPlant().GetComponent<NormalPlantData>().Type);
 			estimatedItemAmount = 1;
 		}

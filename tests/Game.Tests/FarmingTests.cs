@@ -50,6 +50,23 @@ public class FarmingTests
 			Start.On("object", "Corn Seeds"), "frames 120", GameTests.ClickCell(x, z), "frames 120" };
 	}
 
+	// dig patches in the row z = 54 and sow the kind on them
+	private static object[] Patches(string kind, params int[] xs)
+	{
+		return new object[] { "key Alpha1", "frames 20", xs.Select(x => new object[] { GameTests.ClickCell(x, 54), GameTests.ClickCell(x, 54), "frames 120" }),
+			Start.On("object", kind + " Seeds"), "frames 120", xs.Select(x => new object[] { GameTests.ClickCell(x, 54), "frames 120" }) };
+	}
+
+	// a click on the plant of a patch (where a task's marker covers the patch)
+	private static Func<string> ClickPlant(int x, int z)
+	{
+		return () =>
+		{
+			Vector3 screen = Control.GetCurrentCamera().WorldToScreenPoint(SoilAt(x, z).GetPlant().collider.bounds.center);
+			return "click " + Mathf.RoundToInt(screen.x) + " " + Mathf.RoundToInt(Screen.height - screen.y);
+		};
+	}
+
 	[Fact]
 	public void TheCanWatersOnlyWhenFilledAtThePumpAndASprinklerKeepsThePatchWet()
 	{
@@ -83,15 +100,16 @@ public class FarmingTests
 		List<object> seen = new List<object>();
 		Func<string> hand = () => { seen.Add(Control.GetPlayer().GetObjectInHandType()); return "frames 1"; };
 		string[] noScythe = null, talk = null;
-		new Start().Here(GameTests.ToFarm(story: false), CornPatch(30, 54), "key Alpha1", "frames 20", GameTests.ClickCell(31, 54), GameTests.ClickCell(31, 54), "frames 120",
-			Start.On("object", "Gras Seeds"), "frames 120", GameTests.ClickCell(31, 54), "frames 120", GameTests.ClickCell(28, 55, "rclick"), "frames 60",
+		new Start().Here(GameTests.ToFarm(story: false), Patches("Corn", 30, 33), Patches("Gras", 31, 34), GameTests.ClickCell(28, 55, "rclick"), "frames 60",
 			Start.On("texture", "Forward"), Grow, Start.On("texture", "Play"),
 			GameTests.ClickCell(30, 54), "frames 120", hand, GameTests.ClickCell(28, 53, "rclick"), "frames 60",
 			GameTests.ClickCell(31, 54), "frames 60", "screen", Start.Look(() => noScythe = GUI.HostDrawnLines().ToArray()),
 			Start.On("object", "Scythe"), "frames 150", hand, GameTests.ClickCell(31, 54), "frames 120",
 			Start.Look(() => seen.Add(Control.GetPlayer().GetInventory().GetAmount(ItemType.Gras))), GameTests.ClickCell(28, 53, "rclick"), "frames 30",
 			GameTests.ClickCell(30, 54), "frames 60", Start.Look(() => talk = GUI.HostDrawnLines().ToArray()), "frames 60",
-			Start.Look(() => seen.Add(GameObject.Find("SmileFx(Clone)") != null)), "key Alpha1", "frames 20", GameTests.ClickCell(30, 54), "frames 150");
+			Start.Look(() => seen.Add(GameObject.Find("SmileFx(Clone)") != null)), "key Alpha1", "frames 20", GameTests.ClickCell(30, 54), "frames 150",
+			// the shovel scraps the other corn and grass while the hand and the scythe are still to harvest them: nothing is harvested there
+			GameTests.ClickCell(33, 54), GameTests.ClickCell(34, 54), GameTests.ClickCell(28, 53, "rclick"), ClickPlant(33, 54), ClickPlant(34, 54), "frames 300");
 
 		// a ripe corn comes into the empty hand; grass wants the scythe
 		Assert.Equal(new object[] { ItemType.Corn, ItemType.Scythe, 1, true }, seen);
@@ -100,6 +118,9 @@ public class FarmingTests
 		Assert.NotNull(Start.Find(talk, "texture", "SmileyImage"));
 		Assert.Null(SoilAt(30, 54).GetPlant());
 		Assert.NotNull(SoilAt(31, 54).GetPlant());
+		Assert.Null(SoilAt(33, 54).GetPlant());
+		Assert.Null(SoilAt(34, 54).GetPlant());
+		Assert.True(Control.GetPlayer().GetTaskQueue().IsEmpty());
 	}
 
 	[Fact]
