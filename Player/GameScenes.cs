@@ -676,7 +676,7 @@ public static partial class Scenes
 		}
 		// goods come in stacks (a seed has its stack already: BaseSeed requires it)
 		if(Item.IsCollectable(type))
-			(item.GetComponent<Collectable>() ?? item.AddComponent<Collectable>()).Amount = 1;
+			(item.GetComponent<Collectable>() != null ? item.GetComponent<Collectable>() : item.AddComponent<Collectable>()).Amount = 1;
 		MakeZombieItem(kind, item);
 		return item;
 	}

@@ -19,14 +19,14 @@ public class MilkTask : BaseTask {
 			TargetCow.GetComponent<Cow>().OnMilked();
 			GameObject milk = Control.GetItemManager().CreateItem(ItemType.CowMilk);
 			milk.GetComponent<Collectable>().Amount = 5;
-			Control.GetPlayer().PickUpObject(milk.GetComponent<HandHeldObject>());
+			Owner.PickUpObject(milk.GetComponent<HandHeldObject>());
 		}
 	}
 	
 	public override void UpdateEstimatedStates (ref Vector3 estimatedPosition, ref ItemType estimatedObjectInHand, ref int estimatedItemAmount) {
 		estimatedPosition = TargetCow.transform.position;
 		estimatedObjectInHand = ItemType.CowMilk;
-		estimatedItemAmount = 1;
+		estimatedItemAmount = 5;
 	}
 	
 	public override void OnTaskStarted () {

@@ -48,7 +48,7 @@ public class Wind : MonoBehaviour
 	private Vector3[] GetRandomPath() {
 		iTweenPath path = PickRandomPath();
 		
-		while(!path.enabled || path == LastPath) {
+		while(!path.enabled || (path == LastPath && Paths.FindAll(p => p.enabled).Count > 1)) {
 			path = PickRandomPath();
 		}
 		

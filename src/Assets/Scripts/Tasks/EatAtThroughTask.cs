@@ -73,6 +73,13 @@ public class EatAtThroughTask : BaseTask
 		Owner.PlayAnimation("eat");
 	}
 
+	public override void OnTaskAborted()
+	{
+		if (FeedingPosition != null && !FeedingPosition.IsAvailable)
+		{
+			Through.PushAvailablePosition(FeedingPosition);
+		}
+	}
 	
 	public override void UpdateEstimatedStates(ref Vector3 estimatedPosition, ref ItemType estimatedObjectInHand, ref  int estimatedItemAmount)
 	{

@@ -27,7 +27,7 @@ public class ItemManager : MonoBehaviour
 
         if (data == null || data.Texture == null)
         {
-            return GetTexture(ItemType.None);
+            return type == ItemType.None ? null : GetTexture(ItemType.None);
         }
 
         return data.Texture;

@@ -17,6 +17,12 @@ public class DestroyFenceTask : BaseTask
     
     public override void OnTaskConsidered()
     {
+        if (Fence == null)
+        {
+            MarkAborted(false);
+            return;
+        }
+
         UnityEngine.Vector3 gotoPosition = Helper.GetNearestNeighbour(Fence.transform.position, Owner.transform.position, Owner.GetCharacterWeight(), true);
 
         AddChild(new GotoTask(gotoPosition, Owner));
