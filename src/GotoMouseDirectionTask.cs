@@ -126,6 +126,6 @@ public class GotoMouseDirectionTask : BaseTask {
 	}
 	
 	public override bool IsEqual (BaseTask other) {
-		return (other.GetType() == typeof(GotoTask));
+		return (other.GetType() == typeof(GotoMouseDirectionTask));
 	}
 }

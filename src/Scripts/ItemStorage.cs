@@ -138,7 +138,7 @@ public class ItemStorage : BaseStorage
 
     public override Vector3 GetPutItemPosition()
     {
-        int amount = Control.GetPlayer().GetInventory().GetAmount(ItemType);
+        int amount = Control.GetPlayer().GetInventory().GetAmount(ItemType) * ItemAmountMultiply;
         return amount > transform.GetChildCount() - 1 ? transform.position + new Vector3(0, 0.05f, 0) : transform.GetChild(amount).position + new Vector3(0, 0, -0.15f);
     }
 }

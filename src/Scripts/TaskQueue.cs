@@ -101,7 +101,7 @@ public class TaskQueue : Serializable
     public int GetNumberOfTasks()
     {
         int numCurTasks = 0;
-        if (Queue.GetCurrentTask() != null)
+        if (Queue.GetCurrentTask() != null && Queue.GetCurrentTask() != Queue)
         {
             numCurTasks = 1;
         }

@@ -67,6 +67,12 @@ public class DigTask : BaseTask
 			return;
 		}
 
+		if (Shovel != null && !HasCreatedSoil)
+		{
+			CreateNewSoil();
+			Control.GetStoryteller().CurrentChapter.OnDig( TargetPosition );
+		}
+
 		MarkFinished();
 		Owner.StartCarryAnimation(0.2f);
 	}

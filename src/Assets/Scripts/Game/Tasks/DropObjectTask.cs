@@ -70,7 +70,10 @@ public class DropObjectTask : BaseTask
 	public override void UpdateEstimatedStates(ref UnityEngine.Vector3 estimatedPosition, ref ItemType estimatedObjectInHand, ref int estimatedItemAmount)
 	{
 	    DropObjectItemType = estimatedObjectInHand;
-        estimatedPosition = GetTargetPosition();
+	    if (!DropOnTheSpot)
+	    {
+	        estimatedPosition = GetTargetPosition();
+	    }
         estimatedObjectInHand = ItemType.Unknown;
     }
     

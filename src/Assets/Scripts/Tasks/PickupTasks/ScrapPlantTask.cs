@@ -37,6 +37,8 @@ public class ScrapPlantTask : BaseTask
             plant == null)
         {
             MarkFinished();
+            this.Owner.PlayAnimation("idle");
+            this.Owner.StartCarryAnimation();
             return;
         }
 

@@ -32,6 +32,7 @@ public class WateringCan : Serializable
 
     public void OnWateringStop()
     {
+        CancelInvoke();
         Particles.enableEmission = false;
     }
 
