@@ -114,6 +114,9 @@ public class CharacterDesignerTests
 		Assert.Equal(BaseCharacter.GenderType.Female, player.Gender);
 		Assert.Equal(look.OrderBy(p => p.Key), LookOf(player).OrderBy(p => p.Key));
 		AssertShown(player);
+		// the story's people made with the player: the craftsman has a man's clips, no zombie's; the mentor's zombie hair is his, not the database's
+		Assert.Null(UnityEngine.Object.FindObjectOfType<Craftsman>().GetAnimatedObject().GetClip("attack"));
+		Assert.DoesNotContain(Control.GetCharacterManager().AttachmentDatabase.Data, data => data.UseZombieTexture);
 	}
 
 	[Fact]
@@ -148,9 +151,11 @@ public class CharacterDesignerTests
 	{
 		List<Dictionary<string, string>> looks = new List<Dictionary<string, string>>();
 		Func<string> look = Start.Look(() => looks.Add(LookOf(Doll(looks.Count < 6 ? "Male" : "Female"))));
+		List<CharacterAttachmentData> worn = new List<CharacterAttachmentData>();
+		Func<string> wears = Start.Look(() => worn.AddRange(Doll("Female").GetAttachments().GetCurrentData().Where(d => d != null)));
 		new Start().Here(ToDesigner("Story"), look, Step("Head", -1), look, Step("Head"), look, Step("Head"), look,
 			Step("Jacket"), Step("Jacket", -1), look, Enumerable.Repeat(Step("Shoes"), 3), look,
-			Start.On("button", "Female"), Step("Beard"), look);
+			Start.On("button", "Female"), Step("Beard"), look, Step("Head"), wears, Step("Head"), wears);
 
 		Assert.False(looks[0].ContainsKey("Head"));
 		Assert.StartsWith("Assets\\Characters\\Humans\\Attachments\\Head\\Muetze_01.prefab#", looks[1]["Head"]);
@@ -159,5 +164,8 @@ public class CharacterDesignerTests
 		Assert.False(looks[4].ContainsKey("Jacket"));
 		Assert.Equal(looks[0]["Shoes"], looks[5]["Shoes"]);
 		Assert.False(looks[6].ContainsKey("FacialHair"), "no beard for her");
+		// the hats she steps to are her own, not the database's entries (which the other doll steps to as well)
+		Assert.Contains(worn, data => data.Filename.EndsWith("\\Muetze_01.prefab"));
+		Assert.DoesNotContain(worn, data => Control.GetCharacterManager().AttachmentDatabase.Data.Contains(data));
 	}
 }

@@ -40,7 +40,7 @@ public class CharacterManager : MonoBehaviour
 		}
 		List<CharacterTextureData> possibleTextureData = GetPossibleTextureData(layer,
 		                                                                        type == CharacterType.Player,
-		                                                                        type == CharacterType.Npc || type == CharacterType.Merchant,
+		                                                                        type == CharacterType.Npc || type == CharacterType.Merchant || type == CharacterType.Craftsman,
 		                                                                        type == CharacterType.Zombie,
 		                                                                        gender == BaseCharacter.GenderType.Male,
 		                                                                        gender == BaseCharacter.GenderType.Female);
@@ -142,7 +142,7 @@ public class CharacterManager : MonoBehaviour
 	{
 		List<CharacterAttachmentData> possibleAttachmentData = GetPossibleAttachmentData(layer,
 		                                                                             type == CharacterType.Player,
-		                                                                               type == CharacterType.Npc || type == CharacterType.Merchant,
+		                                                                               type == CharacterType.Npc || type == CharacterType.Merchant || type == CharacterType.Craftsman,
 		                                                                               type == CharacterType.Zombie,
 		                                                                               gender == BaseCharacter.GenderType.Male,
 		                                                                               gender == BaseCharacter.GenderType.Female);
@@ -186,8 +186,8 @@ public class CharacterManager : MonoBehaviour
 
 		if (currentAttachment == null)
 		{
-			if (indexShift < 0) return possibleAttachmentData[possibleAttachmentData.Count - 1];
-			return possibleAttachmentData[0];
+			if (indexShift < 0) return (CharacterAttachmentData)possibleAttachmentData[possibleAttachmentData.Count - 1].Clone();
+			return (CharacterAttachmentData)possibleAttachmentData[0].Clone();
 		}
 
 		for (int i = 0; i < possibleAttachmentData.Count; i++)
@@ -202,7 +202,7 @@ public class CharacterManager : MonoBehaviour
 					}
 				}
 				int wantedIndex = (i + indexShift) % possibleAttachmentData.Count;
-				CharacterAttachmentData cad = possibleAttachmentData[wantedIndex];
+				CharacterAttachmentData cad = (CharacterAttachmentData)possibleAttachmentData[wantedIndex].Clone();
 				cad.TextureVariationIndex = currentAttachment.TextureVariationIndex;
 				cad.UseZombieTexture = currentAttachment.UseZombieTexture;
 
@@ -259,9 +259,9 @@ public class CharacterManager : MonoBehaviour
 		{
 			path = "Assets\\Characters\\Humans\\Attachments\\" + path;
 		}
-		CharacterAttachmentData attachment = AttachmentDatabase.Data.Find(delegate(CharacterAttachmentData item){
+		CharacterAttachmentData attachment = (CharacterAttachmentData)AttachmentDatabase.Data.Find(delegate(CharacterAttachmentData item){
 			return item.Filename == path;
-		});
+		}).Clone();
 		attachment.UseZombieTexture = useZombieTexture;
 		if (textureVariation == -1)
 		{
@@ -466,7 +466,7 @@ public class CharacterManager : MonoBehaviour
 			CombinedFemaleAnimations.AddRange(MaleFemaleAnimations);
 		}
 
-		if (type == CharacterType.Npc || type == CharacterType.Player || type == CharacterType.Merchant)
+		if (type == CharacterType.Npc || type == CharacterType.Player || type == CharacterType.Merchant || type == CharacterType.Craftsman)
 		{
 			if (gender == BaseCharacter.GenderType.Male)
 			{
