@@ -119,7 +119,7 @@ public class IntroTests
 		StoryChapter020Intro intro = null;
 		BaseCharacter marked = null, biker = null;
 		GameObject corn = null;
-		bool streetOpen = false, finaleEarly = true, hit = false;
+		bool streetOpen = false, finaleEarly = true, hit = false, mentorStunned = false;
 		new Start().Here(StoryTests.ToStory(tutorial: true), GameTests.AfterOpening, "frames 30", Hint<TutorialEventClickOnObject>(), "frames 150", "key LeftShift+LeftControl+F5", "frames 2", "key O", "frames 30",
 			Enumerable.Repeat(new object[] { "frames 100", "key Space", "frames 30" }, 7), Enumerable.Repeat(new object[] { "move 100 100", "frames 100", "move 100 101", "frames 100" }, 5),
 			Click("Mentor"), until(() => Intro().IsDialogFinished(Intro().MentorNeedHammer)), until(() => Vector3.Distance(GameObject.Find("Mentor").transform.position, new Vector3(53, 0, 31)) < 0.1f),
@@ -169,10 +169,10 @@ public class IntroTests
 				.Where(npc => npc.CanBeFoughtBy(Control.GetPlayer())).OrderBy(npc => Vector3.Distance(npc.transform.position, Control.GetPlayer().transform.position)).First();
 				healthBefore = (int)biker.Health; corn = Control.GetPlayer().ObjectInHand.gameObject; }),
 			Hint<TutorialEventClickOnObject>(), () => biker == marked ? "frames 1" : ClickVisible(() => biker.gameObject)(), until(() => corn == null), Start.Look(() => hit = corn == null), look,
-			// the zombies come, the mentor runs to meet them and the finale knocks the player out: chapter 030, whose talks (Space
-			// carries them on) lead to chapter 040, and its people walk to their places
-			Enumerable.Range(0, 900).Select<int, Func<string>>(i => () => Control.GetStoryteller().CurrentChapter.GetName() == "CHAPTER_040_BAKED_CORN" ? "#"
-				: new[] { "key Space", "move 100 " + (100 + i % 2), "frames 30" }[i % 3]),
+			// the zombies come, the mentor runs to meet them (he wins his fight: the zombie is stunned, not he) and the finale knocks the
+			// player out: chapter 030, whose talks (Space carries them on) lead to chapter 040, and its people walk to their places
+			Enumerable.Range(0, 900).Select<int, Func<string>>(i => () => { mentorStunned |= GameObject.Find("Mentor").GetComponent<BaseCharacter>().GetIsStunned();
+				return Control.GetStoryteller().CurrentChapter.GetName() == "CHAPTER_040_BAKED_CORN" ? "#" : new[] { "key Space", "move 100 " + (100 + i % 2), "frames 30" }[i % 3]; }),
 			until(() => new[] { "Craftsman", "Merchant", "MinionBiker" }.All(id => ((BaseStoryCharacters)Control.GetStoryteller().CurrentChapter).GetCharacterFromIdString(id).GetTaskQueue().IsEmpty())));
 
 		// (the sheet is not drawn while a hint holds the game: under the patch's hint the dig quest's start does not show)
@@ -197,6 +197,7 @@ public class IntroTests
 		Assert.False(biker.IsFightable);
 		foreach(string step in new[] { "BikerAttackRoutineStarted", "ZombieAttackRoutineStarted", "IntroFinaleRoutineStarted", "IsPlayerKnockedOut" })
 			Assert.True(Step(intro, step), step);
+		Assert.False(mentorStunned);
 		StoryChapter030Aftermath aftermath = Control.GetStoryteller().GetComponentInChildren<StoryChapter030Aftermath>();
 		Assert.True(aftermath.IsDialogFinished(aftermath.Aftermath) && aftermath.IsDialogFinished(aftermath.Aftermath1) && aftermath.IsDialogFinished(aftermath.Aftermath2));
 		BaseStoryCharacters chapter = (BaseStoryCharacters)Control.GetStoryteller().CurrentChapter;

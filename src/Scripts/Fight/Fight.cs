@@ -223,6 +223,13 @@ public class Fight : MonoBehaviour
 
     private void OnNpcFightFinished()
     {
+        if (FightWinner == Winner.Fighter1)
+        {
+            Fighter2.Stun();
+            Fighter2.StunRecover(6f);
+            Fighter.StunRecover();
+            return;
+        }
         Fighter.Stun();
         Fighter.StunRecover(6f);
         Fighter2.StunRecover();
