@@ -181,11 +181,13 @@ public class AnimalTests
 		Assert.Equal(0, Control.GetPlayer().GetInventory().GetAmount(ItemType.Scrap_Stew));
 	}
 
-	// the professor moved in (TradingTests); ten minutes after the bench he goes to the woods and then needs a zombie: the craftsman
-	// builds the treadmill
-	private static object[] TreadmillBuilt()
+	// the professor moved in (TradingTests); ten minutes after the bench he goes to the woods (meanwhile he works, where his walks
+	// lead is noted) and then needs a zombie: the craftsman builds the treadmill
+	private static object[] TreadmillBuilt(List<Vector3> walks)
 	{
-		return new object[] { TradingTests.ProfessorMovedIn(), TradingTests.Fast(() => TradingTests.TheProfessor().DoesNeedZombie(), 600, () => null),
+		Func<string> note = () => { walks.AddRange(TradingTests.TheProfessor().GetComponent<BaseCharacter>().GetTaskQueue().GetTasks().OfType<GotoTask>().Select(task =>
+			(Vector3)typeof(GotoTask).GetField("TargetPosition", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(task))); return null; };
+		return new object[] { TradingTests.ProfessorMovedIn(), TradingTests.Fast(() => TradingTests.TheProfessor().DoesNeedZombie(), 600, note),
 			TradingTests.Scrolled(56, 45), TradingTests.Crafted("UPGRADE_TREADMILL") };
 	}
 
@@ -195,15 +197,18 @@ public class AnimalTests
 	public void TheTreadmillsCornLuresAZombieWhoseRunningMakesElectricity()
 	{
 		int electricityBefore = -1;
+		List<Vector3> walks = new List<Vector3>();
 		Func<string> look = () => { if(electricityBefore < 0) electricityBefore = Control.GetPlayer().GetInventory().GetAmount(ItemType.Electricity); return "frames 50"; };
 		// the professor come and the treadmill built when he needs a zombie; a zombie out of the woods: the developer mode's key (or the
 		// night's, when the building ran into the evening); the player walks to the treadmill and waits until one treads
-		new Start().Here(TreadmillBuilt(), "key Z", "frames 1", TradingTests.Scrolled(60, 18), GameTests.ClickCell(60, 18), look, Start.On("texture", "Forward"),
+		new Start().Here(TreadmillBuilt(walks), "key Z", "frames 1", TradingTests.Scrolled(60, 18), GameTests.ClickCell(60, 18), look, Start.On("texture", "Forward"),
 			GameTests.Until(() => GameObject.FindGameObjectWithTag("Laufband").GetComponent<Treadmill>().GetTreadingZombie() != null, 400), "frames 100");
 
 		Treadmill treadmill = GameObject.FindGameObjectWithTag("Laufband").GetComponent<Treadmill>();
 
 		Assert.Equal(GameObject.Find("Tent 4").GetComponent<Tent>(), TradingTests.TheProfessor().GetHomeTent());
+		// at work he walked about the free ground by his bench too, besides the bench, the water and the treadmill's place
+		Assert.Contains(walks, at => at.z >= 14 && at.z <= 24 && !new[] { new Vector3(64, 0, 17), new Vector3(65, 0, 18), new Vector3(63, 0, 15) }.Contains(at) && !AStar.Instance.IsPositionBlocked(at));
 		Assert.True(treadmill.GetComponent<Upgrade>().GetWasUpgraded());
 		Assert.Equal(0, electricityBefore);
 		// the lured one: key Z's, or the night's when the building ran into the night

@@ -286,6 +286,7 @@ public class Professor : MonoBehaviour
 				TimeZombieResearchStarted = GameState.Time;
 			}
 			DoRandomWorkAction();
+			return;
 		}
 		
 		if (WentToWoods)
@@ -384,7 +385,7 @@ public class Professor : MonoBehaviour
 		for (int i = 0; i < steps; i++)
 		{
 			Vector3 pos = new Vector3(UnityEngine.Random.Range(55, 70), 0.0f, UnityEngine.Random.Range(14, 25));
-			if (AStar.Instance.IsPositionBlocked(pos))
+			if (!AStar.Instance.IsPositionBlocked(pos))
 			{
 				Character.AddTask(new GotoTask(pos, Character, false));
 				Character.AddTask(new WaitTask(UnityEngine.Random.Range(1.0f, 4.0f), Character));
