@@ -203,8 +203,10 @@ public class KitchenTests
 
 	// the first tent built by the craftsman (it costs the wrench the endless game leaves far down the farm, taken to the storage);
 	// a minion comes (the endless game sends one after 15 dishes: here the developer mode's key M) and is hired into the tent;
-	// in his menu he is set to cook, then to farm, and harvests the corn the player grew into the farm's crate and carries it to
-	// the storage; the night he spends at his tent, in the morning he wants a dish and eats the one the player brings him
+	// in his menu he is set to cook: while the player walks off and back to take back the baked corn he started at the oven (a
+	// right click), the minion leaves the oven to him and fetches no corn for it; set to farm, he harvests the corn the player grew
+	// into the farm's crate and carries it to the storage; the night he spends at his tent, in the morning he wants a dish and eats
+	// the one the player brings him
 	[Fact]
 	public void MinionIsHiredWorksTheFieldsAndIsFed()
 	{
@@ -214,12 +216,17 @@ public class KitchenTests
 		Func<string> menu = () => { menus.Add(GUI.HostDrawnLines().Where(l => l.StartsWith("button 730")).ToArray()); return "frames 1"; };
 		Func<BaseCharacter> character = () => minion.GetComponent<BaseCharacter>();
 		ItemType wanted = ItemType.None;
+		bool fetched = false;
 		object[] wrench = { Start.On("object", "Peppermint"), "frames 150", RipeCorn, HarvestedCorn(30), Learned,
 			Scrolled(new Vector3(47, 0, 15)), Start.On("object", "Scrap_Wrench(Clone)"), GameTests.Until(() => Control.GetPlayer().GetObjectInHandType() == ItemType.Scrap_Wrench, 150),
 			Scrolled(new Vector3(28, 0, 52)), Start.On("object", "Player Storage"), GameTests.Until(() => Control.GetPlayer().GetInventory().GetAmount(ItemType.Scrap_Wrench) == 1, 150) };
-		new Start().Here(Built(wrench, "UPGRADE_TENT1"), "key LeftShift+LeftControl+F5", "frames 2", "key M", "frames 2",
+		new Start().Here(Built(wrench, "UPGRADE_TENT1"), "key LeftShift+LeftControl+F5", "frames 2", "key M", "frames 2", Scrolled(new Vector3(46, 0, 48)),
 			Start.Look(() => minion = GameObject.FindObjectOfType<Minion>()), GameTests.Until(() => minion.transform.position == new Vector3(56, 0, 41)), Start.On("object", "Minion"), "frames 20",
-			Start.On("object", "Minion"), "frames 2", menu, OnRow("Work in the kitchen", null), "frames 2", menu, OnRow("Work on the fields", null), "frames 2", menu,
+			Start.On("object", "Minion"), "frames 2", menu, OnRow("Work in the kitchen", null), "frames 2", menu, Start.On("button", "CloseButton"),
+			Start.On("object", "Oven"), GameTests.Until(() => GUI.HostDrawnLines().Any(l => l.EndsWith(" Baked corn"))), OnRow("Baked corn", "Cook"), "frames 10",
+			GameTests.ClickCell(62, 38), () => Start.On("object", "Oven")().Replace("click", "rclick"), GameTests.Until(() => !Control.GetPlayer().GetTaskQueue().GetTasks().Any(t => t is AbortCookTask)
+				|| (fetched |= character().GetTaskQueue().GetTasks().Any(t => t is TakeFromStorageTask))), Start.Look(() => Assert.False(fetched, "the minion fetches corn")),
+			Scrolled(new Vector3(54, 0, 33)), Start.On("object", "Minion"), "frames 2", OnRow("Work on the fields", null), "frames 2", menu,
 			Start.On("button", "CloseButton"), GameTests.Until(() => character().GetTaskQueue().GetCurrentTask() is StoreTask, 100),
 			Start.Look(() => { seen.Add(character().GetObjectInHandType()); seen.Add(character().ObjectInHand.GetComponent<Crate>().GetItems().Contains(ItemType.Corn)); }),
 			// the night and the morning in fast forward

@@ -613,6 +613,7 @@ public class Minion : MonoBehaviour
                     // if player has required resource, proceed
                     if(Control.GetPlayer().GetInventory().GetAmount(neededFruit) > 0)
                     {
+                        TakeFromStorageTask fetchTask = null;
                         // fetch ingredient first, if needed from storage
                         if(Character.ObjectInHand == null || Character.ObjectInHand.ItemType != neededFruit)
                         {
@@ -624,12 +625,19 @@ public class Minion : MonoBehaviour
                                 nearestStorage = Helper.FindNearestGameObjectWithTag<BaseStorage>(transform.position, "PlayerStorage");
                             }
                             // get the stuff
-                            Character.AddTask(new TakeFromStorageTask(nearestStorage.GetComponent<BaseStorage>(), neededFruit, Character), false);
+                            fetchTask = new TakeFromStorageTask(nearestStorage.GetComponent<BaseStorage>(), neededFruit, Character);
+                            Character.AddTask(fetchTask, false);
                         }
 
                         if(AddTask(new CookItemTask(Ovens[j], Character)))
                         {
                             return true;
+                        }
+                        // the cooking is planned by another: the ingredient is not fetched
+                        if(fetchTask != null && Character.GetTaskQueue().GetLastTask() == fetchTask)
+                        {
+                            Character.GetTaskQueue().RemoveLast();
+                            Character.UpdateEstimatedStates();
                         }
                     }
                 }
