@@ -193,6 +193,7 @@ public class FightOldMinigame : MonoBehaviour
                     float secsUntilNextAttack = Random.Range(MinAttackTime, MaxAttackTime);
                     if (hit)
                         secsUntilNextAttack /= 3.5f;
+                    NextAttackTime = GameState.Time + secsUntilNextAttack;
 
                     Control.GetAudio().GetOneShotManager().PlayToolSwoosh(transform.position);
                 }
