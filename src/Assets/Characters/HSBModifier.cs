@@ -9,6 +9,7 @@ public class HSBModifier : MonoBehaviour
 	public int Brightness;
 
 	private Texture2D OriginalTexture;
+	private Texture2D ShiftedTexture;
 
 	public void UpdateTexture()
 	{
@@ -38,6 +39,11 @@ public class HSBModifier : MonoBehaviour
 		Texture2D texture = new Texture2D(OriginalTexture.width, OriginalTexture.height);
 		texture.SetPixels(pixels);
 		texture.Apply();
+		if (ShiftedTexture != null)
+		{
+			Destroy(ShiftedTexture);
+		}
+		ShiftedTexture = texture;
 		target.material.mainTexture = texture;
 	}
 
