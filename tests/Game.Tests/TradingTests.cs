@@ -109,9 +109,9 @@ public class TradingTests
 		Func<string> look = () => { events.Add(DialogState()); return "frames 1"; };
 		UpgradeDatabase upgrades = null;
 		EndlessChapter chapter = null;
-		// the stew goes into the player's goods
+		// the stew goes into the player's goods; the corn cannon needs the slingshot, an item with no Upgrade (a line between them)
 		string[] screen = new Start().Here(GameTests.ToFarm(story: false), "frames 30", GameTests.ClickCell(29, 49), "frames 40", Start.On("object", "Player Storage"), "frames 80",
-			ToCraftsman, Start.On("object", "Craftsman"), "frames 300", "screen",
+			ToCraftsman, Start.Look(() => Control.GetUpgradeDatabase().GetEntry("ITEM_CORN_CANNON").RequiresUpgrade = "ITEM_SLINGSHOT"), Start.On("object", "Craftsman"), "frames 300", "screen",
 			// the seats need the kitchen, the first tent a wrench the player has not; the kitchen costs the stew
 			Start.On("texture", "UPGRADE_SEATS"), "frames 2", Start.On("texture", "UPGRADE_TENT1"), "frames 2", look,
 			Start.On("texture", "UPGRADE_KITCHEN"), "frames 2", look, "frames 40", look, "frames 160",

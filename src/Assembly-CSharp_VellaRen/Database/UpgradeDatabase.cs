@@ -18,7 +18,7 @@ public class UpgradeData
         bool requirement = true; //Requirement isn't in place, so requirement always is met.
         if (RequiresUpgrade == string.Empty)
             return true;
-        return Control.GetUpgradeDatabase().GetEntry(RequiresUpgrade).Upgrade.GetWasUpgraded() == requirement;
+        return Control.GetUpgradeDatabase().WasUpgraded(RequiresUpgrade) == requirement;
     }
 }
 
@@ -44,7 +44,7 @@ public class UpgradeDatabase : MonoBehaviour
         UpgradeData entry = GetEntry(uniqueId);
         if (entry == null)
             return false;
-        return entry.Upgrade.GetWasUpgraded();
+        return entry.Upgrade != null && entry.Upgrade.GetWasUpgraded();
     }
 
     public List<UpgradeData> GetNotUpgradedData()

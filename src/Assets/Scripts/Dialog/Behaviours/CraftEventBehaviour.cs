@@ -83,7 +83,7 @@ public class CraftEventBehaviour : BaseEventBehaviour {
 				Vector2 target = new Vector2(offset + reqEntry.MenuPosition.x, Screen.height - GetGuiHeight() - heightOffset + reqEntry.MenuPosition.y + 40);
 				Color color = new Color(30.0f/255.0f, 12.0f/255.0f, 3f/255.0f);
 				
-				if(!reqEntry.Upgrade.GetWasUpgraded()) {
+				if(reqEntry.Upgrade == null || !reqEntry.Upgrade.GetWasUpgraded()) {
 					color = new Color(128.0f/255.0f, 107.0f/255.0f, 90.0f/255.0f, 1.0f);
 				}
 				
