@@ -27,7 +27,7 @@ public static partial class Scenes
 			foreach(string cost in entry[2].Split(','))
 				data.Cost.Add(new ItemAmountPair { ItemType = (ItemType)Enum.Parse(typeof(ItemType), cost.Split(':')[0]), Count = int.Parse(cost.Split(':')[1]) });
 			string[] position = entry[3].Split(',');
-			data.MenuPosition = new Vector2(float.Parse(position[0]), float.Parse(position[1]));
+			data.MenuPosition = new Vector2(float.Parse(position[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(position[1], System.Globalization.CultureInfo.InvariantCulture));
 			database.Data.Add(data);
 			if(entry[4] == "-")
 			{
@@ -36,7 +36,7 @@ public static partial class Scenes
 			}
 
 			GameObject carrier = GameObject.Find(entry[4]) ?? Make(entry[4], typeof(MeshFilter), typeof(MeshRenderer));
-			Upgrade upgrade = carrier.GetComponent<Upgrade>() ?? carrier.AddComponent<Upgrade>();
+			Upgrade upgrade = carrier.GetComponent<Upgrade>() != null ? carrier.GetComponent<Upgrade>() : carrier.AddComponent<Upgrade>();
 			List<GameObject> shows = new List<GameObject> { carrier };
 			if(entry[5] != "-")
 				foreach(string name in entry[5].Split(','))
