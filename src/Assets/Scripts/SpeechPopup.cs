@@ -277,6 +277,7 @@ public class SpeechPopup : MonoBehaviour
         newObject.Offset2d = offset2d;
 
         Popups.Add(newObject);
+        Popups.RemoveAll(popup => popup.Owner == null);
         Popups.Sort(ComparePopupSortOrder);
 
         return newObject;

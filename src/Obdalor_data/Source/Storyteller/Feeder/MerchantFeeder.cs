@@ -55,6 +55,12 @@ public class MerchantFeeder : TradeFeeder
     {
         if (!IsCurrentOfferEmpty())
         {
+            if (!IsCurrentOfferAcceptable())
+            {
+                // an unfair offer is refused as in OnCounterOffer: it comes back
+                OnCounterOffer();
+                return;
+            }
             CompleteTrade();
         }
         AddMoveOutEvents();

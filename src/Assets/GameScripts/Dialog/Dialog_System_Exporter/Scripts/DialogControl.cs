@@ -288,7 +288,9 @@ public class DialogControl : MonoBehaviour
 		Feeder = null;
 		
 		DialogEvents.Clear();
-		feeder.OnFinished();
+		if (feeder != null){
+			feeder.OnFinished();
+		}
 	}
 	
 	private void DeleteCharacters(){
