@@ -121,7 +121,8 @@ public static partial class Scenes
 
 	private static void BuildMainMenu()
 	{
-		MakeSpeechPopup(MakeCamera("Main Camera", new Vector3(0, 1.5f, -6), new Vector3(0, 1, 0)));
+		// the options' shadow checkbox changes what the camera shows (Control.GetMainCamera)
+		MakeSpeechPopup(MakeCamera("Camera Main", new Vector3(0, 1.5f, -6), new Vector3(0, 1, 0)));
 		Make("Music Manager", typeof(AudioSource), typeof(MusicManager));
 		MainMenuGui menu = Make("Main Menu", typeof(MainMenuGui)).GetComponent<MainMenuGui>();
 		menu.LogoTexture = Blank("Logo", 512, 256);

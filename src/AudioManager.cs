@@ -35,6 +35,7 @@ public class AudioManager : MonoBehaviour
 		go.transform.position = is2D ? Vector3.zero : position;
 		AudioSource source = go.AddComponent<AudioSource>();
 		source.clip = clip;
+		source.panLevel = is2D ? 0f : 1f;
 		source.volume = volume * (MusicManager.Instance != null ? MusicManager.Instance.EffectsVolume : 1f);
 		source.pitch = Time.timeScale;
 		source.Play();

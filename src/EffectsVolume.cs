@@ -5,6 +5,8 @@ using System.Collections.Generic;
 public static class EffectsVolume
 {
 	private static Dictionary<AudioSource, float> BaseVolumes = new Dictionary<AudioSource, float>();
+	// the effects volume of the last update: a source seen for the first time was made at it
+	private static float LastEffectsVolume = 1f;
 
 	private static IEnumerable<AudioSource> GetEffects()
 	{
@@ -24,11 +26,12 @@ public static class EffectsVolume
 			float baseVolume;
 			if(!BaseVolumes.TryGetValue(source, out baseVolume))
 			{
-				baseVolume = effectsVolume > 0f ? source.volume / effectsVolume : source.volume;
+				baseVolume = LastEffectsVolume > 0f ? source.volume / LastEffectsVolume : source.volume;
 				BaseVolumes[source] = baseVolume;
 			}
 			source.volume = baseVolume * effectsVolume;
 		}
+		LastEffectsVolume = effectsVolume;
 	}
 
 	public static void UpdateAllEffectsPitches()

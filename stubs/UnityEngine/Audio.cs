@@ -45,6 +45,8 @@ namespace UnityEngine
 
 		public AudioClip clip;
 		public bool loop;
+		// 0: heard the same everywhere (2D), 1: heard from the source's position (3D)
+		public float panLevel = 1f;
 
 		public float volume
 		{

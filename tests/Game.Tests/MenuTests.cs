@@ -24,11 +24,19 @@ public class MenuTests
 	{
 		Start start = new Start();
 		string[] screen = start.Run("frames 90", "@button Options", "@toggle [x] Tutorial hints", "@toggle [ ] Peaceful mode (no zombies)",
-			"screen", "@button Language", "@button DE", "screen");
+			"@toggle [ ] Shadows", "screen", "@button Language", "@button DE", "screen");
 		Assert.NotNull(Start.Find(screen, "toggle", "[ ] Tutorial hints"));
 		Assert.NotNull(Start.Find(screen, "toggle", "[x] Peaceful mode (no zombies)"));
+		Assert.NotNull(Start.Find(screen, "toggle", "[x] Shadows"));
 		Assert.NotNull(Start.Find(screen, "button", "Sprache"));
 		Assert.NotNull(Start.Find(new Start { DataPath = start.DataPath }.Run(Boot), "button", "Geschichte"));
+
+		// the effects slider set to a half plays a chicken, still heard when the slider goes to a quarter: it follows the new volume
+		float[] chickens = null;
+		new Start().Here("frames 90", Start.On("button", "Options"), "click 1167 776", "click 1142 776", Start.Look(() => chickens =
+			UnityEngine.Object.FindObjectsOfType<UnityEngine.AudioSource>().Where(s => s.name == "One shot audio").Select(s => s.volume).ToArray()));
+		Assert.Equal(2, chickens.Length);
+		Assert.All(chickens, volume => Assert.Equal(MusicManager.Instance.EffectsVolume, volume, 3));
 	}
 
 	[Fact]

@@ -144,12 +144,14 @@ public class SaveTests
 		old.Save(player.File("Old"));
 		File.SetLastWriteTime(player.File("First"), DateTime.Now.AddHours(-2));
 		File.SetLastWriteTime(player.File("Ann"), DateTime.Now.AddHours(-1));
+		File.WriteAllText(player.File("Broken"), File.ReadAllText(player.File("First"))[..200]);
 
 		string[] screen = player.Play(new[] { "frames 90", "@button Load game", "frames 2", "@label Old", "screen",
 			"@button Cancel", "frames 2", "@button Resume", "frames 120" }, SaveAs("Resumed"));
 		string[] list = Screens(screen)[0];
 		Assert.Contains(list, l => l.StartsWith("label ") && l.EndsWith(" This savegame is from an older version and cannot be loaded."));
 		Assert.Contains(list, l => l.StartsWith("label ") && l.EndsWith(" Player: Ann"));
+		Assert.NotNull(Start.Find(list, "label", "Broken"));
 		Assert.NotNull(Start.Find(list, "textfield", ""));
 		Assert.Equal("Ann", Element(player.File("Resumed"), "GameState", "PlayerName").Value);
 	}

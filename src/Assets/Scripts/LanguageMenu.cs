@@ -73,19 +73,29 @@ public class LanguageMenu : MonoBehaviour
             XmlReader reader = XmlReader.Create(filename, s);
             SerializerXmlReader serializer = new SerializerXmlReader(reader);
  
-            reader.Read();
-            string docType = reader.Name;
-            reader.Read();
-            reader.Read();
-            string serializerType = reader.Name;
-            float version = Convert.ToSingle(serializer.GetAttribute("Version"));
-            data.IsValid = (docType == "xml" &&
-                            serializerType == "Savegame" && 
-                            version >= 0.8f  &&
-                            data.Filename != string.Empty);
-            data.Chapter = serializer.ReadString("CurrentChapter");
-            data.Playername = serializer.ReadString("PlayerName");
-            serializer.Close();
+            try
+            {
+                reader.Read();
+                string docType = reader.Name;
+                reader.Read();
+                reader.Read();
+                string serializerType = reader.Name;
+                float version = Convert.ToSingle(serializer.GetAttribute("Version"));
+                data.IsValid = (docType == "xml" &&
+                                serializerType == "Savegame" && 
+                                version >= 0.8f  &&
+                                data.Filename != string.Empty);
+                data.Chapter = serializer.ReadString("CurrentChapter");
+                data.Playername = serializer.ReadString("PlayerName");
+            }
+            catch (Exception)
+            {
+                data.IsValid = false; // a broken file is listed as one that cannot be loaded
+            }
+            finally
+            {
+                serializer.Close();
+            }
         }
        
  
@@ -338,7 +348,7 @@ public class LanguageMenu : MonoBehaviour
 		foreach (var res in Screen.resolutions)
         {
             float aspect = (float)res.width / (float)res.height;
-            if (aspect == GetAspectRationFromSelectedResolutionType() && res.width >= 1024 && res.height >= 768) // reduces weird stuff
+            if (Mathf.Abs(aspect - GetAspectRationFromSelectedResolutionType()) < 0.01f && res.width >= 1024 && res.height >= 768) // reduces weird stuff
             {
                 list.Add(res);
             }
@@ -462,7 +472,7 @@ public class LanguageMenu : MonoBehaviour
         }
  
          
-       if(FarmGui.Checkbox(x + 70, y+ 140, new GUIContent(Language.Get("OPTIONS_ENABLE_SHADOWS")), QualitySettings.GetQualityLevel() == 0))
+       if(FarmGui.Checkbox(x + 70, y+ 140, new GUIContent(Language.Get("OPTIONS_ENABLE_SHADOWS")), QualitySettings.GetQualityLevel() != 0))
        {
            if(QualitySettings.GetQualityLevel() == 0)
            {
