@@ -160,13 +160,16 @@ public class GameTests
 		Func<string> middleDown = () => { Input.HostButton(2, true); return "move 960 540"; };
 		Func<string> middleUp = () => { Input.HostButton(2, false); return "frames 1"; };
 		new Start().Here(ToFarm(story: false), "move 960 540", "frames 30", camera, "key D", "frames 20", camera,
-			middleDown, "move 760 540", "move 660 540", middleUp, camera, "key Tab", "frames 5", camera, "key Tab", "frames 5", camera);
+			middleDown, "move 760 540", "move 660 540", middleUp, camera, "key Tab", "frames 5", camera, "key Tab", "frames 5", camera,
+			// a slow automatic move (as a chapter starts it), then the button held on the ground: the camera follows the walk at its height
+			Start.Look(() => Control.GetCameraControls().MoveCameraTowardsPosition(new Vector3(32, 0, 50), 2)), "move 960 600", "press", "frames 20", "release", "frames 30", camera);
 
 		Vector3 right = Control.GetMainCamera().transform.right;
 		Assert.True(Vector3.Dot(at[1] - at[0], right) > 0.1f);
 		Assert.True(Vector3.Dot(at[2] - at[1], right) > 3f);
 		Assert.Equal(at[2], at[3]);
-		Assert.Equal(new[] { "Camera Main", "Camera Main", "Camera Main", "Camera Map", "Camera Main" }, current.Select(c => c.name));
+		Assert.Equal(new[] { "Camera Main", "Camera Main", "Camera Main", "Camera Map", "Camera Main", "Camera Main" }, current.Select(c => c.name));
+		Assert.Equal(at[0].y, at[5].y, 3);
 		Assert.Equal(GameMode.Normal, GameState.Mode);
 	}
 

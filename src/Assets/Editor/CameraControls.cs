@@ -237,8 +237,12 @@ public class CameraControls : Serializable
 	
     public void SetSnapToObject(GameObject snapToObject)
     {
+        // following an object takes the place of an automatic move
         if(snapToObject != null)
+        {
             MoveCameraTowardsPositionSpeed = 0.0f;
+            DoMoveCameraTowardsPosition = false;
+        }
 
         SnapToObject = snapToObject;
     }
@@ -447,13 +451,16 @@ public class CameraControls : Serializable
 	
     void OnGUI()
     {
+        // OnGUI runs for each GUI event: the bars move on the frame's repaint only
+        float BarsStep = Event.current.type == EventType.Repaint ? GameState.deltaTime * 0.4f : 0.0f;
+
         if(GameState.Mode == GameMode.NotebookPaused)
         {
-            BlackBarsProgress = Mathf.MoveTowards(BlackBarsProgress, 1.0f, GameState.deltaTime * 0.4f);
+            BlackBarsProgress = Mathf.MoveTowards(BlackBarsProgress, 1.0f, BarsStep);
         }
         else
         {
-            BlackBarsProgress = Mathf.MoveTowards(BlackBarsProgress, 0.0f, GameState.deltaTime * 0.4f);
+            BlackBarsProgress = Mathf.MoveTowards(BlackBarsProgress, 0.0f, BarsStep);
         }
 
         if(BlackBarsProgress == 0.0f)
