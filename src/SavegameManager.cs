@@ -97,6 +97,7 @@ public class SavegameManager : MonoBehaviour
 			
 			writer.OnSerializationEnd();
 		} catch(Exception e) {
+			xmlWriter.Close();
 			Control.GetSpeechPopup().ShowTextbox("Error saving file. Savegame not written to disc. The error was:\n\n"
 				+ e.ToString(), 10.0f, 200.0f, Color.red, Color.white, true);
 			Debug.LogException(e);
@@ -169,7 +170,7 @@ public class SavegameManager : MonoBehaviour
 		if(saveObjects.Count == 0 && typeof(T) == typeof(DishManager)) {
 			string debug = string.Empty;
 			foreach(KeyValuePair<int, SerializableBase> kvp in StandardControl.GetSerializeManager().SerializableObjects) {
-				debug += kvp.Key + ": " + kvp.Value.name + "\n";
+				debug += kvp.Key + ": " + (kvp.Value != null ? kvp.Value.name : "null") + "\n";
 			}
 
 			Debug.LogWarning("Trying to save " + typeof(T) + " but no serializables where found!\n"

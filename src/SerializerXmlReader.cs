@@ -69,13 +69,14 @@ public class SerializerXmlReader : SerializerBaseReader
 		}
 	}
 	
-	// The element the reader stands on if it has the attribute, else the next element that has it
+	// The element the reader stands on if it has the attribute, else the next element that has it. The reader then
+	// stands on that attribute (still inside the element), so that the next vector or rotation is looked for after it.
 	private bool MoveToElementWithAttribute(string attribute) {
 		while(Reader.NodeType != XmlNodeType.Element || Reader.GetAttribute(attribute) == null) {
 			if(!Reader.Read()) {
 				return false;
 			}
 		}
-		return true;
+		return Reader.MoveToAttribute(attribute);
 	}
 }

@@ -126,7 +126,7 @@ public class DebugDrawBlocking : MonoBehaviour
             {
                 path += "/../../Screenshots/";
             }
-            else if (Application.platform == RuntimePlatform.WindowsPlayer)
+            else
             {
                 path += "/../Screenshots/";
             }
@@ -168,7 +168,15 @@ public class DebugDrawBlocking : MonoBehaviour
         GameState.Mode = GameMode.HqScreenshot;
         yield return null;
 
-        string filename = GetScreenshotFilename();
+        string filename = string.Empty;
+        try
+        {
+            filename = GetScreenshotFilename();
+        }
+        catch (System.Exception)
+        {
+            // no folder for the screenshots: told below
+        }
         if (filename == string.Empty)
         {
             Control.GetSpeechPopup().ShowTextbox("Couldn't find location to save the screenshot", 4f, Screen.height * 0.7f, Color.white, Color.black);

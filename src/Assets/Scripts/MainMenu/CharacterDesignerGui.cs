@@ -408,7 +408,7 @@ public class CharacterDesignerGui : MonoBehaviour
 		{
 			LevelLoader.LoadSavegame("Autosave");
 		}
-		else if (GetCurrentName() == string.Empty || GetCurrentName() == " " || GetCurrentName() == "  ")
+		else if (GetCurrentName().Trim() == string.Empty)
 		{	
 			ModalDialog.Show(Language.Get("CHARACTER_ENTER_A_NAME"), Language.Get("CHARACTER_OK"));
 		}
