@@ -215,9 +215,9 @@ public class KitchenTests
 	// the first tent built by the craftsman (it costs the wrench the endless game leaves far down the farm, taken to the storage);
 	// a minion comes (the endless game sends one after 15 dishes: here the developer mode's key M) and is hired into the tent;
 	// in his menu he is set to cook: while the player walks off and back to take back the baked corn he started at the oven (a
-	// right click), the minion leaves the oven to him and fetches no corn for it; set to farm, he harvests the corn the player grew
-	// into the farm's crate and carries it to the storage; the night he spends at his tent, in the morning he wants a dish and eats
-	// the one the player brings him
+	// right click) and to cook there (a click, his last step), the minion leaves the oven to him and fetches no corn for it; set to
+	// farm, he harvests the corn the player grew into the farm's crate and carries it to the storage; the night he spends at his
+	// tent, in the morning he wants a dish and eats the one the player brings him
 	[Fact]
 	public void MinionIsHiredWorksTheFieldsAndIsFed()
 	{
@@ -235,7 +235,7 @@ public class KitchenTests
 			Start.Look(() => minion = GameObject.FindObjectOfType<Minion>()), GameTests.Until(() => minion.transform.position == new Vector3(56, 0, 41)), Start.On("object", "Minion"), "frames 20",
 			Start.On("object", "Minion"), "frames 2", menu, OnRow("Work in the kitchen", null), "frames 2", menu, Start.On("button", "CloseButton"),
 			Start.On("object", "Oven"), GameTests.Until(() => GUI.HostDrawnLines().Any(l => l.EndsWith(" Baked corn"))), OnRow("Baked corn", "Cook"), "frames 10",
-			GameTests.ClickCell(62, 38), () => Start.On("object", "Oven")().Replace("click", "rclick"), GameTests.Until(() => !Control.GetPlayer().GetTaskQueue().GetTasks().Any(t => t is AbortCookTask)
+			GameTests.ClickCell(62, 38), () => Start.On("object", "Oven")().Replace("click", "rclick"), Start.On("object", "Oven"), GameTests.Until(() => !Control.GetPlayer().GetTaskQueue().GetTasks().Any(t => t is CookItemTask)
 				|| (fetched |= character().GetTaskQueue().GetTasks().Any(t => t is TakeFromStorageTask))), Start.Look(() => Assert.False(fetched, "the minion fetches corn")),
 			Scrolled(new Vector3(54, 0, 33)), Start.On("object", "Minion"), "frames 2", OnRow("Work on the fields", null), "frames 2", menu,
 			Start.On("button", "CloseButton"), GameTests.Until(() => character().GetTaskQueue().GetCurrentTask() is StoreTask, 100),
