@@ -38,14 +38,13 @@ public class WoodsChapter : BaseChapter
 
     private void SpawnZombies()
     {
-        GameObject gameObject = GameObject.Find("Zombie Spawner");
-        foreach (object obj in gameObject.transform)
+        GameObject zombieSpawner = GameObject.Find("Zombie Spawner");
+        foreach (Transform spawnPoint in zombieSpawner.transform)
         {
-            Transform transform = (Transform)obj;
-            GameObject gameObject2 = Control.GetStoryteller().CreateNewZombie();
-            gameObject2.transform.position = transform.position;
-            UnityEngine.Object.Destroy(gameObject2.GetComponent<Zombie>());
-            gameObject2.AddComponent<ZombieWoods>();
+            GameObject zombie = Control.GetStoryteller().CreateNewZombie();
+            zombie.transform.position = spawnPoint.position;
+            UnityEngine.Object.Destroy(zombie.GetComponent<Zombie>());
+            zombie.AddComponent<ZombieWoods>();
         }
     }
 
@@ -54,8 +53,8 @@ public class WoodsChapter : BaseChapter
         if (Settings.HasKey("WoodsEntrance"))
         {
             int entranceNr = Settings.GetInt("WoodsEntrance", 0);
-            SceneEntrance[] array = (SceneEntrance[])UnityEngine.Object.FindObjectsOfType(typeof(SceneEntrance));
-            foreach (SceneEntrance sceneEntrance in array)
+            SceneEntrance[] entrances = (SceneEntrance[])UnityEngine.Object.FindObjectsOfType(typeof(SceneEntrance));
+            foreach (SceneEntrance sceneEntrance in entrances)
             {
                 if (sceneEntrance.EntranceNr == entranceNr)
                 {
@@ -109,14 +108,13 @@ public class WoodsChapter : BaseChapter
 
     public void AddItem(ItemType type, int amount)
     {
-        ItemType itemType = type;
-        if (itemType != ItemType.Wood)
+        if (type != ItemType.Wood)
         {
-            if (itemType != ItemType.FertileWood)
+            if (type != ItemType.FertileWood)
             {
-                if (itemType != ItemType.Stone)
+                if (type != ItemType.Stone)
                 {
-                    if (itemType == ItemType.Weed)
+                    if (type == ItemType.Weed)
                     {
                         this.WeedCounter++;
                     }
@@ -139,9 +137,9 @@ public class WoodsChapter : BaseChapter
 
     private void OnGUI()
     {
-        float num = (float)(Screen.width - 150) / 2f + 25f;
-        GuiHelper.DrawItemSlot(num + 50f, 10f, ItemType.Stone, this.StoneCounter, false, true, string.Empty, false, -1, 1f, null, null, 0f, 0f, 0f, 0f);
-        GuiHelper.DrawItemSlot(num, 10f, ItemType.Wood, this.WoodCounter, false, true, string.Empty, false, -1, 1f, null, null, 0f, 0f, 0f, 0f);
+        float left = (float)(Screen.width - 150) / 2f + 25f;
+        GuiHelper.DrawItemSlot(left + 50f, 10f, ItemType.Stone, this.StoneCounter, false, true, string.Empty, false, -1, 1f, null, null, 0f, 0f, 0f, 0f);
+        GuiHelper.DrawItemSlot(left, 10f, ItemType.Wood, this.WoodCounter, false, true, string.Empty, false, -1, 1f, null, null, 0f, 0f, 0f, 0f);
     }
 
     protected override void OnCloseChapter()
@@ -158,8 +156,7 @@ public class WoodsChapter : BaseChapter
 
     public override void OnDig(Vector3 position)
     {
-        Vector3 vector = new Vector3(52f, 0f, 19f);
-        if (position == vector)
+        if (position == new Vector3(52f, 0f, 19f))
         {
             if (Control.GetPlayer().GetObjectInHandType() == ItemType.GoldenShovel)
             {
@@ -213,23 +210,23 @@ public class WoodsChapter : BaseChapter
     {
         if (fighter1 == Control.GetPlayer())
         {
-            int num = Mathf.FloorToInt((float)this.WoodCounter / 2f);
-            int num2 = Mathf.FloorToInt((float)this.StoneCounter / 2f);
-            int num3 = Mathf.FloorToInt((float)this.WeedCounter / 2f);
-            this.WoodCounter -= num;
-            this.StoneCounter -= num2;
-            this.WeedCounter -= num3;
+            int lostWood = Mathf.FloorToInt((float)this.WoodCounter / 2f);
+            int lostStone = Mathf.FloorToInt((float)this.StoneCounter / 2f);
+            int lostWeed = Mathf.FloorToInt((float)this.WeedCounter / 2f);
+            this.WoodCounter -= lostWood;
+            this.StoneCounter -= lostStone;
+            this.WeedCounter -= lostWeed;
             DebugUtil.Log(DebugType.Story);
-            GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(this.WoodsLootDropperPrefab);
-            gameObject.transform.position = Control.GetPlayer().transform.position;
-            WoodsLootDropper component = gameObject.GetComponent<WoodsLootDropper>();
-            for (int i = 0; i < num; i++)
+            GameObject lootDropperObject = (GameObject)UnityEngine.Object.Instantiate(this.WoodsLootDropperPrefab);
+            lootDropperObject.transform.position = Control.GetPlayer().transform.position;
+            WoodsLootDropper lootDropper = lootDropperObject.GetComponent<WoodsLootDropper>();
+            for (int i = 0; i < lostWood; i++)
             {
-                component.Drop(Control.GetItemManager().CreateItem(ItemType.FertileWood));
+                lootDropper.Drop(Control.GetItemManager().CreateItem(ItemType.FertileWood));
             }
-            for (int j = 0; j < num2; j++)
+            for (int j = 0; j < lostStone; j++)
             {
-                component.Drop(Control.GetItemManager().CreateItem(ItemType.Stone));
+                lootDropper.Drop(Control.GetItemManager().CreateItem(ItemType.Stone));
             }
         }
         return true;
