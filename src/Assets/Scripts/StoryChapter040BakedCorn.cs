@@ -114,16 +114,16 @@ public class StoryChapter040BakedCorn : BaseStoryChapter
 
     protected override float GetNumberOfZombies()
     {
-        float num = (float)Control.GetDishManager().ProgressDatabase.GetNumberOfZombies(GameState.DishesAccepted);
+        float numberOfZombies = Control.GetDishManager().ProgressDatabase.GetNumberOfZombies(GameState.DishesAccepted);
         if (this.DayNumber == 2)
         {
-            num = Mathf.Min(1f, num);
+            numberOfZombies = Mathf.Min(1f, numberOfZombies);
         }
         if (this.DayNumber >= 3)
         {
-            num = Mathf.Min(3f, num);
+            numberOfZombies = Mathf.Min(3f, numberOfZombies);
         }
-        return num;
+        return numberOfZombies;
     }
 
     protected override void OnDialogStarted(DialogObject dialog, bool isStartedForFirstTime)
@@ -134,10 +134,10 @@ public class StoryChapter040BakedCorn : BaseStoryChapter
     {
         if (dialog == this.BikerMoveIn && isFinishedForFirstTime)
         {
-            Tent component = Control.GetUpgradeDatabase().GetEntry("UPGRADE_TENT1").Upgrade.GetComponent<Tent>();
+            Tent tent = Control.GetUpgradeDatabase().GetEntry("UPGRADE_TENT1").Upgrade.GetComponent<Tent>();
             StoryChapter040BakedCorn.MinionBiker.GetComponent<Minion>().enabled = true;
-            StoryChapter040BakedCorn.MinionBiker.GetComponent<Minion>().SetTent(component);
-            component.SetInhabitant(StoryChapter040BakedCorn.MinionBiker);
+            StoryChapter040BakedCorn.MinionBiker.GetComponent<Minion>().SetTent(tent);
+            tent.SetInhabitant(StoryChapter040BakedCorn.MinionBiker);
         }
     }
 
@@ -148,8 +148,7 @@ public class StoryChapter040BakedCorn : BaseStoryChapter
     public override void OnUpgradeBuilt(string upgrade)
     {
         base.OnUpgradeBuilt(upgrade);
-        string text = upgrade;
-        if (text != null && text == "UPGRADE_KITCHEN")
+        if (upgrade == "UPGRADE_KITCHEN")
         {
             Tutorial.ClickOnObjectEvent(GameObject.Find("Oven"), Language.Get("TUTORIAL_OVEN"), 1f, false);
         }
