@@ -45,8 +45,7 @@ public class StoryChapter030Aftermath : BaseStoryChapter
             this.PlaceCharacter(Control.GetPlayer(), new Vector3(48f, 0f, 39f), Quaternion.Euler(0f, 90f, 0f));
             this.PlaceCharacter(StoryChapter030Aftermath.MinionBiker, new Vector3(50f, 0f, 37f), Quaternion.Euler(0f, 0f, 0f));
             this.PlaceCharacter(this.Merchant, new Vector3(52f, 0f, 39f), Quaternion.Euler(0f, 270f, 0f));
-            GameObject original = GameObject.Find("Zombie");
-            UnityEngine.Object.Destroy(original);
+            UnityEngine.Object.Destroy(GameObject.Find("Zombie"));
             this.Mentor.transform.position = Vector3.zero;
             this.Mentor.GetTaskQueue().AbortAllTasks(true);
             this.Mentor.PlayAnimation("idle", 0.1f);
