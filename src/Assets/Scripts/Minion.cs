@@ -498,10 +498,10 @@ public class Minion : MonoBehaviour
                 bool makeDish = true;
                 if(!dish.IsAvailableToPlayer() || dish.CookingTime <= 0.0f)
                     makeDish = false;
-                foreach(DishState j in dish.Data.States)
+                foreach(DishState state in dish.Data.States)
                 {
                     // if the player doesnt have the needed resource the dish cannot be made
-                    if(Control.GetPlayer().GetInventory().GetAmount(j.Ingredient) == 0)
+                    if(Control.GetPlayer().GetInventory().GetAmount(state.Ingredient) == 0)
                     {
                         makeDish = false;
                     }
@@ -759,9 +759,9 @@ public class Minion : MonoBehaviour
             Dish dish = Control.GetDishManager().GetDish(customer.WantsFoodType);
 
             // check if the dish has any states, player should have all ingredients
-            foreach(DishState j in dish.Data.States)
+            foreach(DishState state in dish.Data.States)
             {
-                if(Control.GetPlayer().GetInventory().GetAmount(j.Ingredient) == 0)
+                if(Control.GetPlayer().GetInventory().GetAmount(state.Ingredient) == 0)
                 {
                     return false;
                 }
