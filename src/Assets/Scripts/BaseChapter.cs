@@ -454,9 +454,9 @@ public abstract class BaseChapter : MonoBehaviour
                 {
                     Debug.LogError(GetType() + ": The quest " + quest.GetType() + " '" + quest.GetDescription() + "' could not be found in RegisteredQuests");
                     string registeredQuestsString = string.Empty;
-                    foreach(KeyValuePair<BaseQuest, string> quest1 in RegisteredQuests)
+                    foreach(KeyValuePair<BaseQuest, string> registeredQuest in RegisteredQuests)
                     {
-                        registeredQuestsString += quest1.Value + ", ";
+                        registeredQuestsString += registeredQuest.Value + ", ";
                     }
                     Debug.Log("Registered Quests has " + RegisteredQuests.Count + " entries: " + registeredQuestsString); 
                 }
@@ -598,42 +598,42 @@ public abstract class BaseChapter : MonoBehaviour
             return;
         }
 
-        FieldInfo[] types = typeof(T).GetFields(BindingFlags.Instance | BindingFlags.DeclaredOnly | BindingFlags.NonPublic | BindingFlags.Public);
-        foreach (FieldInfo type in types)
+        FieldInfo[] fields = typeof(T).GetFields(BindingFlags.Instance | BindingFlags.DeclaredOnly | BindingFlags.NonPublic | BindingFlags.Public);
+        foreach (FieldInfo field in fields)
         {
-            if (type.FieldType == typeof(DialogObject))
+            if (field.FieldType == typeof(DialogObject))
             {
-                if (type.GetValue(this) == null)
+                if (field.GetValue(this) == null)
                 {
-                    Debug.LogWarning(GetName() + ": " + type.Name + " is null");
+                    Debug.LogWarning(GetName() + ": " + field.Name + " is null");
                     continue;
                 }
 
-                RegisterDialog(type.GetValue(this) as DialogObject, type.Name); 
+                RegisterDialog(field.GetValue(this) as DialogObject, field.Name); 
             }
-            else if (type.FieldType == typeof(DialogObject[]))
+            else if (field.FieldType == typeof(DialogObject[]))
             {
-                if (type.GetValue(this) == null)
+                if (field.GetValue(this) == null)
                 {
-                    Debug.LogWarning(GetName() + ": " + type.Name + " is null");
+                    Debug.LogWarning(GetName() + ": " + field.Name + " is null");
                     continue;
                 }
 
-                DialogObject[] dialogs = type.GetValue(this) as DialogObject[];
+                DialogObject[] dialogs = field.GetValue(this) as DialogObject[];
                 for (int i = 0; i < dialogs.Length; i++)
                 {
-                    RegisterDialog(dialogs[i], type.Name + i); 
+                    RegisterDialog(dialogs[i], field.Name + i); 
                 }
             }
-            else if (type.FieldType.BaseType == typeof(BaseQuest))
+            else if (field.FieldType.BaseType == typeof(BaseQuest))
             {
-                if (type.GetValue(this) == null)
+                if (field.GetValue(this) == null)
                 {
-                    Debug.LogWarning(GetName() + ": " + type.Name + " is null");
+                    Debug.LogWarning(GetName() + ": " + field.Name + " is null");
                     continue;
                 }
 
-                RegisterQuest(type.GetValue(this) as BaseQuest, type.Name); 
+                RegisterQuest(field.GetValue(this) as BaseQuest, field.Name); 
             }
         }
     }
