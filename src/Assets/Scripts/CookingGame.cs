@@ -157,8 +157,8 @@ public class CookingGame : MonoBehaviour {
 
         ShootCurrentStep();
 
-        float timeScaleSqr = 1 / TimeScale;
-        NextFruitTime = TimePassed + CurrentLevel.Steps[CurrentLevelStepIndex].WaitAfterwards * timeScaleSqr * timeScaleSqr;
+        float inverseTimeScale = 1 / TimeScale;
+        NextFruitTime = TimePassed + CurrentLevel.Steps[CurrentLevelStepIndex].WaitAfterwards * inverseTimeScale * inverseTimeScale;
     }
 
     public void ShootCurrentStep()
