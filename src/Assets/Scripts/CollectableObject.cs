@@ -66,7 +66,7 @@ public class CollectableObject : Serializable
 	private IEnumerator FlyToStorageRoutine(BaseStorage storage)
 	{
 		Vector3 targetPosition = storage.GetPutItemPosition();
-		float totalHorizontalDistanceSqr = Mathf.Abs(targetPosition.x - transform.position.x) + Mathf.Abs(targetPosition.z - transform.position.z);
+		float totalHorizontalDistance = Mathf.Abs(targetPosition.x - transform.position.x) + Mathf.Abs(targetPosition.z - transform.position.z);
 		
 		// manually put item into storage
 		// (StorageTask.FindItemStackPosition returns only free item stacks)
@@ -77,8 +77,8 @@ public class CollectableObject : Serializable
 			Vector3 newPosition = Vector3.MoveTowards(transform.position, targetPosition, Speed * GameState.deltaTime);
 			
 			// set height
-			float currentHorizontalDistanceSqr = Mathf.Abs(targetPosition.x - transform.position.x) + Mathf.Abs(targetPosition.z - transform.position.z);
-			float travelProgress = 1 - (currentHorizontalDistanceSqr / totalHorizontalDistanceSqr);
+			float currentHorizontalDistance = Mathf.Abs(targetPosition.x - transform.position.x) + Mathf.Abs(targetPosition.z - transform.position.z);
+			float travelProgress = 1 - (currentHorizontalDistance / totalHorizontalDistance);
 			
 			newPosition.y = targetPosition.y + Mathf.Sin(travelProgress * Mathf.PI) * 2;
 			
