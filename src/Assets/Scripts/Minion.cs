@@ -43,8 +43,8 @@ public class Minion : MonoBehaviour
 
     private void FillOvens()
     {
-        GameObject[] list = GameObject.FindGameObjectsWithTag("Oven");
-        foreach(GameObject item in list)
+        GameObject[] ovenObjects = GameObject.FindGameObjectsWithTag("Oven");
+        foreach(GameObject item in ovenObjects)
         {
             Ovens.Add(item.GetComponent<Oven>());
         }
