@@ -49,7 +49,7 @@ public class StoryChapter015IntroSetup : BaseStoryChapter
 	private void CreateFruitPath(int x, int y, PlantType plant1, PlantType plant2, bool createSprinkler)
 	{
 		if (createSprinkler) {
-			Control.GetItemManager().CreateItem((ItemType) 5005, new Vector3(x, 0f, y));
+			Control.GetItemManager().CreateItem(ItemType.Sprinkler, new Vector3(x, 0f, y));
 		}
 		Control.GetTerrain().CreateSoil(new Vector3(x-1, 0f, y), plant1, 1.0f, 0.9f);
 		Control.GetTerrain().CreateSoil(new Vector3(x-1, 0f, y+1), plant1, 1.0f, 0.9f);
@@ -64,7 +64,7 @@ public class StoryChapter015IntroSetup : BaseStoryChapter
 
 	private void CreateGrasPatch(int x, int y)
 	{
-		Control.GetItemManager().CreateItem((ItemType) 5013, new Vector3(x, 0f, y));
+		Control.GetItemManager().CreateItem(ItemType.Giraffe, new Vector3(x, 0f, y));
 		Control.GetTerrain().CreateSoil(new Vector3(x-1, 0f, y), PlantType.Gras, 1.0f, 1f);
 		Control.GetTerrain().CreateSoil(new Vector3(x-2, 0f, y), PlantType.Gras, 1.0f, 1f);
 
@@ -94,18 +94,18 @@ public class StoryChapter015IntroSetup : BaseStoryChapter
   
 	private System.Collections.IEnumerator DestroyWeedObstaclesOnFarm()
 	{
-		while ((Object) StandardControl.GetSerializeManager().GetRegisteredObject(-73) == null) {
+		while (StandardControl.GetSerializeManager().GetRegisteredObject(-73) == null) {
 			yield return null;
 		}
-		(StandardControl.GetSerializeManager().GetRegisteredObject(-73) as Component).GetComponent<EnvironmentObstacle>().Destroy();
-		(StandardControl.GetSerializeManager().GetRegisteredObject(-56) as Component).GetComponent<EnvironmentObstacle>().Destroy();
-		(StandardControl.GetSerializeManager().GetRegisteredObject(-80) as Component).GetComponent<EnvironmentObstacle>().Destroy();
-		(StandardControl.GetSerializeManager().GetRegisteredObject(-77) as Component).GetComponent<EnvironmentObstacle>().Destroy();
-		(StandardControl.GetSerializeManager().GetRegisteredObject(-52) as Component).GetComponent<EnvironmentObstacle>().Destroy();
-		(StandardControl.GetSerializeManager().GetRegisteredObject(-54) as Component).GetComponent<EnvironmentObstacle>().Destroy();
-		(StandardControl.GetSerializeManager().GetRegisteredObject(-81) as Component).GetComponent<EnvironmentObstacle>().Destroy();
-		(StandardControl.GetSerializeManager().GetRegisteredObject(-53) as Component).GetComponent<EnvironmentObstacle>().Destroy();
-		(StandardControl.GetSerializeManager().GetRegisteredObject(-98) as Component).GetComponent<EnvironmentObstacle>().Destroy();
+		StandardControl.GetSerializeManager().GetRegisteredObject(-73).GetComponent<EnvironmentObstacle>().Destroy();
+		StandardControl.GetSerializeManager().GetRegisteredObject(-56).GetComponent<EnvironmentObstacle>().Destroy();
+		StandardControl.GetSerializeManager().GetRegisteredObject(-80).GetComponent<EnvironmentObstacle>().Destroy();
+		StandardControl.GetSerializeManager().GetRegisteredObject(-77).GetComponent<EnvironmentObstacle>().Destroy();
+		StandardControl.GetSerializeManager().GetRegisteredObject(-52).GetComponent<EnvironmentObstacle>().Destroy();
+		StandardControl.GetSerializeManager().GetRegisteredObject(-54).GetComponent<EnvironmentObstacle>().Destroy();
+		StandardControl.GetSerializeManager().GetRegisteredObject(-81).GetComponent<EnvironmentObstacle>().Destroy();
+		StandardControl.GetSerializeManager().GetRegisteredObject(-53).GetComponent<EnvironmentObstacle>().Destroy();
+		StandardControl.GetSerializeManager().GetRegisteredObject(-98).GetComponent<EnvironmentObstacle>().Destroy();
 	}
 
 	private void CreateFence()	{
