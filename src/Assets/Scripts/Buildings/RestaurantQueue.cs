@@ -119,8 +119,8 @@ public class RestaurantQueue : Serializable
 				// this method will remove it aswell
 				if (inSittingQueue)
 				{
-					Chair chair = Chairs.Find(delegate(Chair bla) {
-						return bla.transform.position.x == character.transform.position.x && bla.transform.position.z == character.transform.position.z;
+					Chair chair = Chairs.Find(delegate(Chair candidate) {
+						return candidate.transform.position.x == character.transform.position.x && candidate.transform.position.z == character.transform.position.z;
 					});
 					
 					AddAvailableChair(chair);

@@ -150,10 +150,10 @@ public abstract class BaseStoryChapter : BaseStoryCharacters
 	{
 		if ( deserializedId != -1 )
 		{
-			SerializableBase obj = StandardControl.GetSerializeManager().GetRegisteredObject( deserializedId );
-			if ( obj != null )
+			SerializableBase serializable = StandardControl.GetSerializeManager().GetRegisteredObject( deserializedId );
+			if ( serializable != null )
 			{
-				target = obj.GetComponent<T>();
+				target = serializable.GetComponent<T>();
 			}
 		}
 	}

@@ -16,16 +16,16 @@ public class Herb : MonoBehaviour {
 
 
 		
-		GameObject obj = GameObject.Find("HerbPlanted");
+		GameObject herbPlanted = GameObject.Find("HerbPlanted");
 		
-		if(obj != null)
+		if(herbPlanted != null)
 		{
-			obj.GetComponent<EnvironmentObstacle>().Restore(1);
+			herbPlanted.GetComponent<EnvironmentObstacle>().Restore(1);
 
 
 			DebugUtil.Log(DebugType.Default);
 			
-			Instantiate(Particles, obj.transform.position, Quaternion.identity);
+			Instantiate(Particles, herbPlanted.transform.position, Quaternion.identity);
 		}
 	}
 }

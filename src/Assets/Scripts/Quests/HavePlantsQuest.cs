@@ -27,15 +27,15 @@ public class HavePlantsQuest: BaseQuest
 
 		Counter = 0;
 
-		foreach (GameObject obj in objects)
+		foreach (GameObject plantObject in objects)
 		{
-			NormalPlantData plant = obj.GetComponent<NormalPlantData>();
+			NormalPlantData plant = plantObject.GetComponent<NormalPlantData>();
 
 			if (plant != null && plant.Type == PlantType)
 			{
 				if (FullGrown)
 				{
-					NormalPlant live = obj.GetComponent<NormalPlant>();
+					NormalPlant live = plantObject.GetComponent<NormalPlant>();
 
 					if (live.IsFullyGrown())
 					{

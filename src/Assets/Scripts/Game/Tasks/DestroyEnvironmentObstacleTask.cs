@@ -174,16 +174,16 @@ public class DestroyEnvironmentObstacleTask : BaseTask
     {
         if (DeserializeObstacleId != -1)
         {
-            SerializableBase obj = StandardControl.GetSerializeManager().GetRegisteredObject(DeserializeObstacleId);
+            SerializableBase serializable = StandardControl.GetSerializeManager().GetRegisteredObject(DeserializeObstacleId);
 
-            if (obj == null)
+            if (serializable == null)
             {
                 Debug.LogError("Could not find object with id " + DeserializeObstacleId);
                 MarkAborted(false);
                 return;
             }
 
-            Obstacle = obj.GetComponent<EnvironmentObstacle>();
+            Obstacle = serializable.GetComponent<EnvironmentObstacle>();
 
             if (DeserializeCreateMarker)
             {

@@ -155,9 +155,9 @@ public abstract class BaseTurret : Serializable
 		if (CurrentTarget != null)
 		{
 			DebugUtil.Log(DebugType.Normal);
-			GameObject obj = (GameObject) Instantiate(ProjectilePrefab);
-			obj.transform.position = ShootPosition.transform.position;
-			obj.GetComponent<Throwable>().Throw(CurrentTarget, null, 0, 20, false);
+			GameObject projectile = (GameObject) Instantiate(ProjectilePrefab);
+			projectile.transform.position = ShootPosition.transform.position;
+			projectile.GetComponent<Throwable>().Throw(CurrentTarget, null, 0, 20, false);
 
 			CurrentAmmo--;
             OnAttackFire();

@@ -12,10 +12,10 @@ public class PumpkinCatapult : BaseTurret
 		if (CurrentTarget != null)
 		{
 			DebugUtil.Log(DebugType.Normal);
-			GameObject obj = (GameObject)Instantiate(ProjectilePrefab);
-			obj.transform.position = ShootPosition.transform.position;
-			obj.transform.rotation = Quaternion.LookRotation(CurrentTarget.transform.position - transform.position);
-			obj.GetComponent<PumpkinProjectile>().Shoot(CurrentTarget);
+			GameObject projectile = (GameObject)Instantiate(ProjectilePrefab);
+			projectile.transform.position = ShootPosition.transform.position;
+			projectile.transform.rotation = Quaternion.LookRotation(CurrentTarget.transform.position - transform.position);
+			projectile.GetComponent<PumpkinProjectile>().Shoot(CurrentTarget);
 
 			CurrentAmmo--;
             OnAttackFire();
