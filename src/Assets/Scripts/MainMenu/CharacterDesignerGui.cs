@@ -154,13 +154,13 @@ public class CharacterDesignerGui : MonoBehaviour
 		
 		DrawNameField();
 		top += 13;
-		if (FarmGui.SmallButton((223), top, Language.Get("CHARACTER_MALE")))
+		if (FarmGui.SmallButton(223, top, Language.Get("CHARACTER_MALE")))
 		{
 			GUIUtility.keyboardControl = 0;
 			OnMaleClicked();
 		}
 		
-		if (FarmGui.SmallButton((323), top, Language.Get("CHARACTER_FEMALE")))
+		if (FarmGui.SmallButton(323, top, Language.Get("CHARACTER_FEMALE")))
 		{
 			GUIUtility.keyboardControl = 0;
 			OnFemaleClicked();

@@ -28,7 +28,6 @@ public class DifficultyMenu : MonoBehaviour {
     {
         if (!this.IsOpen)
             return;
-        bool solid = true;
 
         GUI.depth = -20;
         
@@ -71,7 +70,7 @@ public class DifficultyMenu : MonoBehaviour {
             GameState.PeacefulMode = false;
         }
         
-        if (FarmGui.Checkbox(x + 90,y + 360 + shiftPeacefulDown,new GUIContent(Language.Get("DIFFICULTY_MENU_ANSWER_PEACEFUL_NO")), GameState.PeacefulMode == solid))
+        if (FarmGui.Checkbox(x + 90,y + 360 + shiftPeacefulDown,new GUIContent(Language.Get("DIFFICULTY_MENU_ANSWER_PEACEFUL_NO")), GameState.PeacefulMode))
         {
             GameState.PeacefulMode = true;
         }

@@ -36,10 +36,10 @@ public class ResolutionChanger : LanguageMenu {
 	void SetResolution(int width, int height)
 	{
 		bool isFullScreen = Settings.GetInt("Fullscreen", 1) == 1;
-		int settings = Settings.GetInt("QualityLevel",0);
+		int qualityLevel = Settings.GetInt("QualityLevel",0);
 		var masterVolume = Settings.GetFloat("MasterVolume", 1.0f);
 		AudioListener.volume = masterVolume;
-		QualitySettings.SetQualityLevel (settings);
+		QualitySettings.SetQualityLevel (qualityLevel);
 		FarmMouse.UpdateClippingRect(width, height, isFullScreen, true);
 		GameState.SetResolution(width, height, isFullScreen);
 		Application.runInBackground = false;

@@ -206,12 +206,12 @@ public class InGameMenu : LanguageMenu
 			GUI.Label(area, Language.Get("INGAME_MENU_CUTSCENE_SKIPABLE_PAUSE"), Styles.IngameTextCenter);
 			GUI.color = Color.white;
 
-			if(FarmGui.SmallButton((float)area.xMin + area.width * 0.5f - 100, (float)area.yMax - 50, Language.Get("INGAME_MENU_CUTSCENE_RESUME")))
+			if(FarmGui.SmallButton(area.xMin + area.width * 0.5f - 100, area.yMax - 50, Language.Get("INGAME_MENU_CUTSCENE_RESUME")))
 			{
 				ToggleCutscenePause();
 			}
 
-			if(FarmGui.SmallButton((float)area.xMin + area.width * 0.5f + 10, (float)area.yMax - 50, Language.Get("INGAME_MENU_CUTSCENE_SKIP")))
+			if(FarmGui.SmallButton(area.xMin + area.width * 0.5f + 10, area.yMax - 50, Language.Get("INGAME_MENU_CUTSCENE_SKIP")))
 			{
 				CM.Start(SkipCutsceneRoutine());
 			}
