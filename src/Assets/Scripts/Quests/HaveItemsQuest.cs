@@ -25,7 +25,7 @@ public class HaveItemsQuest: BaseQuest
     {
 		Description = description;
 		ItemType    = itemType;
-		ItemType2   = 0;
+		ItemType2   = ItemType.None;
 		Amount      = amount;
 		Amount2     = 0;
 		CheckTag    = checkTag;
@@ -63,7 +63,7 @@ public class HaveItemsQuest: BaseQuest
 		result1 = (Counter >= Amount);
 		
 		// See if second item is also requested
-		if (ItemType2 != 0)
+		if (ItemType2 != ItemType.None)
 		{
 			Counter2 = Control.GetPlayer().GetInventory().GetAmount(ItemType2);
 			result2 = (Counter2 >= Amount2);
@@ -83,7 +83,7 @@ public class HaveItemsQuest: BaseQuest
 
     public override string GetDescription()
     {
-		if (ItemType2 == 0 && Amount > 1)
+		if (ItemType2 == ItemType.None && Amount > 1)
 		{
 			return Language.Get(Description) + " (" + Counter + "/" + Amount + ")";
 		}

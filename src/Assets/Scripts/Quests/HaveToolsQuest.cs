@@ -13,7 +13,7 @@ public class HaveToolsQuest: BaseQuest
     {
         Description  = description;
         ItemType     = itemType;
-        ItemType2    = 0;
+        ItemType2    = ItemType.None;
     }
 
 	public HaveToolsQuest(string description, ItemType itemType, ItemType itemType2, bool cacheResult)
@@ -26,7 +26,7 @@ public class HaveToolsQuest: BaseQuest
 
     protected override bool GetIsConditionMet()
     {
-        if (ItemType2 != 0)
+        if (ItemType2 != ItemType.None)
         {
             return (Control.GetPlayer().HasTool(ItemType) &&
                 Control.GetPlayer().HasTool(ItemType2));
