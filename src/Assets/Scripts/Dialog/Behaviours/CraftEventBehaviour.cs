@@ -100,7 +100,6 @@ public class CraftEventBehaviour : BaseEventBehaviour {
 	}
 
 	private void DrawEntries(float heightOffset) {
-		bool upgraded = true;
 		int offset = GetInterfaceOffset();
 		int count = 0;
 
@@ -143,7 +142,7 @@ public class CraftEventBehaviour : BaseEventBehaviour {
 				GUI.DrawTexture(new Rect(origin.x, origin.y, 40, 40), Control.GetItemManager().SlotWhiteTexture);
 			}
 				
-			if(GuiHelper.DrawItemSlot(origin.x, origin.y, GetUpgradeTexture(data), -1, notUpgraded && data.IsRequirementMet(), true, Language.Get(data.UniqueId), false, -1, notUpgraded ? Language.Get("UPGRADE_MENU_COST") : string.Empty, upgradeCostTypes, upgradeCosts, upgradeCostInventoryAmounts, data.Upgrade != null && data.Upgrade.GetWasUpgraded() == upgraded, noRequirementColor.a, null, null, 0, 0, 0, 0, noRequirementColor.r, noRequirementColor.g, noRequirementColor.b)) {
+			if(GuiHelper.DrawItemSlot(origin.x, origin.y, GetUpgradeTexture(data), -1, notUpgraded && data.IsRequirementMet(), true, Language.Get(data.UniqueId), false, -1, notUpgraded ? Language.Get("UPGRADE_MENU_COST") : string.Empty, upgradeCostTypes, upgradeCosts, upgradeCostInventoryAmounts, data.Upgrade != null && data.Upgrade.GetWasUpgraded(), noRequirementColor.a, null, null, 0, 0, 0, 0, noRequirementColor.r, noRequirementColor.g, noRequirementColor.b)) {
 				if(notUpgraded && CanPlayerAffordUpgrade(data) && data.IsRequirementMet()){
 					OnUpgrade(data);
 					isFinished = true;
