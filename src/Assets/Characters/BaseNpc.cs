@@ -44,8 +44,8 @@ public class BaseNpc : BaseCharacter
 
     private void SetWantedObjectsAndFillInventory()
     {
-        DishData maxidish = Control.GetDishManager().GetRandomAvailableDishFromProgress();
-        WantsFoodType = maxidish.ItemType;
+        DishData dish = Control.GetDishManager().GetRandomAvailableDishFromProgress();
+        WantsFoodType = dish.ItemType;
         WantsDrinkType = Control.GetDishManager().GetRandomAvailableDrinkFromProgress();
 
         float maximumValue = Mathf.Max(Control.GetDishManager().GetMostExpensiveAvailableDishValue(), Control.GetItemManager().GetValue(WantsFoodType)+ Control.GetItemManager().GetValue(WantsDrinkType));
@@ -144,7 +144,7 @@ public class BaseNpc : BaseCharacter
     {
         if (dishType < ItemType.Salad || dishType > ItemType.CucumberCurry)
             return ItemType.None;
-        return (ItemType)(dishType + 2999);
+        return dishType + 2999;
     }
 
     private void FillInventory(float maximumValue)
@@ -163,9 +163,9 @@ public class BaseNpc : BaseCharacter
 
             if (count > 0)
             {
-                float newRemainingAmount = count * itemValuePair.Value;
+                float spentValue = count * itemValuePair.Value;
                 Inventory.PutItem(itemValuePair.Type, count);
-                maximumValue -= newRemainingAmount;
+                maximumValue -= spentValue;
             }
         }
         if (UnityEngine.Random.Range(0.0f, 1.0f) < 0.2f)
@@ -417,8 +417,8 @@ public class BaseNpc : BaseCharacter
         {
             if (reader.ReadBool("IsProfessor"))
             {
-                Professor minion = gameObject.AddComponent<Professor>();
-                minion.OnDeserialize(reader, id, version);
+                Professor professor = gameObject.AddComponent<Professor>();
+                professor.OnDeserialize(reader, id, version);
             }
         }
     }
