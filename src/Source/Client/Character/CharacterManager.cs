@@ -649,8 +649,8 @@ public class CharacterManager : MonoBehaviour
 				else if (reader.Name == "Merchant") type = CharacterType.Merchant;
 				else if (reader.Name == "Craftsman") type = CharacterType.Craftsman;
 
-				GameObject bm = CreateCharacter(type, gender);
-				return bm.GetComponent<SerializableAgent>();
+				GameObject character = CreateCharacter(type, gender);
+				return character.GetComponent<SerializableAgent>();
 		}
 	}
 
