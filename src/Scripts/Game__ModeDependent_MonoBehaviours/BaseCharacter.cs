@@ -248,8 +248,7 @@ public class BaseCharacter : Serializable {
 		GameObject visualsObject = this.GetVisuals();
 		if(visualsObject == null)
 			return null;
-		Animation component = visualsObject.transform.GetChild(0).animation as Animation;
-		return component;
+		return visualsObject.transform.GetChild(0).animation;
 	}
 
 	public float GetWalkingSpeed()
@@ -878,10 +877,10 @@ public class BaseCharacter : Serializable {
 					GUI.DrawTexture(new Rect(backgroundRect.xMin + ((backgroundRect.width - arrowWidth) / 2), backgroundRect.yMin + height - 1, arrowWidth, arrowHeight), Dialog.GetArrowDownTexture());
 				}
 				if(screenPos.x == minX) {
-					GUI.DrawTexture(new Rect(backgroundRect.xMin - arrowHeight + 1, backgroundRect.yMin + ((backgroundRect.height - 32) / 2), arrowHeight, arrowWidth), Dialog.GetArrowLeftTexture());
+					GUI.DrawTexture(new Rect(backgroundRect.xMin - arrowHeight + 1, backgroundRect.yMin + ((backgroundRect.height - arrowWidth) / 2), arrowHeight, arrowWidth), Dialog.GetArrowLeftTexture());
 				}
 				if(screenPos.x == maxX) {
-					GUI.DrawTexture(new Rect(backgroundRect.xMin + width - 1, backgroundRect.yMin + ((backgroundRect.height - 32) / 2), arrowHeight, arrowWidth), Dialog.GetArrowRightTexture());
+					GUI.DrawTexture(new Rect(backgroundRect.xMin + width - 1, backgroundRect.yMin + ((backgroundRect.height - arrowWidth) / 2), arrowHeight, arrowWidth), Dialog.GetArrowRightTexture());
 				}
 			
 			GUI.color = exclamationColor;
