@@ -165,8 +165,7 @@ public class FightOldMinigame : MonoBehaviour
         MouseProximityAlpha = 1f;
         if (LastPlayerPunchTime + PunchReloadTime > GameState.Time)
         {
-            float val = Mathf.Clamp01((1f - (LastPlayerPunchTime + PunchReloadTime - GameState.Time)) * 4 - 4f + PunchReloadTime);
-            MouseProximityAlpha *= val;
+            MouseProximityAlpha *= Mathf.Clamp01((1f - (LastPlayerPunchTime + PunchReloadTime - GameState.Time)) * 4 - 4f + PunchReloadTime);
         }
 
         MouseProximityAlpha = Mathf.Clamp(MouseProximityAlpha, 0.3f, 1f);
