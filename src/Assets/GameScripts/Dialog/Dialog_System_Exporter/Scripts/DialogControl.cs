@@ -30,7 +30,7 @@ public class DialogControl : MonoBehaviour
 			enabled = false;
 		}
 		
-		Characters = new GameObject[2];
+		Characters = new GameObject[(int)DialogCharacterPositions.Count];
 		
 		DialogFadeOutBackgroundObject = DialogCamera.transform.Find("FadeOutPlane").gameObject;
 	}
@@ -273,7 +273,7 @@ public class DialogControl : MonoBehaviour
 		Invoke("DisableDialogCamera", FadeTime);
 		StartCoroutine(FadeBlurRoutine(1, 0, true));
 		
-		for (int i = 0; i < 2; i++){
+		for (int i = 0; i < (int)DialogCharacterPositions.Count; i++){
 			StartCoroutine(MoveCharacterRoutine(Characters[i], GetOutsideOfCameraCharacterPosition((DialogCharacterPositions)i)));
 		}
 		
@@ -294,7 +294,7 @@ public class DialogControl : MonoBehaviour
 	}
 	
 	private void DeleteCharacters(){
-		for (int i = 0; i < 2; i++){
+		for (int i = 0; i < (int)DialogCharacterPositions.Count; i++){
 			if (Characters[i] != null){
 				Destroy(Characters[i]);
 			}

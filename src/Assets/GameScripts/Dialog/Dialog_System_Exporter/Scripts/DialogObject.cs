@@ -31,11 +31,11 @@ public class DialogObject : ScriptableObject {
 	}
 	
 	public static DialogObject CreateSingleSentenceObject(BaseCharacter owner, string text){
-		DialogObject obj = ScriptableObject.CreateInstance<DialogObject>();
+		DialogObject dialog = ScriptableObject.CreateInstance<DialogObject>();
 		
-		obj.DisablePlayerMovement = false;
-		obj.ShowDialogMenu = false;
-		obj.Owner = owner;
+		dialog.DisablePlayerMovement = false;
+		dialog.ShowDialogMenu = false;
+		dialog.Owner = owner;
 		DialogEvent dialogEvent = new DialogEvent();
 		dialogEvent.Type = DialogEventType.Text;
 		dialogEvent.BackgroundColor = Color.white;
@@ -44,9 +44,9 @@ public class DialogObject : ScriptableObject {
 		dialogEvent.LanguageTextOverride = text;
 		dialogEvent.Duration = text.Length * 0.15f;
 		
-		obj.Events.Add(dialogEvent);
+		dialog.Events.Add(dialogEvent);
 		
-		return obj;
+		return dialog;
 	}
 	
 	public float GetTotalDuration(){
