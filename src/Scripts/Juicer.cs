@@ -152,10 +152,10 @@ public class Juicer : Serializable
             Timer.enabled = true;
         }
 
-        SerializableBase obj = StandardControl.GetSerializeManager().GetRegisteredObject(DeserializeGlasOfJuiceId);
-        if(obj != null)
+        SerializableBase glasBase = StandardControl.GetSerializeManager().GetRegisteredObject(DeserializeGlasOfJuiceId);
+        if(glasBase != null)
         {
-            GlasOfJuice = obj.gameObject;
+            GlasOfJuice = glasBase.gameObject;
         }
     }
 
