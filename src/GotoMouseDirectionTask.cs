@@ -64,9 +64,9 @@ public class GotoMouseDirectionTask : BaseTask {
 		Vector3 rotatedAxis = Quaternion.Euler(0f, 90f, 0f) * dirToMouse;
 		Vector3 rotatedCenterDirection = Quaternion.Euler(0f, 45f, 0f) * dirToMouse;
 		idealPosition = Helper.GetGridPosition(Owner.transform.position + rotatedAxis);
-		Vector3 miglPosition = Helper.GetGridPosition(Owner.transform.position + rotatedCenterDirection);
-		bool canWalkIfCorner = !AStar.Instance.IsPositionBlocked(miglPosition);
-		if(isCorner && canWalkIfCorner) { return miglPosition; }
+		Vector3 diagonalPosition = Helper.GetGridPosition(Owner.transform.position + rotatedCenterDirection);
+		bool canWalkIfCorner = !AStar.Instance.IsPositionBlocked(diagonalPosition);
+		if(isCorner && canWalkIfCorner) { return diagonalPosition; }
 		if(IsPositionFree(idealPosition) && canWalkIfCorner) { return idealPosition; }
 		
 		
@@ -75,9 +75,9 @@ public class GotoMouseDirectionTask : BaseTask {
 		rotatedAxis = Quaternion.Euler(0f, -90f, 0f) * dirToMouse;
 		rotatedCenterDirection = Quaternion.Euler(0f, -45f, 0f) * dirToMouse;
 		idealPosition = Helper.GetGridPosition(Owner.transform.position + rotatedAxis);
-		miglPosition = Helper.GetGridPosition(Owner.transform.position + rotatedCenterDirection);
-		canWalkIfCorner = !AStar.Instance.IsPositionBlocked(miglPosition);
-		if(isCorner && canWalkIfCorner) { return miglPosition; }
+		diagonalPosition = Helper.GetGridPosition(Owner.transform.position + rotatedCenterDirection);
+		canWalkIfCorner = !AStar.Instance.IsPositionBlocked(diagonalPosition);
+		if(isCorner && canWalkIfCorner) { return diagonalPosition; }
 		if(IsPositionFree(idealPosition) && canWalkIfCorner) { return idealPosition; }
 		
 		Owner.PlayAnimation("idle", 0.1f);
