@@ -23,8 +23,7 @@ public class HarvestTask : BaseTask {
 	public override ItemType GetIconItemType () {
 		if(TargetSoil.GetPlant() != null) {
 			PlantType plantType = TargetSoil.GetPlant().GetComponent<NormalPlantData>().Type;
-			ItemType item = Control.GetPlantManager().GetItemTypeFromPlantType(plantType);
-			return item;
+			return Control.GetPlantManager().GetItemTypeFromPlantType(plantType);
 		} else
 			return ItemType.None;
 	}
