@@ -193,7 +193,7 @@ public class Soil : Serializable {
 		
 		
 		if(GetPlant() == null && player.EstimatedObjectInHand != ItemType.None) {
-			if((int)player.EstimatedObjectInHand >= 2100 && (int)player.EstimatedObjectInHand <= 2109 && player.EstimatedItemAmount > 0) {
+			if((int)player.EstimatedObjectInHand >= (int)ItemType.CornSeed && (int)player.EstimatedObjectInHand <= (int)ItemType.SaladSeed && player.EstimatedItemAmount > 0) {
 				// is seed -> sow task
 				player.AddTask(new SowTask(gameObject, player, true), false, false);
 				GameState.MouseDownUsed();
