@@ -19,8 +19,8 @@ public class BaseStorage : MonoBehaviour {
 	
 	
 	public static void UpdateAllStorageVisuals() {
-		foreach(ItemStorage go in FindSceneObjectsOfType(typeof(ItemStorage))) {
-			go.UpdateVisuals();
+		foreach(ItemStorage storage in FindSceneObjectsOfType(typeof(ItemStorage))) {
+			storage.UpdateVisuals();
 		}
 	}
 	
