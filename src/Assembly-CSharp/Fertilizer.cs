@@ -33,13 +33,13 @@ public class Fertilizer : MonoBehaviour
 
 	private void DrawMeter(Vector3 position)
 	{
-		Vector3 vector3 = Control.GetMainCamera().WorldToScreenPoint(position);
+		Vector3 screenPosition = Control.GetMainCamera().WorldToScreenPoint(position);
 		int width = 64;
 		if (this.Collectable.Amount < 9)
 		{
 			width = 15 + this.Collectable.Amount * 5;
 		}
-		GUI.BeginGroup(new Rect(vector3.x - (float)(this.Texture.width / 2), (float)Screen.height - vector3.y, (float)width, (float)this.Texture.height));
+		GUI.BeginGroup(new Rect(screenPosition.x - (float)(this.Texture.width / 2), (float)Screen.height - screenPosition.y, (float)width, (float)this.Texture.height));
 		GUI.DrawTexture(new Rect(0f, 0f, (float)this.Texture.width, (float)this.Texture.height), this.Texture);
 		GUI.EndGroup();
 	}

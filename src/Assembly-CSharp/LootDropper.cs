@@ -27,12 +27,12 @@ public class LootDropper : MonoBehaviour
 
 	public static void Drop(ItemType type, Vector3 position)
 	{
-		GameObject gameObject = Control.GetItemManager().CreateItem(type);
-		gameObject.transform.position = position;
-		GameObject gameObject1 = new GameObject();
-		gameObject1.transform.position = position;
-		LootDropper lootDropper = gameObject1.AddComponent<LootDropper>();
-		lootDropper.Drop(gameObject);
+		GameObject item = Control.GetItemManager().CreateItem(type);
+		item.transform.position = position;
+		GameObject dropperObject = new GameObject();
+		dropperObject.transform.position = position;
+		LootDropper lootDropper = dropperObject.AddComponent<LootDropper>();
+		lootDropper.Drop(item);
 		lootDropper.DestroyWhenFinished(true);
 	}
 
@@ -49,10 +49,10 @@ public class LootDropper : MonoBehaviour
 
 	private Vector3 GetTargetPosition(int iteration = 0)
 	{
-		float single = UnityEngine.Random.Range(0f, 360f);
-		float minimumDistance = UnityEngine.Random.Range(this.MinimumDistance, this.MaximumDistance);
-		Vector3 vector3 = new Vector3(Mathf.Sin(single * 0.0174532924f) * minimumDistance, 0f, Mathf.Cos(single * 0.0174532924f) * minimumDistance);
-		Vector3 gridPosition = Helper.GetGridPosition(vector3 + base.transform.position);
+		float angle = UnityEngine.Random.Range(0f, 360f);
+		float distance = UnityEngine.Random.Range(this.MinimumDistance, this.MaximumDistance);
+		Vector3 offset = new Vector3(Mathf.Sin(angle * Mathf.Deg2Rad) * distance, 0f, Mathf.Cos(angle * Mathf.Deg2Rad) * distance);
+		Vector3 gridPosition = Helper.GetGridPosition(offset + base.transform.position);
 		if (this.DroppedPositions.Contains(gridPosition) || Control.GetPlayer().transform.position == gridPosition || AStar.Instance.IsPositionBlocked(gridPosition))
 		{
 			if (iteration >= 10)
@@ -85,7 +85,7 @@ public class LootDropper : MonoBehaviour
 			Vector3 newPosition = Vector3.MoveTowards(item.transform.position, targetPosition, this.Speed * GameState.deltaTime);
 			float currentHorizontalDistance = Mathf.Abs(targetPosition.x - item.transform.position.x) + Mathf.Abs(targetPosition.z - item.transform.position.z);
 			float travelProgress = 1f - currentHorizontalDistance / totalHorizontalDistance;
-			newPosition.y = targetPosition.y + Mathf.Sin(travelProgress * 3.14159274f) * 2f;
+			newPosition.y = targetPosition.y + Mathf.Sin(travelProgress * Mathf.PI) * 2f;
 			item.transform.position = newPosition;
 			this.Speed = this.Speed + GameState.deltaTime * 50f;
 			yield return null;

@@ -161,8 +161,8 @@ public class NormalPlant : BasePlant
 
 	private void UpdateVisualsWithInput(float growProgress, GameObject[] growStates, int addStatesStep = 0)
 	{
-		float single = 1f / (float)(growStates.Length - 1 + addStatesStep);
-		int currentVisualIndex = Mathf.FloorToInt(growProgress / single);
+		float stepSize = 1f / (float)(growStates.Length - 1 + addStatesStep);
+		int currentVisualIndex = Mathf.FloorToInt(growProgress / stepSize);
 		if (currentVisualIndex != this.CurrentVisualIndex)
 		{
 			UnityEngine.Object.Destroy(this.Visuals);
@@ -224,21 +224,21 @@ public class NormalPlant : BasePlant
 		{
 			return;
 		}
-		Vector3 vector3 = Control.GetMainCamera().WorldToViewportPoint(base.transform.position);
-		vector3.x = vector3.x * (float)Screen.width;
-		vector3.y = 1f - vector3.y;
-		vector3.y = vector3.y * (float)Screen.height;
-		vector3.y = vector3.y - 20f;
-		vector3.x = vector3.x - 32f;
-		vector3.y = vector3.y - 24f;
+		Vector3 screenPosition = Control.GetMainCamera().WorldToViewportPoint(base.transform.position);
+		screenPosition.x = screenPosition.x * (float)Screen.width;
+		screenPosition.y = 1f - screenPosition.y;
+		screenPosition.y = screenPosition.y * (float)Screen.height;
+		screenPosition.y = screenPosition.y - 20f;
+		screenPosition.x = screenPosition.x - 32f;
+		screenPosition.y = screenPosition.y - 24f;
 		if (GameState.DrawPlantsHumidity)
 		{
-			Helper.DrawProgressBar(new Rect(vector3.x, vector3.y, 64f, 32f), this.Humidity, this.HumidityOverlay, this.Soil.GetHumidity(), 9);
+			Helper.DrawProgressBar(new Rect(screenPosition.x, screenPosition.y, 64f, 32f), this.Humidity, this.HumidityOverlay, this.Soil.GetHumidity(), 9);
 		}
-		vector3.y = vector3.y - 16f;
+		screenPosition.y = screenPosition.y - 16f;
 		if (GameState.DrawPlantsFertility)
 		{
-			Helper.DrawProgressBar(new Rect(vector3.x, vector3.y, 64f, 32f), this.Fertility, this.FertilityOverlay, this.Soil.GetFertility(), 14);
+			Helper.DrawProgressBar(new Rect(screenPosition.x, screenPosition.y, 64f, 32f), this.Fertility, this.FertilityOverlay, this.Soil.GetFertility(), 14);
 		}
 	}
 

@@ -30,75 +30,74 @@ public class PlantManager : MonoBehaviour
 
 	public void CreatePlant(PlantType type, Soil targetSoil, float initialGrowProgress = 0f, float initialProgress = 0f)
 	{
-		GameObject gameObject = this.CreatePlant(type);
-		gameObject.GetComponent<NormalPlant>().SetSoil(targetSoil);
-		gameObject.GetComponent<NormalPlant>().SetInitialGrowProgress(initialGrowProgress);
-		gameObject.GetComponent<NormalPlant>().SetGrowProgress(initialProgress);
+		GameObject plant = this.CreatePlant(type);
+		plant.GetComponent<NormalPlant>().SetSoil(targetSoil);
+		plant.GetComponent<NormalPlant>().SetInitialGrowProgress(initialGrowProgress);
+		plant.GetComponent<NormalPlant>().SetGrowProgress(initialProgress);
 	}
 
 	public GameObject CreatePlant(PlantType type)
 	{
-		GameObject gameObject = null;
+		GameObject prefab = null;
 		switch (type)
 		{
 			case PlantType.SugarBeet:
 			{
-				gameObject = this.SugarBeetPrefab;
+				prefab = this.SugarBeetPrefab;
 				break;
 			}
 			case PlantType.Pumpkin:
 			{
-				gameObject = this.PumpkinPrefab;
+				prefab = this.PumpkinPrefab;
 				break;
 			}
 			case PlantType.Carrot:
 			{
-				gameObject = this.CarrotPrefab;
+				prefab = this.CarrotPrefab;
 				break;
 			}
 			case PlantType.Tomato:
 			{
-				gameObject = this.TomatoPrefab;
+				prefab = this.TomatoPrefab;
 				break;
 			}
 			case PlantType.Wheat:
 			{
-				gameObject = this.WheatPrefab;
+				prefab = this.WheatPrefab;
 				break;
 			}
 			case PlantType.Corn:
 			{
-				gameObject = this.CornPrefab;
+				prefab = this.CornPrefab;
 				break;
 			}
 			case PlantType.Potato:
 			{
-				gameObject = this.PotatoPrefab;
+				prefab = this.PotatoPrefab;
 				break;
 			}
 			case PlantType.Salad:
 			{
-				gameObject = this.SaladPrefab;
+				prefab = this.SaladPrefab;
 				break;
 			}
 			case PlantType.Grape:
 			{
-				gameObject = this.GrapePrefab;
+				prefab = this.GrapePrefab;
 				break;
 			}
 			case PlantType.Gras:
 			{
-				gameObject = this.GrasPrefab;
+				prefab = this.GrasPrefab;
 				break;
 			}
 		}
-		if (gameObject == null)
+		if (prefab == null)
 		{
 			return null;
 		}
 		DebugUtil.Log(DebugType.Instantiate);
-		GameObject gameObject1 = (GameObject)UnityEngine.Object.Instantiate(gameObject);
-		return gameObject1;
+		return (GameObject)UnityEngine.Object.Instantiate(prefab);
 	}
 
 	public ItemType GetItemTypeFromPlantType(PlantType plantType)
@@ -158,20 +157,20 @@ public class PlantManager : MonoBehaviour
 			{
 				return;
 			}
-			Vector3 vector3 = reader.ReadVector();
-			GameObject gameObject = Control.GetTerrain().CreateSoil(vector3);
-			gameObject.GetComponent<SerializableAgent>().SetId(id);
-			float single = reader.ReadFloat("Fertility");
-			float single1 = reader.ReadFloat("Humidity");
-			gameObject.GetComponent<Soil>().SetFertility(single);
-			gameObject.GetComponent<Soil>().SetHumidity(single1);
+			Vector3 position = reader.ReadVector();
+			GameObject soil = Control.GetTerrain().CreateSoil(position);
+			soil.GetComponent<SerializableAgent>().SetId(id);
+			float fertility = reader.ReadFloat("Fertility");
+			float humidity = reader.ReadFloat("Humidity");
+			soil.GetComponent<Soil>().SetFertility(fertility);
+			soil.GetComponent<Soil>().SetHumidity(humidity);
 		}
 	}
 
 	public SerializableAgent LoadPlant(XmlReader reader)
 	{
-		PlantType num = (PlantType)Convert.ToInt32(reader.GetAttribute("PlantType"));
-		GameObject gameObject = this.CreatePlant(num);
-		return gameObject.GetComponent<SerializableAgent>();
+		PlantType plantType = (PlantType)Convert.ToInt32(reader.GetAttribute("PlantType"));
+		GameObject plant = this.CreatePlant(plantType);
+		return plant.GetComponent<SerializableAgent>();
 	}
 }

@@ -92,22 +92,22 @@ public class Plate : Serializable
 
 	private void SetDishToDecayColor()
 	{
-		foreach (Transform transforms in base.transform)
+		foreach (Transform child in base.transform)
 		{
-			if (transforms.name == "PlateWithCorn")
+			if (child.name == "PlateWithCorn")
 			{
 				continue;
 			}
-			Helper.SetMaterialColorRecursively(transforms, this.DecayColor);
+			Helper.SetMaterialColorRecursively(child, this.DecayColor);
 		}
 	}
 
 	private void AddDecayParticles()
 	{
 		DebugUtil.Log(DebugType.Instantiate);
-		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Control.GetEffectsManager().DecayFx);
-		gameObject.transform.parent = base.transform;
-		gameObject.transform.localPosition = Vector3.zero;
+		GameObject particles = (GameObject)UnityEngine.Object.Instantiate(Control.GetEffectsManager().DecayFx);
+		particles.transform.parent = base.transform;
+		particles.transform.localPosition = Vector3.zero;
 	}
 
 	private void EnableCanBePickedUp()
@@ -224,10 +224,10 @@ public class Plate : Serializable
 		{
 			this.SetChair(registeredObject.GetComponent<Chair>());
 		}
-		SerializableBase serializableBase = StandardControl.GetSerializeManager().GetRegisteredObject(this.DeserializationOtherPlateId);
-		if (serializableBase != null)
+		SerializableBase otherPlateObject = StandardControl.GetSerializeManager().GetRegisteredObject(this.DeserializationOtherPlateId);
+		if (otherPlateObject != null)
 		{
-			this.SetOtherPlate(serializableBase.GetComponent<Plate>());
+			this.SetOtherPlate(otherPlateObject.GetComponent<Plate>());
 		}
 		if (this.IsEatingFinished)
 		{
