@@ -145,7 +145,7 @@ private void DrawTool(float x, float y, ItemType item, ItemType item2, KeyCode k
 private void PickupTool(ItemType type)
 {
 	PlayerBehavior player = Control.GetPlayer();
-	bool sameTool = player.EstimatedObjectInHand != type;
+	bool otherTool = player.EstimatedObjectInHand != type;
 		
 	// remove current tool, if there are any
 	if (player.HasTool(player.EstimatedObjectInHand))
@@ -155,6 +155,6 @@ private void PickupTool(ItemType type)
 	}
 		
 	// create new tool (or remove if the tool equaled the current tool, in which case we shouldnt pick it up again)
-	if (sameTool)	player.AddTask(new CreateObjectInHandTask(type, player, false), false, false);
+	if (otherTool)	player.AddTask(new CreateObjectInHandTask(type, player, false), false, false);
 }
 }

@@ -41,12 +41,12 @@ public static class Control
 
     private static T GetComponentFromObject<T>(string objectName) where T : Behaviour
     {
-        GameObject Obj = GameObject.Find(objectName);
+        GameObject gameObject = GameObject.Find(objectName);
 
-        if(Obj == null)
-            return null as T;
+        if(gameObject == null)
+            return null;
 
-        return Obj.GetComponent<T>();
+        return gameObject.GetComponent<T>();
     }
 
     public static PlayerBehavior GetPlayer()

@@ -72,26 +72,26 @@ public class StoreTask : BaseTask {
                 }
 
                 Crate crate = Owner.ObjectInHand.GetComponent<Crate>();
-                int failCount = 0;
+                int storedCount = 0;
                 foreach (ItemType type in crate.GetItems().ToArray())
                 {
                     if (type != ItemType.Invalid)
                     {
                         if (filter == ItemType.Invalid || filter == type)
                         {
-                            failCount += 1;
+                            storedCount += 1;
                             crate.RemoveFromCrate(type);
                             Control.GetPlayer().GetInventory().PutItem(type);
                         }
                     }
                 }
 
-                if (filter != ItemType.Invalid && failCount == 0)
+                if (filter != ItemType.Invalid && storedCount == 0)
                 {
                     Control.GetSpeechPopup().Show(SpeechPopupType.Speech, SpeechPopupImages.Cross, filter, Owner.gameObject);
                 }
 
-                if (failCount > 0)
+                if (storedCount > 0)
                 {
                     TargetStorage.OnPutItem();
                 }

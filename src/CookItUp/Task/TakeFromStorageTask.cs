@@ -64,14 +64,14 @@ public class TakeFromStorageTask : BaseTask {
             inventory.TakeItem(TargetType, amount);
             TargetStorage.OnTakeItem();
 
-            GameObject tmp = Control.GetItemManager().CreateItem(TargetType);
+            GameObject item = Control.GetItemManager().CreateItem(TargetType);
 
-            if (tmp.GetComponent<Collectable>() != null)
+            if (item.GetComponent<Collectable>() != null)
             {
-                tmp.GetComponent<Collectable>().Amount = amount;
+                item.GetComponent<Collectable>().Amount = amount;
             }
 
-            Owner.PickUpObject(tmp.GetComponent<HandHeldObject>(), true);
+            Owner.PickUpObject(item.GetComponent<HandHeldObject>(), true);
             BaseStorage.UpdateAllStorageVisuals();
             Owner.LookAt(TargetStorage);
         }

@@ -39,7 +39,7 @@ public class TalkToCustomerTask : BaseTask
             }
             else
             {
-                Control.GetSpeechPopup().Show(SpeechPopupType.Speech, SpeechPopupImages.Cross, (Texture2D)Resources.Load("TaskIcons/Sit") as Texture2D, Customer.gameObject);
+                Control.GetSpeechPopup().Show(SpeechPopupType.Speech, SpeechPopupImages.Cross, (Texture2D)Resources.Load("TaskIcons/Sit"), Customer.gameObject);
             }
         }
     }
