@@ -479,15 +479,15 @@ public class TradeEventBehaviour : BaseEventBehaviour
         if (OwnerItems.Count == 1 && Control.GetPlayer().ObjectInHand == null)
         {
             bool isCraftingObject = OwnerItems[0].ItemType >= (ItemType)5000 && OwnerItems[0].ItemType < (ItemType)6000 ||
-                OwnerItems[0].ItemType >= (ItemType)2100 && OwnerItems[0].ItemType <= (ItemType)2109;
+                OwnerItems[0].ItemType >= ItemType.CornSeed && OwnerItems[0].ItemType <= ItemType.SaladSeed;
             if (IsMerchant && isCraftingObject)
             {
-                GameObject obj = Control.GetItemManager().CreateItem(OwnerItems[0].ItemType);
-                if (obj.GetComponent<Collectable>() != null)
+                GameObject item = Control.GetItemManager().CreateItem(OwnerItems[0].ItemType);
+                if (item.GetComponent<Collectable>() != null)
                 {
-                    obj.GetComponent<Collectable>().Amount = OwnerItems[0].Count;
+                    item.GetComponent<Collectable>().Amount = OwnerItems[0].Count;
                 }
-                Control.GetPlayer().PickUpObject(obj.GetComponent<HandHeldObject>());
+                Control.GetPlayer().PickUpObject(item.GetComponent<HandHeldObject>());
                 gotHandItem = true;
             }
         }

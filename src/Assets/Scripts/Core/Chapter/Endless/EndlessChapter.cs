@@ -23,7 +23,7 @@ public class EndlessChapter : BaseFFYLChapter
 	private int DeserializedMinion1Id = -1;
 	private int DeserializedMinion2Id = -1;
 	private int DeserializedMinion3Id = -1;
-	private int DeserializedMinion4Id = -1;
+	private int DeserializedProfessorId = -1;
 	
 	private int DayNumber = 1;
 	
@@ -359,7 +359,7 @@ public class EndlessChapter : BaseFFYLChapter
 			DeserializedMinion1Id = reader.ReadSerializable("WaitingMinion1");
 			DeserializedMinion2Id = reader.ReadSerializable("WaitingMinion2");
 			DeserializedMinion3Id = reader.ReadSerializable("WaitingMinion3");
-			DeserializedMinion4Id = reader.ReadSerializable("WaitingMinion4");
+			DeserializedProfessorId = reader.ReadSerializable("WaitingMinion4");
 			TimeUntilNextCustomer = reader.ReadFloat("TimeUntilNextCustomer");
 			TimeUntilNextZombie = reader.ReadFloat("TimeUntilNextZombie");
 		}
@@ -382,7 +382,7 @@ public class EndlessChapter : BaseFFYLChapter
 		DeserializeNpc<BaseCharacter>(DeserializedMinion1Id, ref Minion1);
 		DeserializeNpc<BaseCharacter>(DeserializedMinion2Id, ref Minion2);
 		DeserializeNpc<BaseCharacter>(DeserializedMinion3Id, ref Minion3);
-		DeserializeNpc<BaseCharacter>(DeserializedMinion4Id, ref Professor);
+		DeserializeNpc<BaseCharacter>(DeserializedProfessorId, ref Professor);
 		
 		LoadWoodGameData();
 	}
@@ -391,11 +391,11 @@ public class EndlessChapter : BaseFFYLChapter
 	{
 		if (deserializedId != -1)
 		{
-			SerializableBase obj = StandardControl.GetSerializeManager().GetRegisteredObject(deserializedId);
+			SerializableBase registeredObject = StandardControl.GetSerializeManager().GetRegisteredObject(deserializedId);
 			
-			if (obj != null)
+			if (registeredObject != null)
 			{
-				target = obj.GetComponent<T>();
+				target = registeredObject.GetComponent<T>();
 			}
 		}
 	}
