@@ -183,15 +183,15 @@ public class StoryChapter010Preface : BaseStoryChapter
         BaseStorage.UpdateAllStorageVisuals();
         Control.GetPlayer().GetInventory().TakeItem(ItemType.WateringCan);
         Control.GetPlayer().GetInventory().TakeItem(ItemType.Crate);
-        GameObject gameObject = GameObject.FindGameObjectWithTag("WateringCan");
-        if (gameObject != null)
+        GameObject wateringCan = GameObject.FindGameObjectWithTag("WateringCan");
+        if (wateringCan != null)
         {
-            UnityEngine.Object.Destroy(gameObject);
+            UnityEngine.Object.Destroy(wateringCan);
         }
-        GameObject gameObject2 = GameObject.FindGameObjectWithTag("Crate");
-        if (gameObject2 != null)
+        GameObject crate = GameObject.FindGameObjectWithTag("Crate");
+        if (crate != null)
         {
-            UnityEngine.Object.Destroy(gameObject2);
+            UnityEngine.Object.Destroy(crate);
         }
     }
 
@@ -215,8 +215,7 @@ public class StoryChapter010Preface : BaseStoryChapter
 
     public override bool IsFeatureAllowed(BaseChapter.AllowableFeatures feature)
     {
-        BaseChapter.AllowableFeatures allowableFeatures = feature;
-        if (allowableFeatures != 0)
+        if (feature != 0)
         {
             return true;
         }
@@ -225,15 +224,15 @@ public class StoryChapter010Preface : BaseStoryChapter
 
     private void RestoreWeedObstaclesOnFarm()
     {
-        ((Component)StandardControl.GetSerializeManager().GetRegisteredObject(-73)).GetComponent<EnvironmentObstacle>().Restore(1);
-        ((Component)StandardControl.GetSerializeManager().GetRegisteredObject(-56)).GetComponent<EnvironmentObstacle>().Restore(1);
-        ((Component)StandardControl.GetSerializeManager().GetRegisteredObject(-80)).GetComponent<EnvironmentObstacle>().Restore(1);
-        ((Component)StandardControl.GetSerializeManager().GetRegisteredObject(-77)).GetComponent<EnvironmentObstacle>().Restore(1);
-        ((Component)StandardControl.GetSerializeManager().GetRegisteredObject(-52)).GetComponent<EnvironmentObstacle>().Restore(1);
-        ((Component)StandardControl.GetSerializeManager().GetRegisteredObject(-54)).GetComponent<EnvironmentObstacle>().Restore(1);
-        ((Component)StandardControl.GetSerializeManager().GetRegisteredObject(-81)).GetComponent<EnvironmentObstacle>().Restore(1);
-        ((Component)StandardControl.GetSerializeManager().GetRegisteredObject(-53)).GetComponent<EnvironmentObstacle>().Restore(1);
-        ((Component)StandardControl.GetSerializeManager().GetRegisteredObject(-98)).GetComponent<EnvironmentObstacle>().Restore(1);
+        StandardControl.GetSerializeManager().GetRegisteredObject(-73).GetComponent<EnvironmentObstacle>().Restore(1);
+        StandardControl.GetSerializeManager().GetRegisteredObject(-56).GetComponent<EnvironmentObstacle>().Restore(1);
+        StandardControl.GetSerializeManager().GetRegisteredObject(-80).GetComponent<EnvironmentObstacle>().Restore(1);
+        StandardControl.GetSerializeManager().GetRegisteredObject(-77).GetComponent<EnvironmentObstacle>().Restore(1);
+        StandardControl.GetSerializeManager().GetRegisteredObject(-52).GetComponent<EnvironmentObstacle>().Restore(1);
+        StandardControl.GetSerializeManager().GetRegisteredObject(-54).GetComponent<EnvironmentObstacle>().Restore(1);
+        StandardControl.GetSerializeManager().GetRegisteredObject(-81).GetComponent<EnvironmentObstacle>().Restore(1);
+        StandardControl.GetSerializeManager().GetRegisteredObject(-53).GetComponent<EnvironmentObstacle>().Restore(1);
+        StandardControl.GetSerializeManager().GetRegisteredObject(-98).GetComponent<EnvironmentObstacle>().Restore(1);
     }
 
     private void DestroyNpcs()
@@ -262,33 +261,30 @@ public class StoryChapter010Preface : BaseStoryChapter
 
     private void DestroySprinkler()
     {
-        GameObject[] array = GameObject.FindGameObjectsWithTag("Sprinkler");
-        foreach (GameObject gameObject in array)
+        foreach (GameObject sprinkler in GameObject.FindGameObjectsWithTag("Sprinkler"))
         {
-            UnityEngine.Object.Destroy(gameObject);
+            UnityEngine.Object.Destroy(sprinkler);
         }
     }
 
     private void DestroyFence()
     {
-        GameObject[] array = GameObject.FindGameObjectsWithTag("Fence");
-        foreach (GameObject gameObject in array)
+        foreach (GameObject fence in GameObject.FindGameObjectsWithTag("Fence"))
         {
-            gameObject.GetComponent<Fence>().Destroy();
+            fence.GetComponent<Fence>().Destroy();
         }
     }
 
     private void DestroySoil()
     {
-        GameObject[] array = GameObject.FindGameObjectsWithTag("Soil");
-        foreach (GameObject gameObject in array)
+        foreach (GameObject soilObject in GameObject.FindGameObjectsWithTag("Soil"))
         {
-            Soil component = gameObject.GetComponent<Soil>();
-            if (component.GetPlant() != null)
+            Soil soil = soilObject.GetComponent<Soil>();
+            if (soil.GetPlant() != null)
             {
-                UnityEngine.Object.Destroy(component.GetPlant().gameObject);
+                UnityEngine.Object.Destroy(soil.GetPlant().gameObject);
             }
-            component.Remove();
+            soil.Remove();
         }
     }
 
@@ -405,7 +401,7 @@ public class StoryChapter010Preface : BaseStoryChapter
         {
             timePassed += GameState.deltaTime;
             float progress = timePassed / zoomDuration;
-            progress = 0.5f - Mathf.Cos(progress * (float)Math.PI) * 0.5f;
+            progress = 0.5f - Mathf.Cos(progress * Mathf.PI) * 0.5f;
             Control.GetMainCamera().fov = Mathf.Lerp(startFov, endFov, progress);
             Control.GetMainCamera().transform.position = Vector3.Lerp(cameraStart, cameraEnd, progress);
             yield return null;
@@ -417,8 +413,8 @@ public class StoryChapter010Preface : BaseStoryChapter
 
     private void CreateNeighbour()
     {
-        GameObject gameObject = Control.GetCharacterManager().CreateCharacter(CharacterManager.CharacterType.Npc, BaseCharacter.GenderType.Female);
-        Neighbour = gameObject.GetComponent<BaseNpc>();
+        GameObject newCharacter = Control.GetCharacterManager().CreateCharacter(CharacterManager.CharacterType.Npc, BaseCharacter.GenderType.Female);
+        Neighbour = newCharacter.GetComponent<BaseNpc>();
         Neighbour.transform.position = new Vector3(37f, 0f, 48f);
         Control.GetCharacterManager().RandomizeAppearance(Neighbour, CharacterManager.CharacterType.Npc);
         Neighbour.LookAt(Neighbour.transform.position + Vector3.left);
@@ -426,16 +422,16 @@ public class StoryChapter010Preface : BaseStoryChapter
 
     private void CreateCustomer()
     {
-        GameObject gameObject = Control.GetCharacterManager().CreateCharacter(CharacterManager.CharacterType.Npc, BaseCharacter.GenderType.Male);
-        Customer = gameObject.GetComponent<BaseNpc>();
+        GameObject newCharacter = Control.GetCharacterManager().CreateCharacter(CharacterManager.CharacterType.Npc, BaseCharacter.GenderType.Male);
+        Customer = newCharacter.GetComponent<BaseNpc>();
         Customer.transform.position = new Vector3(39f, 0f, 34f);
         Control.GetCharacterManager().RandomizeAppearance(Customer, CharacterManager.CharacterType.Npc);
     }
 
     private void CreateCow()
     {
-        GameObject gameObject = Control.GetCharacterManager().CreateCow(new Vector3(39f, 0f, 47f));
-        Cow = gameObject.GetComponent<Cow>();
+        GameObject newCow = Control.GetCharacterManager().CreateCow(new Vector3(39f, 0f, 47f));
+        Cow = newCow.GetComponent<Cow>();
         Cow.MoveAround = false;
         Cow.ShowOverlay = false;
         Cow.LookAt(Cow.transform.position + Vector3.left);
@@ -447,15 +443,15 @@ public class StoryChapter010Preface : BaseStoryChapter
         {
             yield return null;
         }
-        ((Component)StandardControl.GetSerializeManager().GetRegisteredObject(-73)).GetComponent<EnvironmentObstacle>().Destroy();
-        ((Component)StandardControl.GetSerializeManager().GetRegisteredObject(-56)).GetComponent<EnvironmentObstacle>().Destroy();
-        ((Component)StandardControl.GetSerializeManager().GetRegisteredObject(-80)).GetComponent<EnvironmentObstacle>().Destroy();
-        ((Component)StandardControl.GetSerializeManager().GetRegisteredObject(-77)).GetComponent<EnvironmentObstacle>().Destroy();
-        ((Component)StandardControl.GetSerializeManager().GetRegisteredObject(-52)).GetComponent<EnvironmentObstacle>().Destroy();
-        ((Component)StandardControl.GetSerializeManager().GetRegisteredObject(-54)).GetComponent<EnvironmentObstacle>().Destroy();
-        ((Component)StandardControl.GetSerializeManager().GetRegisteredObject(-81)).GetComponent<EnvironmentObstacle>().Destroy();
-        ((Component)StandardControl.GetSerializeManager().GetRegisteredObject(-53)).GetComponent<EnvironmentObstacle>().Destroy();
-        ((Component)StandardControl.GetSerializeManager().GetRegisteredObject(-98)).GetComponent<EnvironmentObstacle>().Destroy();
+        StandardControl.GetSerializeManager().GetRegisteredObject(-73).GetComponent<EnvironmentObstacle>().Destroy();
+        StandardControl.GetSerializeManager().GetRegisteredObject(-56).GetComponent<EnvironmentObstacle>().Destroy();
+        StandardControl.GetSerializeManager().GetRegisteredObject(-80).GetComponent<EnvironmentObstacle>().Destroy();
+        StandardControl.GetSerializeManager().GetRegisteredObject(-77).GetComponent<EnvironmentObstacle>().Destroy();
+        StandardControl.GetSerializeManager().GetRegisteredObject(-52).GetComponent<EnvironmentObstacle>().Destroy();
+        StandardControl.GetSerializeManager().GetRegisteredObject(-54).GetComponent<EnvironmentObstacle>().Destroy();
+        StandardControl.GetSerializeManager().GetRegisteredObject(-81).GetComponent<EnvironmentObstacle>().Destroy();
+        StandardControl.GetSerializeManager().GetRegisteredObject(-53).GetComponent<EnvironmentObstacle>().Destroy();
+        StandardControl.GetSerializeManager().GetRegisteredObject(-98).GetComponent<EnvironmentObstacle>().Destroy();
     }
 
     private void CreateFarmItems()
@@ -532,18 +528,17 @@ public class StoryChapter010Preface : BaseStoryChapter
     private void CreateFence(int x, int y)
     {
         DebugUtil.Log(DebugType.ObjectLife);
-        GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Control.GetPrefabManager().Fence, new Vector3(x, 0f, y), Quaternion.Euler(-90f, 0f, 0f));
-        gameObject.GetComponent<Fence>().OnCreate();
+        GameObject fence = (GameObject)UnityEngine.Object.Instantiate(Control.GetPrefabManager().Fence, new Vector3(x, 0f, y), Quaternion.Euler(-90f, 0f, 0f));
+        fence.GetComponent<Fence>().OnCreate();
     }
 
     private void WitherPlantsWithoutSprinkler()
     {
-        GameObject[] array = GameObject.FindGameObjectsWithTag("Plant");
-        foreach (GameObject gameObject in array)
+        foreach (GameObject plant in GameObject.FindGameObjectsWithTag("Plant"))
         {
-            if (gameObject.GetComponent<NormalPlantData>().Type != PlantType.Wheat && gameObject.GetComponent<NormalPlantData>().Type != PlantType.Gras)
+            if (plant.GetComponent<NormalPlantData>().Type != PlantType.Wheat && plant.GetComponent<NormalPlantData>().Type != PlantType.Gras)
             {
-                gameObject.GetComponent<NormalPlant>().GetSoil().SetHumidity(0.2f);
+                plant.GetComponent<NormalPlant>().GetSoil().SetHumidity(0.2f);
             }
         }
     }
@@ -716,10 +711,10 @@ public class StoryChapter010Preface : BaseStoryChapter
         if (eventName == "itemStored" && !ShowedTakeCrateTutorial && ShowedStoreItemsTutorial && !IsDialogStarted(NeighbourNeedGras))
         {
             ShowedTakeCrateTutorial = true;
-            GameObject gameObject = GameObject.FindGameObjectWithTag("Crate");
-            if (gameObject != null)
+            GameObject crate = GameObject.FindGameObjectWithTag("Crate");
+            if (crate != null)
             {
-                Tutorial.ClickOnObjectEvent(gameObject, Language.Get("TUTORIAL_USE_CRATE_TO_COLLECT"), true);
+                Tutorial.ClickOnObjectEvent(crate, Language.Get("TUTORIAL_USE_CRATE_TO_COLLECT"), true);
             }
         }
     }
