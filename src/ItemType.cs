@@ -18,13 +18,13 @@ public enum ItemType
 	// nothing / an empty slot or hand
 	None = 0, NONE = None, Nothing = None, Empty = None, Invalid = None, Unknown = None, Individual = None, Brick = None,
 
-	// dig tool, level 1: the trowel and the hoe of the tool bar dig (20_INTRO hands the hoe over to dig), Soil checks ToolShovel
+	// dig tool, level 1: the trowel and the hoe of the tool bar dig (StoryChapter020Intro hands the hoe over to dig), Soil checks ToolShovel
 	Shovel = 100, ShovelPrimitive = Shovel, ToolShovelLevel1 = Shovel, TrowelBronze = Shovel, Hoe = Shovel, HoeBronze = Shovel, ToolLevel1Hoe = Shovel,
 	// dig tool, level 2
 	GoldenShovel = 101, ShovelGolden = GoldenShovel, SilverShovel = GoldenShovel, ToolShovelGold = GoldenShovel, ToolShovelLevel2 = GoldenShovel,
 	TrowelSteel = GoldenShovel, HoeSteel = GoldenShovel, ToolLevel2Hoe = GoldenShovel,
 	TOOL_SHOVEL_GOLDEN = GoldenShovel, TOOL_SHOVEL_GOLDEN_EQUIPPED = GoldenShovel, TOOL_TROWEL_GOLDEN = GoldenShovel, TOOL_HOE_GOLDEN = GoldenShovel,
-	// watering can, level 1 (20_INTRO waters with the bucket)
+	// watering can, level 1 (StoryChapter020Intro waters with the bucket)
 	WateringCan = 102, Watercan = WateringCan, Bucket = WateringCan, WateringCanLevel1 = WateringCan, WateringCanGreen = WateringCan,
 	ToolWateringCanBronze = WateringCan, ToolLevel1Watering = WateringCan,
 	// watering can, level 2
@@ -47,7 +47,7 @@ public enum ItemType
 	// other tools (tools are 100..149)
 	Rake = 110, GemRake, SeedBag, Knife, Basket, ToolOvenMitten,
 	TOOL_PATTERN_GOLDEN, TOOL_STEAMING_DEVICE_GOLDEN, TOOL_TREE_TRIMMING_SHEARS_GOLDEN, TOOL_GRAPE_HARVESTER,
-	// fertilizer (Soil fertilizes with the bucket of water, FertilizeTask wants Fertilizer, 20_INTRO hands out the fertilizer bucket)
+	// fertilizer (Soil fertilizes with the bucket of water, FertilizeTask wants Fertilizer, StoryChapter020Intro hands out the fertilizer bucket)
 	Fertilizer = 130, FertilizerBucket = Fertilizer, FertilizerCan = Fertilizer, BucketOfWater = Fertilizer,
 
 	// single things carried in the hand
@@ -57,7 +57,7 @@ public enum ItemType
 	// turrets, put down as hand-held items
 	CornCannon = 171, PumpkinCatapult, Slingshot,
 	// crafting objects (5000..5999: one bought from the merchant is handed over into the hand, TradeEventBehaviour);
-	// StoryChapter015IntroSetup places the sprinkler and the giraffe by these numbers
+	// placed by StoryChapter015IntroSetup (both) and the preface (the giraffe)
 	Sprinkler = 5005, Giraffe = 5013,
 
 	// potions and the healing herb
